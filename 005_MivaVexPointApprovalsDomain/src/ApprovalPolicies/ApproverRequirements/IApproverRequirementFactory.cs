@@ -1,0 +1,7 @@
+namespace MivaVex.Point.Approvals.Domain.ApprovalPolicies.ApproverRequirements
+{
+    public interface IApproverRequirementFactory
+    {
+        ApproverRequirement Create(ApproverRequirementType type, params ApproverRequirementParam[] parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MivaVex.Point.Approvals.Domain.ApprovalRequests
+{
+    public interface IApprovalRequestIdentityService
+    {
+        ApprovalRequestId NexRequestId();
+    }
+}

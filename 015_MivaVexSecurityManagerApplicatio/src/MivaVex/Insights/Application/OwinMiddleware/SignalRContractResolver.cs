@@ -1,0 +1,35 @@
+using System;
+using System.Reflection;
+using Microsoft.AspNet.SignalR.Infrastructure;
+using Newtonsoft.Json.Serialization;
+
+namespace MivaVex.Insights.Application.OwinMiddleware
+{
+    /// <summary>
+    /// Uses the default resolver for types from the SignalR assembly so its protocol messages keep
+    /// their own property names, and camel-cases every other type, such as hub payloads.
+    /// </summary>
+    public class SignalRContractResolver : IContractResolver
+    {
+        private readonly Assembly assembly;
+        private readonly IContractResolver camelCaseContractResolver;
+        private readonly IContractResolver defaultContractSerializer;
+
+        public SignalRContractResolver()
+        {
+            defaultContractSerializer = new DefaultContractResolver();
+            camelCaseContractResolver = new CamelCasePropertyNamesContractResolver();
+            assembly = typeof(Connection).Assembly;
+        }
+
+        public JsonContract ResolveContract(Type type)
+        {
+            if (type.Assembly.Equals(assembly))
+            {
+                return defaultContractSerializer.ResolveContract(type);
+            }
+
+            return camelCaseContractResolver.ResolveContract(type);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MivaVex.SecurityManager.Base.Alerts.Filters.Filterables
+{
+    public interface IIpRangeFilterable
+    {
+        string IpAddress { get; }
+    }
+}

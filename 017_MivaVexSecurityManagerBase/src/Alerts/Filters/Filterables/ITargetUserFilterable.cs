@@ -1,0 +1,11 @@
+using MivaVex.SecurityManager.Base.Enums.Alerts;
+
+namespace MivaVex.SecurityManager.Base.Alerts.Filters.Filterables
+{
+    public interface ITargetUserFilterable
+    {
+        string TargetUser { get; }
+
+        AuditEventUserTypeEnum TargetUserType { get; }
+    }
+}

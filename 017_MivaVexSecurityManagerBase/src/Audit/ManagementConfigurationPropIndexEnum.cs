@@ -1,0 +1,16 @@
+namespace MivaVex.SecurityManager.Base.Audit
+{
+    /// <summary>
+    /// Describes if value need to be indexed when processing log entry data 
+    /// </summary>
+    public enum ManagementConfigurationPropIndexEnum
+    {
+        /// <summary>
+        /// Members have no explicit values, so they number from 0 in declaration order.
+        /// </summary>
+        Disabled,
+        Keyword,
+        Standard,
+        Special,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MivaVex.SecurityManager.Base.DTO.Tasks.Policy
+{
+    /// <summary>
+    /// Carries the editor's id separately from the policy data itself.
+    /// </summary>
+    public class CreateEditPolicyActionDto
+    {
+        public int CreatedOrEditedById { get; set; }
+        public PermissionsReviewPolicyDto Data { get; set; }
+    }
+}

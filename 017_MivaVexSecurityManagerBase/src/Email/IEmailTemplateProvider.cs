@@ -1,0 +1,7 @@
+namespace MivaVex.SecurityManager.Base.Email
+{
+    public interface IEmailTemplateProvider
+    {
+        string GetEmailTemplate(string templateName);
+    }
+}

@@ -1,0 +1,18 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    [TypeScript]
+    public enum ActivityTypeEnum
+    {
+        [Description("Inactive")]   Inactive = 0,
+        /// <summary>
+        /// KeepUntil is displayed as "Kept".
+        /// </summary>
+        [Description("Kept")]       KeepUntil = 1,
+        [Description("Active")]     Active = 2
+    }
+
+    
+}

@@ -1,0 +1,12 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    [TypeScript]
+    public enum CollaboratorTypeEnum
+    {
+        [Description("Administrator")]              Administrator = 0,
+        [Description("Full Control")]      FullControlOnRootWeb = 1
+    }
+}

@@ -1,0 +1,16 @@
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    /// <summary>
+    /// Values rise with depth, from the tenant down to list items.
+    /// </summary>
+    public enum CrawlerDepthEnum
+    {
+        Tenant = 0,
+        SiteCollections = 1,
+        Subsites = 2,
+        Lists = 3,
+        ListItems = 4
+    }
+}

@@ -1,0 +1,25 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    /// <summary>
+    /// Custom is the only option with no fixed range, so the caller must supply its own start and
+    /// end dates.
+    /// </summary>
+    [TypeScript]
+    public enum DatePeriodEnum
+    {
+        [Description("Today")]          Today = 0,
+        [Description("Yesterday")]      Yesterday = 1,
+        [Description("Last 7 Days")]     Last7Days = 2,
+        [Description("Last 14 Days")]     Last14Days = 3,
+        [Description("Last 30 Days")]    Last30Days = 4,
+        [Description("Current Month")]     CurrentMonth = 5,    
+        [Description("Past Month")]   PastMonth = 6,
+        [Description("Two Months Ago")]   TwoMonthsAgo = 7,
+        [Description("Last Six Months")]  LastSixMonths = 8,
+        [Description("Last Year")]     LastYear = 9,
+        [Description("Custom")]         Custom = 10
+    }
+}

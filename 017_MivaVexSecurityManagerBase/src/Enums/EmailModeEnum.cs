@@ -1,0 +1,15 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    [TypeScript]
+    public enum EmailModeEnum
+    {
+        /// <summary>
+        /// ExchangeOnline is 0, so it is the default mode for an unset value.
+        /// </summary>
+        [Description("Exchange Online")] ExchangeOnline = 0,
+        [Description("SMTP")] SMTP = 1
+    }
+}

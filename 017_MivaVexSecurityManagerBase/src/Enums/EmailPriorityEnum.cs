@@ -1,0 +1,12 @@
+namespace MivaVex.SecurityManager.Base.Enums
+{
+   /// <summary>
+   /// Normal is 1, not 0, so a default zero value means Low.
+   /// </summary>
+   public enum EmailPriorityEnum
+    {
+        Low = 0,
+        Normal = 1,
+        High = 2
+    }
+}

@@ -1,0 +1,21 @@
+namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
+{
+    using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// All is 0 and covers both sign-in states.
+    /// </summary>
+    [TypeScript]
+    public enum SignInStatusFilterEnum
+    {
+        [Description("allowed or denied")]
+        All = 0,
+
+        [Description("allowed")]
+        Allowed = 1,
+
+        [Description("denied")]
+        Denied = 2
+    }
+}

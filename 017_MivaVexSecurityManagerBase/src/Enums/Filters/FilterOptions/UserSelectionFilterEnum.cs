@@ -1,0 +1,21 @@
+namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
+{
+    using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// All is 0 and applies no user filter.
+    /// </summary>
+    [TypeScript]
+    public enum UserSelectionFilterEnum
+    {
+        [Description("all")]
+        All = 0,
+
+		[Description("only internal")]
+		Internal = 1,
+
+        [Description("only external")]
+        External = 2,
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    /// <summary>
+    /// Description text, not the member name, is what is shown, for example L is displayed as
+    /// "Licensed".
+    /// </summary>
+    [TypeScript]
+    public enum LSE
+    {
+        [Description("Not Valid")]    NV = 0,
+        [Description("In Trial")]     IT = 1,
+        [Description("Licensed")]      L = 2,
+        [Description("Unknown")]        Unknown = 3,
+        [Description("Expired")]      Expired = 4,
+        [Description("ExpiredTrial")]  ExpiredTrial = 5
+    }
+
+    
+}

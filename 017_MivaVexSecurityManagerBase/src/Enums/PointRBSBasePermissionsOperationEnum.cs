@@ -1,0 +1,15 @@
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    /// <summary>
+    /// Chooses whether a set of required flag bits must all be present or whether any single one is
+    /// enough.
+    /// </summary>
+    [TypeScript]
+    public enum PointRBSBasePermissionsOperationEnum
+    {
+        HasAllPermissions = 0,
+        HasAnyPermission = 1
+    }
+}

@@ -1,0 +1,18 @@
+using System.ComponentModel;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    /// <summary>
+    /// The Description holds the display name of each default role; None is zero and names no role.
+    /// </summary>
+    [TypeScript]
+    public enum PointRBSDefaultRolesEnum
+    {
+        [Description("None")]           None = 0,
+        [Description("MivaVex Point Admins")]  GlobalAdmin = 1,
+        [Description("MivaVex Point Global Viewers")]  GlobalViewer = 2,
+        [Description("MivaVex Point Collaborators")]   Collaborator = 3,
+        [Description("MivaVex Point Exchange Admins")] ExchangeLogAdmin = 4
+    }
+}

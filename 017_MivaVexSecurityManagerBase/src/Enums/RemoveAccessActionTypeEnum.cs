@@ -1,0 +1,23 @@
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+    /// <summary>
+    /// Explicit values from 0 to 9 identify each step of a remove-access action. Do not reorder
+    /// them.
+    /// </summary>
+    [TypeScript]
+    public enum RemoveAccessActionTypeEnum
+    {
+        RemovedFromAdministrators = 0,
+        RemovedFromSharePointGroup = 1,
+        RemoveDirectlyAssignedPermissions = 2,
+        RemovedFromUnifiedGroupOwners = 3,
+        RemovedFromUnifiedGroupMembers = 4,
+        RemoveUserFromFlexibleLink = 5,
+        RemoveCompanyWideLink = 6,
+        RemoveAnonymousLink = 7,
+        EnsureUser = 8,
+        RemovedUserFromSite = 9,
+    }
+}

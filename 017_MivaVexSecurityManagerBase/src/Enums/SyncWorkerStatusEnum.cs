@@ -1,0 +1,14 @@
+namespace MivaVex.SecurityManager.Base.Enums
+{
+    using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+    /// <summary>
+    /// Zero means working normally, so a default value reads as healthy.
+    /// </summary>
+    [TypeScript]
+    public enum SyncWorkerStatusEnum
+    {
+        WorkingOk = 0,
+        MultipleFailures = 1
+    }
+}

@@ -1,0 +1,21 @@
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using System.ComponentModel;
+
+namespace MivaVex.SecurityManager.Base.Enums.Tasks
+{
+    /// <summary>
+    /// Starts at 1; 0 is no category, so an unset field matches no member.
+    /// </summary>
+    [TypeScript]
+    public enum TaskCategoryEnum
+    {
+        [Description("Access Review")]
+        PermissionOverview = 1,
+        [Description("Lifecycle Management")]
+        LifecycleManagement = 2,
+        [Description("Ownership Review")]
+        PolicyOwnership = 3,
+        [Description("Guest Users Expiration")]
+        PolicyExternalUsersExpiration = 4
+    }
+}

@@ -1,0 +1,15 @@
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
+namespace MivaVex.SecurityManager.Base.Enums.UserActions
+{
+    /// <summary>
+    /// Implicit 0 to 2 by position.
+    /// </summary>
+    [TypeScript]
+    public enum ManageUserPermissionsActionEnum
+    {
+        Add,
+        Edit,
+        AddToGroup
+    }
+}

@@ -1,0 +1,28 @@
+namespace MivaVex.SecurityManager.Base.Interfaces.Reports
+{
+    using System;
+    using System.Collections.Generic;
+
+    using MivaVex.SecurityManager.Base.Enums.Reports;
+    using MivaVex.SecurityManager.Base.Reports;
+
+    public interface IFilters
+    {
+        /// <summary>
+        /// Setting isSecurityTrimmingDisabled to true asks for the value without security trimming;
+        /// the default keeps trimming on.
+        /// </summary>
+        FilterValue<T> GetFilterValue<T>(Guid id, bool isSecurityTrimmingDisabled = false);
+        /// <summary>
+        /// The out parameter reports whether, and how, loading this value was throttled.
+        /// </summary>
+        FilterValue<T> GetThrottledFilterValue<T>(Guid id, out ReportThrottlingStateEnum throttleType, bool isSecurityTrimmingDisabled = false);
+        Dictionary<Guid, FilterSelection> GetFilterSelection();
+        void AddDefaultFilterValue<T>(Guid id, FilterValue<T> filterValue);
+        void AddFilterValue<T>(Guid id, FilterValue<T> filterValue);
+        /// <summary>
+        /// Returns an IFilters that callers can change without touching this instance.
+        /// </summary>
+        IFilters Clone();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace MivaVex.SecurityManager.Business.Exceptions
+{
+    public class TeamTenantSettingsNotAvailableException: Exception
+    {
+        public TeamTenantSettingsNotAvailableException()
+        {
+        }
+    }
+}

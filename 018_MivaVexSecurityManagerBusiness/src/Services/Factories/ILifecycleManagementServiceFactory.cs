@@ -1,0 +1,15 @@
+using MivaVex.SecurityManager.Base.Interfaces;
+using MivaVex.SecurityManager.Business.Services.Contracts;
+using MivaVex.SecurityManager.SPO.Authentication;
+
+namespace MivaVex.SecurityManager.Business.Services.Factories
+{
+    /// <summary>
+    /// Creates a lifecycle management service bound to one authentication context and one security
+    /// context.
+    /// </summary>
+    public interface ILifecycleManagementServiceFactory
+    {
+        ILifecycleManagementService Create(IPointAuthenticationContext authenticationContext, IPointSecurityContext pointSecurityContext);
+    }
+}

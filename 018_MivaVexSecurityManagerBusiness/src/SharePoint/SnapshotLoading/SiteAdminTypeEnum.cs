@@ -1,0 +1,9 @@
+namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
+{
+    public enum SiteAdminTypeEnum
+    {
+        Primary,
+        Secondary,
+        AdminGroupMember
+    }
+}

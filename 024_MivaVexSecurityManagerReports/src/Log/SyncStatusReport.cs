@@ -1,0 +1,30 @@
+using MivaVex.SecurityManager.Base.Interfaces;
+using MivaVex.SecurityManager.Base.Interfaces.Repositories;
+using MivaVex.SecurityManager.Reports.Base;
+using MivaVex.SecurityManager.Base.Filters;
+using MivaVex.SecurityManager.Base.Enums.Reports;
+using MivaVex.SecurityManager.Base.Exceptions.Generic;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
+using MivaVex.SecurityManager.Business.Models.GridViewModels.UnifiedGroupsViewModels;
+using MivaVex.SecurityManager.Business.Utilities;
+using MivaVex.SecurityManager.Reports.Excel;
+using System.Collections.Generic;
+using MivaVex.SecurityManager.Business.Filters;
+using MivaVex.SecurityManager.Reports.Utilities.Attributes;
+
+namespace MivaVex.SecurityManager.Reports.Log
+{
+    /// <summary>
+    /// Registered under its report type, but adds no data loading of its own beyond the base class.
+    /// </summary>
+    [ReportDescriptor(ReportTypeEnum.SyncStatus, "Synchronization Log", "")]
+    public class SyncStatusReport : ReportBase<object, IEnumerable<object>>
+    {
+        /// <summary>
+        /// Needs only the tenant repository that the base class requires.
+        /// </summary>
+        public SyncStatusReport(ITenantRepository tenantRepository) : base(tenantRepository)
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Microsoft.Graph;
+
+namespace MivaVex.SecurityManager.SPO.Model.Beta
+{
+    /// <summary>
+    /// The type RestoreAction.
+    /// Represents the activity of restoring an item from Recycle Bin.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    [JsonConverter(typeof(DerivedTypeConverter))]
+    public class RestoreAction
+    {
+        /// <summary>
+        /// Gets or sets AdditionalData.
+        /// </summary>
+        [JsonExtensionData(ReadData = true)]
+        public IDictionary<string, object> AdditionalData { get; set; }
+        
+    }
+}
