@@ -26,7 +26,7 @@ namespace MivaVex.Standard.Scheduling
                                  WeeksOfMonthEnum weeksInMonth,
                                 DaysOfWeekEnum onDaysInWeek,
                                 DayOfMonthEnum dayOfMonth,
-                                 int recurrencePeriod,
+                                 int recurrencePeriod = 1,
                                 ScheduleBehaviorEnum behavior = ScheduleBehaviorEnum.Default)
             : base(startTime)
         {

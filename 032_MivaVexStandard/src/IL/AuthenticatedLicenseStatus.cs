@@ -1,0 +1,11 @@
+namespace MivaVex.Standard.IL
+{
+    public enum AuthenticatedLicenseStatus
+    {
+        Unvalidated,
+        Valid,
+        InvalidSignature,
+        InvalidProduct,
+        InvalidComputer
+    }
+}
