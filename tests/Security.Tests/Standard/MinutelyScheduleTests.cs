@@ -1,0 +1,32 @@
+using System;
+using MivaVex.Standard.Scheduling;
+using Xunit;
+
+namespace Security.Tests.Standard
+{
+    public class MinutelyScheduleTests
+    {
+        private static readonly DateTime start = new DateTime(2024, 1, 31, 23, 0, 0);
+        private readonly MinutelySchedule schedule = new MinutelySchedule(start, 15);
+
+        [Fact]
+        public void EachRunTimeIsServedOnce()
+        {
+            DateTime secondRun = start.AddMinutes(15);
+
+            Assert.False(schedule.ShouldRun(start.AddSeconds(-1), DateTime.MinValue));
+            Assert.True(schedule.ShouldRun(secondRun.AddSeconds(1), start.AddSeconds(30)));
+            Assert.False(schedule.ShouldRun(secondRun.AddSeconds(2), secondRun.AddSeconds(1)));
+        }
+
+        [Fact]
+        public void NextRunTime_IsAlwaysAfterNow()
+        {
+            DateTime secondRun = start.AddMinutes(15);
+
+            Assert.Equal(start, schedule.NextRunTime(start.AddSeconds(-1)));
+            Assert.Equal(secondRun, schedule.NextRunTime(start));
+            Assert.Equal(secondRun.AddMinutes(15), schedule.NextRunTime(secondRun));
+        }
+    }
+}
