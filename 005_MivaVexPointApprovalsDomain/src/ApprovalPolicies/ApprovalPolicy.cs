@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MivaVex.Point.Approvals.Domain.ApprovalPolicies.ApproverRequirements;
 using MivaVex.Point.Approvals.Domain.ApprovalRequests;
-using MivaVex.Point.Approvals.Domain.Employees;
 using MivaVex.Point.Approvals.Domain.Exceptions;
-using MivaVex.Point.Approvals.Domain.Generic;
 using MivaVex.Point.Approvals.Domain.Tenants;
 using MivaVex.Point.Domain.SeedWork;
 
