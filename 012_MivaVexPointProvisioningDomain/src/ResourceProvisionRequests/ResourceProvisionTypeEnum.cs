@@ -5,5 +5,5 @@ public enum ResourceProvisionTypeEnum
     /// <summary>
     /// Only value so far; the event and factories take it as the resource kind.
     /// </summary>
-    MicrosoftTeams = 0
+    MicrosoftTeam = 0
 }

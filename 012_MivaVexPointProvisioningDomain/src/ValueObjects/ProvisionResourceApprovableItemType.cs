@@ -30,7 +30,7 @@ namespace MivaVex.Point.Provisioning.Domain.ValueObjects
 
         protected override IEnumerable<object> GetEqualityComponents()
         {
-            yield return Value;
+            yield return Type;
         }
     }
 }

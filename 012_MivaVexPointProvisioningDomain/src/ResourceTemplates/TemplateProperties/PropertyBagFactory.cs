@@ -15,7 +15,7 @@ namespace MivaVex.Point.Provisioning.Domain.ResourceTemplates.TemplateProperties
 
             IPropertyBagValidator validator;
             switch (type) {
-                case ResourceProvisionTypeEnum.Teams:
+                case ResourceProvisionTypeEnum.MicrosoftTeam:
                     validator = new TeamsPropertyBagValidator();
                     break;
                 default:
