@@ -1,4 +1,3 @@
-using MivaVex.SecurityManager.Base.Logging.ApplicationTelemetry;
 
 namespace MivaVex.SecurityManager.Base.ApplicationTelemetry
 {

@@ -1,5 +1,3 @@
-using MivaVex.SecurityManager.Base.DbEntities;
-using MivaVex.SecurityManager.Base.Extensions;
 
 namespace MivaVex.SecurityManager.Base.DTO
 {

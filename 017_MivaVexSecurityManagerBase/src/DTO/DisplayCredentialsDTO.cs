@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using MivaVex.SecurityManager.Base.DbEntities;
 using MivaVex.SecurityManager.Base.DTO;
-using MivaVex.SecurityManager.Base.Extensions;
 
 namespace MivaVex.SecurityManager.Base.DTO
 {

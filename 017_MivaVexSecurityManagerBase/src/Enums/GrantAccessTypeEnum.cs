@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 
 namespace MivaVex.SecurityManager.Base.Enums

@@ -1,5 +1,4 @@
 using MivaVex.SecurityManager.Base.Email;
-using MivaVex.SecurityManager.Base.Enums.Documents;
 using System.Collections.Generic;
 
 namespace MivaVex.SecurityManager.Base.DTO.Email

@@ -1,9 +1,12 @@
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+
 namespace MivaVex.SecurityManager.Base.Enums.Policies
 {
     /// <summary>
     /// Log entry kinds for a policy violation timeline. Values are explicit and non-contiguous, so
     /// renumbering would change what stored numbers mean.
     /// </summary>
+    [TypeScript]
     public enum PolicyLogTypeEnum
     {
         /// <summary>
@@ -47,5 +50,22 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
         /// Vote cast
         /// </summary>
         VoteCast = 21,
+
+        // Merged from PolicyLogTypeEnum.2.cs, which numbered its kinds by position.
+        Action = 0,
+        Vote = 1,
+        TaskAssigned = 2,
+        TaskReassigned = 3,
+        PolicyDetected = 5,
+        PolicyIgnored = 6,
+        WantToStayGroupOwner = 7,
+
+        // The names the callers use for the kinds above.
+        Execution = Action,
+        TasksCreated = TaskCreated,
+        TasksRecreated = TaskReassigned,
+        CommentAdded = PolicyComment,
+        ViolationFound = PolicyDetected,
+        Ignored = PolicyIgnored,
     }
 }

@@ -1,4 +1,3 @@
-using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 
 namespace MivaVex.SecurityManager.Base.Enums.Reports

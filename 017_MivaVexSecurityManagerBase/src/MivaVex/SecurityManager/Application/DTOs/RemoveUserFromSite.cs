@@ -1,3 +1,4 @@
+using TypeScriptGenerationAttribute = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using System.Collections.Generic;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Notifier.DTO;
