@@ -9,6 +9,9 @@ namespace MivaVex.SecurityManager.Base.Enums
     public enum SyncWorkerStatusEnum
     {
         WorkingOk = 0,
-        MultipleFailures = 1
+        MultipleFailures = 1,
+        // The names the callers set and read for a worker that stopped succeeding.
+        NotWorking = MultipleFailures,
+        Issues = MultipleFailures
     }
 }

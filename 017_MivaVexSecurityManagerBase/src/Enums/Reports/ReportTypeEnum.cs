@@ -49,6 +49,11 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
         FileAndPageActivities = 511,
         UserActivities = 512,
         AlertHistoryDetailsAudit = 513,
+        // The per-workload audit reports that ReportTypeExtensions counts as audit reports; no
+        // number was given for them, so they take the next free ones of the audit block.
+        AuditSharePoint = 514,
+        AuditOneDriveForBusiness = 515,
+        AuditTeams = 516,
 
         /// <summary>
         /// 600s: site, group and content overviews; 610 and 611 are unused.

@@ -1,3 +1,4 @@
+using System;
 namespace MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes
 {
     using MivaVex.SecurityManager.Base.Enums;
