@@ -1,4 +1,4 @@
-using MivaVex.SecurityManager.Base.Logging.ApplicationTelemetry;
+using System;
 
 namespace MivaVex.SecurityManager.Base.ApplicationTelemetry
 {
