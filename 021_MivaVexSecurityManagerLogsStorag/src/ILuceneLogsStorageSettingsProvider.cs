@@ -15,8 +15,8 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
 
         bool IsDataRetentionEnabled(AlertableDataRetentionPolicy configuration);
 
-        (bool, int) GetSettings();
+        (bool IsDataRetentionEnabled, int DaysToKeepInIndex) GetSettings();
 
-        (bool, int) GetSettings(AlertableDataRetentionPolicy configuration);
+        (bool IsDataRetentionEnabled, int DaysToKeepInIndex) GetSettings(AlertableDataRetentionPolicy configuration);
     }
 }

@@ -667,11 +667,11 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
                 // StandardAnalyzer.
                 if ((indexFieldDescriptor.IndexFieldType == IndexFieldTypeEnum.String &&
                     indexFieldDescriptor.IsStored)
-                    && indexFieldDescriptor.IndexFieldBehaviour != IndexFieldBehaviourEnum.NotSet)
+                    && indexFieldDescriptor.IndexFieldBehaviour != IndexFieldBehaviourEnum.DontIndex)
                 {
-                    if (indexFieldDescriptor.IndexFieldBehaviour == IndexFieldBehaviourEnum.ExactString)
+                    if (indexFieldDescriptor.IndexFieldBehaviour == IndexFieldBehaviourEnum.Index)
                         analyzer.AddAnalyzer(indexFieldDescriptor.Name, caseInsensitiveAnalyzer);
-                    if (indexFieldDescriptor.IndexFieldBehaviour == IndexFieldBehaviourEnum.FullText)
+                    if (indexFieldDescriptor.IndexFieldBehaviour == IndexFieldBehaviourEnum.IndexWithStopAnalyze)
                         analyzer.AddAnalyzer(indexFieldDescriptor.Name, new StopAnalyzer(version));
                 }
             }

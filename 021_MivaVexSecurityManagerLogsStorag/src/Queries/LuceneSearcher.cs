@@ -94,17 +94,17 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
         /// </summary>
         private FieldSelector getFieldSelector(FieldSelectorTypeEnum fieldSelectorType)
         {
-            if (fieldSelectorType == FieldSelectorTypeEnum.NoFieldSelector)
+            if (fieldSelectorType == FieldSelectorTypeEnum.NoFilter)
                 return null;
-            if (fieldSelectorType == FieldSelectorTypeEnum.AuditGeneral)
+            if (fieldSelectorType == FieldSelectorTypeEnum.GeneralFieldSelector)
                 return new AuditGeneralFieldSelector<AuditData>(_additionalDetailsParameters);
-            if (fieldSelectorType == FieldSelectorTypeEnum.ExtendedPropertiesAuditGeneral)
+            if (fieldSelectorType == FieldSelectorTypeEnum.ExtendedPropertiesFieldSelector)
                 return new AuditGeneralFieldSelector<ExtendedPropertiesAuditData>(_additionalDetailsParameters);
-            if (fieldSelectorType == FieldSelectorTypeEnum.OnlyFirstValue)
+            if (fieldSelectorType == FieldSelectorTypeEnum.CountOnly)
                 return new LoadFirstFieldSelector();
-            if (fieldSelectorType == FieldSelectorTypeEnum.UserAnalytics)
+            if (fieldSelectorType == FieldSelectorTypeEnum.UserAnalyticsFieldSelector)
                 return new UserAnalyticsFieldSelector();
-            if (fieldSelectorType == FieldSelectorTypeEnum.SPObjectAnalytics)
+            if (fieldSelectorType == FieldSelectorTypeEnum.SPObjectAnalyticsFieldSelector)
                 return new SPObjectAnalyticsFieldSelector();
 
             return null;
@@ -134,7 +134,7 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
             CancellationToken cancellationToken)
         {
             return Search(query, maxResultsToReturn, dateFrom, dateTo, cancellationToken,
-                FieldSelectorTypeEnum.NoFieldSelector);
+                FieldSelectorTypeEnum.NoFilter);
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
             var desc = _fieldDescriptorLookup.ContainsKey(field.Name) ? _fieldDescriptorLookup[field.Name] : null;
             if (desc != null)
             {
-                if (desc.IndexFieldType == IndexFieldTypeEnum.Unknown)
+                if (desc.IndexFieldType == IndexFieldTypeEnum.String)
                     return field.StringValue;
                 // Dates and numbers are stored as long strings, so a non-numeric stored value
                 // throws FormatException.
