@@ -1,4 +1,5 @@
 using System;
+using MivaVex.SecurityManager.Base.Logging.ApplicationTelemetry;
 
 namespace MivaVex.SecurityManager.Base.ApplicationTelemetry
 {

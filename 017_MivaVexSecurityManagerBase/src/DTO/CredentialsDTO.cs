@@ -1,3 +1,5 @@
+using MivaVex.SecurityManager.Base.DbEntities;
+using MivaVex.SecurityManager.Base.Extensions;
 
 namespace MivaVex.SecurityManager.Base.DTO
 {

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using MivaVex.SecurityManager.Base.DbEntities;
 using MivaVex.SecurityManager.Base.DTO;
+using MivaVex.SecurityManager.Base.Extensions;
 
 namespace MivaVex.SecurityManager.Base.DTO
 {

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 
 namespace MivaVex.SecurityManager.Base.Enums

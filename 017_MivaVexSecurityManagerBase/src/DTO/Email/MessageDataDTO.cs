@@ -1,4 +1,5 @@
 using MivaVex.SecurityManager.Base.Email;
+using MivaVex.SecurityManager.Base.Enums.Documents;
 using System.Collections.Generic;
 
 namespace MivaVex.SecurityManager.Base.DTO.Email

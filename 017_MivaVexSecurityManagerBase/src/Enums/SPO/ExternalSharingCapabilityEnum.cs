@@ -1,3 +1,4 @@
+using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using System.ComponentModel;
 

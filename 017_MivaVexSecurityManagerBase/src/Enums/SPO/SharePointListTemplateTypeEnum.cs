@@ -1,4 +1,5 @@
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using MivaVex.SecurityManager.Base.Helpers;
 using System.ComponentModel;
 
 namespace MivaVex.SecurityManager.Base.Enums.SPO

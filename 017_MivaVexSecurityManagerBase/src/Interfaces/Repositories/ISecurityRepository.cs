@@ -5,6 +5,7 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
+using MivaVex.SecurityManager.Base.BaseModels.ViewModelsSecurity;
 
 namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
 {

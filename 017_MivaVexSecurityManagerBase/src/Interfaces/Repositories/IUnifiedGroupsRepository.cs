@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using MivaVex.SecurityManager.Base.MicrosoftGraph.ModelDTO;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Group;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 

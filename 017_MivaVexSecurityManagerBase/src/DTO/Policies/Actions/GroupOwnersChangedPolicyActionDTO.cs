@@ -1,4 +1,6 @@
 using MivaVex.SecurityManager.Base.DTO.Principal;
+using MivaVex.SecurityManager.Base.Helpers;
+using MivaVex.SecurityManager.Base.Helpers.Constants;
 using MivaVex.SecurityManager.Base.Notifier.DTO;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using System.Collections.Generic;

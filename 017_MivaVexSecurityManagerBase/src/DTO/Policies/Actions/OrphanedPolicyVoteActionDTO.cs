@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using MivaVex.SecurityManager.Base.DTO.Principal;
 using MivaVex.SecurityManager.Base.Enums.Policies;
+using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.Notifier.DTO;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using System;
