@@ -1,0 +1,151 @@
+// Stand-in for the SharePoint client object model's objects (Microsoft.SharePoint.Client: Site, Web,
+// List, ListItem, security principals and role objects), which no registry here serves. The README
+// names it. Each object holds the values set on it; there is no server behind it.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.SharePoint.Client
+{
+    public class SecurableObject : ClientObject
+    {
+        public SecurableObject(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public bool HasUniqueRoleAssignments { get; set; }
+        public RoleAssignmentCollection RoleAssignments => _roleAssignments ?? (_roleAssignments = new RoleAssignmentCollection(Context, null));
+        private RoleAssignmentCollection _roleAssignments;
+    }
+
+    public class Site : ClientObject
+    {
+        public Site(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public Guid Id { get; set; }
+        public string Url { get; set; }
+    }
+
+    public class Web : SecurableObject
+    {
+        public Web(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public Guid Id { get; set; }
+        public string Url { get; set; }
+        public string Title { get; set; }
+    }
+
+    public class Principal : ClientObject
+    {
+        public Principal(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public int Id { get; set; }
+        public string LoginName { get; set; }
+        public string Title { get; set; }
+        public Utilities.PrincipalType PrincipalType { get; set; }
+        public bool IsHiddenInUI { get; set; }
+    }
+
+    public class User : Principal
+    {
+        public User(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public string Email { get; set; }
+        public bool IsSiteAdmin { get; set; }
+    }
+
+    public class Group : Principal
+    {
+        public Group(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class UserCollection : ClientObjectCollection<User>
+    {
+        public UserCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class GroupCollection : ClientObjectCollection<Group>
+    {
+        public GroupCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class RoleDefinition : ClientObject
+    {
+        public RoleDefinition(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class RoleDefinitionCollection : ClientObjectCollection<RoleDefinition>
+    {
+        public RoleDefinitionCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class RoleDefinitionBindingCollection : ClientObjectCollection<RoleDefinition>
+    {
+        public RoleDefinitionBindingCollection(ClientRuntimeContext context) : base(context, null) { }
+    }
+
+    public class RoleAssignment : ClientObject
+    {
+        public RoleAssignment(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public int PrincipalId { get; set; }
+        public Principal Member { get; set; }
+        public RoleDefinitionBindingCollection RoleDefinitionBindings => _bindings ?? (_bindings = new RoleDefinitionBindingCollection(Context));
+        private RoleDefinitionBindingCollection _bindings;
+    }
+
+    public class RoleAssignmentCollection : ClientObjectCollection<RoleAssignment>
+    {
+        public RoleAssignmentCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class List : SecurableObject
+    {
+        public List(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public Guid Id { get; set; }
+        public string Title { get; set; }
+    }
+
+    public class ListCollection : ClientObjectCollection<List>
+    {
+        public ListCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+
+    public class ListItem : SecurableObject
+    {
+        public ListItem(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public int Id { get; set; }
+        public object this[string fieldName] { get => GetValue<object>(fieldName); set => SetValue(fieldName, value); }
+    }
+
+    public class ListItemCollection : ClientObjectCollection<ListItem>
+    {
+        public ListItemCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public ListItemCollectionPosition ListItemCollectionPosition { get; set; }
+    }
+
+    public class ListItemCollectionPosition : ClientValueObject
+    {
+        public string PagingInfo { get; set; }
+    }
+
+    public class CamlQuery : ClientValueObject
+    {
+        public string ViewXml { get; set; }
+        public string FolderServerRelativeUrl { get; set; }
+        public ListItemCollectionPosition ListItemCollectionPosition { get; set; }
+        public bool DatesInUtc { get; set; }
+    }
+
+    public class ContentType : ClientObject
+    {
+        public ContentType(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public string Name { get; set; }
+    }
+
+    public class StorageMetrics : ClientObject
+    {
+        public StorageMetrics(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public long TotalSize { get; set; }
+        public DateTime LastModified { get; set; }
+        public long TotalFileCount { get; set; }
+    }
+
+    public class ObjectSharingInformation : ClientObject
+    {
+        public ObjectSharingInformation(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+    }
+}
