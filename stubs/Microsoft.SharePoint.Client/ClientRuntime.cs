@@ -129,10 +129,10 @@ namespace Microsoft.SharePoint.Client
             }
         }
 
-        public string GetRequestDigest()
+        public Task<string> GetRequestDigest()
         {
             EnsureFormDigest();
-            return m_formDigestInfo.DigestValue;
+            return Task.FromResult(m_formDigestInfo.DigestValue);
         }
 
         public ClientContext Clone(string siteUrl, Dictionary<string, string> accessTokens = null)

@@ -27,6 +27,11 @@ namespace Microsoft.SharePoint.Client
         public Guid Id { get; set; }
         public string Url { get; set; }
         public string Title { get; set; }
+        public PropertyValues AllProperties => _allProperties ?? (_allProperties = new PropertyValues(Context, null));
+        private PropertyValues _allProperties;
+        public void Update() { }
+        public UserCollection SiteUsers => _siteUsers ?? (_siteUsers = new UserCollection(Context, null));
+        private UserCollection _siteUsers;
     }
 
     public class Principal : ClientObject
@@ -144,8 +149,38 @@ namespace Microsoft.SharePoint.Client
         public long TotalFileCount { get; set; }
     }
 
+    /// <summary>Sharing of one item: the links it holds. Without a server an item has none
+    /// until links are added.</summary>
+    /// <summary>A property bag: the values it holds, by name.</summary>
+    public class PropertyValues : ClientObject
+    {
+        public PropertyValues(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public Dictionary<string, object> FieldValues { get; } = new Dictionary<string, object>();
+        public object this[string fieldName] { get => FieldValues.TryGetValue(fieldName, out var v) ? v : null; set => FieldValues[fieldName] = value; }
+    }
+
     public class ObjectSharingInformation : ClientObject
     {
         public ObjectSharingInformation(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+        public Guid ListId { get; set; }
+        public int ItemId { get; set; }
+        public List<SharingLinkInfo> SharingLinks { get; } = new List<SharingLinkInfo>();
+
+        public static ObjectSharingInformation GetListItemSharingInformation(ClientRuntimeContext context, Guid listID, int itemID,
+            bool excludeCurrentUser, bool excludeSiteAdmin, bool excludeSecurityGroups, bool retrieveAnonymousLinks,
+            bool retrieveUserInfoDetails, bool checkForAccessRequests)
+            => new ObjectSharingInformation(context, null) { ListId = listID, ItemId = itemID };
+    }
+
+    public enum SharingLinkKind { Uninitialized = 0, Direct = 1, OrganizationView = 2, OrganizationEdit = 3, AnonymousView = 4, AnonymousEdit = 5, Flexible = 6 }
+
+    public class SharingLinkInfo : ClientValueObject
+    {
+        public SharingLinkKind LinkKind { get; set; }
+        public string Created { get; set; }
+        public string Expiration { get; set; }
+        public string Url { get; set; }
+        public Guid ShareId { get; set; }
+        public bool RequiresPassword { get; set; }
     }
 }

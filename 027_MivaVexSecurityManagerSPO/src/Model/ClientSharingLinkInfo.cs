@@ -37,7 +37,7 @@ namespace MivaVex.SecurityManager.SPO.Model
             // kinds by IsEditLink. Every other kind is cast straight across, so the two enums must
             // keep matching numeric values.
             this.Kind = (sharingInfo.linkDetails.LinkKind.Value == (int)SharePointSharingLinkKind.AnonymousAccess) && sharingInfo.linkDetails.AllowsAnonymousAccess.Value
-                ? (sharingInfo.linkDetails.IsEditLink.Value ? SharingLinkKindEnum.AnonymousAccessEdit : SharingLinkKindEnum.AnonymousAccessView)
+                ? (sharingInfo.linkDetails.IsEditLink.Value ? SharingLinkKindEnum.AnonymousEdit : SharingLinkKindEnum.AnonymousView)
                 : (SharingLinkKindEnum)sharingInfo.linkDetails.LinkKind.Value;
             this.CreatedOn = sharingInfo.linkDetails.Created;
             this.ExpiresOn = sharingInfo.linkDetails.ExpirationDate;

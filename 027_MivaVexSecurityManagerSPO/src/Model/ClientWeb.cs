@@ -14,8 +14,8 @@ namespace MivaVex.SecurityManager.SPO.Model
     using SPO;
     using SPO.Enums;
     using SPO.Microsoft.MivaVexGraphClient.Helpers;
-    using MivaVex.SecurityManager.Base.Exceptions;
-    using MivaVex.SecurityManager.Graph.RetryHelper;
+    using global::MivaVex.SecurityManager.Base.Exceptions;
+    using global::MivaVex.SecurityManager.SPO;
     using System;
     using System.Collections.Generic;
     using System.IO;

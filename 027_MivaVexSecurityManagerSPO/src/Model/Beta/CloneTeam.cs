@@ -10,7 +10,7 @@ namespace MivaVex.SecurityManager.SPO.Model.Beta
 
         public string TenantName { get; set; }
 
-        public MivaVex.SecurityManager.SPO.Model.Beta.CloneTeamSettings TeamSettings { get; set; }
+        public global::MivaVex.SecurityManager.SPO.Model.Beta.CloneTeamSettings TeamSettings { get; set; }
 
         public Guid TenantGuid { get; set; }
 

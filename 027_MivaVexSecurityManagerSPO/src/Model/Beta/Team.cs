@@ -22,28 +22,28 @@ namespace MivaVex.SecurityManager.SPO.Model.Beta
         /// Settings to configure whether members can perform certain action, for example, create channels and add bots, in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "memberSettings", Required = Required.Default)]
-        public MivaVex.SecurityManager.SPO.Model.Beta.TeamMemberSettings MemberSettings { get; set; }
+        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamMemberSettings MemberSettings { get; set; }
 
         /// <summary>
         /// Gets or sets GuestSettings.
         /// Settings to configure if and how guests can interact within the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "guestSettings", Required = Required.Default)]
-        public MivaVex.SecurityManager.SPO.Model.Beta.TeamGuestSettings GuestSettings { get; set; }
+        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamGuestSettings GuestSettings { get; set; }
 
         /// <summary>
         /// Gets or sets MessagingSettings.
         /// Settings to configure messaging and mentions in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "messagingSettings", Required = Required.Default)]
-        public MivaVex.SecurityManager.SPO.Model.Beta.TeamMessagingSettings MessagingSettings { get; set; }
+        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamMessagingSettings MessagingSettings { get; set; }
 
         /// <summary>
         /// Gets or sets FunSettings.
         /// Settings to configure use of Giphy, memes, and stickers in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "funSettings", Required = Required.Default)]
-        public MivaVex.SecurityManager.SPO.Model.Beta.TeamFunSettings FunSettings { get; set; }
+        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamFunSettings FunSettings { get; set; }
 
         /// <summary>
         /// Gets or sets isArchived.
@@ -56,6 +56,6 @@ namespace MivaVex.SecurityManager.SPO.Model.Beta
         /// Gets or sets channels.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "channels", Required = Required.Default)]
-        public IEnumerable<MivaVex.SecurityManager.SPO.Model.Beta.Channel> Channels { get; set; }
+        public IEnumerable<global::MivaVex.SecurityManager.SPO.Model.Beta.Channel> Channels { get; set; }
     }
 }

@@ -1,0 +1,89 @@
+// Stand-in for OfficeDevPnP.Core (the SharePoint PnP core library), which no registry here serves.
+// The README names it. Holds the authentication manager and the web property-bag extensions that
+// the callers use.
+using System;
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
+using Microsoft.SharePoint.Client;
+
+namespace OfficeDevPnP.Core
+{
+    public enum AzureEnvironment
+    {
+        Production = 0,
+        PPE = 1,
+        China = 2,
+        Germany = 3,
+        USGovernment = 4
+    }
+
+    public class AuthenticationManager
+    {
+        /// <summary>Login endpoint of each Azure environment.</summary>
+        public string GetAzureADLoginEndPoint(AzureEnvironment environment)
+        {
+            switch (environment)
+            {
+                case AzureEnvironment.PPE: return "https://login.windows-ppe.net";
+                case AzureEnvironment.China: return "https://login.chinacloudapi.cn";
+                case AzureEnvironment.Germany: return "https://login.microsoftonline.de";
+                case AzureEnvironment.USGovernment: return "https://login.microsoftonline.us";
+                default: return "https://login.microsoftonline.com";
+            }
+        }
+
+        /// <summary>A context for the site that, before each request, takes an app-only token for
+        /// the site's host from Azure AD with the application's certificate and sends it as the
+        /// bearer.</summary>
+        public ClientContext GetAzureADAppOnlyAuthenticatedContext(string siteUrl, string clientId, string tenant,
+            X509Certificate2 certificate, AzureEnvironment environment = AzureEnvironment.Production)
+        {
+            var clientContext = new ClientContext(siteUrl);
+            var authContext = new AuthenticationContext($"{GetAzureADLoginEndPoint(environment)}/{tenant}");
+            var clientAssertionCertificate = new ClientAssertionCertificate(clientId, certificate);
+            var host = new Uri(siteUrl);
+            var resource = $"{host.Scheme}://{host.DnsSafeHost}";
+            clientContext.ExecutingWebRequest += (sender, args) =>
+            {
+                var result = authContext.AcquireTokenAsync(resource, clientAssertionCertificate).GetAwaiter().GetResult();
+                args.WebRequestExecutor.RequestHeaders["Authorization"] = "Bearer " + result.AccessToken;
+            };
+            return clientContext;
+        }
+    }
+}
+
+namespace OfficeDevPnP.Core.Extensions { internal static class NamespaceMarker { } }
+namespace OfficeDevPnP.Core.Utilities { internal static class NamespaceMarker { } }
+namespace OfficeDevPnP.Core.Utilities.Async { internal static class NamespaceMarker { } }
+
+namespace Microsoft.SharePoint.Client
+{
+    /// <summary>PnP's context extensions; the callers only name the class.</summary>
+    public static class ClientContextExtensions { }
+
+    public static class WebExtensions
+    {
+        /// <summary>The web's property bag value for the key, or the default when the bag lacks it.</summary>
+        public static string GetPropertyBagValueString(this Web web, string key, string defaultValue)
+        {
+            web.Context.Load(web, w => w.AllProperties);
+            web.Context.ExecuteQuery();
+            return web.AllProperties.FieldValues.TryGetValue(key, out var value) ? value as string ?? defaultValue : defaultValue;
+        }
+
+        /// <summary>Takes the key out of the web's property bag and saves the web.</summary>
+        public static void RemovePropertyBagValue(this Web web, string key)
+        {
+            web.Context.Load(web, w => w.AllProperties);
+            web.Context.ExecuteQuery();
+            if (web.AllProperties.FieldValues.ContainsKey(key))
+            {
+                web.AllProperties[key] = null;
+                web.AllProperties.FieldValues.Remove(key);
+                web.Update();
+                web.Context.ExecuteQuery();
+            }
+        }
+    }
+}
