@@ -1,5 +1,4 @@
 using Microsoft.SharePoint.Client;
-using MivaVex.SecurityManager.SPO.Helpers;
 using System;
 
 namespace MivaVex.SecurityManager.SPO

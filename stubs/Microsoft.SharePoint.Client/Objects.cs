@@ -14,6 +14,47 @@ namespace Microsoft.SharePoint.Client
         private RoleAssignmentCollection _roleAssignments;
     }
 
+    public enum PermissionKind
+    {
+        EmptyMask = 0, ViewListItems = 1, AddListItems = 2, EditListItems = 3, DeleteListItems = 4, ApproveItems = 5,
+        OpenItems = 6, ViewVersions = 7, DeleteVersions = 8, CancelCheckout = 9, ManagePersonalViews = 10,
+        ManageLists = 12, ViewFormPages = 13, AnonymousSearchAccessList = 14, Open = 17, ViewPages = 18,
+        AddAndCustomizePages = 19, ApplyThemeAndBorder = 20, ApplyStyleSheets = 21, ViewUsageData = 22,
+        CreateSSCSite = 23, ManageSubwebs = 24, CreateGroups = 25, ManagePermissions = 26, BrowseDirectories = 27,
+        BrowseUserInfo = 28, AddDelPrivateWebParts = 29, UpdatePersonalWebParts = 30, ManageWeb = 31,
+        AnonymousSearchAccessWebLists = 32, UseClientIntegration = 37, UseRemoteAPIs = 38, ManageAlerts = 39,
+        CreateAlerts = 40, EditMyUserInfo = 41, EnumeratePermissions = 63, FullMask = 65
+    }
+
+    /// <summary>A set of permission kinds, held as the two 32-bit halves SharePoint uses.</summary>
+    public class BasePermissions : ClientValueObject
+    {
+        private ulong _mask;
+
+        public void Set(PermissionKind perm)
+        {
+            if (perm == PermissionKind.FullMask) _mask = ulong.MaxValue;
+            else if (perm == PermissionKind.EmptyMask) _mask = 0;
+            else _mask |= 1UL << ((int)perm - 1);
+        }
+
+        public void Clear(PermissionKind perm)
+        {
+            if (perm == PermissionKind.FullMask || perm == PermissionKind.EmptyMask) _mask = 0;
+            else _mask &= ~(1UL << ((int)perm - 1));
+        }
+
+        public bool Has(PermissionKind perm)
+        {
+            if (perm == PermissionKind.EmptyMask) return true;
+            if (perm == PermissionKind.FullMask) return _mask == ulong.MaxValue;
+            return (_mask & (1UL << ((int)perm - 1))) != 0;
+        }
+
+        public uint High => (uint)(_mask >> 32);
+        public uint Low => (uint)_mask;
+    }
+
     public class Site : ClientObject
     {
         public Site(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }

@@ -11,7 +11,7 @@ using System.Runtime.ExceptionServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using ClientContextExtension = MivaVex.SecurityManager.SPO.SharePoint.ClientContextExtensions;
+using ClientContextExtension = MivaVex.ClientContextExtensions;
 using MivaVex.SecurityManager.SPO.Configuration;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Utilities;

@@ -1,4 +1,4 @@
-using Microsoft.Graph.ExternalConnectors;
+using MivaVex.SecurityManager.Base.Enums;
 using Microsoft.SharePoint.Client;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Enums.SPO;

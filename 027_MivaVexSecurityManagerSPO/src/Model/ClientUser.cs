@@ -9,7 +9,7 @@ using System.Linq.Expressions;
 
 namespace MivaVex.SecurityManager.SPO.Model
 {
-    public class ClientUser : ClientPrincipal
+    public partial class ClientUser : ClientPrincipal
     {
         private readonly User _user;
         protected readonly ClientContext _clientContext;

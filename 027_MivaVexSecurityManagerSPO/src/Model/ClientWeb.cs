@@ -5,15 +5,14 @@ namespace MivaVex.SecurityManager.SPO.Model
     using Base;
     using Base.Model;
     using Base.RepositoryDataTypes.Principal;
+    using PrincipalInfo = Base.RepositoryDataTypes.Principal.PrincipalInfo;
     using Base.RepositoryDataTypes.Search;
     using Base.Utilities;
-    using Helpers;
     using Microsoft.SharePoint.Client;
     using Microsoft.SharePoint.Client.Utilities;
     using Newtonsoft.Json;
     using SPO;
     using SPO.Enums;
-    using SPO.Microsoft.MivaVexGraphClient.Helpers;
     using global::MivaVex.SecurityManager.Base.Exceptions;
     using global::MivaVex.SecurityManager.SPO;
     using System;

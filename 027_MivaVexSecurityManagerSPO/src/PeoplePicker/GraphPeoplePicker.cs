@@ -17,7 +17,7 @@ namespace MivaVex.SecurityManager.SPO.PeoplePicker
     /// Searches the cloud directory for users, groups and admin roles, running each enabled kind of
     /// search in parallel and merging the results.
     /// </summary>
-    internal class GraphPeoplePicker : GraphLoaderBase, IPeoplePicker
+    internal partial class GraphPeoplePicker : GraphLoaderBase, IPeoplePicker
     {
         public int MaxResultCount { get; }
 

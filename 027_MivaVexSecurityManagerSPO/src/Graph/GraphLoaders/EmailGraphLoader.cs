@@ -4,11 +4,9 @@ using System.Net.Http;
 using System.Threading.Tasks;
 
 using Microsoft.Graph;
-using MivaVex.SecurityManager.CORE;
 using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using MivaVex.SecurityManager.SPO.Graph.Outlook;
-using MivaVex.SecurityManager.SPO.Helpers;
 
 namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 {

@@ -40,7 +40,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
     {
         protected readonly IPointAuthenticationContext PointAuthenticationContext;
         protected readonly IHttpClientFactory _httpClientFactory;
-        protected IGraphServiceClient _graphServiceClient;
+        protected GraphServiceClient _graphServiceClient;
 
         public static int MaxBatchRequests = 20;
 

@@ -22,7 +22,7 @@ namespace MivaVex.SecurityManager.SPO.Model.Beta
         /// Settings to configure whether members can perform certain action, for example, create channels and add bots, in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "memberSettings", Required = Required.Default)]
-        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamMemberSettings MemberSettings { get; set; }
+        public Microsoft.Graph.TeamMemberSettings MemberSettings { get; set; }
 
         /// <summary>
         /// Gets or sets GuestSettings.
@@ -36,14 +36,14 @@ namespace MivaVex.SecurityManager.SPO.Model.Beta
         /// Settings to configure messaging and mentions in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "messagingSettings", Required = Required.Default)]
-        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamMessagingSettings MessagingSettings { get; set; }
+        public Microsoft.Graph.TeamMessagingSettings MessagingSettings { get; set; }
 
         /// <summary>
         /// Gets or sets FunSettings.
         /// Settings to configure use of Giphy, memes, and stickers in the team.
         /// </summary>
         [JsonProperty(NullValueHandling = NullValueHandling.Ignore, PropertyName = "funSettings", Required = Required.Default)]
-        public global::MivaVex.SecurityManager.SPO.Model.Beta.TeamFunSettings FunSettings { get; set; }
+        public Microsoft.Graph.TeamFunSettings FunSettings { get; set; }
 
         /// <summary>
         /// Gets or sets isArchived.

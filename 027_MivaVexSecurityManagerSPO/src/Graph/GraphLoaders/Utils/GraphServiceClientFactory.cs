@@ -13,7 +13,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
         /// <summary>
         /// Targets the beta or v1.0 Graph endpoint of the context's Azure environment.
         /// </summary>
-        public IGraphServiceClient CreateGraphServiceClient(IPointAuthenticationContext pointAuthenticationContext, bool useBetaEndpoint = false)
+        public GraphServiceClient CreateGraphServiceClient(IPointAuthenticationContext pointAuthenticationContext, bool useBetaEndpoint = false)
         {
             string graphEndpoint = MicrosoftApiResources.GetGraphApiEndPoint(pointAuthenticationContext.AzureEnvironment);
 

@@ -9,6 +9,6 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
     /// </summary>
     public interface IGraphServiceClientFactory
     {
-        IGraphServiceClient CreateGraphServiceClient(IPointAuthenticationContext pointAuthenticationContext, bool useBetaEndpoint = false);
+        GraphServiceClient CreateGraphServiceClient(IPointAuthenticationContext pointAuthenticationContext, bool useBetaEndpoint = false);
     }
 }
