@@ -263,6 +263,8 @@ namespace Microsoft.SharePoint.Client
         public T this[int index] => _items[index];
         public void AddItem(T item) => _items.Add(item);
         protected internal bool RemoveItem(T item) => _items.Remove(item);
+        protected internal void Clear() => _items.Clear();
+        protected internal bool Contains(T item) => _items.Contains(item);
         public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
         protected override IEnumerable GetItems() => _items;
         public T[] ToArray() => _items.ToArray();

@@ -87,3 +87,49 @@ namespace Microsoft.SharePoint.Client
         }
     }
 }
+
+namespace Microsoft.SharePoint.Client
+{
+    using System.Linq.Expressions;
+    using Microsoft.Online.SharePoint.TenantAdministration;
+    using Microsoft.Online.SharePoint.TenantManagement;
+
+    public static class ClientObjectExtensions
+    {
+        /// <summary>Loads the named properties of the object when they are not there yet.</summary>
+        public static void EnsureProperties<T>(this T clientObject, params Expression<Func<T, object>>[] propertySelector) where T : ClientObject
+        {
+            clientObject.Context.Load(clientObject, propertySelector);
+            clientObject.Context.ExecuteQuery();
+        }
+    }
+
+    public static class TenantExtensions
+    {
+        /// <summary>Sets the given properties of the site; those left null stay as they are.</summary>
+        public static void SetSiteProperties(this Tenant tenant, string siteFullUrl, string title = null, bool? allowSelfServiceUpgrade = null,
+            SharingCapabilities? sharingCapability = null, long? storageMaximumLevel = null, long? storageWarningLevel = null,
+            double? userCodeMaximumLevel = null, double? userCodeWarningLevel = null, int? localeId = null, bool? noScriptSite = null, bool wait = true)
+        {
+            var properties = tenant.GetSitePropertiesByUrl(siteFullUrl, true);
+            if (title != null) properties.Title = title;
+            if (sharingCapability.HasValue) properties.SharingCapability = sharingCapability.Value;
+            if (storageMaximumLevel.HasValue) properties.StorageMaximumLevel = storageMaximumLevel.Value;
+            if (storageWarningLevel.HasValue) properties.StorageWarningLevel = storageWarningLevel.Value;
+            if (noScriptSite.HasValue) properties.DenyAddAndCustomizePages = noScriptSite.Value;
+        }
+
+        public static void SetSiteLockState(this Tenant tenant, string siteFullUrl, SiteLockState lockState, bool wait = false)
+        {
+            tenant.GetSitePropertiesByUrl(siteFullUrl, false).LockState = lockState.ToString();
+        }
+
+        /// <summary>Removes the site; with the recycle bin skipped it is gone for good.</summary>
+        public static bool DeleteSiteCollection(this Tenant tenant, string siteFullUrl, bool useRecycleBin)
+        {
+            tenant.RemoveSite(siteFullUrl);
+            if (!useRecycleBin) tenant.RemoveDeletedSite(siteFullUrl);
+            return true;
+        }
+    }
+}

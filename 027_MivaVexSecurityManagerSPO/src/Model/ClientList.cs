@@ -659,7 +659,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 		public BaseTypeEnum BaseType
 		{
 			get {
-				return _list.BaseType;
+				return (BaseTypeEnum)_list.BaseType;
 			}
 		}
 
