@@ -123,6 +123,10 @@ namespace Microsoft.SharePoint.Client
         public Audit Audit { get; set; }
         public UsageInfo Usage { get; set; } = new UsageInfo();
 
+        public Web OpenWebById(Guid gWebId)
+            => (RootWeb.Id == gWebId ? RootWeb : RootWeb.AllWebs().FirstOrDefault(w => w.Id == gWebId))
+               ?? throw new ServerException($"Web {gWebId} not found.", "System.IO.FileNotFoundException", -2147024894);
+
         /// <summary>The web at the server-relative or site-relative URL among those the root web holds.</summary>
         public Web OpenWeb(string strUrl)
         {
@@ -169,6 +173,14 @@ namespace Microsoft.SharePoint.Client
 
         public void Update() { }
 
+        /// <summary>The hidden list of the site's users and groups.</summary>
+        public List SiteUserInfoList => _siteUserInfoList ?? (_siteUserInfoList = new List(Context, null) { Title = "User Information List", BaseTemplate = 112 });
+        private List _siteUserInfoList;
+
+        /// <summary>The catalog list of the given template type among the lists the web holds.</summary>
+        public List GetCatalog(int typeCatalog) => Lists.AsEnumerable().FirstOrDefault(l => l.BaseTemplate == typeCatalog)
+            ?? throw new ServerException($"Catalog {typeCatalog} not found.", "System.ArgumentException", -2147024809);
+
         /// <summary>The site user with the login name (or the name after its claims prefix); one is
         /// added to the site's users when none is held, as SharePoint adds a resolved user.</summary>
         public User EnsureUser(string logonName)
@@ -206,6 +218,8 @@ namespace Microsoft.SharePoint.Client
         public string Title { get; set; }
         public Utilities.PrincipalType PrincipalType { get; set; }
         public bool IsHiddenInUI { get; set; }
+        /// <summary>The principal as its own type (User or Group).</summary>
+        public Principal TypedObject => this;
     }
 
     public class UserIdInfo : ClientValueObject
@@ -373,6 +387,26 @@ namespace Microsoft.SharePoint.Client
         public StorageMetrics StorageMetrics { get; set; }
         public FileCollection Files => _files ?? (_files = new FileCollection(Context, null));
         private FileCollection _files;
+        public FolderCollection Folders => _folders ?? (_folders = new FolderCollection(Context, this));
+        private FolderCollection _folders;
+    }
+
+    public class FolderCollection : ClientObjectCollection<Folder>
+    {
+        private readonly Folder _parent;
+        internal FolderCollection(ClientRuntimeContext context, Folder parent) : base(context, null) { _parent = parent; }
+
+        /// <summary>The subfolder of that name, made when it is not there yet.</summary>
+        public Folder Add(string url)
+        {
+            var folder = this.AsEnumerable().FirstOrDefault(f => string.Equals(f.Name, url, StringComparison.OrdinalIgnoreCase));
+            if (folder == null)
+            {
+                folder = new Folder(Context, null) { Name = url, ServerRelativeUrl = $"{_parent?.ServerRelativeUrl?.TrimEnd('/')}/{url}" };
+                AddItem(folder);
+            }
+            return folder;
+        }
     }
 
     public class File : ClientObject
@@ -429,6 +463,7 @@ namespace Microsoft.SharePoint.Client
     public class FieldUserValue : FieldLookupValue
     {
         public string Email { get; set; }
+        public static FieldUserValue FromUser(string userName) => new FieldUserValue { LookupId = -1, LookupValue = userName };
     }
 
     public class FieldUrlValue
@@ -490,6 +525,9 @@ namespace Microsoft.SharePoint.Client
     public class ListCollection : ClientObjectCollection<List>
     {
         public ListCollection(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
+
+        public List GetById(Guid id) => this.AsEnumerable().FirstOrDefault(l => l.Id == id)
+            ?? throw new ServerException("List does not exist.", "System.ArgumentException", -2147024809);
     }
 
     public class ListItem : SecurableObject
@@ -502,6 +540,7 @@ namespace Microsoft.SharePoint.Client
         public Folder Folder { get; set; }
         public File File { get; set; }
         public Dictionary<string, object> FieldValues { get; } = new Dictionary<string, object>();
+        public void Update() { }
         public object this[string fieldName] { get => FieldValues.TryGetValue(fieldName, out var v) ? v : null; set => FieldValues[fieldName] = value; }
     }
 
@@ -563,6 +602,7 @@ namespace Microsoft.SharePoint.Client
         public bool HasException { get; set; }
         public string ErrorMessage { get; set; }
         public int ServerErrorCode { get; set; }
+        public string ServerErrorTypeName { get; set; }
         public IDisposable StartScope() => new Scope();
         public IDisposable StartTry() => new Scope();
         public IDisposable StartCatch() => new Scope();

@@ -8,5 +8,6 @@ namespace MivaVex.SecurityManager.SPO.Enums
         Structure = 1,
         Full,
         LoadProcess,
+        OwnershipData = Full,
     }
 }
