@@ -1,3 +1,4 @@
+using System;
 using MivaVex.SecurityManager.Base.Logging.ApplicationTelemetry;
 
 namespace MivaVex.SecurityManager.Base.ApplicationTelemetry
