@@ -1,4 +1,4 @@
-using Microsoft.Graph.ExternalConnectors;
+using MivaVex.SecurityManager.Base.Enums;
 using Microsoft.SharePoint.Client;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Enums.SPO;
@@ -659,7 +659,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 		public BaseTypeEnum BaseType
 		{
 			get {
-				return _list.BaseType;
+				return (BaseTypeEnum)_list.BaseType;
 			}
 		}
 
