@@ -108,7 +108,7 @@ namespace MivaVex.Point.Approvals.Application.ApprovalPolicies.PublishApprovalPo
             }
 
             // Publish it
-            approvalPolicy.Publish(unPublishOldVersion: false);
+            approvalPolicy.Publish(applyToInProgressProcesses: false);
 
             // Add or Update is chosen by the same null check as the fetch, so a policy found by id
             // is never added twice.

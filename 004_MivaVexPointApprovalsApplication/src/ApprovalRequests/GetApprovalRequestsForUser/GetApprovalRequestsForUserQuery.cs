@@ -72,7 +72,7 @@ namespace MivaVex.Point.Approvals.Application.ApprovalRequests.GetApprovalReques
 
             // For example, an in-progress request from last week comes before a completed one from
             // today.
-            return requests.OrderBy(x => x.Status != ApprovalRequestStatusEnum.InProgress).ThenByDescending(x => x.RequestDate);
+            return requests.OrderBy(x => x.Status != ApprovalRequestStatusEnum.Processing).ThenByDescending(x => x.RequestDate);
         }
     }
 }
