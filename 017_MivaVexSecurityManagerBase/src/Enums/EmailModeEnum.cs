@@ -10,6 +10,10 @@ namespace MivaVex.SecurityManager.Base.Enums
         /// ExchangeOnline is 0, so it is the default mode for an unset value.
         /// </summary>
         [Description("Exchange Online")] ExchangeOnline = 0,
-        [Description("SMTP")] SMTP = 1
+        [Description("SMTP")] SMTP = 1,
+        /// <summary>
+        /// The name callers use for sending through Exchange Online (over Microsoft Graph).
+        /// </summary>
+        Graph = ExchangeOnline
     }
 }

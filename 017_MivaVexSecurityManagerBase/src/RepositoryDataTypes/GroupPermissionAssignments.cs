@@ -10,6 +10,7 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
     public class GroupPermissionAssignments
     {
         public int PrincipalID { get; set; }
+        public int PrincipalTypeID { get; set; }
         public int ParentID { get; set; }
         public int ParentPrincipalTypeID { get; set; }
         public int RootParentID { get; set; }

@@ -7,5 +7,6 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
     /// </summary>
     public class PrincipalOnSiteInfo : PrincipalInfo
     {
+        public int SiteCollectionID { get; set; }
     }
 }

@@ -12,6 +12,7 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
         public Guid SPGuid { get; set; }
         public int SPObjectTypeID { get; set; }
         public string Name { get; set; }
+        public string Url { get; set; }
         public bool IsRootWeb { get; set; }
     }
 }

@@ -10,6 +10,8 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Tasks
     public class ExtendedInactiveContentTaskEntry : InactiveContentTaskDbReturn
     {
         public int TaskId { get; set; }
+        public int TenantId { get; set; }
+        public int SiteReviewId { get; set; }
         public Guid TenantGuid { get; set; }
         public SiteTypeEnum ResourceType { get; set; }
         public string AssignedToUserDisplayName { get; set; }

@@ -5,6 +5,7 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal.PrincipalWi
     /// </summary>
     public class PrincipalInRoleInfo : PrincipalInfo
     {
+        public int RoleId { get; set; }
         public string RoleName { get; set; }
     }
 }
