@@ -1,0 +1,9 @@
+namespace MivaVex.SecurityManager.Base.DTO.DashboardCounters
+{
+    /// <summary>
+    /// Holds a namespace that callers name in a using line but take nothing from.
+    /// </summary>
+    internal static class DTODashboardCountersNamespace
+    {
+    }
+}
