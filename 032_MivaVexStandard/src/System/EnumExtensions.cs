@@ -6,8 +6,8 @@ namespace System
     public static class EnumExtensions
     {
         /// <summary>
-        /// The text of the value's [Description], or its name when it has none. A value that is no
-        /// single member (combined flags) gives its ToString form.
+        /// The text of the value's [Description], or null when it has none (callers fall back on
+        /// their own text).
         /// </summary>
         public static string GetDescription(this Enum value)
         {
@@ -19,7 +19,7 @@ namespace System
             FieldInfo field = value.GetType().GetField(value.ToString());
             DescriptionAttribute description = field?.GetCustomAttribute<DescriptionAttribute>();
 
-            return description?.Description ?? value.ToString();
+            return description?.Description;
         }
     }
 }
