@@ -43,7 +43,7 @@ namespace Microsoft.Graph
                 {
                     if (contract.ByName.TryGetValue(property.Name, out PropertyInfo target) && target.CanWrite)
                     {
-                        target.SetValue(instance, JsonSerializer.Deserialize(property.Value.GetRawText(), target.PropertyType, GraphTypes.OptionsFor(target, options)));
+                        target.SetValue(instance, property.Value.Deserialize(target.PropertyType, GraphTypes.OptionsFor(target, options)));
                     }
                     else if (contract.ExtensionData != null)
                     {
