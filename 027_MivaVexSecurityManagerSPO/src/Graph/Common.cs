@@ -5,6 +5,7 @@ using MivaVex.SecurityManager.Base.Exceptions;
 using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
+using IHttpClientFactory = MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils.IHttpClientFactory;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using Microsoft.SharePoint.Client;
 using MivaVex.SecurityManager.SPO.Enums;
 
@@ -25,6 +28,34 @@ namespace MivaVex.SecurityManager.SPO.Model
         public override void AddRoleAssignment(SPDocKitRoleAssignment roleAssignment)
         {
             AddRoleAssignment(roleAssignment.Member, roleAssignment.RoleDefinitionBindings.ToList());
+        }
+        /// <summary>
+        /// The fields the item's properties read without loading them; includeRoleAssignments
+        /// adds the role assignments with member and bindings.
+        /// </summary>
+        public static Expression<Func<ListItem, object>>[] GetIncludeExpression(bool includeRoleAssignments)
+        {
+            var includeExpressions = new List<Expression<Func<ListItem, object>>>();
+            includeExpressions.Add(i => i.Id);
+            includeExpressions.Add(i => i.DisplayName);
+            includeExpressions.Add(i => i.FileSystemObjectType);
+            includeExpressions.Add(i => i.HasUniqueRoleAssignments);
+            includeExpressions.Add(i => i["UniqueId"]);
+            includeExpressions.Add(i => i["FileRef"]);
+            includeExpressions.Add(i => i["FileLeafRef"]);
+            includeExpressions.Add(i => i["EncodedAbsUrl"]);
+            includeExpressions.Add(i => i["Created"]);
+            includeExpressions.Add(i => i["Modified"]);
+            includeExpressions.Add(i => i["Author"]);
+            includeExpressions.Add(i => i["Editor"]);
+            includeExpressions.Add(i => i["CheckoutUser"]);
+
+            if (includeRoleAssignments)
+            {
+                includeExpressions.Add(i => i.RoleAssignments.Include(ra => ra.PrincipalId, ra => ra.Member, ra => ra.RoleDefinitionBindings));
+            }
+
+            return includeExpressions.ToArray();
         }
     }
 }

@@ -16,11 +16,11 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
 using System.Xml.Serialization;
-using File = MivaVex.SecurityManager.Base.Model.File;
+using File = Microsoft.SharePoint.Client.File;
 
 namespace MivaVex.SecurityManager.SPO.Model
 {
-	public class ClientList : ClientSecurableObject
+	public partial class ClientList : ClientSecurableObject
 	{
 		private Microsoft.SharePoint.Client.List _list;
 		private ClientContext _context;

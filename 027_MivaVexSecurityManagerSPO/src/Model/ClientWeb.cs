@@ -6,7 +6,7 @@ namespace MivaVex.SecurityManager.SPO.Model
     using Base.Model;
     using Base.RepositoryDataTypes.Principal;
     using PrincipalInfo = Base.RepositoryDataTypes.Principal.PrincipalInfo;
-    using Base.RepositoryDataTypes.Search;
+    using SPO.Exceptions;
     using Base.Utilities;
     using Microsoft.SharePoint.Client;
     using Microsoft.SharePoint.Client.Utilities;

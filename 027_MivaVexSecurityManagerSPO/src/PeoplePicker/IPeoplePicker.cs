@@ -2,6 +2,7 @@ using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.DTO.Principal;
 using System;
 using System.Collections.Generic;
+using TypeScriptGenerationAttribute = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 
 namespace MivaVex.SecurityManager.SPO.PeoplePicker
 {

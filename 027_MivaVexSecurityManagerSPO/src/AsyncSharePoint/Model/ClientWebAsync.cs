@@ -173,7 +173,7 @@ namespace MivaVex.SecurityManager.SPO.AsyncSharePoint.Model
 
             foreach (var siteGroup in siteGroups)
             {
-                result.Add(new ClientGroupLightWeight(siteGroup));
+                result.Add(new ClientGroupLightWeight(siteGroup, _clientContext));
             }
 
             return result;
