@@ -7,6 +7,7 @@ using Microsoft.Graph;
 using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using MivaVex.SecurityManager.SPO.Graph.Outlook;
+using MessageRequest = MivaVex.SecurityManager.SPO.Graph.Outlook.MessageRequest;
 
 namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 {
