@@ -12,5 +12,8 @@ namespace MivaVex.SecurityManager.Base.Audit
         Keyword,
         Standard,
         Special,
+
+        // Names other parts use for the members above: each stands for the same value.
+        NotIndex = Disabled
     }
 }

@@ -7,6 +7,9 @@ namespace MivaVex.SecurityManager.Base.Enums
     {
         Ok = 0,
         Warning = 1,
-        Critical = 2
+        Critical = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Enabled = Ok
     }
 }

@@ -14,6 +14,11 @@ namespace MivaVex.SecurityManager.Base.Enums
         /// SPOnline sits at 1000, well clear of the on-premises versions, so later on-premises
         /// versions can take 4 and up.
         /// </summary>
-        SPOnline = 1000
+        SPOnline = 1000,
+        SPO2013 = 1001,
+        SPO2013Tenant = 1002,
+
+        // Names other parts use for the members above: each stands for the same value.
+        SPO = SPOnline
     }
 }

@@ -14,6 +14,11 @@ namespace MivaVex.SecurityManager.Base.Enums
         /// <summary>
         /// The name callers use for sending through Exchange Online (over Microsoft Graph).
         /// </summary>
-        Graph = ExchangeOnline
+        Graph = ExchangeOnline,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Exchange Online")] Exchange = ExchangeOnline,
+        [Description("Exchange Online")] OutlookAndOffice365 = ExchangeOnline,
+        [Description("SMTP")] Smtp = SMTP
     }
 }

@@ -7,6 +7,9 @@ namespace MivaVex.SecurityManager.Base.Enums
     {
         Low = 0,
         Normal = 1,
-        High = 2
+        High = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        normal = Normal
     }
 }

@@ -8,5 +8,8 @@ namespace MivaVex.SecurityManager.Base.Enums
         Info = 1,
         Warning,
         Error,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Information = Info
     }
 }

@@ -9,5 +9,8 @@ namespace MivaVex.SecurityManager.Base.Enums
         CheckingRunConditions,
         Initializing,
         InProgress,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Invactive = Idle
     }
 }

@@ -6,6 +6,10 @@ namespace MivaVex.SecurityManager.Base.Enums
     public enum LastCrawlStatusEnum
     {
         Ok = 0,
-        Error = 1
+        Error = 1,
+        NotStarted = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Success = Ok
     }
 }

@@ -9,6 +9,9 @@ namespace MivaVex.SecurityManager.Base.Enums
         QueuedForRefresh = 1,
         QueuedForPriorityRefresh = 2,
         Idle = 3,
-        InProgress = 4
+        InProgress = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        NotStarted = PendingFirstCrawl
     }
 }

@@ -12,8 +12,14 @@ namespace MivaVex.SecurityManager.Base.Enums
         SmallBusiness = 100,
         MidsizeBusiness = 200,
         OfficeBusiness = 250,
+        Business_Premium = 275,
         Enterprise = 300,
-        EnterpriseAdvanced = 400
+        EnterpriseAdvanced = 400,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Small_Business = SmallBusiness,
+        Midsize_Business = MidsizeBusiness,
+        Business = OfficeBusiness
     }
 
 

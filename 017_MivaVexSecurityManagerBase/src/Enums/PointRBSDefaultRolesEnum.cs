@@ -13,6 +13,11 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("MivaVex Point Admins")]  GlobalAdmin = 1,
         [Description("MivaVex Point Global Viewers")]  GlobalViewer = 2,
         [Description("MivaVex Point Collaborators")]   Collaborator = 3,
-        [Description("MivaVex Point Exchange Admins")] ExchangeLogAdmin = 4
+        [Description("MivaVex Point Exchange Admins")] ExchangeLogAdmin = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("MivaVex Point Admins")] FarmAdmin = GlobalAdmin,
+        [Description("MivaVex Point Collaborators")] Everyone = Collaborator,
+        [Description("MivaVex Point Exchange Admins")] SharePointRoot = ExchangeLogAdmin
     }
 }

@@ -12,5 +12,8 @@ namespace MivaVex.SecurityManager.Base.Enums
         RemovedFromSite = 0,
         RemovedFromUnifiedGroupOwners = 1,
         RemovedFromUnifiedGroupMembers = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        PermissionRemove = RemovedFromSite
     }
 }

@@ -17,5 +17,8 @@ namespace MivaVex.SecurityManager.Base.Enums
 
         [Description("Monthly")]
         Monthly = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Weekly")] DayOfWeek = Weekly
     }
 }

@@ -10,6 +10,7 @@ namespace MivaVex.SecurityManager.Base.Enums
     public enum ResourceTypeEnum
     {
         [Description("Microsoft Teams")]
-        Teams = 0
+        Teams = 0,
+        MicrosoftTeamChannel = 1
     }
 }

@@ -17,5 +17,8 @@ namespace MivaVex.SecurityManager.Base.Enums
 
         [Description("Month(s)")]
         Months = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Month(s)")] Month = Months
     }
 }

@@ -9,6 +9,8 @@ namespace MivaVex.SecurityManager.Base.Enums
     public enum UserActionScopeEnum
     {
         [Description("Access Review")]
-        PermissionsReview = 1
+        PermissionsReview = 1,
+        Governance = 2,
+        Object = 3
     }
 }

@@ -16,6 +16,11 @@ namespace MivaVex.SecurityManager.Base.Enums
         SiteAdmin = 2,
 
         [Description("Full Control")]
-        FullControl = 3
+        FullControl = 3,
+        PermissionsReviewer = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Owner")] GroupOwner = Owner,
+        [Description("Site Admin")] SiteCollectionAdministrator = SiteAdmin
     }
 }

@@ -6,6 +6,9 @@ namespace MivaVex.SecurityManager.Base.DTO.Users
     public enum SignInTypeEnum
     {
         Block = 0,
-        Unblock =1
+        Unblock =1,
+
+        // Names other parts use for the members above: each stands for the same value.
+        AllowSignIn = Unblock
     }
 }

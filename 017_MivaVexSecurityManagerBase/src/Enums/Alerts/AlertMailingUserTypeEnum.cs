@@ -17,6 +17,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         [Description("MivaVex Point Administrators")]
         MivaVexPointAdmin = 2,
         [Description("Custom Recipients")]
-        SpecificPeople = 4
+        SpecificPeople = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("MivaVex Point Administrators")] PointAdmins = MivaVexPointAdmin,
+        [Description("Custom Recipients")] SpecificUsers = SpecificPeople,
+        [Description("Custom Recipients")] CustomUsers = SpecificPeople,
+        [Description("Site Owners")] Stakeholders = SiteOwners
     }
 }

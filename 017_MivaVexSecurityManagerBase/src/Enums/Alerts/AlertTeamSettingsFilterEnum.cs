@@ -44,6 +44,9 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         /// </summary>
         All = PrivacyChanged | TeamNameChanged | GuestsCreateAndUpdateChannels | GuestsDeleteChannels | MembersCreateAndUpdateChannels |
              MembersCreatePrivateChannels | MembersDeleteAndRestoreChannels | MembersAddAndRemoveApps | MembersUploadCustomApps |
-             MembersCreateUpdateAndRemoveTabs | MembersCreateUpdateAndRemoveConnectors | MembersDeleteTheirMessage | MembersEditTheirMessage
+             MembersCreateUpdateAndRemoveTabs | MembersCreateUpdateAndRemoveConnectors | MembersDeleteTheirMessage | MembersEditTheirMessage,
+
+        // The name other parts use for All.
+        ALL = All
     }
 }

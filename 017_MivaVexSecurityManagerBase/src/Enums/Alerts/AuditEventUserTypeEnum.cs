@@ -8,5 +8,6 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         Unknown = 0,
         Internal = 1,
         Guest = 2,
+        AnonymousLink = 3
     }
 }

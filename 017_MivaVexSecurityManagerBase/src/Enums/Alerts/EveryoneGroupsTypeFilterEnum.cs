@@ -16,6 +16,9 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         /// <summary>
         /// All is 1 | 2 = 3.
         /// </summary>
-        All = Everyone | EveryoneExceptExternalUsers
+        All = Everyone | EveryoneExceptExternalUsers,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Everyone except external users")] EveryoneExceptGuests = EveryoneExceptExternalUsers
     }
 }

@@ -16,6 +16,10 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
         TwoStage = 2,
 
         [Description("Automatically Assign New Owners")]
-        Automatic = 3
+        Automatic = 3,
+        ScanOnly = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Ask Members to Suggest New Owners")] ControlAndUserExpiration = TwoStage
     }
 }

@@ -9,6 +9,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
     {
         TaskCreated = 0,
         Reminder = 1,
-        PolicyCompleted = 2
+        PolicyCompleted = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Completed = PolicyCompleted,
+        Create = TaskCreated,
+        Created = TaskCreated,
+        Remind = Reminder
     }
 }

@@ -9,6 +9,7 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
     public enum PolicyResourceTypeEnum
     {
         Site,
-        User
+        User,
+        ExternalUser = 2
     }
 }

@@ -6,6 +6,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
     public enum ExportValueTypeEnum
     {
         DisplayValue,
-        DataField
+        DataField,
+
+        // Names other parts use for the members above: each stands for the same value.
+        DisplayText = DisplayValue,
+        Text = DisplayValue,
+        PropertyName = DataField,
+        LinkUrl = DataField
     }
 }

@@ -10,6 +10,10 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
     {
         Subscription,
         ReportPDF,
-        ReportXLSX
+        ReportXLSX,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Excel = ReportXLSX,
+        Pdf = ReportPDF
     }
 }

@@ -12,6 +12,9 @@ namespace MivaVex.SecurityManager.Base.Enums.SPO
         [Description("Standard")]
         Standard,
         [Description("Private")]
-        Private
+        Private,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Standard")] Public = Standard
     }
 }

@@ -18,6 +18,10 @@ namespace MivaVex.SecurityManager.Base.Enums.SPO
         [Description("Anyone")]
         ExternalUserAndGuestSharing,
         [Description("Existing guests only")]
-        ExistingExternalUserSharingOnly
+        ExistingExternalUserSharingOnly,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Only people in your organization")] DisabledSharing = Disabled,
+        [Description("Anyone")] AnonymousUserSharingAndExternalGuestSharing = ExternalUserAndGuestSharing
     }
 }

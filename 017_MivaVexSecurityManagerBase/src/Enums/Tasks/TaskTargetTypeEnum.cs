@@ -9,6 +9,10 @@ namespace MivaVex.SecurityManager.Base.Enums.Tasks
     public enum TaskTargetTypeEnum
     {
         Specific = 1,
-        Dynamic
+        Dynamic,
+
+        // Names other parts use for the members above: each stands for the same value.
+        SpecificSite = Specific,
+        DynamicSiteTarget = Dynamic
     }
 }

@@ -10,6 +10,11 @@ namespace MivaVex.SecurityManager.Base.Enums.UserActions
     {
         Add,
         Edit,
-        AddToGroup
+        AddToGroup,
+
+        // Names other parts use for the members above: each stands for the same value.
+        AddPermission = Add,
+        EditPermission = Edit,
+        AddUserToSpGroup = AddToGroup
     }
 }

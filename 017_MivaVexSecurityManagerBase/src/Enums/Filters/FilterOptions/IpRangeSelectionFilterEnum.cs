@@ -17,5 +17,10 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
 
         [Description("Equals None of")]
         NotLikeSpecified = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Any IP Range")] All = Any,
+        [Description("Like Any of")] AnyOfSelected = LikeSpecified,
+        [Description("Equals None of")] NoneOfSelected = NotLikeSpecified
     }
 }

@@ -16,6 +16,10 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
         Licensed = 1,
 
         [Description("not licensed")]
-        NotLicensed = 2
+        NotLicensed = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("licensed or unlicensed")] AllLicensingStates = All,
+        [Description("not licensed")] Unlicensed = NotLicensed
     }
 }

@@ -13,6 +13,9 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
         Department = 0,
 
         [Description("Usage Location")]
-        UsageLocation = 1
+        UsageLocation = 1,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Usage Location")] Location = UsageLocation
     }
 }

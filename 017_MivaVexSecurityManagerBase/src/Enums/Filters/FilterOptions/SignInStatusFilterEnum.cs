@@ -16,6 +16,11 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
         Allowed = 1,
 
         [Description("denied")]
-        Denied = 2
+        Denied = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("allowed or denied")] BothSignInStatuses = All,
+        [Description("allowed")] EnabledAccounts = Allowed,
+        [Description("denied")] DisabledAccounts = Denied
     }
 }

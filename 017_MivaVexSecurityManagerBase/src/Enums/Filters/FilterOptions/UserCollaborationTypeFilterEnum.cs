@@ -14,5 +14,9 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
 
         [Description("call")]
         Call = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("call")] Calls = Call,
+        [Description("chat")] Messages = Chat
     }
 }

@@ -20,6 +20,11 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
         External = 2,
 
         [Description("specific")]
-        Specific = 3
+        Specific = 3,
+        UsersNOTAssignedWithPoint = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("all")] AllUsers = All,
+        [Description("specific")] SpecificPeople = Specific
     }
 }

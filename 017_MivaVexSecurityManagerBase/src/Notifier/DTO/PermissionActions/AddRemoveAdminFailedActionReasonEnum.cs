@@ -11,6 +11,9 @@ namespace MivaVex.SecurityManager.Base.Notifier.DTO.PermissionActions
     {
         FailedToRemovePrimaryAdmin,
         FailedToEnsureUser,
-        NotAdmin
+        NotAdmin,
+
+        // Names other parts use for the members above: each stands for the same value.
+        CannotBeEnsured = FailedToEnsureUser
     }
 }

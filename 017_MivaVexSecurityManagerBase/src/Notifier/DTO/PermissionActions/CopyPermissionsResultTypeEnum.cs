@@ -10,6 +10,11 @@ namespace MivaVex.SecurityManager.Base.Notifier.DTO.PermissionActions
     {
         Copy,
         Transfer,
-        GroupActionFailure
+        GroupActionFailure,
+        CopyToSecurityGroup = 3,
+
+        // Names other parts use for the members above: each stands for the same value.
+        CopyPermissions = Copy,
+        TransferPermissions = Transfer
     }
 }
