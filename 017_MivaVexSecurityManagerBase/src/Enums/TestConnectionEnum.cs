@@ -23,5 +23,22 @@ namespace MivaVex.SecurityManager.Base.Enums
         SharePointDatabase = 7,         // Test connection warning - database is a SharePoint DB
         NonProductionDatabase = 8,       // Test connection warning - database used for testing or deployment purposes
         DatabaseNewerThanSupported = 9, // Test connection error - current database(s) schema is newer than what is supported by this instance of MivaVex.
+        DatabaseNotFoundOrCredentialsAreNotValid = 10,
+        NotSecurityManagerDb = 11,
+        InvalidInstallation = 12,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Success = OK,
+        ConnectionError = Error,
+        InvalidLogin = LoginFailed,
+        UnsupportedSQLVersion = UnsupportedSqlServerVersion,
+        DatabaseDoesNotExist = NoDatabase,
+        DatabaseNotFound = NoDatabase,
+        InsufficientDbPermissions = DbOwnerRequired,
+        UpdateNeeded = UpgradeRequired,
+        AppIsNewerThanDb = UpgradeRequired,
+        AppIsOlderThanDb = DatabaseNewerThanSupported,
+        DatabaseVersionNewerThanSupported = DatabaseNewerThanSupported,
+        DevelopmentDebugDb = NonProductionDatabase
     }
 }

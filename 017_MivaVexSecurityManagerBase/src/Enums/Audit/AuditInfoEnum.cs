@@ -31,5 +31,27 @@ namespace MivaVex.SecurityManager.Base.Enums.Audit
         PermissionsReviewMembership = 10, // Access Review - users details page  - "Loaded X of Y owners" or "Loaded X of Y members"
 
         PermissionsReviewMembershipExternalUser = 11, // Access Review - users details page  - "Loaded X of Y users" when filtering for external users
+        EditSharingLinkBroke = 12,
+        PeopleEditSharingLinkBroke = 13,
+        ViewSharingLinkBroke = 14,
+        Info = 15,
+        URL = 16,
+        Protected = 17,
+        Unprotected = 18,
+        ChannelItems = 19,
+        SharePointSiteItems = 20,
+        PermissionsForExternalUser = 21,
+        UserWithinTenant = 22,
+
+        // Names other parts use for the members above: each stands for the same value.
+        ExternalUsers = ExternalUserAuditInfo,
+        ExternalUser = ExternalUserAuditInfo,
+        UniquePermissions = UniquePermissionsAuditInfo,
+        FlexibleAccessLinks = FlexibleLinks,
+        UserOverview = UsersOverview,
+        OrphanedUsers = OrphanedUsersAuditInfo,
+        PrivateChannel = PrivateTeamChannel,
+        GroupInternalUser = PermissionsReviewMembership,
+        GroupExternalUser = PermissionsReviewMembershipExternalUser
     }
 }

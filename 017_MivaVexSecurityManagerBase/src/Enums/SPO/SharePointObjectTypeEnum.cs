@@ -27,6 +27,23 @@ namespace MivaVex.SecurityManager.Base.Enums.SPO
         [Description("Tenant")]
         Tenant,
         [Description("Folder")]
-        Folder
+        Folder,
+        File = 7,
+        PnPFolder = 8,
+        OtherFolders = 9,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Site")] Site = SiteCollection,
+        [Description("Site")] SITECOLLECTION = SiteCollection,
+        [Description("Subsite")] WEB = Web,
+        [Description("List Item")] Item = ListItem,
+        [Description("List Item")] SPListItem = ListItem,
+        [Description("Folder")] SPListFolder = Folder,
+        [Description("List")] ListInstance = List,
+        [Description("List")] DocLibrary = List,
+        [Description("")] NotDefined = Other,
+        [Description("")] Unknown = Other,
+        Document = File,
+        FileOrDocument = File
     }
 }

@@ -17,6 +17,25 @@ namespace MivaVex.SecurityManager.Base.Enums.Tasks
         Canceled,
         [Description("Overdue")]
         Overdue,
-        Delegated
+        Delegated,
+        Failed = 6,
+        SucceededWithErrors = 7,
+        Viewed = 8,
+        AwaitingApproval = 9,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Completed")] Completed = Complete,
+        [Description("Completed")] Done = Complete,
+        [Description("Completed")] Succeeded = Complete,
+        [Description("Completed")] Resolved = Complete,
+        [Description("Pending")] Active = Pending,
+        [Description("Pending")] PENDING = Pending,
+        [Description("Pending")] NotStarted = Pending,
+        [Description("Pending")] Created = Pending,
+        [Description("Pending")] NEW = Pending,
+        [Description("Pending")] AwaitingReview = Pending,
+        [Description("Pending")] PendingFromPolicy = Pending,
+        [Description("Pending")] NotViewed = Pending,
+        [Description("Pending")] InProgress = Pending
     }
 }
