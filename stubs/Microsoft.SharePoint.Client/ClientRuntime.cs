@@ -12,6 +12,8 @@ using System.Linq.Expressions;
 using System.Net;
 using System.Threading.Tasks;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("OfficeDevPnP.Core")]
+
 namespace Microsoft.SharePoint.Client
 {
     public enum ClientAuthenticationMode { Default, FormsAuthentication, Anonymous }

@@ -1,5 +1,5 @@
 // Stand-in for OfficeDevPnP.Core (the SharePoint PnP core library), which no registry here serves.
-// The README names it. Holds the authentication manager and the web property-bag extensions that
+// The README names it. Holds the authentication manager, the context token reader and the web property-bag extensions that
 // the callers use.
 using System;
 using System.Security.Cryptography.X509Certificates;
@@ -59,8 +59,21 @@ namespace OfficeDevPnP.Core.Utilities.Async { internal static class NamespaceMar
 
 namespace Microsoft.SharePoint.Client
 {
-    /// <summary>PnP's context extensions; the callers only name the class.</summary>
-    public static class ClientContextExtensions { }
+    public static class ClientContextExtensions
+    {
+        /// <summary>The bearer token the context's request handlers put on a request to the site,
+        /// or null when they put none: the handlers run on an executor for the site, as before a
+        /// request is sent.</summary>
+        public static string GetAccessToken(this ClientRuntimeContext clientContext)
+        {
+            using (var executor = clientContext.WebRequestExecutorFactory.CreateWebRequestExecutor(clientContext, clientContext.Url.TrimEnd('/') + "/_vti_bin/client.svc/ProcessQuery"))
+            {
+                clientContext.OnExecutingWebRequest(new WebRequestEventArgs(executor));
+                var authorization = executor.RequestHeaders["Authorization"];
+                return string.IsNullOrEmpty(authorization) ? null : authorization.Replace("Bearer ", string.Empty);
+            }
+        }
+    }
 
     public static class WebExtensions
     {

@@ -53,9 +53,9 @@ namespace MivaVex.SecurityManager.Base.Utilities
             write(e, EventLogEntryType.Warning, additionalInformation, isVerbose);
         }
 
-        public static void WriteWarning(string message, bool isVerbose = false, bool includeStackTrace = false)
+        public static void WriteWarning(string message, bool isVerbose = false, bool includeStackTrace = false, bool traceOnly = false, bool logToEventLog = true)
         {
-            WriteEntry(message, EventLogEntryType.Warning, isVerbose, includeStackTrace);
+            WriteEntry(message, EventLogEntryType.Warning, isVerbose, includeStackTrace, traceOnly || !logToEventLog);
         }
 
 
@@ -65,20 +65,20 @@ namespace MivaVex.SecurityManager.Base.Utilities
             write(e, EventLogEntryType.Information, additionalInformation, isVerbose);
         }
 
-        public static void WriteError(string message, bool isVerbose = false, bool includeStackTrace = false)
+        public static void WriteError(string message, bool isVerbose = false, bool includeStackTrace = false, bool traceOnly = false, bool logToEventLog = true)
         {
-            WriteEntry(message, EventLogEntryType.Error, isVerbose, includeStackTrace);
+            WriteEntry(message, EventLogEntryType.Error, isVerbose, includeStackTrace, traceOnly || !logToEventLog);
         }
 
         private static TelemetryClient _telemetryClient;
 
-        public static void WriteEntry(string message, EventLogEntryType entryType = EventLogEntryType.Information, bool isVerbose = false, bool includeStackTrace = false)
+        public static void WriteEntry(string message, EventLogEntryType entryType = EventLogEntryType.Information, bool isVerbose = false, bool includeStackTrace = false, bool traceOnly = false)
         {
             // Environment.StackTrace is read twice, so the two captured traces can differ in their
             // top frames.
             var logMessage = getlogMessage(message, null, includeStackTrace ? Environment.StackTrace : null);
             var traceMessage = getTraceMessage(message, null, includeStackTrace ? Environment.StackTrace : null);
-            writeLog(null, entryType, logMessage, traceMessage, isVerbose);
+            writeLog(null, entryType, logMessage, traceMessage, isVerbose, traceOnly);
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace MivaVex.SecurityManager.Base.Utilities
             writeLog(e, entryType, message, traceMessage, isVerbose);
         }
 
-        private static void writeLog(Exception ex, EventLogEntryType entryType, string logMessage, string traceMessage, bool isVerbose)
+        private static void writeLog(Exception ex, EventLogEntryType entryType, string logMessage, string traceMessage, bool isVerbose, bool traceOnly = false)
         {
             // Verbose entries are dropped entirely, from telemetry and from trace, unless
             // VerboseLoggingEnabled is set.
@@ -116,7 +116,7 @@ namespace MivaVex.SecurityManager.Base.Utilities
                 // A new Serilog logger is built and disposed per entry; with no telemetry client
                 // it has no sinks and only Trace receives the entry.
                 var serilogConfiguration = new LoggerConfiguration();
-                var telemetryClient = getTelemetryClient();
+                var telemetryClient = traceOnly ? null : getTelemetryClient();
 
                 if(telemetryClient != null)
                     serilogConfiguration.WriteTo.ApplicationInsights(telemetryClient, TelemetryConverter.Traces).Enrich.WithProperty("Application Version", version);

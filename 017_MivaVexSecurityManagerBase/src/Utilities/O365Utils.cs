@@ -9,7 +9,7 @@ namespace MivaVex.SecurityManager.Base.Utilities
         /// Prefixes the id with the claims prefix for its principal type, e.g. a SecurityGroup id
         /// "abc" becomes "c:0t.c|tenant|abc".
         /// </summary>
-        public static string GetNameWithClaimsForPrincipal(string id, PrincipalTypeEnum principalType)
+        public static string GetNameWithClaimsForPrincipal(this string id, PrincipalTypeEnum principalType)
         {
             string prefix = "";
             switch (principalType)

@@ -16,6 +16,8 @@ namespace MivaVex.SecurityManager.SPO.Authentication
 
         public Guid TenantGuid { get; set; }
 
+        public System.Threading.CancellationTokenSource CancellationTokenSource { get; set; } = new System.Threading.CancellationTokenSource();
+
         public AzureCloudEnvironment AzureEnvironment { get; }
 
         public AccessTokenRetriverAuthenticationContext(Guid tenantGuid, IAccessTokenRetriever accessTokenRetriever, AzureCloudEnvironment azureCloudEnvironment)

@@ -14,6 +14,8 @@ namespace MivaVex.SecurityManager.SPO.Authentication
     {
         public Guid TenantGuid { get; set; }
 
+        public System.Threading.CancellationTokenSource CancellationTokenSource { get; set; } = new System.Threading.CancellationTokenSource();
+
         public AzureCloudEnvironment AzureEnvironment { get; set; }
 
         protected string ApplicationId { get; }

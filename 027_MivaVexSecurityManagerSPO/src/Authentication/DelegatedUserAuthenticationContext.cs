@@ -13,6 +13,8 @@ namespace MivaVex.SecurityManager.SPO.Authentication
     {
         public Guid TenantGuid { get; set; }
 
+        public System.Threading.CancellationTokenSource CancellationTokenSource { get; set; } = new System.Threading.CancellationTokenSource();
+
         public string UserName { get; }
 
         public string UserIdToken { get; }

@@ -25,5 +25,10 @@ namespace MivaVex.SecurityManager.SPO.Authentication
         /// Gets a token for the given resource, which is not limited to the fixed APIs above.
         /// </summary>
         IPointAccessToken GetBearerAccessToken(string resource);
+
+        /// <summary>
+        /// Cancels the long loads made with this context.
+        /// </summary>
+        System.Threading.CancellationTokenSource CancellationTokenSource { get; set; }
     }
 }

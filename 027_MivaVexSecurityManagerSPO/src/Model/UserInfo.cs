@@ -40,5 +40,15 @@ namespace MivaVex.SecurityManager.SPO.Model
         /// The user's photo path
         ///</summary>
         public string Photo { get; set; }
+
+        // The directory's record of the user, as the tenant loader reads it.
+        public string Upn { get; set; }
+        public string SiteEmail { get; set; }
+        public Guid Guid { get; set; }
+        public bool IsAdfsSync { get; set; }
+        public string ImmutableId { get; set; }
+        public string Department { get; set; }
+        public string JobTitle { get; set; }
+        public string UserAvatar { get; set; }
     }
 }

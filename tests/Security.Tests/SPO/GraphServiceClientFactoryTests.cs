@@ -26,6 +26,7 @@ namespace Security.Tests.SPO
         {
             public int TokensIssued;
             public Guid TenantGuid => Guid.Empty;
+            public System.Threading.CancellationTokenSource CancellationTokenSource { get; set; }
             public AzureCloudEnvironment AzureEnvironment { get; set; }
             public IPointAccessToken GetGraphApiAccessToken() => new Token { AccessToken = "token-" + ++TokensIssued };
             public IPointAccessToken GetManagementActivityApiAccessToken() => throw new NotSupportedException();

@@ -36,7 +36,7 @@ using MivaVex.SecurityManager.SPO.Model.Beta.Reports;
 
 namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 {
-    public abstract class GraphLoaderBase : IGraphLoaderBase
+    public abstract partial class GraphLoaderBase : IGraphLoaderBase
     {
         protected readonly IPointAuthenticationContext PointAuthenticationContext;
         protected readonly IHttpClientFactory _httpClientFactory;
@@ -77,11 +77,11 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 {
                     if (serviceException.Error != null)
                     {
-                        throw new GraphException(serviceException, $"Details: {serviceException.Error.Message}");
+                        throw new GraphException($"Details: {serviceException.Error.Message}", serviceException);
                     }
                 }
 
-                throw new GraphException(e);
+                throw new GraphException(e.Message, e);
             }
 
             return site.WebUrl;
@@ -394,7 +394,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             /// Maps a directory object to a member record by its type. Objects of any other type
             /// leave every property at its default value.
             /// </summary>
-            public GroupMember(DirectoryObject dObj, bool isOwner)
+            public GroupMember(DirectoryObject dObj, bool isOwner = false)
             {
                 if (SPOUtils.IsDirectoryObjectType(dObj, MsGraphGroupMemberTypeEnum.User))
                 {

@@ -233,7 +233,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                         var token = PointAuthenticationContext.CancellationTokenSource.Token;
                         if (token.IsCancellationRequested)
                         {
-                            usersToProcess.Fault(new UserCancelledException());
+                            ((IDataflowBlock)usersToProcess).Fault(new UserCancelledException("Loading of the tenant users was cancelled.", null));
                             token.ThrowIfCancellationRequested();
                         }
                         var nextPage = await pagedRequest.NextPageRequest.GetAsync().ConfigureAwait(false);
@@ -560,7 +560,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 "assignedLicenses"
             };
 
-            var usersRequest = await executeRequestAsync(_graphServiceClient.Directory.DeletedItems["microsoft.graph.user"].Request().Select(string.Join(",", attributes)).GetAsync, 5);
+            var usersRequest = await executeRequestAsync(() => _graphServiceClient.Directory.DeletedItems["microsoft.graph.user"].Request().Select(string.Join(",", attributes)).GetAsync(), 5);
 
             usersRequest.AdditionalData.TryGetValue("value", out object val);
             var jsonResponse = new JArray(val);
@@ -672,7 +672,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 
             do
             {
-                usersRequest = await executeRequestAsync(usersDeltaRequest.GetAsync, CREATE_OPERATION_TIMEOUT_IN_S);
+                usersRequest = await executeRequestAsync(() => usersDeltaRequest.GetAsync(), CREATE_OPERATION_TIMEOUT_IN_S);
 
                 foreach (var removedUser in usersRequest.CurrentPage.Where(isRemovedUser))
                 {
@@ -721,7 +721,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
         {
             try
             {
-                User usersRequest = await executeRequestAsync(_graphServiceClient.Users[userGuid.ToString()].Request().GetAsync, CREATE_OPERATION_TIMEOUT_IN_S);
+                User usersRequest = await executeRequestAsync(() => _graphServiceClient.Users[userGuid.ToString()].Request().GetAsync(), CREATE_OPERATION_TIMEOUT_IN_S);
 
                 IDictionary<string, object> extensions = usersRequest.AdditionalData;
                 int organizationsCount = 0;
@@ -731,7 +731,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 var domainName = email.Split(new string[] { "@" }, StringSplitOptions.RemoveEmptyEntries);
                 var orgDomains = new List<VerifiedDomain>();
 
-                var organizationsResponse = await executeRequestAsync(_graphServiceClient.Organization.Request().GetAsync, CREATE_OPERATION_TIMEOUT_IN_S);
+                var organizationsResponse = await executeRequestAsync(() => _graphServiceClient.Organization.Request().GetAsync(), CREATE_OPERATION_TIMEOUT_IN_S);
                 // Counting inside Where tells an empty organization list apart from one where no
                 // organization matched; only the empty list is treated as a connection problem.
                 var tenantOrganizations = organizationsResponse
@@ -822,7 +822,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 return new OrganizationInfo
                 {
                     DisplayName = organizationsResponse.FirstOrDefault().DisplayName,
-                    B2COrganizationName = organizationsResponse.FirstOrDefault().VerifiedDomains.FirstOrDefault(v => v.IsInitial.Value).Name
+                    InitialDomain = organizationsResponse.FirstOrDefault().VerifiedDomains.FirstOrDefault(v => v.IsInitial.Value).Name
                 };
             }
             catch (Exception ex)
@@ -831,7 +831,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 return new OrganizationInfo
                 {
                     DisplayName = string.Empty,
-                    B2COrganizationName = string.Empty
+                    InitialDomain = string.Empty
                 };
             }
         }
