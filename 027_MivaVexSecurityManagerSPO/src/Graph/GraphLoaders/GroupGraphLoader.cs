@@ -94,7 +94,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                     if (response.Status == 404)
                         result.NotFoundGroupIDs.Add(response.Id);
                     else if (response.Body != null)
-                        result.Groups.Add(new MsGraphGroup(deserialize<Group>(response.Body)));
+                        result.Groups.Add(toMsGraphGroup(response.Body));
                 }
             }, propagate404Status: true);
             stats.GroupFetchDuration = sw.Elapsed.TotalSeconds;
@@ -221,7 +221,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             var groups = new List<IMsGraphGroup>();
             await executePagedBatchRequest(new[] { new GraphBatchRequest { Id = "groups", Method = "GET", Url = url } },
                 responses => groups.AddRange(responses.SelectMany(r => GetValueFromResponse(r) ?? new JArray())
-                    .Select(v => new MsGraphGroup(deserialize<Group>(v)))));
+                    .Select(toMsGraphGroup)));
             return groups;
         }
 
@@ -304,6 +304,17 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                 Method = "GET",
                 Url = $"teams/{c.GroupSpId}/channels/{Uri.EscapeDataString(c.ChannelSpId)}/messages?$top=50"
             }));
+        }
+
+        /// <summary>
+        /// A group with no properties beyond the model's gets an empty AdditionalData, which the
+        /// group model reads.
+        /// </summary>
+        private IMsGraphGroup toMsGraphGroup(JToken json)
+        {
+            var group = deserialize<Group>(json);
+            group.AdditionalData = group.AdditionalData ?? new Dictionary<string, object>();
+            return new MsGraphGroup(group);
         }
 
         private T deserialize<T>(JToken json)
