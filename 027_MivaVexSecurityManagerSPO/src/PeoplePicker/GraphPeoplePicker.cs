@@ -169,7 +169,7 @@ namespace MivaVex.SecurityManager.SPO.PeoplePicker
             return value.Trim().Replace("'", "''");
         }
 
-        private bool isGroupTypeInScope(SecurityGroupTypeEnum groupType, SearchScopeEnum searchScope)
+        private bool isGroupTypeInScope(SecurityGroupTypeEnum? groupType, SearchScopeEnum searchScope)
         {
             switch (groupType)
             {
