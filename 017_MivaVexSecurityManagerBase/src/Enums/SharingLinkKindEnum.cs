@@ -31,6 +31,37 @@ namespace MivaVex.SecurityManager.Base.Enums
         AnonymousViewPasswordProtected = 7,
 
         [Description("Anyone with the link and password can edit")]
-        AnonymousEditPasswordProtected = 8
+        AnonymousEditPasswordProtected = 8,
+        OwnerShareLink = 9,
+        OwnerMailTo = 10,
+        OwnerDefaultShareLink = 11,
+        ExternalSpecific = 12,
+        OrganizationReview = 13,
+        FlexibleEdit = 14,
+        PeopleInContextView = 15,
+        PeopleInContextEdit = 16,
+        Formvalidation = 17,
+
+        // Names other parts use for the members above: each stands for the same value.
+        None = Uninitialized,
+        [Description("Anyone with access to the shared link can view")] AnyoneView = AnonymousView,
+        [Description("Anyone with access to the shared link can view")] AnyoneWithTheLink = AnonymousView,
+        [Description("Anyone with access to the shared link can view")] ViewAnonymous = AnonymousView,
+        [Description("Anyone with access to the shared link can view")] AnonymousViewALL = AnonymousView,
+        [Description("Anyone with access to the shared link can edit")] AnyoneEdit = AnonymousEdit,
+        [Description("Anyone with access to the shared link can edit")] EditAnonymous = AnonymousEdit,
+        [Description("Anyone with access to the shared link can edit")] AnonymousEditALL = AnonymousEdit,
+        [Description("People in company with access to the shared link can view")] CompanyView = OrganizationView,
+        [Description("People in company with access to the shared link can view")] PeopleWithTheLink = OrganizationView,
+        [Description("People in company with access to the shared link can view")] OrganizationViewALL = OrganizationView,
+        [Description("People in company with access to the shared link can edit")] CompanyEdit = OrganizationEdit,
+        [Description("People in company with access to the shared link can edit")] EditOrganization = OrganizationEdit,
+        [Description("People in company with access to the shared link can edit")] OrganizationEditALL = OrganizationEdit,
+        [Description("Specific people with access to the shared link can view or edit")] PeopleSpecific = Flexible,
+        [Description("Specific people with access to the shared link can view or edit")] SpecificPeople = Flexible,
+        [Description("Specific people with access to the shared link can view or edit")] SpecificPeopleViewALL = Flexible,
+        [Description("Specific people with access to the shared link can view or edit")] SpecificPeopleEditALL = Flexible,
+        [Description("Specific people with access to the shared link can view or edit")] SpecificPeopleReviewALL = Flexible,
+        ExternalUsers = ExternalSpecific
     }
 }
