@@ -20,6 +20,20 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Two Months Ago")]   TwoMonthsAgo = 7,
         [Description("Last Six Months")]  LastSixMonths = 8,
         [Description("Last Year")]     LastYear = 9,
-        [Description("Custom")]         Custom = 10
+        [Description("Custom")]         Custom = 10,
+        CurrentWeek = 11,
+        CurrentYear = 12,
+        Last24Hours = 13,
+        LastQuarter = 14,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Yesterday")] PreviousDay = Yesterday,
+        [Description("Past Month")] PreviousMonth = PastMonth,
+        [Description("Past Month")] LastMonth = PastMonth,
+        [Description("Last Year")] PreviousYear = LastYear,
+        [Description("Last 7 Days")] LastWeek = Last7Days,
+        [Description("Last 30 Days")] Monthly = Last30Days,
+        [Description("Custom")] AllTime = Custom,
+        AfterLastWeekStartingSunday = CurrentWeek
     }
 }

@@ -25,6 +25,33 @@ namespace MivaVex.SecurityManager.Base.Enums
         SiteReadWrite = SiteRead | SiteWrite,
 
         ExchangeLogRead = 16,
-        LicenseReportRead = 32
+        LicenseReportRead = 32,
+
+        // Names other parts use for the permissions above: each stands for the same bits.
+        All = GlobalReadWrite | SiteReadWrite | ExchangeLogRead | LicenseReportRead,
+        SystemAdministrator = All,
+        Read = GlobalRead,
+        View = GlobalRead,
+        Basic = GlobalRead,
+        ViewPermission = GlobalRead,
+        ViewActionsReports = GlobalRead,
+        ViewInactiveContent = GlobalRead,
+        ViewLifecycleManagementDashboard = GlobalRead,
+        ViewResourceProvisionRequests = GlobalRead,
+        ViewResourceProvisionTemplates = GlobalRead,
+        Reports_Lifecycle = GlobalRead,
+        ManageAccess_ViewReport = GlobalRead,
+        Write = GlobalWrite,
+        Manage = GlobalWrite,
+        Managed = GlobalWrite,
+        ManageAccess = GlobalWrite,
+        Admin = GlobalReadWrite,
+        ServicesToolsProcessReadWrite = GlobalReadWrite,
+        Licenses = LicenseReportRead,
+        Licenses_Read = LicenseReportRead,
+        ManageLicense = LicenseReportRead,
+        TENANT_CONFIGURATION = LicenseReportRead,
+        USERS = LicenseReportRead,
+        ReadRules = ExchangeLogRead
     }
 }

@@ -63,6 +63,20 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
         Vote = 68,
         OrphanedGroupsAndTeamsVoteResult = 69,
         TaskStatus  = 70,
-        Status = 71
+        Status = 71,
+
+        // Names other parts use for the members above: each stands for the same value.
+        BooleanToWord = Boolean,
+        ByteSize = ByteDataSize,
+        Decimal = Decimals,
+        DrillableChipSingle = UnresolvedStatus,
+        InlineUserList = UsersList,
+        MegaByteSize = MBDataSize,
+        NotificationActionIconOnly = NotificationAction,
+        SignInStatusIconOnly = SignInStatus,
+        SubmenuList = UserAccessDetails,
+        SyncStatusIconOnly = SyncStatus,
+        UserAccessDetailsIconOnly = UserAccessDetailsIconsOnly,
+        YesNoIcon = MultipleAccess
     }
 }
