@@ -20,6 +20,17 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Keep and Archive")]    KeepAndArchive = (Archive | Keep),
         [Description("Delete")]     Delete = 0x04,
         [Description("Keep and Delete")]     KeepAndDelete = (Delete | Keep),
-        [Description("Keep, Archive and Delete")]     KeepArchiveAndDelete= (Keep | Archive | Delete)
+        [Description("Keep, Archive and Delete")]     KeepArchiveAndDelete= (Keep | Archive | Delete),
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Archive")] Archived = Archive,
+        [Description("Archive")] ArchivedReadOnly = Archive,
+        [Description("Delete")] Deleted = Delete,
+        [Description("Keep")] KeepActive = Keep,
+        [Description("Keep")] Kept = Keep,
+        [Description("Keep")] Marked_Active = Keep,
+        [Description("Keep")] PointWorkspaces = Keep,
+        [Description("Archive")] DocumentWorkspace = Archive,
+        [Description("Delete")] Teams = Delete
     }
 }

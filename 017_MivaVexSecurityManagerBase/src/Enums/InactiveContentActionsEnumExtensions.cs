@@ -20,5 +20,10 @@ namespace MivaVex.SecurityManager.Base.Enums
         {
             return siteType.HasFlag(InactiveContentActionsEnum.Delete);
         }
+
+        public static bool Has(this InactiveContentActionsEnum siteType, InactiveContentActionsEnum action)
+        {
+            return siteType.HasFlag(action);
+        }
     }
 }

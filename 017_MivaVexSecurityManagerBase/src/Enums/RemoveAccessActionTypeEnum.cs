@@ -19,5 +19,17 @@ namespace MivaVex.SecurityManager.Base.Enums
         RemoveAnonymousLink = 7,
         EnsureUser = 8,
         RemovedUserFromSite = 9,
+
+        // Names other parts use for the members above: each stands for the same value.
+        ManageTenant_SPO_Site = RemovedUserFromSite,
+        SiteCollectionRemoved = RemovedUserFromSite,
+        OrganisationLinkDeleted = RemoveCompanyWideLink,
+        PublicLinkDeleted = RemoveAnonymousLink,
+        RemovedDirectPermissions = RemoveDirectlyAssignedPermissions,
+        RemovedFromMembersGroup = RemovedFromUnifiedGroupMembers,
+        RemovedFromOwnersGroup = RemovedFromUnifiedGroupOwners,
+        RemovedFromSharingLink = RemoveUserFromFlexibleLink,
+        RemovedFromSiteAdmin = RemovedFromAdministrators,
+        RemovedFromSiteGroup = RemovedFromSharePointGroup
     }
 }

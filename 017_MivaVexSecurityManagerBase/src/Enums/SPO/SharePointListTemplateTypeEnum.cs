@@ -59,6 +59,17 @@ namespace MivaVex.SecurityManager.Base.Enums.SPO
         ExternalList = 600,
         MySiteDocumentLibrary = 700,
         PageLibrary = 850,
-        AssetLibrary = 851
+        AssetLibrary = 851,
+
+        // Names other parts use for the members above: each stands for the same value.
+        GenericList = CustomList,
+        CustomGridList = CustomGrid,
+        [Description("Calendar")] Events = Calendar,
+        [Description("Calendar")] EventsList = Calendar,
+        [Description("Tasks")] TasksList = Tasks,
+        ProjectTasksList = TasksWithTimelineAndHierarchy,
+        XmlForm = XMLForm,
+        MaintenanceLogs = MaintenanceLogLibraryTemplate,
+        PagesLibrary = PageLibrary
     }
 }

@@ -9,6 +9,18 @@ namespace MivaVex.SecurityManager.Base.Enums.Tasks
         PreliminaryEmail,
         ReviewStartEmail,
         ReminderEmail,
-        ReviewCompletedEmail
+        ReviewCompletedEmail,
+
+        // Names other parts use for the members above: each stands for the same value.
+        NotSent = Pending,
+        NotSet = Pending,
+        NotifyAdmin = PreliminaryEmail,
+        NewTask = ReviewStartEmail,
+        SendTaskMail = ReviewStartEmail,
+        NotifyForRemediationMailSent = ReviewStartEmail,
+        Reminder = ReminderEmail,
+        SiteOwnersReminder = ReminderEmail,
+        LastReminder = ReminderEmail,
+        CompletionEmail = ReviewCompletedEmail
     }
 }

@@ -13,6 +13,17 @@ namespace MivaVex.SecurityManager.Base.Enums.UserActions
         SharingLink,
         SpecificSharingLink,
         Administrator,
-        GroupOwner
+        GroupOwner,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Direct = GivenDirectly,
+        SpGroup = SharePointGroup,
+        SPGroup = SharePointGroup,
+        O365Group = Office365Group,
+        Team = Office365Group,
+        AzureAD = SecurityGroup,
+        SharingLinks = SharingLink,
+        AnonymousLink = SharingLink,
+        SiteCollectionAdministrator = Administrator
     }
 }
