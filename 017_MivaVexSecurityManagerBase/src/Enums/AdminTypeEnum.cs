@@ -12,5 +12,12 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Primary Admin")] Primary = 0,
         [Description("Admin")] Secondary = 1,
         [Description("Administrators Group")] SiteAdministratorGroup = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Primary Admin")] BaseOwner = Primary,
+        [Description("Primary Admin")] PrimaryAdmin = Primary,
+        [Description("Admin")] SecondaryAdmin = Secondary,
+        [Description("Admin")] SiteAdmin = Secondary,
+        [Description("Admin")] SCAdmin = Secondary
     }
 }

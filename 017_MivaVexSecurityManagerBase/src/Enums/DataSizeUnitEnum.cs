@@ -12,6 +12,13 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("KB")]         KB = 2,
         [Description("MB")]         MB = 3,
         [Description("GB")]         GB = 4,
-        [Description("TB")]         TB = 5
+        [Description("TB")]         TB = 5,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Bytes")] Byte = Bytes,
+        [Description("KB")] KiloByte = KB,
+        [Description("KB")] Kilobyte = KB,
+        [Description("MB")] MegaByte = MB,
+        [Description("GB")] GigaByte = GB
     }
 }

@@ -15,6 +15,17 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Error")]          Error = 3,
         [Description("Info")]           Info = 4,
         [Description("In Progress")]    Loading = 5,
-        [Description("Access Denied")]    AccessDenied = 6
+        [Description("Access Denied")]    AccessDenied = 6,
+        Skipped = 7,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Access Denied")] AccessError = AccessDenied,
+        [Description("Success")] Complete = Ok,
+        [Description("Success")] Finished = Ok,
+        [Description("Success")] Processed = Ok,
+        [Description("Warning")] CompletedWithError = Warning,
+        [Description("Error")] ERROR = Error,
+        [Description("Error")] Failed = Error,
+        [Description("In Progress")] INPROGRESS = Loading
     }
 }

@@ -22,6 +22,17 @@ namespace MivaVex.SecurityManager.Base.Enums
         IndexReorganizationJob = 17,
         ExternalUsersLastLoggedInJob =18,
         NotificationsDispatchJob = 19,
+        GraphGroupsSync = 20,
+
+        // Names other parts use for the members above: each stands for the same value.
+        ApplicationUpdateCheck = IsAppLatestVersionJob,
+        AuditLogElasticDbWriter = AuditLogStatsToDbWriter,
+        ExternalUsersLastLoggedIn = ExternalUsersLastLoggedInJob,
+        FeatureUsage = FeatureUsageJob,
+        IndexMaintenance = IndexReorganizationJob,
+        NotificationsDispatch = NotificationsDispatchJob,
+        SyncWorkersDiagnostics = SyncWorkersDiagnosticsJob,
+        Reports = ScheduledReports
     }
 
 }

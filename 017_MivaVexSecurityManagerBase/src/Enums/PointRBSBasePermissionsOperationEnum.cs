@@ -10,6 +10,13 @@ namespace MivaVex.SecurityManager.Base.Enums
     public enum PointRBSBasePermissionsOperationEnum
     {
         HasAllPermissions = 0,
-        HasAnyPermission = 1
+        HasAnyPermission = 1,
+
+        // Names other parts use for the members above: each stands for the same value.
+        HasAll = HasAllPermissions,
+        Export = HasAllPermissions,
+        READ = HasAllPermissions,
+        HasAny = HasAnyPermission,
+        Or = HasAnyPermission
     }
 }

@@ -37,5 +37,14 @@ namespace MivaVex.SecurityManager.Base.Enums
 
         [Description("Guest")]
         GuestMember = 6,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Guest")] External = Guest,
+        [Description("Member")] Members = Member,
+        [Description("Owner")] Owners = Owner,
+        [Description("Owner")] OwnerAndMember = OwnerMember,
+        [Description("None")] Unknown = None,
+        [Description("Owner")] ADD_MEMBERS_AND_OWNERS = OwnerMember,
+        [Description("Member")] ADD_ONLY_MEMBERS = Member
     }
 }

@@ -27,5 +27,12 @@ namespace MivaVex.SecurityManager.Base.Enums
 
         [Description("Single Administrator")]
         SingleSiteAdmin = 5,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Single Administrator")] Admin = SingleSiteAdmin,
+        [Description("Single Administrator")] SiteCollAdmin = SingleSiteAdmin,
+        [Description("Single Owner")] CollectionOwner = SingleOwner,
+        [Description("Single Owner")] GroupOwner = SingleOwner,
+        [Description("Administrator")] CollectionAdmin = SiteAdmin
     }
 }

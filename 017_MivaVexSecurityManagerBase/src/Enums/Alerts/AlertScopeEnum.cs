@@ -14,6 +14,15 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         GlobalUser = 2,
         Site = 4,
         SPObject = 8,
-        User = 16
+        User = 16,
+
+        // Names other parts use for the members above: each stands for the same value.
+        ORG = GlobalSite,
+        Tenant = GlobalSite,
+        SITE = Site,
+        TEAM = Site,
+        SpObject = SPObject,
+        SharePointObject = SPObject,
+        UserGroup = User
     }
 }

@@ -23,6 +23,13 @@ namespace MivaVex.SecurityManager.Base.Enums.Alerts
         /// <summary>
         /// All is 1 | 2 | 4 | 8 = 15. Extend it whenever a new flag is added.
         /// </summary>
-        All = DirectAccess | CompanyLink | SpecificPeople | AnonymousLink
+        All = DirectAccess | CompanyLink | SpecificPeople | AnonymousLink,
+
+        // Names other parts use for the members above: each stands for the same value.
+        Any = All,
+        [Description("Shared with anyone")] AnyLinkAnonymous = AnonymousLink,
+        [Description("Shared with anyone")] AnyLinkPublic = AnonymousLink,
+        [Description("Shared with anyone")] AnyonWhoHasTheLink = AnonymousLink,
+        [Description("Shared with people in company")] PeopleInYourCompany = CompanyLink
     }
 }

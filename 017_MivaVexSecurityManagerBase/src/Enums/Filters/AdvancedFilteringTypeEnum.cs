@@ -90,5 +90,14 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters
 
         #endregion
 
+
+        // Names other parts use for the members above: each stands for the same value.
+        ClassicOnly = ClassicSite,
+        IsClassic = ClassicSite,
+        GroupBasedOnly = UnifiedGroup,
+        IsGroup = UnifiedGroup,
+        OneDriveOnly = OneDrive,
+        IsOneDrive = OneDrive,
+        SecurityRoles = RoleBasedSecurityFilter
     }
 }

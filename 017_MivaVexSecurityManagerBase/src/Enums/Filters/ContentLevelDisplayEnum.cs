@@ -19,6 +19,17 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters
         Folder = 2,
 
         [Description("files & folders")]
-        ListItem = 3
+        ListItem = 3,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("files & folders")] AllObjects = ListItem,
+        [Description("files & folders")] ItemFolderFile = ListItem,
+        [Description("files & folders")] FileLevel = ListItem,
+        [Description("files & folders")] Files = ListItem,
+        [Description("files & folders")] Item = ListItem,
+        [Description("folders")] FoldersOnly = Folder,
+        [Description("folders")] WithoutFiles = Folder,
+        [Description("subsites")] Sites = Site,
+        [Description("subsites")] CurrentSelection = Site
     }
 }

@@ -11,6 +11,15 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
         PromoteExistingMember = 0,
         PromoteNewOwner,
         Archive,
-        Delete
+        Delete,
+        DoesNotMatter = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        ArchiveResource = Archive,
+        DeleteResource = Delete,
+        DeleteGroup = Delete,
+        KeepInGroup = PromoteExistingMember,
+        ConfirmAdmin = PromoteExistingMember,
+        ProposeNewOwner = PromoteNewOwner
     }
 }

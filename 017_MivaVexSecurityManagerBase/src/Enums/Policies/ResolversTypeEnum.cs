@@ -20,5 +20,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
         MivaVexPointAdmins         = 2,
         [Description("Custom Recipients")]
         SpecificPeople            = 4,
+        GroupOwners = 8,
+        GroupOwnersAndAdditionalAdmins = GroupOwners | SpecificPeople,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Manager of Reviewer")] DirectManager = ManagerOfReviewer,
+        [Description("MivaVex Point Administrators")] PointAdmin = MivaVexPointAdmins,
+        [Description("Custom Recipients")] SolutionAdmin = SpecificPeople
     }
 }

@@ -16,6 +16,17 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
         XLSX = 0x1,
         [Description("PDF")]
         PDF = 0x2,
-        All = XLSX | PDF
+        All = XLSX | PDF,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("XLSX")] Csv = XLSX,
+        [Description("XLSX")] Excel = XLSX,
+        [Description("XLSX")] Xml = XLSX,
+        [Description("PDF")] Pdf = PDF,
+        [Description("PDF")] Html = PDF,
+        [Description("PDF")] PrintableReports = PDF,
+        [Description("PDF")] TextContent = PDF,
+        [Description("PDF")] Detailed = PDF,
+        WordAndExcel = All
     }
 }

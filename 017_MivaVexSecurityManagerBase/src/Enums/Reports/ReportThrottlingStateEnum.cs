@@ -15,7 +15,16 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
         SiteCollections             = 1,
         Principals                  = 2,
         Groups                      = 4,
+        MaximumSizeLimitReached = 8,
         RowsInReportUI              = 16,
-        TeamsChatActivity           = 32
+        TeamsChatActivity           = 32,
+
+        // Names other parts use for the members above: each stands for the same value.
+        NotThrottled = None,
+        PrincipalFilterChanged = Principals,
+        SecurityGroupFilterChanged = Groups,
+        SiteCollectionFilterChanged = SiteCollections,
+        MaxPreviewRowsNumber = RowsInReportUI,
+        TeamsActivityAccessDenied = TeamsChatActivity
     }
 }

@@ -16,6 +16,15 @@ namespace MivaVex.SecurityManager.Base.Enums.Tasks
         [Description("Ownership Review")]
         PolicyOwnership = 3,
         [Description("Guest Users Expiration")]
-        PolicyExternalUsersExpiration = 4
+        PolicyExternalUsersExpiration = 4,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("Access Review")] AccessReview = PermissionOverview,
+        [Description("Access Review")] PermissionReview = PermissionOverview,
+        [Description("Access Review")] PermissionsReview = PermissionOverview,
+        [Description("Access Review")] Tasks = PermissionOverview,
+        [Description("Lifecycle Management")] InactiveContent = LifecycleManagement,
+        [Description("Ownership Review")] AttestationReview = PolicyOwnership,
+        [Description("Guest Users Expiration")] BulkResourceAssignment = PolicyExternalUsersExpiration
     }
 }

@@ -22,6 +22,14 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
         SpecificPeople = 3,
 
         [Description("None of These")]
-        ExcludedSpecificPeople = 4
+        ExcludedSpecificPeople = 4,
+        SpecificPOINTRoleMembers = 5,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("All Users")] All = AllUsers,
+        [Description("External Users")] ExternalUsers = External,
+        [Description("Internal Users")] InternalUsers = Internal,
+        [Description("Any of These")] SpecificUsers = SpecificPeople,
+        [Description("None of These")] ExcludeUsers = ExcludedSpecificPeople
     }
 }

@@ -17,5 +17,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions
 
         [Description("only external")]
         External = 2,
+
+        // Names other parts use for the members above: each stands for the same value.
+        [Description("all")] BothUsersAndGuests = All,
+        [Description("only external")] Guests = External,
+        [Description("only external")] ShowOnlyExternalUsers = External,
+        [Description("only internal")] Members = Internal,
+        [Description("only internal")] Users = Internal
     }
 }
