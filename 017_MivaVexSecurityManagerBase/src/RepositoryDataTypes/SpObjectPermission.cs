@@ -23,5 +23,6 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
         public bool IsDeleted { get; set; }
         public bool? IsLicensed { get; set; }
         public int? GroupSharingLinkKindID { get; set; }
+        public System.Collections.Generic.List<Audit.AuditItem> AuditItems { get; set; } = new System.Collections.Generic.List<Audit.AuditItem>();
     }
 }

@@ -14,16 +14,16 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
     {
         Task<IEnumerable<PermissionsReviewPoliciesDTO>> GetPermissionsReviewPolicies(int tenantId);
 
-        Task CreateNewPermissionsReviewPolicy(CreateEditPolicyActionDto createEditPolicyActionData);
+        Task InsertPolicy(CreateEditPolicyActionDto createEditPolicyActionData);
 
-        Task UpdatePermissionsReviewPolicy(CreateEditPolicyActionDto createEditPolicyActionData);
+        Task UpdatePolicy(CreateEditPolicyActionDto createEditPolicyActionData);
 
         /// <summary>
         /// A null value clears the next review date.
         /// </summary>
         Task UpdatePermissionsReviewPolicyNextReviewDate(int policyId, System.DateTime? nextReviewDateTime);
 
-        Task DeletePermissionsReviewPolicies(List<int> policyIds);
+        Task DeletePolicies(DeletePolicyActionDto deletePolicyActionDto);
 
         Task SetPermissionsReviewPoliciesState(ChangePoliciesStateDTO changePoliciesStateDTO);
 

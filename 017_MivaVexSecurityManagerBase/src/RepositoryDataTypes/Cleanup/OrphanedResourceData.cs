@@ -55,5 +55,6 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Cleanup
         /// </summary>
         public int? ManagerId { get; set; }
         public string Manager { get; set; }
+        public System.Collections.Generic.List<Audit.AuditItem> AuditItems { get; set; } = new System.Collections.Generic.List<Audit.AuditItem>();
     }
 }

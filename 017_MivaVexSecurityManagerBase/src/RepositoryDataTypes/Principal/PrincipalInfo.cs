@@ -62,6 +62,10 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal
         /// Last logged in time. Only set for users.
         /// </summary>
         public DateTime? LastLoggedIn { get; set; }
+        ///<summary>
+        /// Audit keys of the principal, shown in the audit details of a report row.
+        ///</summary>
+        public System.Collections.Generic.List<Audit.AuditItem> AuditItems { get; set; } = new System.Collections.Generic.List<Audit.AuditItem>();
         #endregion
 
         #region IEquatable Implementation

@@ -6,6 +6,7 @@ namespace MivaVex.SecurityManager.Base.DTO.Tasks.Policy
     public class CreateEditPolicyActionDto
     {
         public int CreatedOrEditedById { get; set; }
+        public int TenantId { get; set; }
         public PermissionsReviewPolicyDto Data { get; set; }
     }
 }
