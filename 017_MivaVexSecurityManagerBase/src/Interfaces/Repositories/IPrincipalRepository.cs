@@ -86,6 +86,16 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task<List<PrincipalWithHierarchyInfo>> GetGroupOwners(int tenantDatabaseId, FilterValue<int> groupPrincipalIDs, FilterValue<int> principalTypeIDs,
             FilterValue<int> principalStatusIDs, CancellationToken cancellationToken, int maxDepth = 32);
         /// <summary>
+        /// Members (or owners) of the given groups, expanding only nested groups of the containing types;
+        /// ParentID tells which group a row came through.
+        /// </summary>
+        Task<List<PrincipalWithHierarchyInfo>> GetGroupMembers(int tenantDatabaseId, IEnumerable<int> parentIDs, CancellationToken cancellationToken, Enums.PrincipalTypeEnum containingPrincipalTypes);
+        Task<List<PrincipalWithHierarchyInfo>> GetGroupOwners(int tenantDatabaseId, IEnumerable<int> parentIDs, CancellationToken cancellationToken, Enums.PrincipalTypeEnum containingPrincipalTypes);
+        /// <summary>
+        /// All users under the group at any depth; a row with no ParentID sits directly in the group.
+        /// </summary>
+        Task<List<PrincipalWithHierarchyInfo>> GetUsersInGroupDeepRecursive(int tenantDatabaseId, int groupPrincipalID, CancellationToken cancellationToken);
+        /// <summary>
         /// Bottleneck method!
         /// </summary>
         Task<int?> GetSharePointGroupIDByName(int tenantId, int connectedSiteId, string loginName);
