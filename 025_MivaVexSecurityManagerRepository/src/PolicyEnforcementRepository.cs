@@ -46,6 +46,17 @@ namespace MivaVex.SecurityManager.Repository
             _mapper = mapper;
         }
 
+        public async Task<IEnumerable<TenantPolicyInfo>> GetAllTenantPolicies(int tenantId, PolicyTypeEnum policyType)
+        {
+            using (SSMEntities context = new SSMEntities())
+            {
+                return await context.Policies
+                    .Where(p => p.TenantId == tenantId && p.Type == policyType)
+                    .Select(p => new TenantPolicyInfo { Id = p.Id, Name = p.Name, Type = p.Type, IsEnabled = p.IsEnabled, TypeSpecificProperties = p.OptionsJson })
+                    .ToListAsync();
+            }
+        }
+
         public async Task<IEnumerable<PolicyInfo>> GetAllPolicies(int tenantId, bool onlyEnabled = false)
         {
             using (SSMEntities context = new SSMEntities())

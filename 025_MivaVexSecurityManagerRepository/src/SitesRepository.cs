@@ -151,6 +151,27 @@ namespace MivaVex.SecurityManager.Repository
         }
 
 
+        public async Task<IEnumerable<SiteListInfo>> GetSitesForListAsync(int tenantId, Base.Interfaces.IPointSecurityContext pointSecurityContext)
+        {
+            var sites = await GetAllSiteLoadingInfosAsync(tenantId, pointSecurityContext.GetSitePermissions(tenantId), CancellationToken.None);
+            return sites.Select(s => new SiteListInfo
+            {
+                Id = s.DatabaseId,
+                Type = s.SiteType,
+                Title = s.SiteName,
+                SiteUrl = s.Url,
+                Guid = s.Guid,
+                SharePointObjectId = s.SharePointObjectID ?? 0,
+                LoadingState = s.LoadingState,
+                State = s.State,
+                StatusReason = s.StatusReason,
+                LastRefreshTime = s.LastRefreshTime,
+                LastSuccessfulSyncExecutedOn = s.LastSuccessfulSyncExecutedOn,
+                LastCrawlStatus = (LastCrawlStatusEnum)(s.LastCrawlStatus ?? 0),
+                LastCrawlDuration = s.LastCrawlDuration
+            }).ToList();
+        }
+
         public async Task<IEnumerable<SiteInfoBase>> GetBasicSiteInfosAsync(int tenantId, CancellationToken cancellationToken, IEnumerable<int> siteIds, List<SiteTypeEnum> siteTypes = null)
         {
             // GetAllBasicSiteInfosAsync sends an empty site table to ask for every site. This

@@ -3,6 +3,7 @@ using AutoMapper.QueryableExtensions;
 using Dapper;
 using MivaVex.SecurityManager.Base.DTO.Principal;
 using MivaVex.SecurityManager.Base.Enums;
+using MivaVex.SecurityManager.Base.Interfaces;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
@@ -103,6 +104,40 @@ namespace MivaVex.SecurityManager.Repository
                             TenantId = tenantId,
                             TeamGuids = auditTeamGuids.Select(x => new { ID = x }).CopyToTable()
                         }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))).ToList();
+            }
+        }
+
+        public async Task<IEnumerable<GroupListInfo>> GetGroupsForListAsync(int tenantId, IPointSecurityContext pointSecurityContext)
+        {
+            // The permitted groups come from the permission-filtered query; their crawl state is
+            // read from each group's connected site.
+            var groups = await GetUnifiedGroupsByTenantIdAsync(tenantId, pointSecurityContext.GetGroupPermissions(tenantId), CancellationToken.None);
+            var siteIds = groups.Where(g => g.ConnectedSiteCollectionID.HasValue).Select(g => g.ConnectedSiteCollectionID.Value).ToList();
+            using (var context = new DataLayer.SSMEntities())
+            {
+                var sites = await context.ConnectedSiteCollections.Where(s => siteIds.Contains(s.ID)).ToDictionaryAsync(s => s.ID);
+                return groups.Select(g =>
+                {
+                    sites.TryGetValue(g.ConnectedSiteCollectionID ?? 0, out var site);
+                    return new GroupListInfo
+                    {
+                        Id = g.ID,
+                        Type = SiteTypeEnum.Group,
+                        Title = g.Title,
+                        SiteUrl = g.ConnectedSiteCollectionUrl,
+                        Guid = g.GroupObjectID,
+                        LoadingState = (LoadingStateEnum)(g.SyncStatus ?? 0),
+                        State = g.State,
+                        LastRefreshTime = g.LastRefresh,
+                        ReferenceConnectedSiteId = g.ConnectedSiteCollectionID ?? 0,
+                        AdditionalData = new GroupListAdditionalData { IsTeam = g.SiteType.IsTeam() },
+                        StatusReason = site?.StatusReason,
+                        LastCrawlDatetime = site?.LastSyncExecutedOn,
+                        LastSuccessfulSyncExecutedOn = site?.LastSuccessfulSyncExecutedOn,
+                        LastCrawlStatus = (LastCrawlStatusEnum)(site?.LastCrawlStatus ?? 0),
+                        LastCrawlDuration = site?.LastCrawlDurationSeconds
+                    };
+                }).ToList();
             }
         }
 

@@ -9,6 +9,10 @@ namespace MivaVex.SecurityManager.Base.Interfaces
     {
         int Id { get; }
         bool IsJobFinishedCalled { get; }
+        /// <summary>
+        /// Called with a percentage and a message as the job advances; null while nobody listens.
+        /// </summary>
+        System.Action<int, string> ProgressChanged { get; set; }
         void OnJobStarted(object startData);
         void OnJobUpdated(object updateData);
         void OnJobFinished(object finishData);

@@ -20,6 +20,7 @@ namespace MivaVex.SecurityManager.Base.Notifier
         /// Only the first attached notifier's state is read; with none attached this is false.
         /// </summary>
         public bool IsJobFinishedCalled => _progressNotifiers.FirstOrDefault()?.IsJobFinishedCalled ?? false;
+        public System.Action<int, string> ProgressChanged { get; set; }
         /// <summary>
         /// With no notifier attached this is -1.
         /// </summary>

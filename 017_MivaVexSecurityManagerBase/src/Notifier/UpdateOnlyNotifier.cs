@@ -25,6 +25,7 @@ namespace MivaVex.SecurityManager.Base.Notifier
         }
 
         public bool IsJobFinishedCalled { get; private set; }
+        public System.Action<int, string> ProgressChanged { get; set; }
         /// <summary>
         /// Stays Running until one of the OnJobFinished overloads is called.
         /// </summary>

@@ -28,6 +28,7 @@ namespace MivaVex.SecurityManager.Business.UserAction
 
         public int Id => _actionId;
         public bool IsJobFinishedCalled { get; private set; }
+        public System.Action<int, string> ProgressChanged { get; set; }
 
         /// <summary>
         /// Each call inserts a new log row with the current UTC time, so calling it twice records

@@ -27,6 +27,7 @@ namespace MivaVex.SecurityManager.Business.UserAction
         }
 
         public bool IsJobFinishedCalled { get; private set; }
+        public System.Action<int, string> ProgressChanged { get; set; }
         public int Id => _actionId;
 
         /// <summary>

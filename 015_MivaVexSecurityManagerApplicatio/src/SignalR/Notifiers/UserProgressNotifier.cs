@@ -24,6 +24,7 @@ namespace MivaVex.SecurityManager.Application.SignalR.Notifiers
         }
 
         public bool IsJobFinishedCalled { get; private set; }
+        public System.Action<int, string> ProgressChanged { get; set; }
 
         public int Id => _actionId;
 

@@ -20,6 +20,11 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// </summary>
         Task<IEnumerable<PolicyInfo>> GetAllPolicies(int tenantId, bool onlyEnabled = false);
 
+        /// <summary>
+        /// The tenant's policies of one type, each with its stored type-specific JSON.
+        /// </summary>
+        Task<IEnumerable<TenantPolicyInfo>> GetAllTenantPolicies(int tenantId, PolicyTypeEnum policyType);
+
         Task<PolicyInfo> GetPolicyInfo(int policyId);
 
         /// <summary>

@@ -30,6 +30,10 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// </summary>
         Task<IEnumerable<SiteInfo>> GetAllSiteLoadingInfosAsync(int tenantId, PointUserSitePermissions sitePermissions, CancellationToken cancellationToken);
         /// <summary>
+        /// The sites of the tenant that the user of the security context may see, as list rows.
+        /// </summary>
+        Task<IEnumerable<SiteListInfo>> GetSitesForListAsync(int tenantId, IPointSecurityContext pointSecurityContext);
+        /// <summary>
         /// The id here is the database key of the connected site, not the SharePoint site Guid.
         /// </summary>
         Task<SiteInfoLite> GetConnectedSiteCollectionByDbId(int id, CancellationToken cancellationToken);

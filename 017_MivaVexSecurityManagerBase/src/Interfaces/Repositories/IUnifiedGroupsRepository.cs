@@ -36,6 +36,11 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task<UnifiedGroupData> GetUnifiedGroupByIdAsync(int groupId, CancellationToken cancellationToken);
 
         /// <summary>
+        /// The groups of the tenant that the user of the security context may see, as list rows.
+        /// </summary>
+        Task<IEnumerable<GroupListInfo>> GetGroupsForListAsync(int tenantId, IPointSecurityContext pointSecurityContext);
+
+        /// <summary>
         /// Returns null when the site has no connected unified group.
         /// </summary>
         int? GetUnifiedGroupIdByConnectedSiteId(int connectedSiteId);
