@@ -13,6 +13,8 @@ namespace MivaVex.SecurityManager.Base.DTO.Tasks
         
         public int SiteId { get; set; }
 
+        public int UserId { get; set; }
+
         [TypeScriptIsNullable]
         public string Comment { get; set; }
     }

@@ -1,5 +1,8 @@
 using MivaVex.SecurityManager.Base.Notifier;
+using MivaVex.SecurityManager.Base.DTO.Tasks;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using System;
+using System.Security.Principal;
 using System.Threading.Tasks;
 
 namespace MivaVex.SecurityManager.Base.Interfaces.UserActions
@@ -28,5 +31,17 @@ namespace MivaVex.SecurityManager.Base.Interfaces.UserActions
         Task<TResult> ExecuteActionWithResult<T, TResult>(T actionParameters, IProgressNotifier progressNotifier, Func<T, IProgressNotifier, Task<TResult>> action);
 
         Task ExecuteActionWithResult<T>(T actionParameters, ProgressNotifierInitialState initialState, Func<T, IProgressNotifier, Task> action);
+
+        /// <summary>
+        /// The site and tenant of the permissions review the info names.
+        /// </summary>
+        Task<(int siteId, int tenantId)> GetSiteIdAndTenantId(PermissionsReviewInfo permissionsReviewInfo);
+
+        /// <summary>
+        /// Throws when the user may not access the site of the tenant.
+        /// </summary>
+        Task EnsureCanAccessAndFilterSite(IPrincipal user, int tenantId, int siteId);
+
+        Task LogUserCompletedReview(TenantInfo tenant, int siteId, int tenantId, int permissionsReviewId, CompletedSitePermissionsReviewInfoDTO completedReviewInfo);
     }
 }
