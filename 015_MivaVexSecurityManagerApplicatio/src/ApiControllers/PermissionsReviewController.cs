@@ -74,7 +74,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            data.Id = policyId;
+            data.DatabaseId = policyId;
 
             await _permissionsReviewPolicyService.UpdatePermissionsReviewPolicy(currentUser.TenantId,
                 currentUser.Id, data);
@@ -92,7 +92,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
             await _permissionsReviewPolicyService.DeletePermissionsReviewPolicy(currentUser.TenantId,
-                currentUser.Id, policiesDTO.PolicyIds);
+                currentUser.Id, policiesDTO.DatabaseIds);
 
             return Ok();
         }
@@ -106,7 +106,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.PolicyIds, Status.Enabled);
+            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.DatabaseIds, Status.Enabled);
 
             return Ok();
         }
@@ -120,7 +120,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.PolicyIds, Status.Disabled);
+            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.DatabaseIds, Status.Disabled);
 
             return Ok();
         }

@@ -25,7 +25,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
             return customLicensePricePerUser ?? licensePricePerUser;
         }
 
-        public static double? GetPricePerUser(LicenseUtilizationEntry licenseData)
+        public static double? GetPricePerUser(this LicenseUtilizationEntry licenseData)
         {
             return GetPricePerUser(licenseData.LicensePrice, licenseData.CustomLicensePrice);
         }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using MivaVex.SecurityManager.Base.Enums.Reports;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Filters;

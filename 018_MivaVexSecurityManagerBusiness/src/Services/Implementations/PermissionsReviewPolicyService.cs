@@ -64,7 +64,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             IProgressNotifier progressNotifier)
         {
             await executeAction(async a => await _permissionsReviewPolicyRepository.SetPermissionsReviewPoliciesState(a), changePoliciesStateDTO,
-                progressNotifier, true, changePoliciesStateDTO.TenantID);
+                progressNotifier, true, changePoliciesStateDTO.TenantId);
         }
 
         public async Task DisableUsersAsReviewersOnSite(ChangeUsersAsReviewersActionDTO usersOnSite, IProgressNotifier progressNotifier)

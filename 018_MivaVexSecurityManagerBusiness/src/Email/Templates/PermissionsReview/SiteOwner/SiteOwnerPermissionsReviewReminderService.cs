@@ -1,4 +1,5 @@
 using MivaVex.SecurityManager.Base.DTO.Settings.Email;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Email;
 using MivaVex.SecurityManager.Base.Interfaces.PermissionsReview;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
