@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using MivaVex.SecurityManager.Base.DTO.Principal;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
@@ -12,31 +10,12 @@ namespace MivaVex.SecurityManager.Base.DTO.ReportScheduling
     /// ID schedules the report into an existing subscription.
     /// </summary>
     [TypeScript]
-    public class ScheduleReportDTO
+    public class ScheduleReportDTO : SubscriptionInfoDTO
     {
-        [TypeScriptIsNullable]
-        public int? ID { get; set; }
-        public int TenantID { get; set; }
-        public string Name { get; set; }
-
         public ReportTypeEnum ReportType { get; set; }
         public string ReportUrl { get; set; }
         public string FilterHash { get; set; }
         public string AttachmentName { get; set; }
         public ExportFormatTypeEnum ExportFormatType { get; set; }
-
-        public ReportSetScheduleTypeEnum ScheduleType { get; set; }
-        [TypeScriptIsNullable]
-        public int? RecurringDay { get; set; }
-
-        public bool SendToEmail { get; set; }
-        [TypeScriptIsNullable]
-        public IEnumerable<PeoplePickerPrincipalDTO> EmailReceiversList { get; set; }
-        [TypeScriptIsNullable]
-        public string EmailCustomMessage { get; set; }
-
-        public bool SendToSharePoint { get; set; }
-        [TypeScriptIsNullable]
-        public string SharePointUploadUrl { get; set; }
     }
 }
