@@ -78,11 +78,11 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
             var securityContext = this._pointSecurityContextFactory.CreateSecurityContext(this.User);
             var groupManager = this._unifiedGroupManagerFactory.Create(authenticationContext, securityContext);
 
-            var result = await this._principalService.EnsurePrincipals(removeMembersData.LoginName.Select(l => new Base.DTO.RequestPrincipal() { LoginName = l }).ToList(), securityContext);
+            var result = await this._principalService.EnsurePeoplePickerPrincipals(removeMembersData.TenantId, removeMembersData.Principals);
 
-            if(!result.HasError)
+            if(!result.PrincipalsThatFailedToEnsure.Any())
             {
-                this._userActionHelper.ExecuteAction(new UnifiedGroupMemberDTO(removeMembersData.TenantId, removeMembersData.GroupsList, result.Principals),
+                this._userActionHelper.ExecuteAction(new UnifiedGroupMemberDTO(removeMembersData.TenantId, removeMembersData.GroupIds, result.EnsuredPrincipals),
                     new Base.Notifier.ProgressNotifierInitialState(removeMembersData.TenantId,
                         ProgressJobTypeEnum.UnifiedGroupRemoveMember, removeMembersData.Url, securityContext),
                     groupManager.RemoveGroupMembers);

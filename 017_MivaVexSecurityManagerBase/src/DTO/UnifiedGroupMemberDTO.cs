@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using MivaVex.SecurityManager.Base.Enums;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.Notifier.DTO;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 
@@ -8,6 +10,25 @@ namespace MivaVex.SecurityManager.Base.DTO
     [TypeScript]
     public class UnifiedGroupMemberDTO : BaseActionDTO
     {
+        public UnifiedGroupMemberDTO()
+        {
+        }
+
+        /// <summary>
+        /// Pairs every principal with every group, as member and owner, so that each leaves the
+        /// groups whole.
+        /// </summary>
+        public UnifiedGroupMemberDTO(int tenantId, List<int> groupIds, IEnumerable<PrincipalInfo> principals)
+        {
+            TenantId = tenantId;
+            Principals = groupIds.SelectMany(groupId => principals.Select(principal => new UnifiedGroupUserRole
+            {
+                PrincipalDatabaseId = principal.PrincipalID,
+                GroupDatabaseId = groupId,
+                RoleType = UnifiedGroupMemberTypeEnum.OwnerMember
+            })).ToList();
+        }
+
         /// <summary>
         /// Each entry names one principal, one group and the role to apply, so one request can
         /// touch several groups.

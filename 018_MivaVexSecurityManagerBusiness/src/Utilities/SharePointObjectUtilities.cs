@@ -1,4 +1,5 @@
 using MivaVex.SecurityManager.Base.Enums.SPO;
+using System;
 using System.Collections.Generic;
 
 namespace MivaVex.SecurityManager.Business.Utilities

@@ -46,12 +46,13 @@ namespace MivaVex.SecurityManager.Reports.Provisioning
             ReportSettings.ControlType = ReportControlTypeEnum.Dropdown;
         }
 
-        // Requests are loaded with the current user's token, then filtered in memory, so every
+        // Requests are loaded for the selected tenant, then filtered in memory, so every
         // request the query returns is fetched before pending ones are dropped.
         protected override async Task<IEnumerable<ProvisioningRequestsOverviewGridViewModel>> loadDataInternal()
         {
+            int tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter).FirstOrDefault();
             var requests = (await _provisioningModule.ExecuteQuery<IEnumerable<ProvisioningRequestDto>>(
-                new GetAllProvisioningRequestsQuery {Token = _currentUserContext.UserToken})).ToList();
+                new GetAllProvisioningRequestsQuery(tenantId))).ToList();
 
                 var pendingStates = new HashSet<ResourceProvisionStateEnum>
                 {
@@ -71,7 +72,7 @@ namespace MivaVex.SecurityManager.Reports.Provisioning
                 var principalIds = requestedBy.Concat(sentTo).Distinct().ToList();
                 // get user names
                 var principals =
-                    await _principalRepository.GetPrincipalsByIds(_currentUserContext.UserToken, principalIds);
+                    await _principalRepository.GetAllPrincipals(tenantId, principalIds, _cancellationToken);
 
                 // ToDictionary throws on a duplicate DatabaseId, so the repository must return at
                 // most one principal per id.

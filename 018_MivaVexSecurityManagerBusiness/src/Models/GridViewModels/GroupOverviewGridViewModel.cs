@@ -10,6 +10,8 @@ using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.Resources;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.Utilities.Attributes.ObjectValidationAttributes;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using TypeScriptGenerationAttribute = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewModels;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Business.Utilities;

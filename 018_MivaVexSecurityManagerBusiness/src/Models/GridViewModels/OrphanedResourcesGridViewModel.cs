@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using MivaVex.SecurityManager.Base.BaseModels.BaseGridModels;
 using MivaVex.SecurityManager.Base.Enums;

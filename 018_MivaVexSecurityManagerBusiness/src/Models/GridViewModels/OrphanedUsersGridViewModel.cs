@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Audit;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Reports;
+using System;
 using System.Collections.Generic;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;

@@ -9,6 +9,9 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.Utilities.Attributes.ObjectValidationAttributes;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using TypeScriptGenerationAttribute = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using System;
 using System.Collections.Generic;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels

@@ -4,6 +4,8 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.Utilities.Attributes.ObjectValidationAttributes;
+using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using TypeScriptGenerationAttribute = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using System;
 

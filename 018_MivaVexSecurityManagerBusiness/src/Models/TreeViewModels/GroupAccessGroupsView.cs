@@ -1,3 +1,4 @@
+using System;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Generators;
 using MivaVex.SecurityManager.Base.Reports;

@@ -13,6 +13,7 @@ using MivaVex.SecurityManager.Business.Models.TreeViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
+using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;

@@ -5,6 +5,7 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Utilities;
+using System;
 using System.Collections.Generic;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels.AutomatedWorkflows {

@@ -1,3 +1,4 @@
+using System;
 using MivaVex.SecurityManager.Base.BaseModels.BaseGridModels;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;

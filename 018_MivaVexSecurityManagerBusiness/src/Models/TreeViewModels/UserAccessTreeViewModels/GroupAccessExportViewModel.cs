@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
