@@ -2,7 +2,6 @@ using Microsoft.SharePoint.Client;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.DTO.Email;
-using MivaVex.SecurityManager.Base.DTO.Enums;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.ScheduledReports;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;

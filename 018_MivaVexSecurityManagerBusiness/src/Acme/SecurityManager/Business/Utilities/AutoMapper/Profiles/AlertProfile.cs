@@ -1,24 +1,24 @@
 using System;
 using AutoMapper;
-using Acme.SecurityManager.Base.Alerts;
-using Acme.SecurityManager.Base.Alerts.History;
-using Acme.SecurityManager.Base.Alerts.Instances;
-using Acme.SecurityManager.Base.DTO.Alerts;
-using Acme.SecurityManager.Base.DTO.Alerts.History;
-using Acme.SecurityManager.Base.Enums;
-using Acme.SecurityManager.Base.Enums.Alerts;
-using Acme.SecurityManager.Base.Enums.Extensions;
-using Acme.SecurityManager.Base.Enums.SPO;
-using Acme.SecurityManager.Base.RepositoryDataTypes.Alerts;
-using Acme.SecurityManager.Base.TableTypes;
-using Acme.SecurityManager.Business.Alerts.AlertDetails;
-using Acme.SecurityManager.Business.Alerts.Utils;
-using Acme.SecurityManager.Business.Models.AdditionalDataModels;
-using Acme.SecurityManager.Business.Models.GridViewModels;
-using Acme.SecurityManager.Business.Models.GridViewModels.Alerts;
-using Acme.SecurityManager.Business.Models.GridViewModels.Alerts.AlertHistoryDetails;
+using MivaVex.SecurityManager.Base.Alerts;
+using MivaVex.SecurityManager.Base.Alerts.History;
+using MivaVex.SecurityManager.Base.Alerts.Instances;
+using MivaVex.SecurityManager.Base.DTO.Alerts;
+using MivaVex.SecurityManager.Base.DTO.Alerts.History;
+using MivaVex.SecurityManager.Base.Enums;
+using MivaVex.SecurityManager.Base.Enums.Alerts;
+using MivaVex.SecurityManager.Base.Enums.Extensions;
+using MivaVex.SecurityManager.Base.Enums.SPO;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Alerts;
+using MivaVex.SecurityManager.Base.TableTypes;
+using MivaVex.SecurityManager.Business.Alerts.AlertDetails;
+using MivaVex.SecurityManager.Business.Alerts.Utils;
+using MivaVex.SecurityManager.Business.Models.AdditionalDataModels;
+using MivaVex.SecurityManager.Business.Models.GridViewModels;
+using MivaVex.SecurityManager.Business.Models.GridViewModels.Alerts;
+using MivaVex.SecurityManager.Business.Models.GridViewModels.Alerts.AlertHistoryDetails;
 
-namespace Acme.SecurityManager.Business.Utilities.AutoMapper.Profiles
+namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
 {
     public class AlertProfile : Profile
     {
