@@ -3,6 +3,7 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Interfaces;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
+using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Activation;
 using MivaVex.SecurityManager.Business.AppProperties;
 using MivaVex.SecurityManager.Business.Enums;

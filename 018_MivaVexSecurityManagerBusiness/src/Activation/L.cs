@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base;
 using MivaVex.Standard;
 using MivaVex.Standard.IL;
 using System.Linq;

@@ -5,6 +5,7 @@ using System.Xml;
 using MivaVex.SecurityManager.Base.DTO;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.DataLayer;
 using MivaVex.SecurityManager.Repository;

@@ -19,6 +19,7 @@ using System.Threading.Tasks;
 using MivaVex.SecurityManager.Business.Enums;
 using Microsoft.ApplicationInsights.Extensibility.PerfCounterCollector.QuickPulse;
 using MivaVex.SecurityManager.Base.ApplicationTelemetry;
+using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 
 namespace MivaVex.SecurityManager.Business.FeatureUsage
 {

@@ -11,6 +11,7 @@ using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Licenses;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.Licenses;
 using MivaVex.SecurityManager.Business.Reporting.Utilities;

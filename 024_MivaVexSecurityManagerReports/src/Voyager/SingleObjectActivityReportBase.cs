@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Models.Voyager;

@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using System;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels

@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.BaseModels.BaseGridModels;
 using MivaVex.SecurityManager.Base.Interfaces.Audit;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using ColumnDefinitionAttributes = MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels
 {

@@ -6,6 +6,7 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.Actions;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.Reports;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels
 {

@@ -7,6 +7,8 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewModels;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
+using ColumnDefinitionAttributes = MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Business.Utilities;
 using Newtonsoft.Json;
 using System.Collections.Generic;

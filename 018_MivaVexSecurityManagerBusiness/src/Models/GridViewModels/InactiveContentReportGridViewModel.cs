@@ -8,6 +8,7 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.Reports;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using Newtonsoft.Json;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels

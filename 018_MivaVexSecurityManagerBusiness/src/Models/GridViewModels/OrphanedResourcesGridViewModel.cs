@@ -7,6 +7,7 @@ using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttrib
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels

@@ -11,6 +11,7 @@ using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Interfaces.Audit;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels
 {

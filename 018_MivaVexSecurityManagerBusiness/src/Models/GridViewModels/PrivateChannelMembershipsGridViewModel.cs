@@ -3,6 +3,7 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.FormatterContracts;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
+using ColumnDefinitionAttributes = MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 
 namespace MivaVex.SecurityManager.Business.Models.GridViewModels
 {

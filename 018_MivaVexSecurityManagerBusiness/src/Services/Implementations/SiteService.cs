@@ -11,6 +11,7 @@ using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.TableTypes;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.HierarchyTreeViewModels;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 

@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Enums.SPO;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Business.Utilities;
 using Newtonsoft.Json;
 using System;

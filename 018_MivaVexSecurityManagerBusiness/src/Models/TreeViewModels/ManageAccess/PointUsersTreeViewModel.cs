@@ -7,6 +7,7 @@ using System;
 
 using TypeScript = MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
+using MivaVex.SecurityManager.Base.Enums.Reports;
 
 namespace MivaVex.SecurityManager.Business.Models.TreeViewModels.ManageAccess
 {

@@ -6,6 +6,7 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Tasks;
 using MivaVex.SecurityManager.Business.Email.Templates.InactiveContent.SiteOwner.Models;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Base.Utilities;
+using MivaVex.SecurityManager.Base.Enums.Tasks;
 using MivaVex.SecurityManager.Business.Utilities;
 
 namespace MivaVex.SecurityManager.Business.Email.Templates.InactiveContent.SiteOwner
