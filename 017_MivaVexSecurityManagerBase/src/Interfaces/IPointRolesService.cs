@@ -26,7 +26,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces
         /// Optional roleIds filter defaults to null.
         /// </summary>
         Task<List<MivaVexPointRole>> GetPointRoles(HashSet<int> roleIds = null);
-        CollaboratorTypeEnum[] GetRolesWithAccessForPointCollaborators(PointUserPermissionsBase userPermissions);
+        CollaboratorTypeEnum[] GetRolesWithAccessForPointCollaborators(PointUserPermissionsBase userPermissions = null);
         Task<IEnumerable<CollaboratorInfo>> GetPointCollaborators(PointUserSitePermissions permissions);
         Task CalculateAndSetAdminDataForSite(int siteId);
         Task<int> CalculateExternalUsersOnSite(int siteId);

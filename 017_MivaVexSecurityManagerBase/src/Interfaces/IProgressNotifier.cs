@@ -13,9 +13,9 @@ namespace MivaVex.SecurityManager.Base.Interfaces
         /// Called with a percentage and a message as the job advances; null while nobody listens.
         /// </summary>
         System.Action<int, string> ProgressChanged { get; set; }
-        void OnJobStarted(object startData);
+        void OnJobStarted(object startData = null);
         void OnJobUpdated(object updateData);
-        void OnJobFinished(object finishData);
+        void OnJobFinished(object finishData = null);
         void OnJobFinished(object finishData, ProgressActionStateEnum status);
     }
 }

@@ -18,7 +18,7 @@ namespace MivaVex.SecurityManager.Base.Notifier
         /// </summary>
         public int Id { get; }
 
-        public UpdateOnlyNotifier(IProgressNotifier mainNotifier, bool updateOnlyOnError)
+        public UpdateOnlyNotifier(IProgressNotifier mainNotifier, bool updateOnlyOnError = false)
         {
             _mainNotifier = mainNotifier;
             _updateOnlyOnError = updateOnlyOnError;
@@ -32,7 +32,7 @@ namespace MivaVex.SecurityManager.Base.Notifier
         public ProgressActionStateEnum Status { get; private set; } = ProgressActionStateEnum.Running;
         
 
-        public void OnJobStarted(object startData)
+        public void OnJobStarted(object startData = null)
         {
             //Do nothing
         }

@@ -21,6 +21,13 @@ namespace MivaVex.SecurityManager.Base.Reports
         }
 
         /// <summary>
+        /// A value holding the one given item.
+        /// </summary>
+        public FilterValue(T value) : base(new[] { value })
+        {
+        }
+
+        /// <summary>
         /// A new, empty value that stands for "everything".
         /// </summary>
         public static FilterValue<T> AllSelected => new FilterValue<T> { IsAllSelected = true };

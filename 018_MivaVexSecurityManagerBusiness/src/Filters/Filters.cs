@@ -83,12 +83,12 @@ namespace MivaVex.SecurityManager.Business.Filters
             return res;
         }
 
-        public FilterValue<T> GetFilterValue<T>(Guid id, bool isSecurityTrimmingDisabled = false)
+        public FilterValue<T> GetFilterValue<T>(Guid id, bool isSecurityTrimmingDisabled = false, bool allowEmptyCollection = false, bool allowAll = true)
         {
-            return getFilterValue<T>(id, -1, out bool responseThrottled, isSecurityTrimmingDisabled);
+            return getFilterValue<T>(id, -1, out bool responseThrottled, isSecurityTrimmingDisabled, allowEmptyCollection, allowAll);
         }
 
-        private FilterValue<T> getFilterValue<T>(Guid id, int throttleValue, out bool isThrottled, bool isSecurityTrimmingDisabled)
+        private FilterValue<T> getFilterValue<T>(Guid id, int throttleValue, out bool isThrottled, bool isSecurityTrimmingDisabled, bool allowEmptyCollection = false, bool allowAll = true)
         {
             isThrottled = false;
             // A cached value is returned even when its type differs from T; in that case the `as`
@@ -110,12 +110,13 @@ namespace MivaVex.SecurityManager.Business.Filters
                 return new FilterValue<T>();
             }
 
-            var allSelection = isAllSelected(_filters[id]);
+            var allSelection = allowAll && isAllSelected(_filters[id]);
 
-            if (allSelection)
+            if (allSelection && !allowEmptyCollection)
             {
                 // An All selection is expanded into concrete ids by writing them into
-                // _filters[id]. The async call is blocked on synchronously.
+                // _filters[id], unless the caller takes it as an empty value. The async call is
+                // blocked on synchronously.
                 isThrottled = _filterService
                     .ExpandFilterSelectionAsync(id, _filters, TenantId, _securityContext, _cancellationToken, throttleValue, isSecurityTrimmingDisabled)
                     .GetAwaiter()

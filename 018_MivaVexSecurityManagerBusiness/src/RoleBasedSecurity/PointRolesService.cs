@@ -224,7 +224,7 @@ namespace MivaVex.SecurityManager.Business.RoleBasedSecurity
             return rtn.Any() ? rtn.Aggregate((a, b) => a | b) : PointRBSBasePermissionsEnum.None;
         }
 
-        public CollaboratorTypeEnum[] GetRolesWithAccessForPointCollaborators(PointUserPermissionsBase userPermissions)
+        public CollaboratorTypeEnum[] GetRolesWithAccessForPointCollaborators(PointUserPermissionsBase userPermissions = null)
         {
             var rtn = new List<CollaboratorTypeEnum>();
 

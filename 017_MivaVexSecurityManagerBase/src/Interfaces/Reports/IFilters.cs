@@ -10,9 +10,11 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Reports
     {
         /// <summary>
         /// Setting isSecurityTrimmingDisabled to true asks for the value without security trimming;
-        /// the default keeps trimming on.
+        /// the default keeps trimming on. By default an "all" selection comes back expanded into its
+        /// values; allowEmptyCollection takes it as the empty value that stands for all, and with
+        /// allowAll false it counts only as the ids it names.
         /// </summary>
-        FilterValue<T> GetFilterValue<T>(Guid id, bool isSecurityTrimmingDisabled = false);
+        FilterValue<T> GetFilterValue<T>(Guid id, bool isSecurityTrimmingDisabled = false, bool allowEmptyCollection = false, bool allowAll = true);
         /// <summary>
         /// The out parameter reports whether, and how, loading this value was throttled.
         /// </summary>

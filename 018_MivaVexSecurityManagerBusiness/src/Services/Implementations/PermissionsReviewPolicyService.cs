@@ -152,7 +152,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
             // OnJobFinished runs on both the success and the error path, so every started job is
             // reported as finished.
-            progressNotifier.OnJobFinished(state: hadErrors ? ProgressActionStateEnum.Warning : ProgressActionStateEnum.Success);
+            progressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.Warning : ProgressActionStateEnum.Success);
         }
 
         private async Task ensurePermissionsReviewSchedule(int tenantId)

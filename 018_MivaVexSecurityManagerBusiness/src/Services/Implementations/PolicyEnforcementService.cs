@@ -132,7 +132,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
             // The job is always marked finished, with Failed when any step threw, so the progress
             // display never stays in a running state.
-            updateProgressNotifier.OnJobFinished(state: hadErrors ? ProgressActionStateEnum.Failed : ProgressActionStateEnum.Success);
+            updateProgressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.Failed : ProgressActionStateEnum.Success);
         }
 
         /// <summary>
