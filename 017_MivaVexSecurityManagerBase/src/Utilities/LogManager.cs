@@ -43,14 +43,18 @@ namespace MivaVex.SecurityManager.Base.Utilities
             return "\r\n\n" + getlogMessage(message, additionalInformation, stackTrace) + "--------------------------------------------------";
         }
 
-        public static void WriteException(Exception e, string additionalInformation = "", bool isVerbose = false)
+        /// <summary>
+        /// logAlways and forceOperationLog write the entry even when it is verbose and verbose
+        /// logging is off; doNotSendTelemetry keeps it out of telemetry, logToFile false out of Trace.
+        /// </summary>
+        public static void WriteException(Exception e, string additionalInformation = "", bool isVerbose = false, bool doNotSendTelemetry = false, bool logToFile = true, bool logAlways = false, bool forceOperationLog = false)
         {
-            write(e, EventLogEntryType.Error, additionalInformation, isVerbose);
+            write(e, EventLogEntryType.Error, additionalInformation, isVerbose && !logAlways && !forceOperationLog, doNotSendTelemetry, logToFile);
         }
 
-        public static void WriteWarning(Exception e, string additionalInformation = "", bool isVerbose = false)
+        public static void WriteWarning(Exception e, string additionalInformation = "", bool isVerbose = false, bool sendToAppInsights = true)
         {
-            write(e, EventLogEntryType.Warning, additionalInformation, isVerbose);
+            write(e, EventLogEntryType.Warning, additionalInformation, isVerbose, !sendToAppInsights);
         }
 
         public static void WriteWarning(string message, bool isVerbose = false, bool includeStackTrace = false, bool traceOnly = false, bool logToEventLog = true)
@@ -94,16 +98,16 @@ namespace MivaVex.SecurityManager.Base.Utilities
             return _telemetryClient;
         }
 
-        private static void write(Exception e, EventLogEntryType entryType, string additionalInformation, bool isVerbose)
+        private static void write(Exception e, EventLogEntryType entryType, string additionalInformation, bool isVerbose, bool traceOnly = false, bool logToFile = true)
         {
             // Additional information replaces the exception message in the telemetry text, but the
             // trace text keeps both.
             var message = string.IsNullOrEmpty(additionalInformation) ? e.Message : additionalInformation;
             var traceMessage = getTraceMessage(e.Message, additionalInformation, e.StackTrace);
-            writeLog(e, entryType, message, traceMessage, isVerbose);
+            writeLog(e, entryType, message, traceMessage, isVerbose, traceOnly, logToFile);
         }
 
-        private static void writeLog(Exception ex, EventLogEntryType entryType, string logMessage, string traceMessage, bool isVerbose, bool traceOnly = false)
+        private static void writeLog(Exception ex, EventLogEntryType entryType, string logMessage, string traceMessage, bool isVerbose, bool traceOnly = false, bool logToFile = true)
         {
             // Verbose entries are dropped entirely, from telemetry and from trace, unless
             // VerboseLoggingEnabled is set.
@@ -129,21 +133,21 @@ namespace MivaVex.SecurityManager.Base.Utilities
                                 logger.Error(ex, logMessage);
                             else
                                 logger.Error(logMessage);
-                            Trace.TraceError(traceMessage);
+                            if (logToFile) Trace.TraceError(traceMessage);
                             break;
                         case EventLogEntryType.Warning:
                             if (ex != null)
                                 logger.Warning(ex, logMessage);
                             else
                                 logger.Warning(logMessage);
-                            Trace.TraceWarning(traceMessage);
+                            if (logToFile) Trace.TraceWarning(traceMessage);
                             break;
                         default:
                             if (ex != null)
                                 logger.Information(ex, logMessage);
                             else
                                 logger.Information(logMessage);
-                            Trace.TraceInformation(traceMessage);
+                            if (logToFile) Trace.TraceInformation(traceMessage);
                             break;
                     }
 

@@ -9,12 +9,12 @@ namespace MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes
         /// Pinned to Position 1 and linking from "DatabaseId" unless an overload changes the data
         /// field.
         /// </summary>
-        public DrillColumnDefinition(LinkTargetTypeEnum target = LinkTargetTypeEnum.CurrentTab) : base()
+        public DrillColumnDefinition(LinkTargetTypeEnum linkTargetType = LinkTargetTypeEnum.CurrentTab) : base()
         {
             this.Position = 1;
             this.FormatType = FormatTypeEnum.DrillLink;
             this.DataField = "DatabaseId";
-            this.targetType = target;
+            this.targetType = linkTargetType;
         }
 
         /// <summary>

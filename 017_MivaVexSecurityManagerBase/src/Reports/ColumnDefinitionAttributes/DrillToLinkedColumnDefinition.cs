@@ -9,12 +9,12 @@ namespace MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes
         /// <summary>
         /// Links to a fixed entity type chosen when the attribute is declared.
         /// </summary>
-        public DrillToLinkedColumnDefinition(string nameOfDataMember, EntityTypeEnum drillToEntity, LinkTargetTypeEnum target = LinkTargetTypeEnum.CurrentTab) : base()
+        public DrillToLinkedColumnDefinition(string idFieldName, EntityTypeEnum entityType, LinkTargetTypeEnum linkTargetType = LinkTargetTypeEnum.CurrentTab) : base()
         {
             this.FormatType = FormatTypeEnum.DrillToLinkedLink;
-            this.DrillToLinkedType = drillToEntity;
-            this.DataField = nameOfDataMember;
-            this.targetType = target;
+            this.DrillToLinkedType = entityType;
+            this.DataField = idFieldName;
+            this.targetType = linkTargetType;
         }
 
         /// <summary>

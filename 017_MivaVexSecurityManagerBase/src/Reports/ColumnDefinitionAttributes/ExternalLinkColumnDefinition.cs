@@ -16,9 +16,9 @@ namespace MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes
         /// Same as the parameterless constructor, but also sets the data member that holds the
         /// link.
         /// </summary>
-        public ExternalLinkColumnDefinition(string nameOfDataMember) : this()
+        public ExternalLinkColumnDefinition(string linkedPropertyName) : this()
         {
-            this.DataField = nameOfDataMember;
+            this.DataField = linkedPropertyName;
         }
     }
 }

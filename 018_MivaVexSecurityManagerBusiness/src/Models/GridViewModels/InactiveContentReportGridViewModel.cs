@@ -18,7 +18,7 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels
     [TypeScript]
     public class InactiveContentReportGridViewModel : GridRowData, ISiteIconFormatter
     {
-        [DrillColumnDefinition(linkType: LinkTargetTypeEnum.Internal, MinWidth = 200, Position = 1)]
+        [DrillColumnDefinition(linkTargetType: LinkTargetTypeEnum.Internal, MinWidth = 200, Position = 1)]
         public override string Name { get; set; }
 
         [  ActivityColumnDefinition(HeaderText = "SharePoint Activity", MinWidth = 100, Position = 4, Tooltip = "Based on the last date when a file was viewed, edited, or downloaded.")]

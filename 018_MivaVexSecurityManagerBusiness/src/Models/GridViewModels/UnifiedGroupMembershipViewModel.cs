@@ -18,7 +18,7 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels
         /// <summary>
         /// The drill opens the principal by DatabaseId, not by the display name.
         /// </summary>
-        [DrillToLinkedColumnDefinition(linkedPropertyName: nameof(DatabaseId), entityType: EntityTypeEnum.Principal, linkTargetType: LinkTargetTypeEnum.NewPage, HeaderText = "Display Name", Position = 1, MinWidth = 250)]
+        [DrillToLinkedColumnDefinition(idFieldName: nameof(DatabaseId), entityType: EntityTypeEnum.Principal, linkTargetType: LinkTargetTypeEnum.NewPage, HeaderText = "Display Name", Position = 1, MinWidth = 250)]
         public override string Name { get; set; }
 
         /// <summary>

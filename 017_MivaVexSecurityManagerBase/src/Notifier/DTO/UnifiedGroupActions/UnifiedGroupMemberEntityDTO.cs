@@ -25,11 +25,11 @@ namespace MivaVex.SecurityManager.Base.Notifier.DTO.UnifiedGroupActions
             PrincipalType = PrincipalTypeEnum.User;
         }
 
-        public UnifiedGroupMemberEntityDTO(int principalId, string principalDisplayName, int groupId, string groupDisplayName, UnifiedGroupMemberTypeEnum roleType, int index, bool isSecurityGroup = false) : base(principalId, principalDisplayName, index)
+        public UnifiedGroupMemberEntityDTO(int groupMemberPrincipalID, string displayName, int unifiedGroupID, string groupTitle, UnifiedGroupMemberTypeEnum roleType, int membersAffected = 0, bool isSecurityGroup = false) : base(groupMemberPrincipalID, displayName, membersAffected)
         {
             RoleType = roleType;
-            GroupId = groupId;
-            GroupDisplayName = groupDisplayName;
+            GroupId = unifiedGroupID;
+            GroupDisplayName = groupTitle;
             // False unless the caller passes true.
             IsSecurityGroup = isSecurityGroup;
         }
