@@ -226,7 +226,7 @@ namespace MivaVex.SecurityManager.Repository
             return (await GetUserPermissionAssignments(tenantId, siteCollectionIds, new List<int>() { principalId }, cancellationToken, siteRoleSPID)).TryGetValue(principalId, out var assignments) ? assignments : new List<UserPermissionAssignment>();
         }
 
-        public async Task<Dictionary<int, List<UserPermissionAssignment>>> GetUserPermissionAssignments(int tenantId, FilterValue<int> siteCollectionIds, IEnumerable<int> principalIds, CancellationToken cancellationToken, List<int> siteRoleSPID = null, bool shouldIncludeEveryoneAccess = true)
+        public async Task<Dictionary<int, List<UserPermissionAssignment>>> GetUserPermissionAssignments(int tenantId, FilterValue<int> siteCollectionIds, IEnumerable<int> principalIds, CancellationToken cancellationToken, List<int> siteRoleSPID = null, bool showPublicTeamsAccess = true)
         {
             // Every requested principal gets an empty list before the query runs. Principals
             // without assignments therefore still appear as keys, and the indexer below does not
@@ -264,7 +264,7 @@ namespace MivaVex.SecurityManager.Repository
                             TenantID = tenantId,
                             PermissionLevelsFilterTypeIDs = permissionLevelsFilterTypeIds.CopyToTable(),
                             IncludePermissionMaskSPIDs = 32,
-                            ShouldIncludeEveryoneAccess = shouldIncludeEveryoneAccess
+                            ShouldIncludeEveryoneAccess = showPublicTeamsAccess
                         }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))))
                     {
 

@@ -35,13 +35,13 @@ namespace MivaVex.SecurityManager.Repository
 
         public async Task<Dictionary<int, List<SharePointObjectNode>>> GetMappedStructureAsync(
             int tenantId,
-            List<int> rootObjectIds,
-            ContentLevelDisplayEnum contentLevels,
+            List<int> sharePointObjectsId,
+            ContentLevelDisplayEnum level,
             CancellationToken cancellationToken)
         {
             // Materialised once so the count can size the dictionary and the results are not
             // enumerated twice.
-            var spObjects = (await GetStructureAsync(tenantId, rootObjectIds, contentLevels, cancellationToken))
+            var spObjects = (await GetStructureAsync(tenantId, sharePointObjectsId, level, cancellationToken))
                 .ToList();
             //preinitialize dictionary is most optimal
             var result = new Dictionary<int, List<SharePointObjectNode>>(spObjects.Count)
@@ -80,7 +80,7 @@ namespace MivaVex.SecurityManager.Repository
             List<int> rootObjectIds,
             ContentLevelDisplayEnum contentLevels,
             CancellationToken cancellationToken,
-            int maxDepth = 32)
+            int levels = 32)
         {
             IReadOnlyList<int> filterTypes =
                 ContentLevelDisplayUtility.ToSharePointObjectTypeIds(contentLevels);
@@ -115,7 +115,7 @@ namespace MivaVex.SecurityManager.Repository
                                 rootObjectFilterIDs = rootObjectFilterIDs.CopyToTable(),
                                 tenantId,
                                 spObjectTypeFilterIds = sharePointObjectFilterTypeIds.CopyToTable(),
-                                maxDepth
+                                maxDepth = levels
                             }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
 
                 // Sorted by ID so that grouping downstream sees objects in a stable order whatever

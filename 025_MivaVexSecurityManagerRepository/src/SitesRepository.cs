@@ -308,16 +308,16 @@ namespace MivaVex.SecurityManager.Repository
             }
         }
 
-        public async Task<IEnumerable<SiteCollectionAdministratorInfo>> GetAdministrators(int tenantId, FilterValue<int> siteCollectionIds, bool? accountEnabled, CancellationToken cancellationToken)
+        public async Task<IEnumerable<SiteCollectionAdministratorInfo>> GetAdministrators(int tenantId, FilterValue<int> siteCollectionFilter, bool? accountEnabled, CancellationToken cancellationToken)
         {
             var parameters = new DynamicParameters();
 
             parameters.Add("TenantID", tenantId);
             // When the filter is empty the SiteCollections parameter is left out entirely, and the
             // procedure's own default applies.
-            if (siteCollectionIds.Any())
+            if (siteCollectionFilter.Any())
             {
-                parameters.Add("SiteCollections", siteCollectionIds.Select(x => new FilterIDsType(x)).CopyToTable().AsTableValuedParameter());
+                parameters.Add("SiteCollections", siteCollectionFilter.Select(x => new FilterIDsType(x)).CopyToTable().AsTableValuedParameter());
             }
 
             if (accountEnabled.HasValue)

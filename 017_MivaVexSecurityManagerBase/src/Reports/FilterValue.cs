@@ -21,6 +21,11 @@ namespace MivaVex.SecurityManager.Base.Reports
         }
 
         /// <summary>
+        /// An array of ids stands for a selection of exactly those ids.
+        /// </summary>
+        public static implicit operator FilterValue<T>(T[] values) => new FilterValue<T>(values);
+
+        /// <summary>
         /// A new, empty value that stands for "everything".
         /// </summary>
         public static FilterValue<T> AllSelected => new FilterValue<T> { IsAllSelected = true };

@@ -110,7 +110,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             principals.AddRange(groups.Where(x => x.OwnersPrincipalID != null).Select(x => x.OwnersPrincipalID.Value).ToList());
             principals.AddRange(specificSecurityGroups.Where(x => x.GroupObjectID == null && x.PrincipalID != null).Select(x => x.PrincipalID.Value).ToList());
 
-            var groupPermissionAssignmentsMap = await _principalRepository.GetUserPermissionAssignments(tenantId, siteIds, principals, _cancellationToken);
+            var groupPermissionAssignmentsMap = await _principalRepository.GetUserPermissionAssignments(tenantId, new FilterValue<int>(siteIds), principals, _cancellationToken);
             // Only site collections that actually carry an assignment are mapped, keeping the
             // object structure query limited to what the report can display.
             var affectedSPObjectIds = new HashSet<int>(groupPermissionAssignmentsMap.Values.SelectMany(assMap => assMap.Select(a => a.SiteCollectionID)));

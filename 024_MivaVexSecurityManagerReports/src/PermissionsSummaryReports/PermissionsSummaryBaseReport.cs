@@ -160,7 +160,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionsSummaryReports
         /// </summary>
         protected async Task<HashSet<int>> getSharePointObjectUserStats(SharePointObjectInfo sharePointObject, List<int> scopes)
         {
-            var roleAssignments = (await _sharePointObjectsRepository.GetRoleAssignmentsForScopeIdsAsync(sharePointObject.TenantID, scopes, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, _cancellationToken)).ToList();           
+            var roleAssignments = (await _sharePointObjectsRepository.GetRoleAssignmentsForScopeIdsAsync(sharePointObject.TenantID, new FilterValue<int>(scopes), FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, _cancellationToken)).ToList();           
             var administrators = await _sitesRepository.GetAdministrators(sharePointObject.TenantID, new FilterValue<int>(new[] { sharePointObject.ConnectedSiteID }), null, _cancellationToken);
 
             var userIds = new HashSet<int>();

@@ -107,12 +107,12 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             var userNodeList = new List<FlatTreeListData>();
             var siteAdminsMapTask = _sitesRepository.CheckIfUsersAreAdministrators(tenantId, selectedSiteIds, principalIds, _cancellationToken);
             var userPermissionAssignmentsMap = await _principalRepository
-                .GetUserPermissionAssignments(tenantId, selectedSiteIds, principalIds.ToList(), _cancellationToken, showPublicTeamsAccess: showPublicTeamsAccess);
+                .GetUserPermissionAssignments(tenantId, new FilterValue<int>(selectedSiteIds), principalIds.ToList(), _cancellationToken, showPublicTeamsAccess: showPublicTeamsAccess);
 
             // Item structure is loaded only for sites where some selected user has an assignment,
             // not for every selected site.
             var siteIdsBasedOnAssignments = new HashSet<int>(userPermissionAssignmentsMap.Values.SelectMany(assMap => assMap.Select(a => a.SiteCollectionID)));
-            var sharePointObjectsMappingsTask = _sharePointObjectsRepository.GetOnlyUniqueItemsMappedStructureAsync(tenantId, siteIdsBasedOnAssignments.ToList(), cancellationToken: _cancellationToken);
+            var sharePointObjectsMappingsTask = _sharePointObjectsRepository.GetOnlyUniqueItemsMappedStructureAsync(tenantId, siteIdsBasedOnAssignments.ToList(), ContentLevelDisplayEnum.Item, _cancellationToken);
             var specialGroupsTask = _principalRepository.GetSpecialSecurityGroups(tenantId, _cancellationToken);
             // Sharing links and SharePoint groups are treated as groups here so their owners and
             // members can be expanded to individual users.

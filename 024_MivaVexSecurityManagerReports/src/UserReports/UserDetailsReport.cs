@@ -80,7 +80,7 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             // Admin check starts here and runs alongside the object mapping lookup; both are
             // awaited together below.
             var siteAdminsMapTask = _sitesRepository.CheckIfUsersAreAdministrators(tenantId, selectedSiteIds, principalIds, _cancellationToken);
-            var userPermissionAssignmentsMap = await _principalRepository.GetUserPermissionAssignments(tenantId, selectedSiteIds, principalIds.ToList(), _cancellationToken, showPublicTeamsAccess: showPublicTeamsAccess);
+            var userPermissionAssignmentsMap = await _principalRepository.GetUserPermissionAssignments(tenantId, new FilterValue<int>(selectedSiteIds), principalIds.ToList(), _cancellationToken, showPublicTeamsAccess: showPublicTeamsAccess);
             var sharePointObjectIds = new HashSet<int>(userPermissionAssignmentsMap.Values.SelectMany(assMap => assMap.Select(a => a.SiteCollectionID)));
 
             var sharePointObjectsMappingsTask =

@@ -43,7 +43,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// </summary>
         Task<IEnumerable<UserAlertInstanceEntry>> GetAllUserAlertInstances(int tenantId, PointUserSubordinates subordinatesPermissions, CancellationToken cancellationToken);
 
-        Task<IEnumerable<AlertPrincipalInfo>> GetAlertMailingList(IEnumerable<int> alertIds, CancellationToken cancellationToken);
+        Task<IEnumerable<AlertPrincipalInfo>> GetAlertMailingList(IEnumerable<int> alertIds, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Counts executions for the given alerts since timePeriodToCheckUTC, which must be in UTC.

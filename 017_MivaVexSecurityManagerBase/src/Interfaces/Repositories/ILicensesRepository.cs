@@ -34,6 +34,6 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// Overwrites the stored price for each supplied license.
         /// </summary>
-        Task UpdateLicensePrices(int tenantId, IEnumerable<LicenseInfo> licenseInfos, CancellationToken cancellationToken);
+        Task UpdateLicensePrices(int tenantId, IEnumerable<LicenseInfo> licenseInfos, CancellationToken cancellationToken = default);
     }
 }

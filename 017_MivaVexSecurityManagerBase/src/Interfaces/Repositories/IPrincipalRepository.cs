@@ -23,7 +23,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// </summary>
         Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, IEnumerable<int> userIds, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true);
         Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, PointUserSubordinates userSubordinates, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true);
-        Task<IEnumerable<UserInfo>> GetUsersDetailsByUserGuid(int tenantId, List<Guid> userGuids, CancellationToken cancellationToken);
+        Task<IEnumerable<UserInfo>> GetUsersDetailsByUserGuid(int tenantId, List<Guid> userGuids, CancellationToken cancellationToken = default);
         /// <summary>
         /// userId is nullable, so callers may pass a Guid that was never set.
         /// </summary>
@@ -38,7 +38,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// Use only for cleanup.
         /// </summary>
-        Task<IEnumerable<PrincipalInfo>> GetAllExternalUsersFromAAD(int tenantId, CancellationToken cancellationToken);
+        Task<IEnumerable<PrincipalInfo>> GetAllExternalUsersFromAAD(int tenantId, CancellationToken cancellationToken = default);
         Task<IEnumerable<UserInfo>> GetSiteCollectionExternalUsersAsync(int tenantId, int connectedSiteId, CancellationToken cancellationToken);
         /// <summary>
         /// siteRoleSPID is optional and defaults to null, so callers that do not filter by site
@@ -48,9 +48,9 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
 
         /// <summary>
         /// Batch form of the single-principal overload, with results keyed by principal id.
-        /// Everyone access is included unless shouldIncludeEveryoneAccess is false.
+        /// Everyone access is included unless showPublicTeamsAccess is false.
         /// </summary>
-        Task<Dictionary<int, List<UserPermissionAssignment>>> GetUserPermissionAssignments(int tenantId, FilterValue<int> siteCollectionIds, IEnumerable<int> principalId, CancellationToken cancellationToken, List<int> siteRoleSPID = null, bool shouldIncludeEveryoneAccess = true);
+        Task<Dictionary<int, List<UserPermissionAssignment>>> GetUserPermissionAssignments(int tenantId, FilterValue<int> siteCollectionIds, IEnumerable<int> principalId, CancellationToken cancellationToken, List<int> siteRoleSPID = null, bool showPublicTeamsAccess = true);
 
         Task<List<string>> GetUserRolesAsync(int principalId);
         Task<IEnumerable<PrincipalInRoleInfo>> GetUsersRolesAsync(int tenantId, List<int> principalIds);
@@ -84,7 +84,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// Increase the timeout in such cases.
         /// </summary>
         Task<List<PrincipalWithHierarchyInfo>> GetGroupOwners(int tenantDatabaseId, FilterValue<int> groupPrincipalIDs, FilterValue<int> principalTypeIDs,
-            FilterValue<int> principalStatusIDs, CancellationToken cancellationToken, int maxDepth = 32);
+            FilterValue<int> principalStatusIDs, CancellationToken cancellationToken = default, int maxDepth = 32);
         /// <summary>
         /// Members (or owners) of the given groups, expanding only nested groups of the containing types;
         /// ParentID tells which group a row came through.
@@ -103,7 +103,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task DeleteSharePointGroup(int databaseId);
         Task<IEnumerable<GroupInfo>> GetSpecialSecurityGroups(int tenantId, CancellationToken cancellationToken);
 
-        Task<List<PrincipalInfo>> GetAllPrincipals(int tenantDatabaseId, List<int> principalIds, CancellationToken cancellationToken);
+        Task<List<PrincipalInfo>> GetAllPrincipals(int tenantDatabaseId, List<int> principalIds, CancellationToken cancellationToken = default);
         Task<IEnumerable<PrincipalUnifiedGroupMembership>> GetPrincipalUnifiedGroupMembershipsAsync(int principalId,
             CancellationToken cancellationToken);
         Task<IEnumerable<PrincipalUnifiedGroupMembership>> GetPrincipalUnifiedGroupOwnershipsAsync(int principalId,

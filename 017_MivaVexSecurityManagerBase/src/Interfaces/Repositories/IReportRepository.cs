@@ -32,7 +32,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// linkTypes is optional and defaults to null, so callers can leave it out when they do not
         /// filter by link type.
         /// </summary>
-        Task<IEnumerable<SharingLinksData>> GetSharingAccessLinksForDescendants(int tenantId, List<int> rootObjectsIds, CancellationToken cancellationToken, List<int> linkTypes = null);
+        Task<IEnumerable<SharingLinksData>> GetSharingAccessLinksForDescendants(int tenantId, List<int> rootObjectsIds, CancellationToken cancellationToken = default, List<int> linkTypes = null);
         Task<IEnumerable<SharingLinksData>> GetSharingAccessLinksOnSites(int tenantId, List<int> connectedSiteIds, CancellationToken cancellationToken, List<int> linkTypes = null);
         Task<IEnumerable<OrphanedUserData>> GetOrphanedUsers(int tenantId, PointUserSitePermissions sitePermissions, CancellationToken cancellationToken);
         Task<IEnumerable<OrphanedGroupData>> GetOrphanedGroups(int tenantId, PointUserGroupPermissions groupPermissions, CancellationToken cancellationToken);

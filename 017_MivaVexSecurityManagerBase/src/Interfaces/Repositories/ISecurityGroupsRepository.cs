@@ -16,7 +16,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// Gets specific Security groups in a Tenant.
         /// </summary>
-        Task<IEnumerable<SecurityGroupData>> GetSpecificGroups(int tenantId, List<int> principalIds, CancellationToken cancellationToken );
+        Task<IEnumerable<SecurityGroupData>> GetSpecificGroups(int tenantId, List<int> principalIds, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Takes the group's object Guid, not a principal database id. UnarchiveSecurityGroup is

@@ -16,13 +16,13 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
     /// </summary>
     public interface ISharePointObjectsRepository
     {
-        Task<Dictionary<int, List<SharePointObjectNode>>> GetMappedStructureAsync(int tenantId, List<int> rootObjectIds, ContentLevelDisplayEnum contentLevels, CancellationToken cancellationToken);
+        Task<Dictionary<int, List<SharePointObjectNode>>> GetMappedStructureAsync(int tenantId, List<int> sharePointObjectsId, ContentLevelDisplayEnum level, CancellationToken cancellationToken);
 
         /// <summary>
         /// Will return roots individually, but 1 query to SQL will be used.
         /// So, for initial comparation the returned value is counted.
         /// </summary>
-        Task<IEnumerable<SharePointObjectNode>> GetStructureAsync(int tenantId, List<int> rootObjectIds, ContentLevelDisplayEnum contentLevels, CancellationToken cancellationToken, int maxDepth = 32);
+        Task<IEnumerable<SharePointObjectNode>> GetStructureAsync(int tenantId, List<int> rootObjectIds, ContentLevelDisplayEnum contentLevels, CancellationToken cancellationToken, int levels = 32);
         Task<Dictionary<int, List<SharePointObjectNode>>> GetOnlyUniqueItemsMappedStructureAsync(int tenantId, List<int> siteIds, ContentLevelDisplayEnum contentLevels, CancellationToken cancellationToken);
 
 
@@ -38,7 +38,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// </summary>
         Task<IEnumerable<SpObjectPermission>> GetRoleAssignmentsForScopeIdsAsync(int tenantId, FilterValue<int> scopeIds,
             FilterValue<int> principalIDs, FilterValue<int> principalTypeIDs, FilterValue<int> principalStatusIDs,
-            FilterValue<int> permissionLevelIDs, CancellationToken cancellationToken);
+            FilterValue<int> permissionLevelIDs, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Add, edit and remove role assignments all take the object, the principal and a list of
@@ -70,7 +70,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// id is nullable, so callers may pass an object id that was never set.
         /// </summary>
-        Task<SharePointObjectInfo> GetSharePointObjectByIdAsync(int? id, CancellationToken cancellationToken);
+        Task<SharePointObjectInfo> GetSharePointObjectByIdAsync(int? id, CancellationToken cancellationToken = default);
         /// <summary>
         /// Batch form of the lookup by id. It returns SharePointObjectData, not
         /// SharePointObjectInfo.
@@ -85,11 +85,11 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// Returns null, if Site Collection or these permissions are no longer in PointSCSM.
         /// </summary>
-        Task<string> GetSiteDrillPathFromSpObjectDatabaseIdAsync(int databaseId, CancellationToken cancellationToken);
+        Task<string> GetSiteDrillPathFromSpObjectDatabaseIdAsync(int databaseId, CancellationToken cancellationToken = default);
         /// <summary>
         /// Returns null, if Site Collection or these permissions are no longer in PointSCSM.
         /// </summary>
-        Task<IEnumerable<SharePointObjectNode>> GetPathFromSiteCollection(int databaseID, CancellationToken cancellationToken);
+        Task<IEnumerable<SharePointObjectNode>> GetPathFromSiteCollection(int databaseID, CancellationToken cancellationToken = default);
         /// <summary>
         /// Looks up an object's database id by its Guid within one connected site.
         /// GetSharePointObjectDbId does the same within a tenant.

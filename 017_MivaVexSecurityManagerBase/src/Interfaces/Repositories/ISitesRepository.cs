@@ -23,7 +23,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
     /// </summary>
     public interface ISitesRepository
     {
-        Task<IEnumerable<SiteInfo>> GetAllSiteInfosAsync(int tenantId, PointUserSitePermissions sitePermissions, CancellationToken cancellationToken);
+        Task<IEnumerable<SiteInfo>> GetAllSiteInfosAsync(int tenantId, PointUserSitePermissions sitePermissions, CancellationToken cancellationToken = default);
         /// <summary>
         /// Takes the same parameters as GetAllSiteInfosAsync, and the returned rows are filtered by
         /// the caller's site permissions in the same way.
@@ -54,26 +54,26 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// Returns the database id for the site, keyed by siteUrl and siteId. Callers may depend on
         /// it returning the same id when called again for the same site.
         /// </summary>
-        Task<int> EnsureSite(int tenantId, string siteUrl, Guid siteId, CancellationToken cancellationToken);
+        Task<int> EnsureSite(int tenantId, string siteUrl, Guid siteId, CancellationToken cancellationToken = default);
         Task<IEnumerable<SiteInfoBase>> GetAllBasicSiteInfosAsync(int tenantId, CancellationToken cancellationToken, List<SiteTypeEnum> siteTypes = null);
         /// <summary>
         /// This overload takes a single optional site type, while GetAllBasicSiteInfosAsync takes a
         /// list. The result is keyed by database site id.
         /// </summary>
-        Task<Dictionary<int, SiteInfoBase>> GetAllBasicSiteInfosByIdAsync(int tenantId, CancellationToken cancellationToken, SiteTypeEnum? siteType = null);
+        Task<Dictionary<int, SiteInfoBase>> GetAllBasicSiteInfosByIdAsync(int tenantId, CancellationToken cancellationToken = default, SiteTypeEnum? siteType = null);
         /// <summary>
         /// Site ids and SharePoint object ids are two separate key spaces. These methods convert
         /// between them, so the two must not be mixed.
         /// </summary>
         Task<List<int>> GetSharePointObjectIdsFromSiteIds(int tenantId, List<int> siteIds, CancellationToken cancellationToken);
-        Task<List<int>> GetSiteIdsFromSharePointObjectIds(int tenantId, List<int> spObjectIds, CancellationToken cancellationToken);
+        Task<List<int>> GetSiteIdsFromSharePointObjectIds(int tenantId, List<int> spObjectIds, CancellationToken cancellationToken = default);
         Task<IEnumerable<int>> GetSiteIdsWhereExternalUsersHavePermissions(int tenantId, List<int> siteIds, CancellationToken cancellationToken);
         Task<int> GetSiteIdFromSharePointObjectId(int sharePointObjectId);
         /// <summary>
         /// Passing null for accountEnabled does not filter on account state. Passing true or false
         /// restricts the result to enabled or disabled accounts.
         /// </summary>
-        Task<IEnumerable<SiteCollectionAdministratorInfo>> GetAdministrators(int tenantId, FilterValue<int> siteCollectionIds, bool? accountEnabled, CancellationToken cancellationToken);
+        Task<IEnumerable<SiteCollectionAdministratorInfo>> GetAdministrators(int tenantId, FilterValue<int> siteCollectionFilter, bool? accountEnabled = null, CancellationToken cancellationToken = default);
         Task<CheckUsersAreAdministratorsResult> CheckIfUsersAreAdministrators(int tenantId, List<int> siteIds, IEnumerable<int> principalIds, CancellationToken cancellationToken);
         Task<Dictionary<int, SharePointSiteRolesDto>> GetAllFullControlSharePointSiteRoles();
         Task<IEnumerable<SharePointSiteRolesDto>> GetSharePointSiteRolesBySiteId(int siteCollectionId);

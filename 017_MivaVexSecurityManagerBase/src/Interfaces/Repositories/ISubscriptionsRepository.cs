@@ -21,7 +21,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// <summary>
         /// Records the result of the last run. lastRunFailReason goes with lastRunFailed.
         /// </summary>
-        Task SetSubscriptionStatus(int subscriptionId, DateTime lastRunOn, bool lastRunFailed, string lastRunFailReason);
+        Task SetSubscriptionStatus(int subscriptionId, DateTime lastRunOn, bool lastRunFailed, string lastRunFailReason = null);
         /// <summary>
         /// Returns the id of the new subscription. That id is later passed to ScheduleReport as
         /// scheduleID.

@@ -20,7 +20,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// query be cancelled.
         /// </summary>
         Task<List<UnifiedGroupData>> GetUnifiedGroupsByTenantIdAsync(int tenantId, PointUserGroupPermissions groupPermissions,
-            System.Threading.CancellationToken cancellationToken);
+            System.Threading.CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Takes Graph object ids, not database ids, and reads only within the given tenant.
@@ -33,7 +33,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task<List<UnifiedGroupData>> GetTeamsByAuditTeamGuids(int tenantId, IEnumerable<string> auditTeamGuids,
             System.Threading.CancellationToken cancellationToken);
 
-        Task<UnifiedGroupData> GetUnifiedGroupByIdAsync(int groupId, CancellationToken cancellationToken);
+        Task<UnifiedGroupData> GetUnifiedGroupByIdAsync(int groupId, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// The groups of the tenant that the user of the security context may see, as list rows.
@@ -71,8 +71,8 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task<List<UnifiedGroupData>> GetTeamsByTenantIdAsync(int tenantId, PointUserGroupPermissions groupPermissions,
             CancellationToken cancellationToken);
 
-        Task<IEnumerable<RepositoryDataTypes.Principal.UnifiedGroupOwnerDTO>> GetGroupOwner(PointUserGroupPermissions groupPermissions, CancellationToken cancellationToken);
-        Task<IEnumerable<DTO.Principal.PeoplePickerPrincipalDTO>> GetPeoplePickerMappedGroupOwners(PointUserGroupPermissions groupPermissions, CancellationToken cancellationToken);
+        Task<IEnumerable<RepositoryDataTypes.Principal.UnifiedGroupOwnerDTO>> GetGroupOwner(PointUserGroupPermissions groupPermissions, CancellationToken cancellationToken = default);
+        Task<IEnumerable<DTO.Principal.PeoplePickerPrincipalDTO>> GetPeoplePickerMappedGroupOwners(PointUserGroupPermissions groupPermissions, CancellationToken cancellationToken = default);
 
         Task<List<TeamChannelData>> GetTeamChannelDataByGroupIdAsync(int groupId,
             System.Threading.CancellationToken cancellationToken);
@@ -93,7 +93,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
 
         Task<bool> SaveChannelFolder(int channelDbId, Guid folderSpId);
 
-        Task<TeamChannelData> GetTeamChannelDataAsync(int channelDbId, CancellationToken cancellationToken);
+        Task<TeamChannelData> GetTeamChannelDataAsync(int channelDbId, CancellationToken cancellationToken = default);
 
         Task<TeamChannelData> GetTeamPrivateChannelDataBySiteCollectionIdAsync(int siteCollectionId,
             CancellationToken cancellationToken);

@@ -113,7 +113,7 @@ DateTime utcTime = base._dateTimeProvider.UtcNow;
 List<PolicyViolationResolverInfo> resolvers = (await base._policyEnforcementRepository.GetPolicyViolationsTasksResolvers(new List<int>
 {
 activePolicyViolation.Id
-}, notifyOnlyNotifiableResolvers: false)).ToList();
+}, includeCompletedResolvers: false)).ToList();
 // Without resolvers there is no reminder schedule or deadline to read, so the violation is left
 // untouched.
 if (!resolvers.Any())
@@ -283,7 +283,7 @@ SiteInfoBase siteInfo = siteInfos.FirstOrDefault();
 List<PolicyViolationResolverInfo> resolvers = (await base._policyEnforcementRepository.GetPolicyViolationsTasksResolvers(new List<int>
 {
 policyViolation.Id
-}, notifyOnlyNotifiableResolvers: true)).ToList();
+}, includeCompletedResolvers: true)).ToList();
 // Only resolvers of the latest step are emailed, so after delegation only the delegated resolvers
 // get the completion notice. Max throws if no notifiable resolvers remain.
 int latestStep = resolvers.Max((PolicyViolationResolverInfo x) => x.Step);

@@ -124,7 +124,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.FileManagement
         {
             // UploadSiteID must have a value; .Value throws on null before any site lookup is
             // made.
-            var siteInfo = (await _sitesRepository.GetBasicSiteInfosAsync(subscription.TenantID, sites: new List<int> { subscription.UploadSiteID.Value })).FirstOrDefault();
+            var siteInfo = (await _sitesRepository.GetBasicSiteInfosAsync(subscription.TenantID, CancellationToken.None, new List<int> { subscription.UploadSiteID.Value })).FirstOrDefault();
 
             if (siteInfo == null)
                 throw new Exception(string.Format("Upload site with id {0} could not be found", subscription.UploadSiteID.Value));
