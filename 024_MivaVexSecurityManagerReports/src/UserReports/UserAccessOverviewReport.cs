@@ -104,11 +104,11 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             // get unique role assignments
             var rawData = await _sharePointObjectsRepository.GetRoleAssignmentsForScopeIdsAsync(
                 tenantId: tenantToQuery,
-                scopeIds: spObjectHierarchy.Values.SelectMany(x => x.Select(y => y.PermissionScopeID)).Distinct().ToList(),
-                title: FilterValue<int>.AllSelected,
-                principalName: FilterValue<int>.AllSelected,
-                scopeTitle: FilterValue<int>.AllSelected,
-                permissionScopeObjectType: FilterValue<int>.AllSelected,
+                scopeIds: new FilterValue<int>(spObjectHierarchy.Values.SelectMany(x => x.Select(y => y.PermissionScopeID)).Distinct()),
+                principalIDs: FilterValue<int>.AllSelected,
+                principalTypeIDs: FilterValue<int>.AllSelected,
+                principalStatusIDs: FilterValue<int>.AllSelected,
+                permissionLevelIDs: FilterValue<int>.AllSelected,
                 cancellationToken: _cancellationToken);
             
             var resolvedRawData = rawData.ToList();
@@ -164,7 +164,7 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             // Owners are fetched only for unified-group admin entries whose name ends in "_o".
             var groupOwners = await _principalRepository.GetGroupOwners(
                 tenantToQuery,
-                siteColAdmins.Where(x => x.SiteType.IsUnifiedGroup() && x.Name.EndsWith("_o")).Select(x => x.PrincipalID).Distinct().ToList(),
+                new FilterValue<int>(siteColAdmins.Where(x => x.SiteType.IsUnifiedGroup() && x.Name.EndsWith("_o")).Select(x => x.PrincipalID).Distinct()),
                 FilterValue<int>.AllSelected,
                 FilterValue<int>.AllSelected,
                 _cancellationToken);
