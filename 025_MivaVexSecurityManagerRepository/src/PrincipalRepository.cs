@@ -36,7 +36,7 @@ namespace MivaVex.SecurityManager.Repository
         /// licence and directory role names to each user. An empty ID list is still passed to the
         /// procedure, so what it returns then depends on the procedure.
         /// </summary>
-        public async Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, IEnumerable<int> userIds, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true)
+        public async Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, IEnumerable<int> userIds, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true, bool excludeDeletedUsers = false)
         {
             using (var connection = SqlUtilities.PointSqlConnection())
             {
@@ -51,6 +51,7 @@ namespace MivaVex.SecurityManager.Repository
                             TenantID = tenantId,
                             UserFilterIDs = userFilterIds
                         }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
+                allUsers = excludeDeletedUsers ? allUsers.Where(u => !u.IsDeleted).ToList() : allUsers;
 
                 // When roles and licences are wanted, the three queries run one after another on
                 // the same connection, not in parallel.

@@ -23,5 +23,6 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
         public bool HasUniqueRoleAssignments { get; set; }
         public int PermissionScopeID { get; set; }
         public DateTime? LastUpdated { get; set; }
+        public DateTime? CreatedOn { get; set; }
     }
 }

@@ -75,18 +75,18 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
         {
             var root = new ObjectHierarchyTreeViewModel();
 
-            var tenantId = _currentFilters.GetFilterValue(BuiltinFilters.TenantsFilter)
+            var tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter)
                 .FirstOrDefault();
             // Directory groups are loaded with global read rights so the checker can tell
             // group-backed principals apart while building the tree.
-            var unifiedGroups = await _unifiedGroupsRepository.GetUnifiedGroupsByTenantIdAsync(tenantId, PointUserPermissions.GetGlobalReadPermissions(), _cancellationToken);
+            var unifiedGroups = await _unifiedGroupsRepository.GetUnifiedGroupsByTenantIdAsync(tenantId, PointUserGroupPermissions.GetGlobalReadPermissions(), _cancellationToken);
             _unifiedGroupPrincipalChecker = new UnifiedGroupsChecker(unifiedGroups);
 
             // Both lists are derived from each other when one is empty: no selected objects means
             // every object of the selected sites, no selected sites means the sites owning the
             // selected objects. If both filters are empty, both lists stay empty.
             var (selectedObjectIds, siteIds) = await getFilterValues(tenantId);
-            var contentDisplayLevel = _currentFilters.GetFilterValue(BuiltinFilters.ContentLevelDisplayFilter)
+            var contentDisplayLevel = _currentFilters.GetFilterValue<ContentLevelDisplayEnum>(BuiltinFilters.ContentLevelDisplayFilter)
                 .FirstOrDefault();
 
             var sharePointObjectsMappings = await getMappedSharePointStructure(tenantId, siteIds, selectedObjectIds, contentDisplayLevel);
@@ -152,7 +152,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             return new PermissionMatrixReportBuilder(await createGroupOwnersLookup(tenantId, allSelectedFilter, getAccountEnabledFilterValue(), groupIds),
                 groupMembersLookup, roleAssignmentMappings, siteAdminLookup, sharePointObjectsMappings, siteInfosById, fullControlPermissionMap,
                 _unifiedGroupPrincipalChecker, ReportType, mapper,
-                _currentFilters.GetFilterValue(BuiltinFilters.UniquePermissionSelectionFilter).FirstOrDefault() == 1, _currentFilters);
+                _currentFilters.GetFilterValue<int>(BuiltinFilters.UniquePermissionSelectionFilter).FirstOrDefault() == 1, _currentFilters);
         }
 
         /// <summary>
@@ -313,11 +313,11 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
         /// </summary>
         protected virtual async Task<Tuple<List<int>, List<int>>> getFilterValues(int tenantId)
         {
-            var selectedObjectIds = _currentFilters.GetFilterValue(BuiltinFilters.SharePointObjectsFilter).ToList();
+            var selectedObjectIds = _currentFilters.GetFilterValue<int>(BuiltinFilters.SharePointObjectsFilter).ToList();
             ReportThrottlingStateEnum throttlingState;
             // The cast assumes the throttled value is a List<int>; any other collection type
             // throws here.
-            var siteIds = (List<int>)_currentFilters.GetThrottledFilterValue(BuiltinFilters.SiteCollectionsFilter, out throttlingState);
+            var siteIds = (List<int>)_currentFilters.GetThrottledFilterValue<int>(BuiltinFilters.SiteCollectionsFilter, out throttlingState);
             markAsThrottled(throttlingState);
 
             if (selectedObjectIds.Count < 1)

@@ -99,7 +99,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             var siteIds = siteInfos.Select(x => x.DatabaseId).ToList();
 
             var siteAdministrators = privilegedAccessTypeFilter.Contains(PrivilegedAccessTypeEnum.SiteCollectionAdmin)
-                ? (await _sitesRepository.GetAdministrators(tenantId, siteIds, cancellationToken: _cancellationToken)).GroupBy(x => x.SiteCollectionID).ToDictionary(x => x.Key, x => x.ToList())
+                ? (await _sitesRepository.GetAdministrators(tenantId, new FilterValue<int>(siteIds), cancellationToken: _cancellationToken)).GroupBy(x => x.SiteCollectionID).ToDictionary(x => x.Key, x => x.ToList())
                 : new Dictionary<int, List<SiteCollectionAdministratorInfo>>();
 
             var principalsWithFullControl = privilegedAccessTypeFilter.Contains(PrivilegedAccessTypeEnum.FullControlPrincipal)

@@ -150,10 +150,10 @@ namespace MivaVex.SecurityManager.Reports.UserReports
 
             // get groups + their subgroups
             var allGroups = await _principalRepository.GetGroupMembers(
-                tenantId: tenantToQuery,
-                parentPrincipalIds: flattenData,
-                group: FilterValue<int>.AllSelected,
-                user: FilterValue<int>.AllSelected,
+                tenantDatabaseId: tenantToQuery,
+                groupPrincipalIDs: new FilterValue<int>(flattenData),
+                principalTypeIDs: FilterValue<int>.AllSelected,
+                principalStatusIDs: FilterValue<int>.AllSelected,
                 cancellationToken: _cancellationToken);
 
             // Users are de-duplicated on a hash of PrincipalID, RootParentID and ParentID, so one
@@ -394,12 +394,11 @@ namespace MivaVex.SecurityManager.Reports.UserReports
 
             var userDetails = await _principalRepository.GetAllUsersDetails(
                 tenantId: tenantToQuery,
-                restrictBasedOnSubordinates: new PointUserSubordinates
+                userSubordinates: new PointUserSubordinates
                 {
                     DatabaseIdsWithPermissions = new HashSet<int>(userAccessDictionary.Select(u => u.Value.PrincipalId))
                 },
-                cancellationToken: _cancellationToken,
-                loadPhotoDetails: true);
+                cancellationToken: _cancellationToken);
 
             // The set gives no faster lookup here, because mapViewModel scans it linearly by
             // PrincipalID.

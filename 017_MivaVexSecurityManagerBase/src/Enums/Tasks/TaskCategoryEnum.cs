@@ -24,6 +24,7 @@ namespace MivaVex.SecurityManager.Base.Enums.Tasks
         [Description("Access Review")] PermissionsReview = PermissionOverview,
         [Description("Access Review")] Tasks = PermissionOverview,
         [Description("Lifecycle Management")] InactiveContent = LifecycleManagement,
+        [Description("Lifecycle Management")] OldSite = LifecycleManagement,
         [Description("Ownership Review")] AttestationReview = PolicyOwnership,
         [Description("Guest Users Expiration")] BulkResourceAssignment = PolicyExternalUsersExpiration
     }

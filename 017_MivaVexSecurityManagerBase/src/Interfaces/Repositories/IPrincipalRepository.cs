@@ -21,7 +21,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         /// includeRoleAndLicenseInfo defaults to true, so callers that need only basic user data
         /// have to pass false themselves.
         /// </summary>
-        Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, IEnumerable<int> userIds, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true);
+        Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, IEnumerable<int> userIds, CancellationToken cancellationToken = default, bool includeRoleAndLicenseInfo = true, bool excludeDeletedUsers = false);
         Task<IEnumerable<UserInfo>> GetAllUsersDetails(int tenantId, PointUserSubordinates userSubordinates, CancellationToken cancellationToken, bool includeRoleAndLicenseInfo = true);
         Task<IEnumerable<UserInfo>> GetUsersDetailsByUserGuid(int tenantId, List<Guid> userGuids, CancellationToken cancellationToken = default);
         /// <summary>

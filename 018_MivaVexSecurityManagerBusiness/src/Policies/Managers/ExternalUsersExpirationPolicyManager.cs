@@ -242,9 +242,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Managers
             // data may come from the short tracking period.
             var shouldAssumeEmptyLastLoggedInAsInactive = _dateTimeProvider.UtcNow > firstInstallationDate.AddDays(_policyOptions.UserInactiveDays);
 
-            // Directory lookup errors are ignored, so users whose details cannot be read may be
-            // missing from the result and are not flagged this run.
-            var users = await _principalRepository.GetAllUsersDetails(_tenantInfo.DatabaseId, externalUsers.Select(x => x.PrincipalID), ignoreGetAADErrors: true);
+            var users = await _principalRepository.GetAllUsersDetails(_tenantInfo.DatabaseId, externalUsers.Select(x => x.PrincipalID));
             return users
                 .Where(x => (!x.LastLoggedIn.HasValue && shouldAssumeEmptyLastLoggedInAsInactive || x.LastLoggedIn < inactivityDateTime || x.AccountEnabled == false) && x.CreatedOn <= inactivityDateTime)
                 .Cast<PrincipalInfo>().ToList();
@@ -262,7 +260,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Managers
             }
 
             var monthsOutsideFlow = _policyOptions.IncludeUserInFlowMonths;
-            var users = await _principalRepository.GetAllUsersDetails(_tenantInfo.DatabaseId, externalUsers.Select(x => x.PrincipalID), ignoreGetAADErrors: true);
+            var users = await _principalRepository.GetAllUsersDetails(_tenantInfo.DatabaseId, externalUsers.Select(x => x.PrincipalID));
             return users
                 .Where(x => x.CreatedOn <= _dateTimeProvider.UtcNow.AddMonths(-monthsOutsideFlow))
                 .Cast<PrincipalInfo>().ToList();
