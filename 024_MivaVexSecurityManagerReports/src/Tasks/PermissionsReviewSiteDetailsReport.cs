@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             }
             else
             {
-                var adminsPrincipals = await _sitesRepository.GetAdministrators(tenantId, (FilterValue<int>)new List<int>() { siteId }, null, _cancellationToken);
+                var adminsPrincipals = await _sitesRepository.GetAdministrators(tenantId, new FilterValue<int>(siteId), null, _cancellationToken);
                 // Entries with admin type None are returned by the lookup but are not admins, so
                 // they are left out.
                 admins = adminsPrincipals.Where(p => p.AdminType!= SiteCollectionAdministratorTypeEnum.None).Select(p => new PermissionsReviewerUserViewModel()
