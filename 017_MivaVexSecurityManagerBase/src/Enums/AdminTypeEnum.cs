@@ -12,6 +12,7 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Primary Admin")] Primary = 0,
         [Description("Admin")] Secondary = 1,
         [Description("Administrators Group")] SiteAdministratorGroup = 2,
+        None = 3,
 
         // Names other parts use for the members above: each stands for the same value.
         [Description("Primary Admin")] BaseOwner = Primary,

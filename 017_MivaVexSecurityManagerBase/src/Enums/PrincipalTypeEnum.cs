@@ -54,6 +54,7 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("SharePoint Group")] SpGroup = SharePointGroup,
         [Description("SharePoint Group")] SPECIAL_GROUP = SharePointGroup,
         [Description("SharePoint Group")] SharingLink = SharePointGroup,
+        [Description("SharePoint Group")] OrgWideSharingLink = SharePointGroup,
         [Description("User")] Person = User,
         [Description("User")] USER = User,
         [Description("User")] Users = User,

@@ -41,6 +41,8 @@ namespace MivaVex.SecurityManager.Base.Enums
         PeopleInContextView = 15,
         PeopleInContextEdit = 16,
         Formvalidation = 17,
+        NoExpEmailView = 18,
+        NoExpEmailEdit = 19,
 
         // Names other parts use for the members above: each stands for the same value.
         None = Uninitialized,

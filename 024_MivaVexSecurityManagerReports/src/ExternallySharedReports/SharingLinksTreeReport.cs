@@ -53,14 +53,14 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
             // Selecting a company-wide link type also pulls in the matching no-expiry email type.
             // For example, choosing CompanyWithEdit filters on both CompanyWithEdit and
             // NoExpEmailEdit.
-            if (selectedLinkTypes.Contains((int) SharingLinkTypeEnum.CompanyWithEdit))
+            if (selectedLinkTypes.Contains((int) SharingLinkKindEnum.CompanyEdit))
             {
-                selectedLinkTypes.Add((int) SharingLinkTypeEnum.NoExpEmailEdit);
+                selectedLinkTypes.Add((int) SharingLinkKindEnum.NoExpEmailEdit);
             }
 
-	        if (selectedLinkTypes.Contains((int) SharingLinkTypeEnum.CompanyWithView))
+	        if (selectedLinkTypes.Contains((int) SharingLinkKindEnum.CompanyView))
 	        {
-		        selectedLinkTypes.Add((int) SharingLinkTypeEnum.NoExpEmailView);
+		        selectedLinkTypes.Add((int) SharingLinkKindEnum.NoExpEmailView);
 			}
 
 	        // An object selection takes precedence over both the site filter and the link type
@@ -75,7 +75,7 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
                 // An empty link type selection, or one containing All, skips the type argument so
                 // the repository returns every type. Adding the implied types above never empties
                 // the list.
-                if (!selectedLinkTypes.Any() || selectedLinkTypes.Contains((int) SharingLinkTypeEnum.All))
+                if (!selectedLinkTypes.Any() || selectedLinkTypes.Contains((int) SecurityManager.Base.Enums.Filters.FilterOptions.SharingLinkTypeFilterEnum.All))
                 {
                     sharingLinks = await _reportRepository.GetSharingAccessLinksOnSites(tenantId, selectedSites, _cancellationToken);
                 }
@@ -149,8 +149,8 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
                         IEnumerable<PrincipalWithHierarchyInfo> children = groupLookup[tenantInfoEntity.AssociatedSharePointGroupID.Value];
                         // For company-wide links only, members whose account is explicitly
                         // disabled are hidden. A null AccountEnabled still counts as shown.
-                        if (tenantInfoEntity.SharingLinkKindID == (int) SharingLinkType.CompanyWithEdit ||
-                            tenantInfoEntity.SharingLinkKindID == (int) SharingLinkType.CompanyWithView)
+                        if (tenantInfoEntity.SharingLinkKindID == (int) SharingLinkKindEnum.CompanyEdit ||
+                            tenantInfoEntity.SharingLinkKindID == (int) SharingLinkKindEnum.CompanyView)
                             children = children.Where(x => x.AccountEnabled != false);
                         foreach (var principal in children)
                         {

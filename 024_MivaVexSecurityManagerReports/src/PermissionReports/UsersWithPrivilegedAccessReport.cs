@@ -7,6 +7,7 @@ using MivaVex.SecurityManager.Base.BaseModels.BaseTreeModels;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Exceptions;
+using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal.PrincipalWithHierarchy;

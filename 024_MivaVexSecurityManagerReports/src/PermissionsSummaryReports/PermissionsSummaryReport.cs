@@ -94,7 +94,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionsSummaryReports
                 }
             };
             // Lists get no unique permissions tile.
-            if (sharePointObject.SPObjectTypeID != (int)SPObjectTypeEnum.List)
+            if (sharePointObject.SPObjectTypeID != (int)SecurityManager.Base.Enums.SPO.SharePointObjectTypeEnum.List)
             {
                 reportTiles.Add(new ReportTileViewModel()
                 {

@@ -69,7 +69,7 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
         protected override ListItemGeneralInfoViewModel getSharePointObjectInfo(SharePointObjectInfo sharePointObject)
         {
             // The folder flag is stored per call, so it reflects the most recently loaded object.
-            _isFolder = sharePointObject.SPObjectTypeID == (int)SPObjectTypeEnum.Folder;
+            _isFolder = sharePointObject.SPObjectTypeID == (int)SecurityManager.Base.Enums.SPO.SharePointObjectTypeEnum.Folder;
             // A folder gets the folder-specific view model, which is still used as a list item
             // view model.
             var viewModel = _isFolder ? new FolderListItemGeneralInfoViewModel() : new ListItemGeneralInfoViewModel();

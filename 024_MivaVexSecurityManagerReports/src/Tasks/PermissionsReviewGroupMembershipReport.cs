@@ -3,6 +3,7 @@ using MivaVex.SecurityManager.Base.DTO.Tasks.Policy;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Audit;
 using MivaVex.SecurityManager.Base.Enums.Reports;
+using MivaVex.SecurityManager.Base.Enums.Tasks.Policies;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
@@ -81,7 +82,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             var policy = await _permissionsReviewPolicyService.GetPolicyConfigForSite(siteId);
             // Filters to external users only when ExternalUsersOnly is set and InternalUsers is
             // not; a policy with both flags, or none, keeps everyone.
-            if (policy != null && (policy.ReviewScope & (PermissionsReviewScopeEnum.InternalUsers | PermissionsReviewScopeEnum.ExternalUsersOnly)) == PermissionsReviewScopeEnum.ExternalUsersOnly)
+            if (policy != null && (policy.ReviewScope & (ReviewScopeEnum.InternalMembers | ReviewScopeEnum.GuestMembers)) == ReviewScopeEnum.GuestMembers)
             {
                 repositoryData = repositoryData.Where(x => x.IsExternalUser).ToList();
             }

@@ -85,7 +85,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
                 var adminsPrincipals = await _sitesRepository.GetAdministrators(tenantId, new FilterValue<int>(siteId), null, _cancellationToken);
                 // Entries with admin type None are returned by the lookup but are not admins, so
                 // they are left out.
-                admins = adminsPrincipals.Where(p => p.AdminType!= SiteCollectionAdministratorTypeEnum.None).Select(p => new PermissionsReviewerUserViewModel()
+                admins = adminsPrincipals.Where(p => p.AdminType!= AdminTypeEnum.None).Select(p => new PermissionsReviewerUserViewModel()
                 {
                     DatabaseId = p.PrincipalID,
                     PrincipalType = p.PrincipalType,

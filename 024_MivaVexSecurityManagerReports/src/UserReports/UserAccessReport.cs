@@ -116,10 +116,10 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             var specialGroupsTask = _principalRepository.GetSpecialSecurityGroups(tenantId, _cancellationToken);
             // Sharing links and SharePoint groups are treated as groups here so their owners and
             // members can be expanded to individual users.
-            var groupIds = userPermissionAssignmentsMap.SelectMany(x => x.Value.Where(y => y.PrincipalTypeID == (int)PrincipalType.Group
-                                                                      || y.PrincipalTypeID == (int)PrincipalType.SharingLinks
-                                                                      || y.PrincipalTypeID == (int)PrincipalType.OrgWideSharingLink
-                                                                      || y.PrincipalTypeID == (int)PrincipalType.UniqueSharePointGroup).Select(y => y.PrincipalID)).Distinct();
+            var groupIds = userPermissionAssignmentsMap.SelectMany(x => x.Value.Where(y => y.PrincipalTypeID == (int)PrincipalTypeEnum.Group
+                                                                      || y.PrincipalTypeID == (int)PrincipalTypeEnum.SharingLink
+                                                                      || y.PrincipalTypeID == (int)PrincipalTypeEnum.OrgWideSharingLink
+                                                                      || y.PrincipalTypeID == (int)PrincipalTypeEnum.SharePointGroup).Select(y => y.PrincipalID)).Distinct();
 
             var allTaskUnifiedGroupList = await _unifiedGroupsRepository.GetUnifiedGroupByConnectedSiteIdAsync(selectedSiteIds);
             _groupIdByPrincipalIdMap = new Dictionary<int, int>();
@@ -139,12 +139,12 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             });
 
             var groupPermissionOwnerAssignmentsTask = _reportRepository.GetFlattenedGroupOwnersBasicInfo(tenantId, groupIds.ToArray(), principalIds.ToArray(),
-                showPrincipalWithoutPermissions: false, _cancellationToken, (int)GroupMembershipTypeEnum.Owner);
+                showPrincipalWithoutPermissions: false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
 
             // This call passes the Owner membership type as well; the member lookup is filled from
             // GetFlattenedGroupMembersBasicInfo with that argument.
             var groupPermissionMemberAssignmentsTask = _reportRepository.GetFlattenedGroupMembersBasicInfo(tenantId, groupIds.ToArray(), principalIds.ToArray(),
-                showPrincipalWithoutPermissions: false, _cancellationToken, (int)GroupMembershipTypeEnum.Owner);
+                showPrincipalWithoutPermissions: false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
 
             var orderedPermissionLvlSPIDsTask = _sharePointObjectsRepository.GetOrderedSharePointSiteRoleIds(tenantId, _cancellationToken);
             // All independent queries run concurrently; results are read with .Result only after
@@ -182,8 +182,8 @@ namespace MivaVex.SecurityManager.Reports.UserReports
                     Func<UserPermissionAssignment, bool> isCompanyWideSharingLinkAssignmentFunc = (UserPermissionAssignment assignment) =>
                         assignment.GroupSharingLinkKindID != null &&
                         (
-                            assignment.GroupSharingLinkKindID == (int)GroupSharingLinkKind.CompanyWideEdit ||
-                            assignment.GroupSharingLinkKindID == (int)GroupSharingLinkKind.CompanyWideView
+                            assignment.GroupSharingLinkKindID == (int)SharingLinkKindEnum.CompanyEdit ||
+                            assignment.GroupSharingLinkKindID == (int)SharingLinkKindEnum.CompanyView
                         );
 
                     userPermissionAssignments = userPermissionAssignments

@@ -134,14 +134,14 @@ namespace MivaVex.SecurityManager.Reports.UserReports
         {
             foreach (var sp in rs.Where(x => x.PrincipalTypeID != (int)PrincipalTypeEnum.Person))
             {
-                if (sp.GroupSharingLinkKindID == (int)GroupSharingLinkKindEnum.Flexible &&
+                if (sp.GroupSharingLinkKindID == (int)SharingLinkKindEnum.Flexible &&
                     getMembers(sp).Any(x => x.ExternalUser))
                 {
                     return true;
                 }
 
-                if (sp.GroupSharingLinkKindID == (int)GroupSharingLinkKindEnum.AnonymousEdit ||
-                    sp.GroupSharingLinkKindID == (int)GroupSharingLinkKindEnum.AnonymousView)
+                if (sp.GroupSharingLinkKindID == (int)SharingLinkKindEnum.AnonymousEdit ||
+                    sp.GroupSharingLinkKindID == (int)SharingLinkKindEnum.AnonymousView)
                 {
                     return true;
                 }

@@ -71,7 +71,7 @@ namespace MivaVex.SecurityManager.Reports.Export.Excel
             // Flag test: a column whose print format flags include Excel together with other
             // formats still passes. Columns are then ordered by ExportPosition.
             return base.getColumnDefinitions()
-                .Where(col => col.IsPrintable && ((int)col.PrintableFormatType & (int)ReportFormatTypeEnum.Excel) == (int)ReportFormatTypeEnum.Excel)
+                .Where(col => col.IsPrintable && ((int)col.PrintableFormatType & (int)ExportFormatTypeEnum.Excel) == (int)ExportFormatTypeEnum.Excel)
                 .OrderBy(x => x.ExportPosition)
                 .ToList();
         }

@@ -94,7 +94,7 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF
         protected override List<ColumnDefinition> getColumnDefinitions()
         {
             return base.getColumnDefinitions()
-                .Where(col => col.IsPrintable && col.IsVisibleByDefault && col.PrintableFormatType.HasFlag(PrintableFormatTypeEnum.Pdf))
+                .Where(col => col.IsPrintable && col.IsVisibleByDefault && col.PrintableFormatType.HasFlag(ExportFormatTypeEnum.Pdf))
                 .ToList();
         }
         

@@ -52,9 +52,9 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
 
             var reportTargets = new List<int>
             {
-                (int)ManagedObjectTypeEnum.Site,
-                (int)ManagedObjectTypeEnum.Team,
-                (int)ManagedObjectTypeEnum.Group
+                (int)SiteTypeEnum.Site,
+                (int)SiteTypeEnum.Team,
+                (int)SiteTypeEnum.Group
             };
             var sitePermissions = _securityContext.GetSitePermissions(tenantId);
             var groupPermissions = _securityContext.GetGroupPermissions(tenantId);
