@@ -740,8 +740,8 @@ namespace MivaVex.SecurityManager.Office365UsersWorker
                         command.Parameters.Add("@name", System.Data.SqlDbType.NVarChar).Value = user.DisplayName;
                         command.Parameters.Add("@deletedOn", System.Data.SqlDbType.DateTime).Value = user.DeletedDateTime.Value;
                         command.Parameters.Add("@tenantId", System.Data.SqlDbType.Int).Value = _tenantId;
-                        command.Parameters.Add("@state", System.Data.SqlDbType.Int).Value = (int)SiteCollectionStateEnum.Deleted;
-                        command.Parameters.Add("@oneDriveSiteType", System.Data.SqlDbType.Int).Value = (int)SiteCollectionTypeEnum.OneDrive;
+                        command.Parameters.Add("@state", System.Data.SqlDbType.Int).Value = (int)SiteStateEnum.Deleted;
+                        command.Parameters.Add("@oneDriveSiteType", System.Data.SqlDbType.Int).Value = (int)SiteTypeEnum.OneDrive;
 
                         command.ExecuteNonQuery();
                     }

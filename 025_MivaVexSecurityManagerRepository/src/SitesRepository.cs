@@ -642,7 +642,7 @@ namespace MivaVex.SecurityManager.Repository
                 db.Name = newName;
                 // The enum is stored as its int value, so reordering State members changes the
                 // meaning of stored rows.
-                db.State = (int)State.Archived;
+                db.State = (int)SiteStateEnum.Archived;
                 db.LifecycleManagementActionComment = comment;
                 await context.SaveChangesAsync();
             }
@@ -737,7 +737,7 @@ namespace MivaVex.SecurityManager.Repository
                 db.ArchivedOn = null;
                 db.ArchivedByPrincipalID = null;
                 db.Name = oldName;
-                db.State = (int)State.Active;
+                db.State = (int)SiteStateEnum.Active;
                 db.LifecycleManagementActionComment = null;
                 await context.SaveChangesAsync();
             }

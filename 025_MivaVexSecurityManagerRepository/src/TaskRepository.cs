@@ -311,7 +311,7 @@ namespace MivaVex.SecurityManager.Repository
                 {
                     PermissionsReviewId = sitePermissionReview.PermissionReviewId,
                     Status = (TaskStatusEnum)sitePermissionReview.Status,
-                    IsCompleted = sitePermissionReview.Status == (int)SitePermissionReviewStatus.Completed,
+                    IsCompleted = sitePermissionReview.Status == (int)TaskStatusEnum.Completed,
                     CompletedByUserId = sitePermissionReview.CompletedByUserId,
                     CompletedByName = sitePermissionReview.Principal?.DisplayName,
                     CompletedOn = sitePermissionReview.CompletedDate
@@ -334,7 +334,7 @@ namespace MivaVex.SecurityManager.Repository
                 {
                     PermissionsReviewId = sitePermissionReview.PermissionReviewId,
                     Status = (TaskStatusEnum)sitePermissionReview.Status,
-                    IsCompleted = sitePermissionReview.Status == (int)SitePermissionReviewStatus.Completed,
+                    IsCompleted = sitePermissionReview.Status == (int)TaskStatusEnum.Completed,
                     CompletedByUserId = sitePermissionReview.CompletedByUserId,
                     CompletedByName = sitePermissionReview.Principal?.DisplayName,
                     CompletedOn = sitePermissionReview.CompletedDate
@@ -381,7 +381,7 @@ namespace MivaVex.SecurityManager.Repository
         {
             using (var context = new SSMEntities())
             {
-                var data = await context.PermissionReviews.FirstOrDefaultAsync(x => x.TenantId == tenantId && x.Status == (int)PermissionReviewStatusEnum.Pending && x.IsManual == false);
+                var data = await context.PermissionReviews.FirstOrDefaultAsync(x => x.TenantId == tenantId && x.Status == (int)TaskStatusEnum.Pending && x.IsManual == false);
                 // Task.FromResult only wraps the value that is already mapped. The await adds no
                 // further database work.
                 return await Task.FromResult(_mapper.Map<PermissionsReviewDto>(data));
@@ -393,7 +393,7 @@ namespace MivaVex.SecurityManager.Repository
             using (var context = new SSMEntities())
             {
                 // Unlike the pending lookup, this one does not filter on IsManual.
-                var data = await context.PermissionReviews.FirstOrDefaultAsync(x => x.TenantId == tenantId && x.Status == (int)PermissionReviewStatusEnum.Future);
+                var data = await context.PermissionReviews.FirstOrDefaultAsync(x => x.TenantId == tenantId && x.Status == (int)TaskStatusEnum.Future);
                 return await Task.FromResult(_mapper.Map<PermissionsReviewDto>(data));
             }
         }

@@ -77,7 +77,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus
 
                 // Sent before discovery so the application can show the run as in progress, with
                 // the stored last successful sync.
-                await _bus.Publish(new AutoDiscoverReturnCommand(command.TenantId, lastRefresh, lastSuccessfullSync, (int)SyncType.InProgress), QueueNames.ApplicationQueue);
+                await _bus.Publish(new AutoDiscoverReturnCommand(command.TenantId, lastRefresh, lastSuccessfullSync, (int)SyncStatusEnum.InProgress), QueueNames.ApplicationQueue);
 
                 var helper = new DiscoverObjectsHelper(command.TenantId,
                                                        PointAuthenticationManager.Instance.CreateBackEndAppOnlyAuthenticationContext((Guid)tenantId),
@@ -174,7 +174,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus
             }
 
             // Outside the try, so a failure of this publish propagates to the caller.
-            await _bus.Publish(new AutoDiscoverReturnCommand(command.TenantId, lastRefresh, lastSuccessfullSync, (int)SyncType.Finished, failureMessage), QueueNames.ApplicationQueue);
+            await _bus.Publish(new AutoDiscoverReturnCommand(command.TenantId, lastRefresh, lastSuccessfullSync, (int)SyncStatusEnum.Finished, failureMessage), QueueNames.ApplicationQueue);
         }
 
         public virtual int GetMessagePriority()

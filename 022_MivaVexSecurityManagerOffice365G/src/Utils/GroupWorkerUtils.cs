@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Model.Manager.Processing;
 using MivaVex.SecurityManager.Base.Model.Manager.Request;
 using MivaVex.SecurityManager.Base.Utilities;
@@ -29,7 +30,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     Email = x.Email,
                     ExternalUser = !x.IsAadGroupType() && ClientUser.IsUserExternal(x.UserPrincipalName),
                     Name = x.UserPrincipalName ?? "",
-                    PrincipalTypeID = x.IsAadGroupType() ? (long)PRINCIPAL_TYPE.SECURITY_GROUP : (long)PRINCIPAL_TYPE.USER
+                    PrincipalTypeID = x.IsAadGroupType() ? (long)PrincipalTypeEnum.SecurityGroup : (long)PrincipalTypeEnum.User
                 };
                 return principal;
             }) ?? new List<Principal>()).Union(groups.SelectMany(g => g.Owners?.Select(x =>
@@ -42,7 +43,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     Email = x.Email,
                     ExternalUser = !x.IsAadGroupType() && ClientUser.IsUserExternal(x.UserPrincipalName),
                     Name = x.UserPrincipalName ?? "",
-                    PrincipalTypeID = x.IsAadGroupType() ? (long)PRINCIPAL_TYPE.SECURITY_GROUP : (long)PRINCIPAL_TYPE.USER
+                    PrincipalTypeID = x.IsAadGroupType() ? (long)PrincipalTypeEnum.SecurityGroup : (long)PrincipalTypeEnum.User
                 };
                 return principal;
             }) ?? new List<Principal>()));
@@ -60,8 +61,8 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     ExternalUser = false,
                     Name = O365ModelHelper.GetSecurityGroupIdentifier(g, false),
                     PrincipalTypeID = MSGraphGroupHelpers.IsUnifiedGroup(g) 
-                        ? ( g.IsTeamsGroup ? (long) PRINCIPAL_TYPE.TEAMS_GROUP : (long)PRINCIPAL_TYPE.O365_GROUP) 
-                        : (long)PRINCIPAL_TYPE.SECURITY_GROUP,
+                        ? ( g.IsTeamsGroup ? (long) PrincipalTypeEnum.TeamsGroup : (long)PrincipalTypeEnum.O365Group) 
+                        : (long)PrincipalTypeEnum.SecurityGroup,
                     Email = g.Mail
                 });
 
@@ -76,7 +77,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                         DisplayName = g.DisplayName + " Owners",
                         ExternalUser = false,
                         Name = O365ModelHelper.GetSecurityGroupIdentifier(g, true),
-                        PrincipalTypeID = g.IsTeamsGroup ? (long)PRINCIPAL_TYPE.TEAMS_GROUP : (long)PRINCIPAL_TYPE.O365_GROUP,
+                        PrincipalTypeID = g.IsTeamsGroup ? (long)PrincipalTypeEnum.TeamsGroup : (long)PrincipalTypeEnum.O365Group,
                         Email = g.Mail
                     });
                 }

@@ -50,7 +50,7 @@ namespace MivaVex.SecurityManager.SharePointWorker.Bus
             {
                 // Reports Processing before any work so the application can show the refresh as
                 // running.
-                await _bus.Publish(new CollectSharePointSiteReturnCommand(command.SiteId, (int) SiteLoadingStateEnum.Processing, command.IsManualTriggered, command.LastRefresh, command.LastCrawlDurationSeconds, null, command.SharePointObjectId), QueueNames.ApplicationQueue);
+                await _bus.Publish(new CollectSharePointSiteReturnCommand(command.SiteId, (int) LoadingStateEnum.InProgress, command.IsManualTriggered, command.LastRefresh, command.LastCrawlDurationSeconds, null, command.SharePointObjectId), QueueNames.ApplicationQueue);
 
                 var opLogger = new OperationLogger(command.TenantId, command.SiteUrl, _applicationTelemetryService);
 
@@ -162,7 +162,7 @@ namespace MivaVex.SecurityManager.SharePointWorker.Bus
 
                     await _bus.Publish(new CollectSharePointSiteReturnCommand(
                         command.SiteId,
-                        (int)SiteLoadingStateEnum.Finished,
+                        (int)LoadingStateEnum.Idle,
                         command.IsManualTriggered,
                         DateTime.UtcNow,
                         insertDuration,
@@ -179,7 +179,7 @@ namespace MivaVex.SecurityManager.SharePointWorker.Bus
 
                     // Failures still report Finished, with the exception message as the status
                     // reason.
-                    await _bus.Publish(new CollectSharePointSiteReturnCommand(command.SiteId, (int)SiteLoadingStateEnum.Finished, command.IsManualTriggered, DateTime.UtcNow, insertDuration, ex.Message, command.SharePointObjectId), QueueNames.ApplicationQueue);
+                    await _bus.Publish(new CollectSharePointSiteReturnCommand(command.SiteId, (int)LoadingStateEnum.Idle, command.IsManualTriggered, DateTime.UtcNow, insertDuration, ex.Message, command.SharePointObjectId), QueueNames.ApplicationQueue);
                 }
                 finally
                 {
