@@ -18,6 +18,10 @@ namespace MivaVex.SecurityManager.Base.Enums
         // Names other parts use for the members above: each stands for the same value.
         [Description("MivaVex Point Admins")] FarmAdmin = GlobalAdmin,
         [Description("MivaVex Point Collaborators")] Everyone = Collaborator,
-        [Description("MivaVex Point Exchange Admins")] SharePointRoot = ExchangeLogAdmin
+        [Description("MivaVex Point Exchange Admins")] SharePointRoot = ExchangeLogAdmin,
+        [Description("MivaVex Point Admins")] PointAdministrators = GlobalAdmin,
+        [Description("MivaVex Point Global Viewers")] PointReader = GlobalViewer,
+        [Description("MivaVex Point Collaborators")] PointUser = Collaborator,
+        [Description("MivaVex Point Exchange Admins")] PointExchangeAdmin = ExchangeLogAdmin
     }
 }

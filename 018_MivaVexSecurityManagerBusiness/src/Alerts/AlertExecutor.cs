@@ -223,7 +223,7 @@ namespace MivaVex.SecurityManager.Business.Alerts
                 AlertId = ta.AlertInstance.Id,
                 IsEmailSent = shouldSendMail.Contains(ta.AlertInstance.Id),
                 AuditQuery = ta.AuditQuery,
-                Status = AlertStatus.NotReviewed,
+                Status = (int)AlertStatusEnum.Active,
                 NumberOfHits = ta.NumberOfHits,
                 TriggeredOnUTC = triggeredTime,
                 PerformedByUsername = ta.PerformedByUsername,

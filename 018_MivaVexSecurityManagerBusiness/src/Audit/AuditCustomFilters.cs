@@ -4,6 +4,7 @@ using System.Linq;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Alerts;
 using MivaVex.SecurityManager.Base.Enums.Filters;
+using FilterOptions = MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 
 namespace MivaVex.SecurityManager.Business.Audit
@@ -28,11 +29,11 @@ namespace MivaVex.SecurityManager.Business.Audit
             {
                 switch (userSelectionFilter)
                 {
-                    case FilterOptions.UserSelectionWithSpecificFilterEnum.None:
+                    case FilterOptions.UserSelectionWithSpecificFilterEnum.All:
                         {
                             return auditData;
                         }
-                    case FilterOptions.UserSelectionWithSpecificFilterEnum.InternalUsers:
+                    case FilterOptions.UserSelectionWithSpecificFilterEnum.Internal:
                         {
                             // A user id holding either the external or the guest affix, in any
                             // case, counts as non-internal.
@@ -40,7 +41,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                         }
                     // Exact complement of the internal case, so every record lands in one of the
                     // two sets.
-                    case FilterOptions.UserSelectionWithSpecificFilterEnum.ExternalUsers:
+                    case FilterOptions.UserSelectionWithSpecificFilterEnum.External:
                         {
                             return auditData.Where(x => x.UserId.Contains(STR_ExternalUserAffix, StringComparison.OrdinalIgnoreCase) || x.UserId.Contains(STR_GuestUserAffix, StringComparison.OrdinalIgnoreCase));
                         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using MivaVex.SecurityManager.Base.Utilities;
+using TrackingProgress = MivaVex.SecurityManager.Base.Utilities.TrackingProgress;
 using MivaVex.SecurityManager.Business.SQL;
 using MivaVex.SecurityManager.Business.Database;
 using System.Text;

@@ -6,6 +6,7 @@ using MivaVex.Point.Approvals.Application.ApprovalPolicies;
 using MivaVex.Point.Approvals.Application.ApprovalPolicies.EnsureAutoApprovalPolicy;
 using MivaVex.Point.Approvals.Application.ApprovalPolicies.PublishApprovalPolicy;
 using MivaVex.Point.Approvals.Application.Configuration;
+using MivaVex.Point.Approvals.Domain.ApprovalPolicies.ApproverRequirements;
 using MivaVex.Point.Provisioning.Application.Configuration;
 using MivaVex.Point.Provisioning.Application.ResourceTemplate.PublishResourceTemplate;
 using MivaVex.Point.Provisioning.Domain.ResourceProvisionRequests;
@@ -120,7 +121,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                             {
                                 // If the requester has no manager, the user running initialisation
                                 // becomes the approver.
-                                Type = (int) ApproverRequirementTypeEnum.ManagerOfRequester,
+                                Type = ApproverRequirementType.ApprovedByManager.Id,
                                 Params = new Dictionary<string, object>
                                 {
                                     {"FallbackApproverId", currentUserId}
@@ -141,7 +142,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                         {
                             new ApproverRequirementDto
                             {
-                                Type = (int) ApproverRequirementTypeEnum.ManagerOfRequester,
+                                Type = ApproverRequirementType.ApprovedByManager.Id,
                                 Params = new Dictionary<string, object>
                                 {
                                     {"FallbackApproverId", currentUserId}
@@ -158,7 +159,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                             {
                                 // Admin stages carry an empty parameter dictionary rather than
                                 // null.
-                                Type = (int) ApproverRequirementTypeEnum.Admin,
+                                Type = ApproverRequirementType.ApprovedByPointAdmin.Id,
                                 Params = new Dictionary<string, object>()
                             }
                         }
@@ -174,7 +175,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     {
                         new ApproverRequirementDto
                         {
-                            Type = (int)ApproverRequirementTypeEnum.Admin,
+                            Type = ApproverRequirementType.ApprovedByPointAdmin.Id,
                             Params = new Dictionary<string, object>()
                         }
                     }

@@ -146,7 +146,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             IProgressNotifier progressNotifier)
         {
             var entity = new EntityDTO(siteOwnerManualReminder.PrincipalId, siteOwnerManualReminder.SentByDisplayName,
-                (int)EntityType.User);
+                (int)EntityTypeEnum.User);
 
             var isSent = false;
             progressNotifier.OnJobStarted(siteOwnerManualReminder);

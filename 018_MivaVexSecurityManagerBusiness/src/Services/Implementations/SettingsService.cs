@@ -55,6 +55,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using Timer = System.Timers.Timer;
+using PointRoleEnum = MivaVex.SecurityManager.Base.Enums.PointRBSDefaultRolesEnum;
 
 namespace MivaVex.SecurityManager.Business.Services.Implementations
 {

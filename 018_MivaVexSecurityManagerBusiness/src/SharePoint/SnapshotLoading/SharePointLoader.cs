@@ -8,6 +8,7 @@ using MivaVex.SecurityManager.Business.SharePoint.CrawlerInterfaces;
 using MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading.CrawlerInterfaces;
 using MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading.Permissions;
 using MivaVex.SecurityManager.SPO.Model;
+using SPListTemplateType = MivaVex.SecurityManager.SPO.Enums.BaseTemplateTypeEnum;
 
 namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
 {

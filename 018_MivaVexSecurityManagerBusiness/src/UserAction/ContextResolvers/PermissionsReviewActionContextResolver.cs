@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Business.UserAction.ContextResolvers
             Match matchToUse = isTask ? permissionsReviewFlowMatch : governancePermissionsReviewFlowMatch;
 
             // if permissions flow type is validation, it should not be treated as an action context
-            if (int.Parse(matchToUse.Groups[2].Value) != (int)PermissionsReviewFlowTypeEnum.PermissionsReview)
+            if (int.Parse(matchToUse.Groups[2].Value) != (int)Base.Enums.Tasks.TaskCategoryEnum.PermissionsReview)
             {
                 return false;
             }
