@@ -582,6 +582,36 @@ namespace MivaVex.SecurityManager.Repository
             }
         }
 
+        public async Task<List<PrincipalWithHierarchyInfo>> GetGroupMembers(int tenantDatabaseId, IEnumerable<int> parentIDs, CancellationToken cancellationToken, Base.Enums.PrincipalTypeEnum containingPrincipalTypes)
+        {
+            var groupPrincipalIDs = new FilterValue<int>(parentIDs);
+            var rows = await GetGroupMembers(tenantDatabaseId, groupPrincipalIDs, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, cancellationToken, 32);
+            return keepRowsUnderContainingGroups(rows, groupPrincipalIDs, containingPrincipalTypes);
+        }
+
+        public async Task<List<PrincipalWithHierarchyInfo>> GetGroupOwners(int tenantDatabaseId, IEnumerable<int> parentIDs, CancellationToken cancellationToken, Base.Enums.PrincipalTypeEnum containingPrincipalTypes)
+        {
+            var groupPrincipalIDs = new FilterValue<int>(parentIDs);
+            var rows = await GetGroupOwners(tenantDatabaseId, groupPrincipalIDs, FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, cancellationToken, 32);
+            return keepRowsUnderContainingGroups(rows, groupPrincipalIDs, containingPrincipalTypes);
+        }
+
+        // Keeps the rows that sit directly in one of the given groups, or in a nested group of the
+        // containing type; rows reached through nested groups of other types are left out.
+        private static List<PrincipalWithHierarchyInfo> keepRowsUnderContainingGroups(List<PrincipalWithHierarchyInfo> rows, ICollection<int> groupPrincipalIDs, Base.Enums.PrincipalTypeEnum containingPrincipalTypes)
+        {
+            var containingGroupIDs = new HashSet<int>(rows.Where(r => r.PrincipalType == containingPrincipalTypes).Select(r => r.PrincipalID));
+            return rows.Where(r => !r.ParentID.HasValue || groupPrincipalIDs.Contains(r.ParentID.Value) || containingGroupIDs.Contains(r.ParentID.Value)).ToList();
+        }
+
+        public async Task<List<PrincipalWithHierarchyInfo>> GetUsersInGroupDeepRecursive(int tenantDatabaseId, int groupPrincipalID, CancellationToken cancellationToken)
+        {
+            var rows = await GetGroupMembers(tenantDatabaseId, new FilterValue<int>(groupPrincipalID), FilterValue<int>.AllSelected, FilterValue<int>.AllSelected, cancellationToken, 32);
+            // A row that sits directly in the group carries no ParentID.
+            rows.Where(r => r.ParentID == groupPrincipalID).ToList().ForEach(r => r.ParentID = null);
+            return rows;
+        }
+
         public async Task<IEnumerable<GroupInfo>> GetGroupsByPrincipalIds(List<int> principalIds)
         {
             using (var entities = new SSMEntities())

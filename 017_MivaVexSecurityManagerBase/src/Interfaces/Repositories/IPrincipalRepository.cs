@@ -86,7 +86,7 @@ namespace MivaVex.SecurityManager.Base.Interfaces.Repositories
         Task<List<PrincipalWithHierarchyInfo>> GetGroupOwners(int tenantDatabaseId, FilterValue<int> groupPrincipalIDs, FilterValue<int> principalTypeIDs,
             FilterValue<int> principalStatusIDs, CancellationToken cancellationToken = default, int maxDepth = 32);
         /// <summary>
-        /// Members (or owners) of the given groups, expanding only nested groups of the containing types;
+        /// Members (or owners) of the given groups, expanding only nested groups of the containing type;
         /// ParentID tells which group a row came through.
         /// </summary>
         Task<List<PrincipalWithHierarchyInfo>> GetGroupMembers(int tenantDatabaseId, IEnumerable<int> parentIDs, CancellationToken cancellationToken, Enums.PrincipalTypeEnum containingPrincipalTypes);
