@@ -15,7 +15,6 @@ using MivaVex.SPCommon.Enums;
 using MivaVex.SPCommon.License;
 using MivaVex.SPCommon.Maintenance;
 using MivaVex.SPDocKit.Business;
-using MivaVex.SPDocKit.Business.ActiveDirectory;
 using MivaVex.SPDocKit.Business.Activation;
 using MivaVex.SPDocKit.Business.AppDomainWrappers;
 using MivaVex.SPDocKit.Business.Data;
@@ -109,7 +108,7 @@ namespace MivaVex.SPDocKit.Service
             {
                 // Update the service state to Start Pending.
 
-                if (Environment.OSVersion.Version.Major >= 6) // Windows Vista = 6
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6) // Windows Vista = 6
                 {
                     // Asks the SCM for 120 s more start time, because the settings and license
                     // checks below can hit the database.

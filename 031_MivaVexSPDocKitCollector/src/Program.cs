@@ -1,14 +1,10 @@
 using MivaVex.SPDocKit.Business;
-using MivaVex.SPDocKit.Business.Content;
 using MivaVex.SPDocKit.Business.DescriptionFiles;
-using MivaVex.SPDocKit.Business.Documents;
 using MivaVex.SPDocKit.Business.EventLog;
-using MivaVex.SPDocKit.Business.Management;
 using MivaVex.SPDocKit.Business.Service;
 using MivaVex.SPDocKit.Business.Settings;
 using MivaVex.SPDocKit.Business.Utilities;
 using MivaVex.SPDocKit.Business.Utilities.Synchronization;
-using MivaVex.SPDocKit.Business.XmlSerialization;
 using MivaVex.SPDocKit.UserControls.Utilities;
 using MivaVex.SPCommon;
 using System;

@@ -1,0 +1,7 @@
+namespace MivaVex.SPCommon
+{
+    public interface IDatabaseConnectionStringProvider
+    {
+        string GetConnectionString();
+    }
+}

@@ -1,0 +1,8 @@
+using MivaVex.SPCommon.DescriptionFiles;
+
+namespace MivaVex.SPDocKit.Business.DescriptionFiles
+{
+    public class FarmDescriptionFactoryImpl : FarmDescriptionFactory
+    {
+    }
+}

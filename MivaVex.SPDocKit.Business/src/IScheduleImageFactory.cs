@@ -1,0 +1,9 @@
+namespace MivaVex.SPDocKit.Business
+{
+    /// <summary>
+    /// Draws the images that show a schedule.
+    /// </summary>
+    public interface IScheduleImageFactory
+    {
+    }
+}

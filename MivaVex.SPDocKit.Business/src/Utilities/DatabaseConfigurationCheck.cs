@@ -1,0 +1,12 @@
+using MivaVex.SPCommon;
+
+namespace MivaVex.SPDocKit.Business.Utilities
+{
+    public class DatabaseConfigurationCheck : IDatabaseConfigCheck
+    {
+        public bool IsDatabaseConfigured()
+        {
+            return AppProperties.DatabaseConfigured;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MivaVex.SPDocKit.Business.Utilities.Links
+{
+    public enum LinksEnum
+    {
+        GeneralServiceSetup
+    }
+}

@@ -1,0 +1,8 @@
+using MivaVex.SPDocKit.Business;
+
+namespace MivaVex.SPDocKit.UserControls.Utilities
+{
+    public class ScheduleImageFactory : IScheduleImageFactory
+    {
+    }
+}
