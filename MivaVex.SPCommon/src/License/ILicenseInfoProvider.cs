@@ -1,19 +1,14 @@
 namespace MivaVex.SPCommon.License
 {
     /// <summary>
-    /// Where the application keeps its licence and what the licence is checked against.
+    /// Where the application keeps its licence, and which version of the product it is.
     /// </summary>
     public interface ILicenseInfoProvider
     {
         /// <summary>
-        /// The product's public licence parameters (AuthenticatedLicenseParameters XML).
+        /// The product's major version, which chooses the product's public licence parameters.
         /// </summary>
-        string LicenseParameters { get; }
-
-        /// <summary>
-        /// The computer a licence must be issued for.
-        /// </summary>
-        string ComputerId { get; }
+        int MajorVersion { get; }
 
         /// <summary>
         /// The installed licence's text, or null when none is installed.

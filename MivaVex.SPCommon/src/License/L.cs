@@ -1,14 +1,17 @@
 using System;
 using System.Globalization;
+using System.Net;
 using System.Xml;
 using MivaVex.Standard.IL;
+using MivaVex.Standard.Product;
 
 namespace MivaVex.SPCommon.License
 {
     /// <summary>
     /// The licence check. A licence passes only when the licensing server's signature over it
-    /// verifies with the server key in the product's public licence parameters
-    /// (MivaVex.Standard.IL.AuthenticatedLicenseProvider), and it is issued for this computer.
+    /// verifies with the server key in the product's public licence parameters for its version
+    /// (MivaVex.Standard.IL.AuthenticatedLicenseProvider), and it is issued for this computer's
+    /// host name.
     /// Its ProductInfo is "edition[;yyyyMMdd]": edition TP is a trial, C a consultant licence; the
     /// date is the last day it is valid.
     /// </summary>
@@ -97,8 +100,8 @@ namespace MivaVex.SPCommon.License
             AuthenticatedLicense license;
             try
             {
-                AuthenticatedLicenseProvider.SetParameters(provider.LicenseParameters);
-                var licenseProvider = new AuthenticatedLicenseProvider(provider.ComputerId);
+                AuthenticatedLicenseProvider.SetParameters(LicenseManager.GetPublicLicenseParameters(ProductFamilyEnum.SPDocKit, provider.MajorVersion));
+                var licenseProvider = new AuthenticatedLicenseProvider(Dns.GetHostEntry("").HostName);
                 license = licenseProvider.ReadLicenseFromString(text);
                 if (license == null)
                 {

@@ -1,26 +1,18 @@
 using System.IO;
-using System.Net;
 using System.Reflection;
 using MivaVex.SPCommon.License;
-using MivaVex.Standard.Product;
 
 namespace MivaVex.SPDocKit.Business.Activation
 {
     /// <summary>
-    /// The licence is the file &lt;ApplicationName&gt;.lic in the application data folder, issued for
-    /// this computer's host name and checked against the product's public licence parameters for
-    /// this version.
+    /// The licence is the file &lt;ApplicationName&gt;.lic in the application data folder; the product's
+    /// version is this assembly's.
     /// </summary>
     public class SPDocKitLicenseProvider : ILicenseInfoProvider
     {
-        public string LicenseParameters
+        public int MajorVersion
         {
-            get { return LicenseManager.GetPublicLicenseParameters(ProductFamilyEnum.SPDocKit, Assembly.GetExecutingAssembly().GetName().Version.Major); }
-        }
-
-        public string ComputerId
-        {
-            get { return Dns.GetHostEntry("").HostName; }
+            get { return Assembly.GetExecutingAssembly().GetName().Version.Major; }
         }
 
         public string LicensePath
