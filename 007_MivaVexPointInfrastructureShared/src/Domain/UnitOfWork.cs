@@ -79,6 +79,9 @@ namespace MivaVex.Point.Infrastructure.Shared.Domain
 					// repository failure.
 					case SqlException sqlEx when sqlEx.IsUniqueConstraintViolation():
 						throw new BadRequestRepositoryException(sqlEx);
+
+					case SqlException sqlEx when sqlEx.IsForeignKeyViolation():
+						throw new ForeignKeyViolationException(sqlEx);
 					
 					default:
 						throw new RepositoryException(e);

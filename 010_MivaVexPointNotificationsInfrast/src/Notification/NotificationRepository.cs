@@ -46,7 +46,7 @@ namespace MivaVex.Point.Notifications.Infrastructure.Notification
             // Rows are loaded with ToListAsync before mapping, so the mapper runs in memory
             // instead of being translated to SQL. The returned sequence maps lazily, once per
             // enumeration. The unit of work's context must be SSMEntities for the cast to succeed.
-            return (await ((SSMEntities)_unitOfWork.DbContext).Notifications.Where(x => x.State == (int)Core.Notification.Notification.Enums.State.Pending).ToListAsync()).Select(x => mapper.MapToDomainEntity(x));
+            return (await ((SSMEntities)_unitOfWork.DbContext).Notifications.Where(x => x.State == (int)NotificationStateEnum.DispatchPending).ToListAsync()).Select(x => mapper.MapToDomainEntity(x));
         }
 
 

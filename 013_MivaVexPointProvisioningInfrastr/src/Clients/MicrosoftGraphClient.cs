@@ -8,8 +8,7 @@ using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using System.Net.Http;
 using System.Threading.Tasks;
-using MivaVex.Point.Provisioning.Application.Services.V2.Clients;
-using MivaVex.Point.Provisioning.Application.Services.V2.Clients.Requests;
+using MivaVex.Point.Provisioning.Infrastructure.Clients;
 using System.Text.RegularExpressions;
 
 namespace MivaVex.Point.Provisioning.Infrastructure.Clients
@@ -30,7 +29,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.Clients
     {
     }
 
-    public async Task<(Guid TeamId, Guid OperationId)> CreateTeamFromGroup(CreateTeamFromGroupRequest teamFromGroupRequest)
+    public async Task<(Guid GroupId, Guid OperationId)> CreateTeamFromGroup(CreateTeamFromGroupRequest teamFromGroupRequest)
     {
       var accessToken = PointAuthenticationContext.GetGraphApiAccessToken();
       var relativeUrl = $"/v1.0/teams";

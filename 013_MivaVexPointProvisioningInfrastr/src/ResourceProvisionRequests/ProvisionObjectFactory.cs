@@ -68,7 +68,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
             teamMembers.AddRange(preparedTeam.Owners.Select(x => new MicrosoftTeamMember(x.Id, new List<string> { "owner" })));
 
             var ownersTemplateProxy = template.PropertyBag.GetProperty<JArray>("owners").RequesterPermissionLevel;
-            if (ownersTemplateProxy != RequesterPermissionLevelEnum.None)
+            if (ownersTemplateProxy != RequesterPermissionLevelEnum.Block)
             {
                 // Requester owners count only when the template lets the requester touch "owners";
                 // owners already in the list are skipped.
@@ -80,13 +80,13 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
             teamMembers.AddRange(preparedTeam.Members.Where(x => !teamMembers.Any(y => y.UserId == x.Id)).Select(x => new MicrosoftTeamMember(x.Id)));
 
             var membersTemplateProxy = template.PropertyBag.GetProperty<JArray>("members").RequesterPermissionLevel;
-            if (membersTemplateProxy != RequesterPermissionLevelEnum.None)
+            if (membersTemplateProxy != RequesterPermissionLevelEnum.Block)
             {
                 teamMembers.AddRange(userInput.Members.Where(x => !teamMembers.Any(y => y.UserId == x)).Select(x => new MicrosoftTeamMember(x)));
             }
 
             // Owner limits apply to the merged list, including owners forced by the template.
-            var maxOwnersPolicy = template.MivaVexPolicies.FirstOrDefault(x => x.PolicyType == MivaVexPolicyType.MaxOwners);
+            var maxOwnersPolicy = template.MivaVexPolicies.FirstOrDefault(x => x.PolicyType == MivaVexPolicyType.MaxGroupOwners);
             if (maxOwnersPolicy != null)
             {
                 var policyOptions = (await _policyEnforcementRepository.GetPolicyInfo(maxOwnersPolicy.PolicyId)).Options as GroupOwnersPolicyOptions;
@@ -98,7 +98,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
                 }
             }
 
-            var minOwnersPolicy = template.MivaVexPolicies.FirstOrDefault(x => x.PolicyType == MivaVexPolicyType.MinOwnersCheck);
+            var minOwnersPolicy = template.MivaVexPolicies.FirstOrDefault(x => x.PolicyType == MivaVexPolicyType.MinGroupOwners);
             if (minOwnersPolicy != null)
             {
                 var policyOptions = (await _policyEnforcementRepository.GetPolicyInfo(minOwnersPolicy.PolicyId)).Options as GroupOwnersPolicyOptions;
@@ -119,7 +119,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
         private bool getIsPrivateProperty(MicrosoftTeamUserInput userInput, ResourceTemplate template)
         {
             var templateProxy = template.PropertyBag.GetProperty<bool>("privacy");
-            return templateProxy.RequesterPermissionLevel == RequesterPermissionLevelEnum.None ? templateProxy.Value : userInput.IsPrivate;
+            return templateProxy.RequesterPermissionLevel == RequesterPermissionLevelEnum.Block ? templateProxy.Value : userInput.IsPrivate;
         }
 
         private bool getShowInOutlookProperty(ResourceTemplate template)

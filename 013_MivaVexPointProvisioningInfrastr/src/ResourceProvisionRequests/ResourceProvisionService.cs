@@ -74,7 +74,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
         {
             var provisionObject = provisionRequest.ProvisionObject as MicrosoftTeam;
 
-            var microsoftGraphClient = new MicrosoftGraphClient(authenticationContext, _httpClientFactory, _graphServiceClient);
+            var microsoftGraphClient = new MicrosoftGraphClient(authenticationContext, _httpClientFactory, _graphServiceClient, false);
             // The group is created once and is not retried; a failure here fails the whole
             // provisioning.
             var createdGroupId = await microsoftGraphClient.CreateGroup(new CreateO365GroupRequest(provisionObject)); 

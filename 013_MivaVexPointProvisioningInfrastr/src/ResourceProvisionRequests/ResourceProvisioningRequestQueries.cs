@@ -137,10 +137,10 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
             // other state do not block the template.
             var activeRequestStates = new List<int>
             {
-                (int) ProvisioningRequestStateEnum.Pending,
-                (int) ProvisioningRequestStateEnum.ApprovalPending,
-                (int) ProvisioningRequestStateEnum.Processing,
-                (int) ProvisioningRequestStateEnum.Provisioning
+                (int) ResourceProvisionStateEnum.New,
+                (int) ResourceProvisionStateEnum.ApprovalPending,
+                (int) ResourceProvisionStateEnum.Approved,
+                (int) ResourceProvisionStateEnum.Provisioning
             };
 
             using (var entities = new SSMEntities())
@@ -236,10 +236,10 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceProvisionRequests
                 // in HasActiveProvisioningRequests, so both lists must change together.
                 var activeRequestStates = new List<int>
                 {
-                    (int) ProvisioningRequestStateEnum.Pending,
-                    (int) ProvisioningRequestStateEnum.ApprovalPending,
-                    (int) ProvisioningRequestStateEnum.Processing,
-                    (int) ProvisioningRequestStateEnum.Provisioning
+                    (int) ResourceProvisionStateEnum.New,
+                    (int) ResourceProvisionStateEnum.ApprovalPending,
+                    (int) ResourceProvisionStateEnum.Approved,
+                    (int) ResourceProvisionStateEnum.Provisioning
                 };
 
                 var activeTeamRequests = await

@@ -73,7 +73,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceTemplates
         /// </summary>
         private MivaVexPolicy mapToValueObject(ResourceTemplateAppliedPolicy dto)
         {
-            return new MivaVexPolicy(dto.PolicyId, dto.Policy.Type);
+            return new MivaVexPolicy(dto.PolicyId, (MivaVexPolicyType)dto.Policy.Type);
         }
 
         private static void mapPropertyBag(TemplatePropertyBag entityPropertyBag, SecurityManager.DataLayer.ResourceTemplate dto)
@@ -136,7 +136,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceTemplates
             foreach (var dtoPolicy in dtoResourceTemplateAppliedPolicies)
             {
                 // As in mapToValueObject, this needs Policy loaded on every applied policy row.
-                mivaVexPolicies.Add(new MivaVexPolicy(dtoPolicy.PolicyId, dtoPolicy.Policy.Type));
+                mivaVexPolicies.Add(new MivaVexPolicy(dtoPolicy.PolicyId, (MivaVexPolicyType)dtoPolicy.Policy.Type));
             }
             return mivaVexPolicies;
         }

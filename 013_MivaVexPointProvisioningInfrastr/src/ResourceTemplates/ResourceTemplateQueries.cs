@@ -39,7 +39,7 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceTemplates
                 CreatedBy = x.Principal.DisplayName,
                 CreatedByPrincipalId = x.Principal.PrincipalID,
                 CreatedOn = x.CreatedOn,
-                AppliedToCount = x.ProvisioningRequests.Count(y => y.State == (int)ProvisioningRequestStateEnum.Completed)
+                AppliedToCount = x.ProvisioningRequests.Count(y => y.State == (int)ResourceProvisionStateEnum.Completed)
             }).ToList();
         }
 

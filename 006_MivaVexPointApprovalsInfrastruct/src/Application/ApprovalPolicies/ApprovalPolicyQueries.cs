@@ -35,7 +35,7 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalPolicies
 					PolicyId = x.Id,
 					TenantId = x.TenantId,
 					Description = x.Description,
-					ActiveRequests = x.ApprovalRequests.Count(a => a.Status == ApprovalRequestStatus.AwaitingApproval || a.Status == ApprovalRequestStatus.PermissionsRequired),
+					ActiveRequests = x.ApprovalRequests.Count(a => a.Status == (int)Approvals.Domain.ApprovalRequests.ApprovalRequestStatusEnum.Created || a.Status == (int)Approvals.Domain.ApprovalRequests.ApprovalRequestStatusEnum.Processing),
 					ApprovalStagesCount = x.ApprovalStageDefinitions.Count,
 				}).ToList();
 		}

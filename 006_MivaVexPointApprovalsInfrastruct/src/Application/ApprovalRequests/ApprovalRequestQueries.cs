@@ -54,7 +54,7 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
                     Id = x.Id,
                     ApprovableItemId = (int)x.RequestItem_ProvisionResourceRequestId,
                     ApprovableItemName = x.RequestItem_Name,
-                    ApproverIds = x.ApprovalRequestResponses.Where(resp => x.Status != (int)ApprovalRequestStatusEnum.Pending || resp.Status != (int)ApproverResponseStatusEnum.None).Select(resp => resp.Principal.PrincipalID),
+                    ApproverIds = x.ApprovalRequestResponses.Where(resp => x.Status != (int)ApprovalRequestStatusEnum.Processing || resp.Status != (int)ApproverResponseStatusEnum.None).Select(resp => resp.Principal.PrincipalID),
                     RequestDate = x.RequestedOn,
                     RequestedById = x.RequesterId,
                     Status = (ApprovalRequestStatusEnum)x.Status,
@@ -68,10 +68,10 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
         /// The type is a flags value; the default asks for both directions, and a value with
         /// neither flag set returns an empty list.
         /// </summary>
-        public async Task<IEnumerable<ApprovalRequestsDto>> GetApprovalRequests(int userId, ApprovalRequestsTypeEnum type = (ApprovalRequestsTypeEnum.Incoming | ApprovalRequestsTypeEnum.Outgoing))
+        public async Task<IEnumerable<ApprovalRequestsDto>> GetApprovalRequests(int userId, ApprovalRequestsTypeEnum type = (ApprovalRequestsTypeEnum.Received | ApprovalRequestsTypeEnum.Sent))
         {
-            var incoming = (type & ApprovalRequestsTypeEnum.Incoming) == ApprovalRequestsTypeEnum.Incoming;
-            var outgoing = (type & ApprovalRequestsTypeEnum.Outgoing) == ApprovalRequestsTypeEnum.Outgoing;
+            var incoming = (type & ApprovalRequestsTypeEnum.Received) == ApprovalRequestsTypeEnum.Received;
+            var outgoing = (type & ApprovalRequestsTypeEnum.Sent) == ApprovalRequestsTypeEnum.Sent;
 
             // Incoming means the user has a response whose status is not None, so approvers in
             // later stages that have not been reached yet do not see the request.
@@ -88,8 +88,8 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
                     RequestItemType = x.RequestItem_Type,
                     CanBeResolved = x.ApprovalRequestResponses.Any(resp => resp.ApproverId == userId && ((int)resp.Status) == ((int)ApproverResponseStatusEnum.Pending)),
                     TemplateName = x.ProvisioningRequest.ResourceTemplate.Name,
-                    SentToAadIds = x.ApprovalRequestResponses.Where(resp => x.Status != (int)ApprovalRequestStatusEnum.Pending || ((int)resp.Status) != ((int)ApproverResponseStatusEnum.None)).Select(resp => resp.Principal.Id),
-                    Type = x.Principal.PrincipalID == userId ? ApprovalRequestsTypeEnum.Outgoing : ApprovalRequestsTypeEnum.Incoming
+                    SentToAadIds = x.ApprovalRequestResponses.Where(resp => x.Status != (int)ApprovalRequestStatusEnum.Processing || ((int)resp.Status) != ((int)ApproverResponseStatusEnum.None)).Select(resp => resp.Principal.Id),
+                    Type = x.Principal.PrincipalID == userId ? ApprovalRequestsTypeEnum.Sent : ApprovalRequestsTypeEnum.Received
                 });
 
 
@@ -160,7 +160,7 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
             return details;
         }
 
-        private async Task<ApprovalRequestDetailsDto> getDetailsCore(Expression<Func<ApprovalRequest, bool>> findPredicate, int userId)
+        private async Task<ApprovalRequestDetailsDto> getDetailsCore(Expression<Func<SecurityManager.DataLayer.ApprovalRequest, bool>> findPredicate, int userId)
         {
             // The access filter is applied before the caller's predicate; any response row grants
             // access, even one still at None.
@@ -192,7 +192,7 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
                     var respList = x.ApprovalRequestResponses;
                     // The first Approved or Declined response is taken as the stage's resolution;
                     // when there is none, the resolver, comment and date stay null.
-                    var by = respList.FirstOrDefault(resp => resp.Status == (int)ApproverResponseStatusEnum.Approved || resp.Status == (int)ApproverResponseStatusEnum.Declined);
+                    var by = respList.FirstOrDefault(resp => resp.Status == (int)ApproverResponseStatusEnum.Approved || resp.Status == (int)ApproverResponseStatusEnum.Rejected);
                     return new ApprovalRequestStageDto
                     {
                         StageId = x.StageId,
@@ -215,7 +215,7 @@ namespace MivaVex.Point.Approvals.Infrastructure.Application.ApprovalRequests
         /// Only provisioning requests map to an item id; any other type throws, which fails the
         /// whole details call.
         /// </summary>
-        int? getRequestItemIdBasedOnType(ApprovalRequest req)
+        int? getRequestItemIdBasedOnType(SecurityManager.DataLayer.ApprovalRequest req)
         {
             switch (req.RequestItem_Type)
             {
