@@ -51,7 +51,7 @@ namespace MivaVex.SecurityManager.Base.Enums.Policies
         /// </summary>
         VoteCast = 21,
 
-        // Merged from PolicyLogTypeEnum.2.cs, which numbered its kinds by position.
+        // Kinds numbered by position.
         Action = 0,
         Vote = 1,
         TaskAssigned = 2,
