@@ -372,7 +372,6 @@ namespace MivaVex.Point.Voyager
                     _authenticationContext.GetBearerAccessToken(_resourceId).AccessToken,
                     _voyagerBaseAddress,
                     json,
-                    commandTimeoutInMins: 5,
                     cancellationToken: _cancellationToken
                 ).ConfigureAwait(false);
 
