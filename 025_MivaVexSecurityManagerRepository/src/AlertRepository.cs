@@ -1,4 +1,5 @@
 using Dapper;
+using System;
 using MivaVex.SecurityManager.Base.Alerts;
 using MivaVex.SecurityManager.Base.Alerts.Instances;
 using MivaVex.SecurityManager.Base.DTO.Users;
@@ -27,7 +28,7 @@ namespace MivaVex.SecurityManager.Repository
             {
                 // OpenWithRetryAsync opens the connection and runs the query. The using block
                 // disposes the connection only after the awaited call has finished.
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertInstanceEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertInstanceEntry>(new CommandDefinition(
                         "[alert].[GetGlobalAlertInstances]",
                         new
                         {
@@ -35,7 +36,7 @@ namespace MivaVex.SecurityManager.Repository
                             GlobalScopes = globalScopes.Cast<int>().CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -48,7 +49,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SiteAlertInstanceEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SiteAlertInstanceEntry>(new CommandDefinition(
                         "[alert].[GetSiteAlertInstances]",
                         new
                         {
@@ -56,7 +57,7 @@ namespace MivaVex.SecurityManager.Repository
                             SitePermissions = sitePermissions.CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -67,7 +68,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SpObjectAlertInstanceEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SpObjectAlertInstanceEntry>(new CommandDefinition(
                         "[alert].[GetSpObjectAlertInstances]",
                         new
                         {
@@ -76,7 +77,7 @@ namespace MivaVex.SecurityManager.Repository
                             SpObjectId = (int?)null
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -87,7 +88,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SpObjectAlertInstanceEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<SpObjectAlertInstanceEntry>(new CommandDefinition(
                         "[alert].[GetSpObjectAlertInstances]",
                         new
                         {
@@ -96,7 +97,7 @@ namespace MivaVex.SecurityManager.Repository
                             SpObjectId = spObjectId
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -107,7 +108,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<UserAlertInstanceEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<UserAlertInstanceEntry>(new CommandDefinition(
                         "[alert].[GetUserAlertInstances]",
                         new
                         {
@@ -115,7 +116,7 @@ namespace MivaVex.SecurityManager.Repository
                             SubordinatesPermissions = subordinatesPermissions.CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -128,14 +129,14 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertPrincipalInfo>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertPrincipalInfo>(new CommandDefinition(
                         "[alert].[GetAlertMailingList]",
                         new
                         {
                             AlertIds = alertIds.CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -152,7 +153,7 @@ namespace MivaVex.SecurityManager.Repository
             {
                 // An empty id list returns an empty result without opening a connection. Callers
                 // therefore always get a result object, never null.
-                return new AlertInstanceExecutionCountResult (await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertInstanceExecutions>(
+                return new AlertInstanceExecutionCountResult (await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertInstanceExecutions>(new CommandDefinition(
                         "[alert].[GetNumberOfAlertExecutionsInDatePeriod]",
                         new
                         {
@@ -160,7 +161,7 @@ namespace MivaVex.SecurityManager.Repository
                             TimePeriodToCheckUTC = timePeriodToCheckUTC,
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken)));
+                        cancellationToken: cancellationToken))));
             }
         }
 
@@ -172,7 +173,7 @@ namespace MivaVex.SecurityManager.Repository
         {
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertHistoryEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertHistoryEntry>(new CommandDefinition(
                         "[alert].[GetAlertsHistory]",
                         new
                         {
@@ -181,7 +182,7 @@ namespace MivaVex.SecurityManager.Repository
                             EndTimeUTC = endTimeUTC
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -191,14 +192,14 @@ namespace MivaVex.SecurityManager.Repository
             {
                 // The procedure may return several rows; only the first is kept. Null is returned
                 // when no history entry matches.
-                return (await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertHistoryDetailsEntry>(
+                return (await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<AlertHistoryDetailsEntry>(new CommandDefinition(
                         "[alert].[GetAlertHistoryDetails]",
                         new
                         {
                             AlertHistoryId = alertHistoryId
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken))).FirstOrDefault();
+                        cancellationToken: cancellationToken)))).FirstOrDefault();
             }
         }
 
@@ -214,7 +215,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<int>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<int>(new CommandDefinition(
                         "[alert].[InsertOrUpdateAlertInstances]",
                         new
                         {
@@ -225,7 +226,7 @@ namespace MivaVex.SecurityManager.Repository
                             NewMailingList = newMailingList.CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -239,7 +240,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(
+                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(new CommandDefinition(
                         "[alert].[InsertSiteAlertInstances]",
                         new
                         {
@@ -247,7 +248,7 @@ namespace MivaVex.SecurityManager.Repository
                             AlertIds = alertIds.Select(x => new FilterIDsType(x)).CopyToTable().AsTableValuedParameter(),
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -258,7 +259,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(
+                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(new CommandDefinition(
                         "[alert].[InsertSpObjectAlertInstances]",
                         new
                         {
@@ -267,7 +268,7 @@ namespace MivaVex.SecurityManager.Repository
                             AlertIds = alertIds.Select(x => new FilterIDsType(x)).CopyToTable().AsTableValuedParameter(),
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -278,7 +279,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(
+                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(new CommandDefinition(
                         "[alert].[InsertUserAlertInstances]",
                         new
                         {
@@ -286,7 +287,7 @@ namespace MivaVex.SecurityManager.Repository
                             AlertIds = alertIds.Select(x => new FilterIDsType(x)).CopyToTable().AsTableValuedParameter(),
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -301,14 +302,14 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<NewAlertHistoryResultEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<NewAlertHistoryResultEntry>(new CommandDefinition(
                         "[alert].[InsertAlertInstanceHistoryEntries]",
                         new
                         {
                             AlertHistory = executedAlerts.CopyToTable().AsTableValuedParameter(),
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -350,7 +351,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(new CommandDefinition(
                         "[alert].[GetActiveSiteAndSpObjectAlerts]",
                         new
                         {
@@ -358,7 +359,7 @@ namespace MivaVex.SecurityManager.Repository
                             SitePermissions = sitePermissions.CopyToTable()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -369,7 +370,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(new CommandDefinition(
                         "[alert].[GetActiveUserAlerts]",
                         new
                         {
@@ -377,7 +378,7 @@ namespace MivaVex.SecurityManager.Repository
                             SubordinatesPermissions = subordinatesPermissions.CopyToTable()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -390,14 +391,14 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(
+                return await SqlUtilities.OpenWithRetryAsync(connection, c => c.QueryAsync<ActiveAlertEntry>(new CommandDefinition(
                         "[alert].[GetActiveGlobalAlerts]",
                         new
                         {
                             TenantId = tenantId
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -412,7 +413,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(
+                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(new CommandDefinition(
                         "[alert].[ResolveAlertInstanceHistoryEntries]",
                         new
                         {
@@ -423,7 +424,7 @@ namespace MivaVex.SecurityManager.Repository
                                                              .CopyToTable()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
 
@@ -438,7 +439,7 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(
+                await SqlUtilities.OpenWithRetryAsync(connection, c => c.ExecuteAsync(new CommandDefinition(
                         "[alert].[EnableOrDisableAlerts]",
                         new
                         {
@@ -448,7 +449,7 @@ namespace MivaVex.SecurityManager.Repository
                             AlertIds = alertIds.CopyToTable().AsTableValuedParameter()
                         },
                         commandType: CommandType.StoredProcedure,
-                        cancellationToken: cancellationToken));
+                        cancellationToken: cancellationToken)));
             }
         }
     }

@@ -214,7 +214,7 @@ namespace MivaVex.SecurityManager.Repository
                 // returns true. Loading the row and then saving would let two machines both claim
                 // it.
                 return ctx.SystemJobs.Where(x => x.ID == (int)systemJobId && x.JobStep == JobStepEnum.Idle).
-                        Update(x => new SystemJob { OperationStartedOn = DateTime.UtcNow, JobStep = JobStepEnum.Running, OperationInProgressOn = Environment.MachineName, ForceStart = false })
+                        Update(x => new SystemJob { OperationStartedOn = DateTime.UtcNow, JobStep = JobStepEnum.InProgress, OperationInProgressOn = Environment.MachineName, ForceStart = false })
                        != 0;
             }
         }

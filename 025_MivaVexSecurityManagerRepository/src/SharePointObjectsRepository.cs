@@ -627,7 +627,7 @@ namespace MivaVex.SecurityManager.Repository
 
 
         public async Task<List<SharePointObjectData>> GetSharePointObjectsByGuidAsync(
-            IEnumerable<(int tenantId, Guid guid)> objectIdentifiers, CancellationToken cancellationToken)
+            IEnumerable<(int ConnectedSiteId, Guid SharePointObjectGuid)> objectIdentifiers, CancellationToken cancellationToken)
         {
             using (var connection = SqlUtilities.PointSqlConnection())
             {
@@ -636,7 +636,7 @@ namespace MivaVex.SecurityManager.Repository
                         {
                             sharePointObjects = objectIdentifiers.Select(o => new
                             {
-                                o.tenantId, o.guid
+                                o.ConnectedSiteId, o.SharePointObjectGuid
                             }).CopyToTable()
                         },
                         commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))).ToList();
@@ -742,7 +742,7 @@ namespace MivaVex.SecurityManager.Repository
                 IsUnique = databaseNode.HasUniqueRoleAssignments || databaseNode.IsRootWeb,
                 IsRootWeb = databaseNode.IsRootWeb,
                 Url = databaseNode.Url,
-                ListTemplateType = databaseNode.ListTemplateTypeID,
+                ListTemplateType = (SharePointListTemplateTypeEnum?)databaseNode.ListTemplateTypeID,
                 SharePointObjectType = databaseNode.SharePointObjectTypeID,
             };
 

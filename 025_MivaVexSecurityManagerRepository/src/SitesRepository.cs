@@ -75,6 +75,22 @@ namespace MivaVex.SecurityManager.Repository
             return null;
         }
 
+        public IEnumerable<SiteInfoLite> GetConnectedSiteCollectionByDbId(IEnumerable<int> ids)
+        {
+            using (SSMEntities entities = new SSMEntities())
+            {
+                // Ids with no row are left out. The list is mapped before the context is
+                // disposed.
+                List<int> idList = ids.ToList();
+                List<DataLayer.ConnectedSiteCollection> siteCollections = entities.ConnectedSiteCollections
+                    .Where(x => idList.Contains(x.ID))
+                    .Include(x => x.ConnectedUnifiedGroups)
+                    .ToList();
+
+                return siteCollections.Select(db => this.mapper.Map<SiteInfoLite>(db)).ToList();
+            }
+        }
+
         public async Task<SiteInfo> GetConnectedSiteCollectionBySiteGuid(Guid siteGuid, CancellationToken cancellationToken)
         {
             using (SSMEntities entities = new SSMEntities())
@@ -124,11 +140,11 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return (await connection.OpenWithRetryAsync<IEnumerable<SiteInfo>>(c => c.QueryAsync<SiteInfo>("[dbo].[GetAllSiteDetails]", new
+                return (await connection.OpenWithRetryAsync<IEnumerable<SiteInfo>>(c => c.QueryAsync<SiteInfo>(new CommandDefinition("[dbo].[GetAllSiteDetails]", new
                 {
                     TenantID = tenantId,
                     ConnectedSitesCollection = sitePermissions.CopyToTable().AsTableValuedParameter()
-                }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))).ToList();
+                }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))).ToList();
             }
         }
 
@@ -142,11 +158,11 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return (await connection.OpenWithRetryAsync<IEnumerable<SiteInfo>>(c => c.QueryAsync<SiteInfo>("[dbo].[GetAllSiteLoadingInfos]", new
+                return (await connection.OpenWithRetryAsync<IEnumerable<SiteInfo>>(c => c.QueryAsync<SiteInfo>(new CommandDefinition("[dbo].[GetAllSiteLoadingInfos]", new
                 {
                     TenantID = tenantId,
                     ConnectedSitesCollection = sitePermissions.CopyToTable().AsTableValuedParameter()
-                }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))).ToList();
+                }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))).ToList();
             }
         }
 
@@ -189,9 +205,9 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return await connection.OpenWithRetryAsync<IEnumerable<SiteInfoBase>>(
-                    c => c.QueryAsync<SiteInfoBase>("[dbo].[GetBaseSiteInfo]",
+                    c => c.QueryAsync<SiteInfoBase>(new CommandDefinition("[dbo].[GetBaseSiteInfo]",
                         new { TenantID = tenantId, siteFilter = siteFilter.CopyToTable(), siteTypesFilter = siteTypesFilter.CopyToTable() },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -212,9 +228,9 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return await connection.OpenWithRetryAsync<IEnumerable<SiteInfoBase>>(
-                    c => c.QueryAsync<SiteInfoBase>("[dbo].[GetBaseSiteInfo]",
+                    c => c.QueryAsync<SiteInfoBase>(new CommandDefinition("[dbo].[GetBaseSiteInfo]",
                         new { TenantID = tenantId, siteFilter = siteFilter.CopyToTable(), siteTypesFilter = siteTypesFilter.CopyToTable() },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -244,12 +260,12 @@ namespace MivaVex.SecurityManager.Repository
                 // Several SharePoint objects can belong to one site, so site ids are deduplicated.
                 // Order is not guaranteed.
                 return (await connection.OpenWithRetryAsync<IEnumerable<SharePointObjectData>>(
-                    x => x.QueryAsync<SharePointObjectData>("[dbo].[GetSharePointObjectsById]",
+                    x => x.QueryAsync<SharePointObjectData>(new CommandDefinition("[dbo].[GetSharePointObjectsById]",
                         new
                         {
                             dt
                         },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))))
                     .Select(spo => spo.SiteId)
                     .Distinct()
                     .ToList();
@@ -281,9 +297,9 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return await connection.OpenWithRetryAsync<IEnumerable<int>>(
-                    c => c.QueryAsync<int>("[dbo].[GetSiteIdsWhereExternalUsersHavePermissions]",
+                    c => c.QueryAsync<int>(new CommandDefinition("[dbo].[GetSiteIdsWhereExternalUsersHavePermissions]",
                         new { TenantID = tenantId, sitesFilterIDs = sitesFilterIDs.CopyToTable() },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -333,9 +349,9 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                return await connection.OpenWithRetryAsync<IEnumerable<SiteCollectionAdministratorInfo>>(c => c.QueryAsync<SiteCollectionAdministratorInfo>("[dbo].[GetSiteCollectionAdministrators]",
+                return await connection.OpenWithRetryAsync<IEnumerable<SiteCollectionAdministratorInfo>>(c => c.QueryAsync<SiteCollectionAdministratorInfo>(new CommandDefinition("[dbo].[GetSiteCollectionAdministrators]",
                         parameters,
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -357,9 +373,9 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return new CheckUsersAreAdministratorsResult(await connection.OpenWithRetryAsync<IEnumerable<SiteAdministratorMapDTO>>(
-                    c => c.QueryAsync<SiteAdministratorMapDTO>("[dbo].[CheckIfUsersAreSiteCollectionAdministrators]",
+                    c => c.QueryAsync<SiteAdministratorMapDTO>(new CommandDefinition("[dbo].[CheckIfUsersAreSiteCollectionAdministrators]",
                         new { TenantID = tenantId, sitesFilterIDs = sitesFilterIDs.CopyToTable(), principalFilterIDs = principalFilterIDs.CopyToTable() },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))));
             }
         }
 
@@ -428,9 +444,9 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return await connection.OpenWithRetryAsync<IEnumerable<PrincipalOnSiteInfo>>(c =>
-                    c.QueryAsync<PrincipalOnSiteInfo>("[dbo].[GetPrincipalsWithRoleOnSite]",
+                    c.QueryAsync<PrincipalOnSiteInfo>(new CommandDefinition("[dbo].[GetPrincipalsWithRoleOnSite]",
                         parameters,
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -439,7 +455,7 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 await connection.OpenWithRetryAsync();
-                await connection.ExecuteAsync("[dbo].[AddSiteAdmins]", new { Admins = siteAdmins.CopyToTable().AsTableValuedParameter() }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken);
+                await connection.ExecuteAsync(new CommandDefinition("[dbo].[AddSiteAdmins]", new { Admins = siteAdmins.CopyToTable().AsTableValuedParameter() }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
             }
         }
 
@@ -448,7 +464,7 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 await connection.OpenWithRetryAsync();
-                await connection.ExecuteAsync("[dbo].[RemoveSiteAdmins]", new { Admins = siteAdmins.CopyToTable().AsTableValuedParameter() }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken);
+                await connection.ExecuteAsync(new CommandDefinition("[dbo].[RemoveSiteAdmins]", new { Admins = siteAdmins.CopyToTable().AsTableValuedParameter() }, commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
             }
         }
 
@@ -524,12 +540,12 @@ namespace MivaVex.SecurityManager.Repository
             using (var connection = SqlUtilities.PointSqlConnection())
             {
                 return await connection.OpenWithRetryAsync<IEnumerable<SitesWithUserInfo>>(
-                    c => c.QueryAsync<SitesWithUserInfo>("[dbo].[GetSharePointSitesWithUser]",
+                    c => c.QueryAsync<SitesWithUserInfo>(new CommandDefinition("[dbo].[GetSharePointSitesWithUser]",
                         new
                         {
                             PrincipalId = principalId
                         },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
             }
         }
 
@@ -544,7 +560,7 @@ namespace MivaVex.SecurityManager.Repository
             // after the awaited query has finished.
             using var connection = SqlUtilities.PointSqlConnection();
             return await connection.OpenWithRetryAsync<IEnumerable<InactiveContentDto>>(
-                c => c.QueryAsync<InactiveContentDto>("[Reports].[InactiveContentReport]",
+                c => c.QueryAsync<InactiveContentDto>(new CommandDefinition("[Reports].[InactiveContentReport]",
                     new
                     {
                         TenantID = tenantId,
@@ -552,7 +568,7 @@ namespace MivaVex.SecurityManager.Repository
                         ConnectedGroupsCollection = groupPermissions.CopyToTable().AsTableValuedParameter(),
                         SelectedSiteTypesCollection = selectedSiteTypes.CopyToTable().AsTableValuedParameter(),
                     },
-                    commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                    commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
         }
 
         /// <summary>
@@ -654,12 +670,12 @@ namespace MivaVex.SecurityManager.Repository
 
             // The single id is wrapped in a one-row table so that the same procedure serves both
             // overloads.
-            return await connection.OpenWithRetryAsync<IEnumerable<PrincipalInfo>>(c => c.QueryAsync<PrincipalInfo>("[dbo].[GetSiteOrGroupOwners]",
+            return await connection.OpenWithRetryAsync<IEnumerable<PrincipalInfo>>(c => c.QueryAsync<PrincipalInfo>(new CommandDefinition("[dbo].[GetSiteOrGroupOwners]",
                             new
                             {
                                 siteIDs = new List<int>() { siteId }.CopyToTable()
                             },
-                            commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                            commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
         }
 
         public async Task<IEnumerable<PrincipalOnSiteInfo>> GetSiteOrGroupOwners(List<int> siteIds, CancellationToken cancellationToken)
@@ -668,12 +684,12 @@ namespace MivaVex.SecurityManager.Repository
 
             // Same procedure as the single-site overload, but each row is mapped to
             // PrincipalOnSiteInfo so that rows can be told apart by site.
-            return await connection.OpenWithRetryAsync<IEnumerable<PrincipalOnSiteInfo>>(c => c.QueryAsync<PrincipalOnSiteInfo>("[dbo].[GetSiteOrGroupOwners]",
+            return await connection.OpenWithRetryAsync<IEnumerable<PrincipalOnSiteInfo>>(c => c.QueryAsync<PrincipalOnSiteInfo>(new CommandDefinition("[dbo].[GetSiteOrGroupOwners]",
                             new
                             {
                                 siteIDs = siteIds.CopyToTable()
                             },
-                            commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                            commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
         }
 
         public async Task SaveGroupMembers(int groupId, IEnumerable<int> userIds, int siteId)
@@ -699,13 +715,13 @@ namespace MivaVex.SecurityManager.Repository
             using var connection = SqlUtilities.PointSqlConnection();
 
             return await connection.OpenWithRetryAsync<IEnumerable<ArchivedGroupMembershipDTO>>(
-                c => c.QueryAsync<ArchivedGroupMembershipDTO>("[ic].[GetAndDeleteArchivedGroupMemberships]",
+                c => c.QueryAsync<ArchivedGroupMembershipDTO>(new CommandDefinition("[ic].[GetAndDeleteArchivedGroupMemberships]",
                         new
                         {
                             SiteID = siteId,
                             GroupIds = groupIds.CopyToTable()
                         },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
         }
 
         public async Task RestoreConnectedSitesAndGroups(int tenantId, List<int> siteIds, List<int> groupIds, CancellationToken cancellationToken)
@@ -716,14 +732,14 @@ namespace MivaVex.SecurityManager.Repository
 
             // Sites and groups are passed as separate tables. Either table may be empty to restore
             // only the other kind.
-            await connection.ExecuteAsync("[ic].[RestoreSoftDeletedSitesAndConnectedGroups]",
+            await connection.ExecuteAsync(new CommandDefinition("[ic].[RestoreSoftDeletedSitesAndConnectedGroups]",
                 new
                 {
                     TenantID = tenantId,
                     SiteIds = siteIds.CopyToTable(),
                     GroupIds = groupIds.CopyToTable()
                 },
-                commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken);
+                commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
         }
 
         public async Task UnarchiveSite(int siteId, string oldName)
@@ -770,13 +786,13 @@ namespace MivaVex.SecurityManager.Repository
             using var connection = SqlUtilities.PointSqlConnection();
 
             return await connection.OpenWithRetryAsync<IEnumerable<SiteMemberCount>>(
-                c => c.QueryAsync<SiteMemberCount>("[dbo].[GetSiteMemberCounts]",
+                c => c.QueryAsync<SiteMemberCount>(new CommandDefinition("[dbo].[GetSiteMemberCounts]",
                         new
                         {
                             TenantID = tenantId,
                             SiteIds = siteIds.CopyToTable().AsTableValuedParameter()
                         },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken));
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)));
         }
 
         public async Task<Dictionary<int, List<string>>> GetSiteMembers(int tenantId, IEnumerable<int> siteIds, CancellationToken cancellationToken)
@@ -791,13 +807,13 @@ namespace MivaVex.SecurityManager.Repository
             // Sites with no members produce no rows, so they are absent from the dictionary
             // instead of mapping to an empty list.
             return (await connection.OpenWithRetryAsync<IEnumerable<SiteMember>>(
-                c => c.QueryAsync<SiteMember>("[dbo].[GetSiteMembers]",
+                c => c.QueryAsync<SiteMember>(new CommandDefinition("[dbo].[GetSiteMembers]",
                         new
                         {
                             TenantID = tenantId,
                             SiteIds = siteIds.CopyToTable().AsTableValuedParameter()
                         },
-                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken)))
+                        commandType: CommandType.StoredProcedure, cancellationToken: cancellationToken))))
                         .GroupBy(x => x.SiteId)
                         .ToDictionary(x => x.Key, x => x.Select(y => y.MemberName).ToList());
         }
@@ -812,14 +828,14 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await connection.OpenWithRetryAsync(c => c.ExecuteAsync("[dbo].[UpdateSiteSharingSettings]",
+                await connection.OpenWithRetryAsync(c => c.ExecuteAsync(new CommandDefinition("[dbo].[UpdateSiteSharingSettings]",
                     new
                     {
                         SiteIds = siteIds.CopyToTable().AsTableValuedParameter(),
                         NewExternalSharingCapability = newSharingSetting
                     },
                     commandType: CommandType.StoredProcedure,
-                    cancellationToken: cancellationToken));
+                    cancellationToken: cancellationToken)));
             }
         }
 
@@ -827,10 +843,10 @@ namespace MivaVex.SecurityManager.Repository
         {
             using (var connection = SqlUtilities.PointSqlConnection())
             {
-                await connection.OpenWithRetryAsync(c => c.ExecuteAsync("[dbo].[UpdateConnectedSiteCollectionMetrics]",
+                await connection.OpenWithRetryAsync(c => c.ExecuteAsync(new CommandDefinition("[dbo].[UpdateConnectedSiteCollectionMetrics]",
                     new { connectedSiteId = connectedSiteId, externalUsersCount = numberOfExternalUsers },
                     commandType: CommandType.StoredProcedure,
-                    cancellationToken: cancellationToken));
+                    cancellationToken: cancellationToken)));
             }
         }
 
