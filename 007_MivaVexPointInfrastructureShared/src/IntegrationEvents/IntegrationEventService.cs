@@ -51,14 +51,14 @@ namespace MivaVex.Point.Infrastructure.Shared.IntegrationEvents
         {
             // Only events from this transaction still marked NotPublished are picked up, so
             // published or failed rows are not resent.
-            var eventsToPublish = _dbContext.IntegrationEvents.Where(x => x.TransactionId == transactionId && x.State == IntegrationEventState.NotPublished).ToList();
+            var eventsToPublish = _dbContext.IntegrationEvents.Where(x => x.TransactionId == transactionId && x.State == (int)IntegrationEventStateEnum.NotPublished).ToList();
 
             foreach (var integrationEventDto in eventsToPublish)
             {
                 try
                 {
                     // Each state change is saved straight away, so a crash leaves the row
-                    // InProgress and it is not picked up again by this query.
+                    // Publishing and it is not picked up again by this query.
                     await markoAsPublishing(integrationEventDto);
                     await publishToEventBus(integrationEventDto);
                     await markAsPublished(integrationEventDto);
@@ -84,19 +84,19 @@ namespace MivaVex.Point.Infrastructure.Shared.IntegrationEvents
 
         private async Task markAsFailed(SecurityManager.DataLayer.IntegrationEvent integrationEventDto)
         {
-            integrationEventDto.State = IntegrationEventState.PublishedFailed;
+            integrationEventDto.State = (int)IntegrationEventStateEnum.PublishedFailed;
             await _dbContext.SaveChangesAsync();
         }
 
         private async Task markAsPublished(SecurityManager.DataLayer.IntegrationEvent integrationEventDto)
         {
-            integrationEventDto.State = IntegrationEventState.Published;
+            integrationEventDto.State = (int)IntegrationEventStateEnum.Published;
             await _dbContext.SaveChangesAsync();
         }
 
         private async Task markoAsPublishing(SecurityManager.DataLayer.IntegrationEvent integrationEventDto)
         {
-            integrationEventDto.State = IntegrationEventState.InProgress;
+            integrationEventDto.State = (int)IntegrationEventStateEnum.Publishing;
             await _dbContext.SaveChangesAsync();
         }
 
