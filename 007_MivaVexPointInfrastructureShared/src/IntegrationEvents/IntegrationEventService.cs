@@ -58,7 +58,7 @@ namespace MivaVex.Point.Infrastructure.Shared.IntegrationEvents
                 try
                 {
                     // Each state change is saved straight away, so a crash leaves the row
-                    // InProgress and it is not picked up again by this query.
+                    // Publishing and it is not picked up again by this query.
                     await markoAsPublishing(integrationEventDto);
                     await publishToEventBus(integrationEventDto);
                     await markAsPublished(integrationEventDto);
