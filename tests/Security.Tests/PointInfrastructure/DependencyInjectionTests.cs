@@ -11,6 +11,8 @@ using MivaVex.Point.Approvals.Infrastructure;
 using MivaVex.Point.Infrastructure.Shared;
 using MivaVex.Point.Notifications.Core.Notification.Commands.DispatchPendingNotifications;
 using MivaVex.Point.Notifications.Infrastructure;
+using MivaVex.Point.Provisioning.Application.Configuration;
+using MivaVex.Point.Provisioning.Application.ResourceProvisionRequests.GetResourceRequestsCount;
 using MivaVex.Point.Provisioning.Application.ResourceProvisionRequests.ProvisionResource.Integration;
 using MivaVex.Point.Provisioning.Application.ResourceTemplate.DeleteResourceTemplate;
 using MivaVex.Point.Provisioning.Infrastructure;
@@ -95,6 +97,19 @@ namespace Security.Tests.PointInfrastructure
                 var nameless = new PublishApprovalPolicyCommand(1, null, "", "", new List<ApprovalStageDefinitionDto>(), new string[0]);
 
                 await Assert.ThrowsAsync<InvalidCommandException>(() => module.ExecuteCommand(nameless));
+            }
+        }
+
+        [Fact]
+        public async Task AQuerySentThroughItsModuleRunsTheRealQueries()
+        {
+            var server = NoServer.Begin();
+            using (var container = fill(new RecordingEventBus()))
+            {
+                var count = await container.Resolve<IProvisioningModule>().ExecuteQuery(new GetResourceRequestsCountQuery(3));
+
+                Assert.Equal(4, count);
+                Assert.Contains("[dbo].[ProvisioningRequests]", server.Queries.Single().Sql);
             }
         }
     }
