@@ -34,7 +34,10 @@ namespace Security.Tests.PointInfrastructure
         private static (PointDbContext, ChildrenMapper) mapper(bool independent)
         {
             SSMEntities.SetConnectionString("Data Source=127.0.0.1,1;Initial Catalog=SSM;Integrated Security=True");
+            // Plain rows, not lazy-loading proxies: nothing here loads, and Mono's runtime type
+            // emitting is kept out of the parallel test run.
             var context = new PointDbContext();
+            context.Configuration.ProxyCreationEnabled = false;
             return (context, new ChildrenMapper(new UnitOfWork(null, context)) { Independent = independent });
         }
 
