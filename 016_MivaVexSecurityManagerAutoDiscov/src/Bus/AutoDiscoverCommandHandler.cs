@@ -143,7 +143,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus
                     .WithMetric("FetchedGroupsOrTeams", groups.Fetched.Count())
                     .WithMetric("DeletedGroupOrTeams", groups.DeletedEntriesCount));
 
-                syncStatusResult = SqlHelper.SetAutodiscoverSyncStatus(command.TenantId, LastCrawlStatusEnum.Completed);
+                syncStatusResult = SqlHelper.SetAutodiscoverSyncStatus(command.TenantId, LastCrawlStatusEnum.Completed, null);
 
                 // Sites connected to a group are left out so they are not counted twice with the
                 // groups.

@@ -7,13 +7,11 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Models;
 using MivaVex.SecurityManager.Base.Models.QueryParams;
 using MivaVex.SecurityManager.WorkerUtils.Database.Enum;
+using LastCrawlStatusEnum = MivaVex.SecurityManager.WorkerUtils.Database.Enum.LastCrawlStatusEnum;
 using MivaVex.SecurityManager.WorkerUtils.Database;
 using MivaVex.SecurityManager.AutoDiscoverWorker.Model;
 using MivaVex.Standard.Reflection;
-using MivaVex.SecurityManager.Business.SharePoint.SecurityGroups;
-using MivaVex.SecurityManager.Business.SharePoint.Shared.Enums;
 using MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading.DeltaLinks;
-using MivaVex.SecurityManager.Business.Models.SharePointSites;
 
 namespace MivaVex.SecurityManager.AutoDiscoverWorker.Database
 {
@@ -167,7 +165,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Database
 						StorageWarningThresholdMB = sqlReader.IsDBNull(storageWarningThresholdMBIndex) ? (long?)null : sqlReader.GetInt64(storageWarningThresholdMBIndex),
 						StorageMaxThresholdMB = sqlReader.IsDBNull(storageMaxThresholdMBIndex) ? (long?)null : sqlReader.GetInt64(storageMaxThresholdMBIndex),
 						ExternalSharingCapability = sqlReader.IsDBNull(externalSharingCapabilityIndex) ? (int?)null : sqlReader.GetInt16(externalSharingCapabilityIndex),
-						Type = sqlReader.IsDBNull(siteTypeIndex) ? (int)OfficeGroupType.DefaultSharePoint : sqlReader.GetInt32(siteTypeIndex),
+						Type = sqlReader.IsDBNull(siteTypeIndex) ? (int)SiteTypeEnum.ClassicSite : sqlReader.GetInt32(siteTypeIndex),
 					};
 
 					result.Add(siteCollection);

@@ -30,7 +30,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Model
         public string Template { get; set; }
         public int? ExternalSharingCapability { get; set; }
         /// <summary>
-        /// Defaults to OfficeGroupType.DefaultSharePoint when read from a row whose Type column is
+        /// Defaults to SiteTypeEnum.ClassicSite when read from a row whose Type column is
         /// null.
         /// </summary>
         public int Type { get; set; }

@@ -92,7 +92,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 					{
 						Url = sc.SiteUrl.TrimEnd('/'),
 						SiteGuid = sc.SiteId,
-						Type = (int)(sc.IsGroupConnected ? SecurityGroupTypeEnum.SharePoint : SecurityGroupTypeEnum.None),
+						Type = (int)(sc.IsGroupConnected ? SiteTypeEnum.Group : SiteTypeEnum.ClassicSite),
 						Name = sc.Title,
 						State = sc.TimeDeleted.HasValue ? (int)SiteStateEnum.RecycleBin : matchingConnectedSiteCollection != null && matchingConnectedSiteCollection.State == (int)SiteStateEnum.Archived ? matchingConnectedSiteCollection.State : (int)SiteStateEnum.Normal,
 						CreatedOn = sc.TimeCreated,
@@ -110,7 +110,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 			var connectedGuids = new HashSet<Guid?>(discoveredObjects.ConnectedEntries.Select(x => x.SiteGuid));
 			// Stored sites that this run did not return are marked Deleted. OneDrive and private
 			// channel rows are left out here because their own methods handle them.
-			var groupEntriesForRemoval = _connectedSiteCollections.Where(x => x.Type != (int)SecurityGroupTypeEnum.PrivateChannel && x.Type != (int)SecurityGroupTypeEnum.Onedrive && !connectedGuids.Contains(x.SiteGuid)).ToList();
+			var groupEntriesForRemoval = _connectedSiteCollections.Where(x => x.Type != (int)SiteTypeEnum.PrivateChannel && x.Type != (int)SiteTypeEnum.OneDrive && !connectedGuids.Contains(x.SiteGuid)).ToList();
 			groupEntriesForRemoval.ForEach(x =>
 			{
 				// An existing deletion time is kept, so repeated runs do not move it forward.
@@ -191,7 +191,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 		private async Task<IEnumerable<IMsGraphGroup>> getGroupsAsync()
 		{
 			string sharePointRootUrl = await _tenantPropertiesCache.GetSharePointRootUrl(_pointAuthenticationContext);
-			return await _groupGraphLoader.GetGroupsAsync(useBeta: false, false, false, false, true, sharePointRootUrl);
+			return await _groupGraphLoader.GetGroupsAsync(false, false, false, false, true, sharePointRootUrl);
 		}
 
 
@@ -206,7 +206,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 					Url = siteDetailsEntry.Url.TrimEnd('/'),
 					Name = siteDetailsEntry.Title,
 					Template = "Personal site",
-					Type = (int)SecurityGroupTypeEnum.Onedrive,
+					Type = (int)SiteTypeEnum.OneDrive,
 					ExternalSharingCapability = siteDetailsEntry.SharingCapability,
 					StorageWarningThresholdMB = siteDetailsEntry.StorageWarningMB,
 					StorageMaxThresholdMB = siteDetailsEntry.StorageUsageMaxMB,
@@ -215,7 +215,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 				}).ToList();
 
 
-			Dictionary<string, int?> connectedSiteCollections = await InsertOrUpdateOneDrivesOrPrivateChannels(fetchedSiteCollections, _connectedSiteCollections.Where(x => x.Type == (int)SecurityGroupTypeEnum.Onedrive));
+			Dictionary<string, int?> connectedSiteCollections = await InsertOrUpdateOneDrivesOrPrivateChannels(fetchedSiteCollections, _connectedSiteCollections.Where(x => x.Type == (int)SiteTypeEnum.OneDrive));
 
 			// Only sites that got a database id back are kept.
 			List<ConnectedSiteEntry> connectedOneDriveSiteEntries = oneDrives
@@ -231,7 +231,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 			// This passes the ids of OneDrives seen in this run, with Deleted as the state to use.
 			// The returned count is reported as the deleted total.
 			int markedDeleteSitesCount = SqlHelper.MarkDeletedSites(
-				_tenantId, (int)SecurityGroupTypeEnum.Onedrive,
+				_tenantId, (int)SiteTypeEnum.OneDrive,
 				connectedOneDriveSiteEntries.Where(x => x.ConnectedSiteCollectionId.HasValue).Select(x => x.ConnectedSiteCollectionId.Value).ToList(),
 				SiteStateEnum.Deleted
 				);
@@ -248,7 +248,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 		{
 			// The key is the stored URL, compared case-sensitively. ToDictionary throws on a
 			// duplicate URL.
-			Dictionary<string, ConnectedSiteCollectionEntry> currentPrivateChannels = _connectedSiteCollections.Where(x => x.Type == (int)SecurityGroupTypeEnum.PrivateChannel).ToDictionary(x => x.Url, x => x);
+			Dictionary<string, ConnectedSiteCollectionEntry> currentPrivateChannels = _connectedSiteCollections.Where(x => x.Type == (int)SiteTypeEnum.PrivateChannel).ToDictionary(x => x.Url, x => x);
 			List<SiteInfo> privateChannelSiteInfos = (await getPrivateChannelSiteCollections()).ToList();
 			// A stored Deleted private channel that appears again becomes Normal. Other stored
 			// states, such as Archived, are kept, and new channels start as Normal.
@@ -264,7 +264,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 					StorageWarningThresholdMB = siteDetailsEntry.StorageWarningMB,
 					StorageMaxThresholdMB = siteDetailsEntry.StorageUsageMaxMB,
 					SiteGuid = null,
-					Type = (int)SecurityGroupTypeEnum.PrivateChannel,
+					Type = (int)SiteTypeEnum.PrivateChannel,
 					State = currentPrivateChannels.ContainsKey(url) ? (currentPrivateChannels[url].State == (int)SiteStateEnum.Deleted ? (int)SiteStateEnum.Normal : currentPrivateChannels[url].State) : (int)SiteStateEnum.Normal
 				};
 			}).ToList();
@@ -284,7 +284,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 
 			// Private channels pass RecycleBin as the state, not the Deleted used for OneDrives.
 			int markedDeleteSitesCount = SqlHelper.MarkDeletedSites(
-				_tenantId, (int)SecurityGroupTypeEnum.PrivateChannel,
+				_tenantId, (int)SiteTypeEnum.PrivateChannel,
 				connectedOneDriveSiteEntries.Where(x => x.ConnectedSiteCollectionId.HasValue).Select(x => x.ConnectedSiteCollectionId.Value).ToList(),
 				SiteStateEnum.RecycleBin
 			);

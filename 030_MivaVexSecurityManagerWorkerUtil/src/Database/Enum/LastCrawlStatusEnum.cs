@@ -6,6 +6,12 @@ namespace MivaVex.SecurityManager.WorkerUtils.Database.Enum
     public enum LastCrawlStatusEnum
     {
         Ok = 0,
-        Error = 1
+        Error = 1,
+
+        // Names the workers use for the outcomes above: each stands for the same value.
+        OK = Ok,
+        Success = Ok,
+        Completed = Ok,
+        Failed = Error
     }
 }

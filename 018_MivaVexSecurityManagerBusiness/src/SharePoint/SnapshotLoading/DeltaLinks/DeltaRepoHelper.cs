@@ -9,6 +9,10 @@ namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading.DeltaLinks
     {
         HardDeletedUsers = 0,
         HardDeletedSecurityGroups = 1,
+        // The delta links the auto discover worker (groups) and the users worker (directory
+        // objects) store.
+        Groups = 2,
+        DirectoryObjects = 3,
     }
 
     
