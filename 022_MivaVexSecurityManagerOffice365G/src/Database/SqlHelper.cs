@@ -1,6 +1,7 @@
 using MivaVex.SecurityManager.Office365GroupsWorker.Model;
 using MivaVex.SecurityManager.WorkerUtils.Database;
 using MivaVex.SecurityManager.WorkerUtils.Database.Enum;
+using LastCrawlStatusEnum = MivaVex.SecurityManager.WorkerUtils.Database.Enum.LastCrawlStatusEnum;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.Standard.Reflection;

@@ -1,7 +1,6 @@
 using Microsoft.Graph;
 using MivaVex.SecurityManager.SPO.Model.Beta;
 using MivaVex.SecurityManager.SPO.Graph;
-using MivaVex.SecurityManager.WorkerUtils.Office365;
 using System;
 using SPO = MivaVex.SecurityManager.SPO;
 

@@ -5,7 +5,6 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Model.Manager.Processing;
 using MivaVex.SecurityManager.Base.Model.Manager.Request;
 using MivaVex.SecurityManager.Base.Utilities;
-using MivaVex.SecurityManager.Office365GroupsWorker.Configurations;
 using MivaVex.SecurityManager.Office365GroupsWorker.Model;
 using MivaVex.SecurityManager.SPO.Business.Core;
 using MivaVex.SecurityManager.SPO.Graph;
@@ -30,7 +29,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     Email = x.Email,
                     ExternalUser = !x.IsAadGroupType() && ClientUser.IsUserExternal(x.UserPrincipalName),
                     Name = x.UserPrincipalName ?? "",
-                    PrincipalTypeID = x.IsAadGroupType() ? (long)PrincipalTypeEnum.SecurityGroup : (long)PrincipalTypeEnum.User
+                    PrincipalTypeID = x.IsAadGroupType() ? (int)PrincipalTypeEnum.SecurityGroup : (int)PrincipalTypeEnum.User
                 };
                 return principal;
             }) ?? new List<Principal>()).Union(groups.SelectMany(g => g.Owners?.Select(x =>
@@ -43,7 +42,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     Email = x.Email,
                     ExternalUser = !x.IsAadGroupType() && ClientUser.IsUserExternal(x.UserPrincipalName),
                     Name = x.UserPrincipalName ?? "",
-                    PrincipalTypeID = x.IsAadGroupType() ? (long)PrincipalTypeEnum.SecurityGroup : (long)PrincipalTypeEnum.User
+                    PrincipalTypeID = x.IsAadGroupType() ? (int)PrincipalTypeEnum.SecurityGroup : (int)PrincipalTypeEnum.User
                 };
                 return principal;
             }) ?? new List<Principal>()));
@@ -61,8 +60,8 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                     ExternalUser = false,
                     Name = O365ModelHelper.GetSecurityGroupIdentifier(g, false),
                     PrincipalTypeID = MSGraphGroupHelpers.IsUnifiedGroup(g) 
-                        ? ( g.IsTeamsGroup ? (long) PrincipalTypeEnum.TeamsGroup : (long)PrincipalTypeEnum.O365Group) 
-                        : (long)PrincipalTypeEnum.SecurityGroup,
+                        ? ( g.IsTeamsGroup ? (int)PrincipalTypeEnum.TeamsGroup : (int)PrincipalTypeEnum.O365Group) 
+                        : (int)PrincipalTypeEnum.SecurityGroup,
                     Email = g.Mail
                 });
 
@@ -77,7 +76,7 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker.Utils
                         DisplayName = g.DisplayName + " Owners",
                         ExternalUser = false,
                         Name = O365ModelHelper.GetSecurityGroupIdentifier(g, true),
-                        PrincipalTypeID = g.IsTeamsGroup ? (long)PrincipalTypeEnum.TeamsGroup : (long)PrincipalTypeEnum.O365Group,
+                        PrincipalTypeID = g.IsTeamsGroup ? (int)PrincipalTypeEnum.TeamsGroup : (int)PrincipalTypeEnum.O365Group,
                         Email = g.Mail
                     });
                 }
