@@ -54,7 +54,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         {
             get
             {
-                return _globalOptionsService.GetOption_Integer(OptionIDEnum.AzureAutodiscover_AutodiscoveryRefreshRetryPeriodHours).GetAwaiter().GetResult();
+                return _globalOptionsService.GetOption_Integer(OptionIDEnum.AutodiscoverRefreshThresholdHours).GetAwaiter().GetResult();
             }
         }
     }

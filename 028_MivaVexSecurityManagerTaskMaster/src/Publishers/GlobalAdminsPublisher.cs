@@ -49,7 +49,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         {
             get
             {
-                return _globalOptionsService.GetOption_Integer(OptionIDEnum.AzureGlobalAdmin_GlobalAdminRefreshRetryPeriodHours).GetAwaiter().GetResult();
+                return _globalOptionsService.GetOption_Integer(OptionIDEnum.GlobalAccountRefreshTresholdHours).GetAwaiter().GetResult();
             }
         }
     }

@@ -96,7 +96,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         protected override int JobQueuedDurationThresholdHours 
         { 
             // This blocks on the async option lookup each time the property is read.
-            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.SecurityGroupsAnalysisDashboardGroupBoardLimitationCriticalSeconds).GetAwaiter().GetResult(); }
+            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.GroupRefreshThresholdHours).GetAwaiter().GetResult(); }
         }
     }
 }

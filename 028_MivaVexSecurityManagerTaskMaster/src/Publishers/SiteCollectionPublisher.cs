@@ -93,7 +93,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         {
             get
             {
-                return _globalOptionsService.GetOption_Integer(OptionIDEnum.SharePointSites_SiteRefreshRetryPeriodHours).GetAwaiter().GetResult();
+                return _globalOptionsService.GetOption_Integer(OptionIDEnum.SiteCollectionRefreshThresholdHours).GetAwaiter().GetResult();
             }
         }
     }

@@ -64,7 +64,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         protected override int JobQueuedDurationThresholdHours
         {
             // Read again on every access, blocking synchronously on the async option lookup.
-            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.UnusedContentSearchLimitationDays).GetAwaiter().GetResult(); }
+            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.UnusedContentRefreshTreshold).GetAwaiter().GetResult(); }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Publishers
         protected override int JobQueuedDurationThresholdHours
         {
             // Read again on every access, blocking synchronously on the async option lookup.
-            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.UserSearchLimitationDays).GetAwaiter().GetResult(); }
+            get { return _globalOptionsService.GetOption_Integer(OptionIDEnum.UserRefreshThresholdHours).GetAwaiter().GetResult(); }
         }
     }
 }

@@ -1,0 +1,6 @@
+namespace MivaVex.SecurityManager.TaskMaster.Publishers
+{
+    public interface IGlobalAdminsPublisher : IPublisher
+    {
+    }
+}
