@@ -42,7 +42,6 @@ namespace Security.Tests.Bus
         private static ICommandBus createBus(params QueueParameters[] queues)
         {
             var container = new UnityContainer();
-            container.RegisterInstance<IUnityContainer>(container);
             container.RegisterSingleton<IAzureServiceBusProvider, DefaultAzureServiceBusProvider>(new Unity.Injection.InjectionConstructor(new object[] { null }));
             container.RegisterSingleton<IServiceBusSubscriptionManager, ServiceBusSubscriptionManager>();
             container.RegisterInstance<ICommandBusOptions>(new Options { Queues = new List<QueueParameters>(queues) });
