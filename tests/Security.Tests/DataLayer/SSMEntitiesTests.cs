@@ -1,3 +1,4 @@
+using System.Data.Entity;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
@@ -36,6 +37,30 @@ namespace Security.Tests.DataLayer
                 var jobKey = workspace.GetItem<EntityType>("SSMModel.SystemJob", DataSpace.CSpace).KeyMembers.Single();
                 Assert.Equal("ID", jobKey.Name);
                 Assert.Contains("[dbo].[CredentialTenantDetails]", context.AzureCredentialTenantDetails.ToString());
+            }
+        }
+
+        [Fact]
+        public void EveryNavigationOfTheEntityClassesTranslatesToAJoin()
+        {
+            SSMEntities.SetConnectionString(SqlConnectionString);
+            using (var context = new SSMEntities())
+            {
+                var workspace = ((IObjectContextAdapter)context).ObjectContext.MetadataWorkspace;
+                int navigations = 0;
+                foreach (var property in typeof(SSMEntities).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.Name == "DbSet`1"))
+                {
+                    var entityType = workspace.GetItem<EntityType>("SSMModel." + property.PropertyType.GetGenericArguments()[0].Name, DataSpace.CSpace);
+                    foreach (var navigation in entityType.NavigationProperties)
+                    {
+                        Assert.Contains("JOIN", ((IQueryable<object>)property.GetValue(context)).Include(navigation.Name).ToString());
+                        navigations++;
+                    }
+                }
+
+                // Of the 297 navigations the entity classes declare, those with no key column or join table in the model stay out.
+                Assert.Equal(270, navigations);
+                Assert.Contains("[dbo].[PolicySite]", context.Policies.Include(p => p.ConnectedSiteCollections).ToString());
             }
         }
 
