@@ -1,3 +1,6 @@
+using MivaVex.SecurityManager.Business.SecurityService;
+using SecurityStatusEnum = MivaVex.SecurityManager.Business.SecurityService.SecurityStatus;
+
 namespace MivaVex.SecurityManager.Business.Activation
 {
     /// <summary>

@@ -7,7 +7,6 @@ using Dapper;
 using MivaVex.SecurityManager.DataLayer;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.Standard.Reflection;
-using MivaVex.SecurityManager.Business.Data.DTOs;
 using System.Data;
 using MivaVex.Standard.Core.Extensions;
 

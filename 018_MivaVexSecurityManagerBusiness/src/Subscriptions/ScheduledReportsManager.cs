@@ -37,7 +37,7 @@ namespace MivaVex.SecurityManager.Business.Subscriptions
 
             // When the licence disallows scheduled reports, nothing is sent and no progress update
             // is emitted; only the Failed finish is reported.
-            if (!_scheduledReportsService.AreScheduledReportsAllowedToRun(Activation.LicenseContext.Current))
+            if (!_scheduledReportsService.AreScheduledReportsAllowedToRun(Activation.L.E))
             {
                 progressNotifier.OnJobFinished(null, ProgressActionStateEnum.Failed);
                 return;

@@ -23,7 +23,6 @@ using MivaVex.SecurityManager.Business.Models.TreeViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.HierarchyTreeViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.UserAccessTreeViewModels;
-using MivaVex.SecurityManager.Business.Models.TreeViewModels.UserPermissionsReport;
 using MivaVex.SecurityManager.Business.Utilities.Extensions;
 
 namespace MivaVex.SecurityManager.Business.Utilities

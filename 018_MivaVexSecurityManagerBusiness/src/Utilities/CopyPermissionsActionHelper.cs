@@ -6,7 +6,6 @@ using MivaVex.SecurityManager.Base.DTO.Principal;
 using MivaVex.SecurityManager.Base.Notifier;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Business.Services.Contracts;
-using MivaVex.SecurityManager.Business.Services.Contracts.Commands.Permissions;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

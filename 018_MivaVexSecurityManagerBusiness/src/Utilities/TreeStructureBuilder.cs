@@ -11,15 +11,8 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.SiteContentReport;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels;
-using MivaVex.SecurityManager.Business.LinqMaps;
-using MivaVex.SecurityManager.Business.Models.PermissionTreeViewModelData;
-using MivaVex.SecurityManager.Repository.Final_repository.Commands.SPO;
-using MivaVex.SecurityManager.Business.SecurityExtensions;
-using MivaVex.SecurityManager.Business.Services.Contracts.Commands;
-using MivaVex.SecurityManager.Repository.Final_repository.Queries.SPO;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Business.Utilities;
-using static MivaVex.SecurityManager.Base.Constants;
 using MivaVex.SecurityManager.SPO.Model;
 using System.Net.NetworkInformation;
 

@@ -132,11 +132,11 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels
                                   Tooltip = "Activity is based on usage of SharePoint, Exchange, Teams and Yammer in the last {0} days.",
                                   Width = 105, MinWidth = 105, IncludeKeptActivityInColumnFilter = true)]
         public ActivityTypeEnum ActivityType
-            => ActivityUtils.GetActivityTypeEnumValue(new[] { SharePointLastActivity.IsActive,
+            => ActivityUtils.GetActivityTypeEnumValue(BoolUtils.Any(new[] { SharePointLastActivity.IsActive,
                                                               ExchangeLastActivity.IsActive,
                                                               YammerLastActivity.IsActive,
                                                               TeamsLastActivity.IsActive,
-                                                            }.Any(),
+                                                            }),
                                                       KeepUntilDate);
         /// <summary>
         /// Latest date across the four sources, computed by MaxOrNull. It is nullable, so rows

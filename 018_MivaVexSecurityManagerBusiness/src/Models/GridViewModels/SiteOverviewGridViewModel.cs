@@ -154,11 +154,11 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels
                                   Tooltip = "Activity is based on usage of SharePoint, Exchange, Teams and Yammer in the last {0} days.",
                                   Width = 105, MinWidth = 105, IncludeKeptActivityInColumnFilter = true, IsVisibleByDefault = false)]
         public ActivityTypeEnum ActivityType
-            => ActivityUtils.GetActivityTypeEnumValue(new[] { SharePointLastActivity.IsActive,
+            => ActivityUtils.GetActivityTypeEnumValue(BoolUtils.Any(new[] { SharePointLastActivity.IsActive,
                                                               ExchangeLastActivity.IsActive,
                                                               YammerLastActivity.IsActive,
                                                               TeamsLastActivity.IsActive,
-                                                            }.Any(),
+                                                            }),
                                                       KeepUntilDate);
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using MivaVex.SecurityManager.Base.DTO.Actions;
 using MivaVex.SecurityManager.Base.Interfaces;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
-using MivaVex.SecurityManager.Business.Models.GridViewModels;
+using MivaVex.SecurityManager.Business.Models.GridViewModels.Actions;
 
 namespace MivaVex.SecurityManager.Business.Services.Contracts
 {

@@ -5,7 +5,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations {
     using Base.Interfaces.Repositories;
     using Base.RepositoryDataTypes;
     using Exceptions;
-    using Models.GridViewModels;
+    using Business.Models.GridViewModels.Actions;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;

@@ -209,7 +209,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             var ensuredPrincipals = new Dictionary<int, PrincipalInfo>();
 
             // A null or empty list returns an empty dictionary and does no lookup.
-            if (ArrayExtensions.IsNullOrEmpty(alertInstances))
+            if (CollectionExtensions.IsNullOrEmpty(alertInstances))
             {
                 return ensuredPrincipals;
             }
@@ -447,7 +447,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         {
             var selectedEveryoneGroupsGroupInfo = new Dictionary<EveryoneGroupsTypeFilterEnum, GroupInfo>();
             // Get all possible everyone groups from the tenancy
-            var groupInfos = (await _principalService.GetSpecialSecurityGroups(tenantId)).ToList();
+            var groupInfos = (await _principalService.GetSpecialSecurityGroups(tenantId, System.Threading.CancellationToken.None)).ToList();
             // Either login name counts as the same group. The first match wins if both are
             // present.
             var everyoneGroup = groupInfos.FirstOrDefault(sg => sg.LoginName == "c:0(.s|true" || sg.LoginName == "everyone");

@@ -218,57 +218,57 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             // The public team gets only the minimum-two-owners policy, not the five-owner maximum,
             // and it uses the admin-only approval.
             var publicTeam = new PublishResourceTemplateCommand(null, tenantId, "Public team", "For general topics accessible to the entire organization.",
-                adminApprovalId, null, ResourceProvisionTypeEnum.Team,
+                adminApprovalId, null, ResourceProvisionTypeEnum.MicrosoftTeam,
                 new List<ITemplateProperty>
                 {
-                    new TemplateProperty<string>("msTemplateId", "standard", RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("privacy", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("showWorkspaceInOutlook", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>(), RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.NotAllowed)
+                    new TemplateProperty<string>("msTemplateId", "standard", RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("privacy", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("showWorkspaceInOutlook", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>(), RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.Block)
                 }, policyIdsForPrivateGroupTemplate, "", "", currentUserId);
 
             // The department team uses the two-stage manager-then-admin approval and both owner
             // policies.
             var departmentTeams = new PublishResourceTemplateCommand(null, tenantId, "Department team", "For team collaboration and activities.",
-                manageAndAdminApprovalId, null, ResourceProvisionTypeEnum.Team, new List<ITemplateProperty>
+                manageAndAdminApprovalId, null, ResourceProvisionTypeEnum.MicrosoftTeam, new List<ITemplateProperty>
                 {
-                    new TemplateProperty<string>("msTemplateId", "standard", RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("privacy", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("showWorkspaceInOutlook", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>(), RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.NotAllowed)
+                    new TemplateProperty<string>("msTemplateId", "standard", RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("privacy", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("showWorkspaceInOutlook", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>(), RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.Block)
                 }, policyIds, "", "", currentUserId);
 
             // The project team uses manager-only approval. It also adds the requester's manager as
             // owner, with the current user's AAD id as the owner fallback.
             var manageAProject = new PublishResourceTemplateCommand(null, tenantId, "Manage a project",
-                "Co-ordinate your internal and external projects.", managerApprovalId, null, ResourceProvisionTypeEnum.Team,
+                "Co-ordinate your internal and external projects.", managerApprovalId, null, ResourceProvisionTypeEnum.MicrosoftTeam,
                 new List<ITemplateProperty>
                 {
-                    new TemplateProperty<string>("msTemplateId", "com.microsoft.teams.template.ManageAProject", RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("privacy", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", true, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<bool>("showWorkspaceInOutlook", false, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Editable),
-                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>{currentUserAadId.ToString()}, RequesterPermissionLevelEnum.NotAllowed),
-                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.NotAllowed)
+                    new TemplateProperty<string>("msTemplateId", "com.microsoft.teams.template.ManageAProject", RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("privacy", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsOwner", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsOwner", true, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("includeManagerOfRequesterAsMember", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<bool>("showWorkspaceInOutlook", false, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("owners", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("members", new List<object>(), RequesterPermissionLevelEnum.Update),
+                    new TemplateProperty<object>("managerOfRequesterAsOwnerFallback", new List<object>{currentUserAadId.ToString()}, RequesterPermissionLevelEnum.Block),
+                    new TemplateProperty<object>("managerOfRequesterAsMemberFallback", new List<object>(), RequesterPermissionLevelEnum.Block)
                 }, policyIds, "", "", currentUserId);
 
             await _provisioningModule.ExecuteCommand(publicTeam);

@@ -30,7 +30,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         /// Only groups that are both in groupIds and permitted to the caller are fetched; requested
         /// ids outside the permissions are silently dropped.
         /// </summary>
-        public async Task<IEnumerable<MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup.UnifiedGroupData>> GetGroupDetails(int tenantId, IEnumerable<int> groupIds, IPointSecurityContext pointSecurityContext)
+        public async Task<IEnumerable<global::MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup.UnifiedGroupData>> GetGroupDetails(int tenantId, IEnumerable<int> groupIds, IPointSecurityContext pointSecurityContext)
         {
             // group permissions for current tenant intersected with passed groupIds
             PointUserGroupPermissions permissions = (PointUserGroupPermissions)pointSecurityContext.GetGroupPermissions(tenantId).IntersectWith(groupIds);
@@ -42,7 +42,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         /// Same trimming as GetGroupDetails: the result holds only requested sites that the
         /// caller's site permissions also cover.
         /// </summary>
-        public async Task<IEnumerable<MivaVex.SecurityManager.Base.RepositoryDataTypes.Site.SiteInfo>> GetSiteDetails(int tenantId, IPointSecurityContext pointSecurityContext, IEnumerable<int> siteIds)
+        public async Task<IEnumerable<global::MivaVex.SecurityManager.Base.RepositoryDataTypes.Site.SiteInfo>> GetSiteDetails(int tenantId, IPointSecurityContext pointSecurityContext, IEnumerable<int> siteIds)
         {
             // site permissions for current tenant intersected with passed siteIds
             PointUserSitePermissions permissions = (PointUserSitePermissions)pointSecurityContext.GetSitePermissions(tenantId).IntersectWith(siteIds);

@@ -354,7 +354,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                         .GetSiteOwnerInactiveContentTemplateData(
                             inactiveContentTask,
                             inactiveContentThreshold, supportedActions, inactiveContentDueDatePeriod,
-                            InactiveContentEmailTemplateTypeEnum.NewTaskCreatedTemplate, tenant.FirstInstallationDate,
+                            InactiveContentEmailTemplateTypeEnum.NewTaskCreatedTemplate, tenant.FirstInstallationDate.GetValueOrDefault(),
                             templateCustomizationOptions, emailSubject);
 
                     emailRequests.Add(

@@ -12,7 +12,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
     using Base.RepositoryDataTypes.Principal;
     using Base.RepositoryDataTypes.Principal.PrincipalWithHierarchy;
     using Base.SaaSComponents;
-    using Models.GridViewModels.UserViewModels;
+    using Business.Models.GridViewModels.UserViewModels;
     using Services.Contracts;
     using Services.Models;
 
@@ -66,7 +66,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             {
                 // Children are attached only to a parent that is itself top-level; rows whose
                 // parent is nested deeper or absent are left out.
-                var parent = viewModels.FirstOrDefault(x => x.Id == group.Key);
+                var parent = viewModels.FirstOrDefault(x => x.DatabaseId == group.Key);
                 if (parent != null)
                 {
                     parent.InnerUsers = group.OrderBy(x => x.Name).Select(_mapper.Map<UserBasicViewModel>).ToList();

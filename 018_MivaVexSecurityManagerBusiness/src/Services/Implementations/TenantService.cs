@@ -133,8 +133,8 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
             return new TenantSharingSettingsDTO
             {
-                SiteSharingCapability = siteSharingCapability,
-                OneDriveSharingCapability = oneDriveSharingCapability
+                SiteSharingCapability = (Base.Enums.SPO.ExternalSharingCapabilityEnum)siteSharingCapability,
+                OneDriveSharingCapability = (Base.Enums.SPO.ExternalSharingCapabilityEnum)oneDriveSharingCapability
             };
         }
 

@@ -4,11 +4,11 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using MivaVex.SecurityManager.Base.Interfaces.Repositories;
-    using MivaVex.SecurityManager.Base.Notifier;
-    using MivaVex.SecurityManager.Base.Utilities;
-    using MivaVex.SecurityManager.Business.UserAction.ContextResolvers;
-    using MivaVex.SecurityManager.Business.Services.Contracts;
+    using global::MivaVex.SecurityManager.Base.Interfaces.Repositories;
+    using global::MivaVex.SecurityManager.Base.Notifier;
+    using global::MivaVex.SecurityManager.Base.Utilities;
+    using global::MivaVex.SecurityManager.Business.UserAction.ContextResolvers;
+    using global::MivaVex.SecurityManager.Business.Services.Contracts;
     using Unity;
 
     public class UserActionContextResolverService : IUserActionContextResolverService

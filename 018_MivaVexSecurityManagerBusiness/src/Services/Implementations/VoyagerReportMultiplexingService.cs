@@ -4,7 +4,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using MivaVex.Point.Voyager;
+    using global::MivaVex.Point.Voyager;
 
     /// <summary>
     /// Lets concurrent identical report requests from the same user context share one running task,

@@ -7,6 +7,15 @@ namespace MivaVex.SecurityManager.Business.Services.Models
     /// </summary>
     public class TeamChannelUser : PrincipalInfo
     {
+        public TeamChannelUser()
+        {
+        }
+
+        public TeamChannelUser(int principalId)
+        {
+            PrincipalID = principalId;
+        }
+
         public int ChannelId { get; set; }
         public bool IsOwner { get; set; }
     }

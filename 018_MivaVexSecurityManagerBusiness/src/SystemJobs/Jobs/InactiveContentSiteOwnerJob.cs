@@ -100,7 +100,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                         {
                             var templateData = SiteOwnerInactiveContentService.GetSiteOwnerInactiveContentTemplateData(
                                 task, inactiveContentThreshold, supportedActions, dueDatePeriod,
-                                InactiveContentEmailTemplateTypeEnum.NewTaskCreatedTemplate, tenant.FirstInstallationDate,
+                                InactiveContentEmailTemplateTypeEnum.NewTaskCreatedTemplate, tenant.FirstInstallationDate.GetValueOrDefault(),
                                 customizationOptions, customSubject);
 
                             emailRequests.Add(SiteOwnerInactiveContentService.GetEmailRequest(task.TenantId, templateData));
@@ -131,7 +131,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                         {
                             var templateData = SiteOwnerInactiveContentService.GetSiteOwnerInactiveContentTemplateData(
                                 task, inactiveContentThreshold, supportedActions, dueDatePeriod,
-                                InactiveContentEmailTemplateTypeEnum.FirstReminderTemplate, tenant.FirstInstallationDate,
+                                InactiveContentEmailTemplateTypeEnum.FirstReminderTemplate, tenant.FirstInstallationDate.GetValueOrDefault(),
                                 customizationOptions, customSubject);
 
                             emailRequests.Add(SiteOwnerInactiveContentService.GetEmailRequest(task.TenantId, templateData));
@@ -150,7 +150,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                         {
                             var templateData = SiteOwnerInactiveContentService.GetSiteOwnerInactiveContentTemplateData(
                                 task, inactiveContentThreshold, supportedActions, dueDatePeriod,
-                                InactiveContentEmailTemplateTypeEnum.LastReminderTemplate, tenant.FirstInstallationDate,
+                                InactiveContentEmailTemplateTypeEnum.LastReminderTemplate, tenant.FirstInstallationDate.GetValueOrDefault(),
                                 customizationOptions, customSubject);
 
                             emailRequests.Add(SiteOwnerInactiveContentService.GetEmailRequest(task.TenantId, templateData));

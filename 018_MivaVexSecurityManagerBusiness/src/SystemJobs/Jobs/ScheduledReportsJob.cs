@@ -30,7 +30,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
         private async Task internalExecute()
         {
             // When the ScheduledReports feature is not allowed, nothing is checked or sent.
-            if (!_scheduledReportsService.AreScheduledReportsAllowedToRun(Feature.ScheduledReports))
+            if (!_scheduledReportsService.AreScheduledReportsAllowedToRun(Activation.L.E))
             {
                 return;
             }

@@ -3,7 +3,6 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Base.Utilities;
-using MivaVex.SecurityManager.Business.Models.GridViewModels.CommonGridViewModels;
 using MivaVex.SecurityManager.Business.Reports.Attributes.ColumnDefinitionAttributes;
 using System;
 using System.Collections.Generic;

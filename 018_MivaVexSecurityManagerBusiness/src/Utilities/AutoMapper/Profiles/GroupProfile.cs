@@ -22,7 +22,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => { opt.MapFrom(src => src.PrincipalID); })
                 .ForMember(dest => dest.Name, opt => { opt.MapFrom(src => src.PrincipalName); })
                 .ForMember(dest => dest.IsExternalUser, opt => { opt.MapFrom(src => src.ExternalUser); })
-                .ForMember(dest => dest.EntityType, opt => { opt.UseValue(Base.Enums.EntityTypeEnum.Group); })
+                .ForMember(dest => dest.EntityType, opt => { opt.MapFrom(src => Base.Enums.EntityTypeEnum.Group); })
                 .ForMember(dest => dest.PrincipalType, opt => { opt.MapFrom(src => (Base.Enums.PrincipalTypeEnum)src.PrincipalTypeID); })
                 .ForMember(dest => dest.Access, opt => { opt.MapFrom(src => src.Title); });
         }

@@ -20,7 +20,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // change them together.
             CreateMap<SharePointObjectNode, UniquePermissionsTreeViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                 .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))

@@ -75,10 +75,10 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // and are scaled by 1024 squared to bytes, e.g. 5 MB becomes 5,242,880 bytes; the
             // warning level and limit use the same factor.
             CreateMap<PermissionReviewSitePolicyDTO, ApplyPolicyOnSiteGridViewModel>()
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SitePolicy))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SitePolicy))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.IsGroupConnected, opt => opt.MapFrom(src => src.SiteType.IsUnifiedGroup()))
-                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => src.Url.GetRelativeUrl()))
+                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.Url)))
                 .ForMember(dest => dest.StorageUsed, opt => opt.MapFrom(src => src.StorageUsedMB * Math.Pow(1024d, 2d)))
                 .ForMember(dest => dest.DeletedOn, opt => opt.MapFrom(src => src.TimeDeleted))
                 .ForMember(dest => dest.CreatedOn, opt => opt.MapFrom(src => src.TimeCreated))
@@ -98,8 +98,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // Tree nodes always carry the site policy entity type, like the grid rows, and show
             // the URL in relative form.
             CreateMap<SiteWithPolicy, PermissionsReviewReviewersTreeViewModel>()
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SitePolicy))
-                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => src.Url.GetRelativeUrl()));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SitePolicy))
+                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.Url)));
 
             // Self-map used to copy reviewer tree nodes. SiteIds is left out of the copy, so the
             // target keeps whatever SiteIds it already had.

@@ -23,22 +23,21 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
 	{
 		public PoliciesProfile()
 		{
-			// Policy and Principal may be absent, so both are checked, and the mapped options and
-			// display name are null when they are missing.
+			// The violation keeps its own options as JSON, read back here (null when none are
+			// stored); Principal may be absent, so it is checked and the display name is null then.
 			CreateMap<PolicyViolation, PolicyViolationInfo>()
 				.ForMember(
 					dest => dest.PolicyOptions,
-					opt => opt.MapFrom(src => src.Policy != null ? src.Policy.Options : null))
+					opt => opt.MapFrom(src => PolicyOptions.GetOptionsFromJson<PolicyOptions>(src.PolicyOptionsJson)))
 				.ForMember(dest => dest.CompletedByDisplayName,
 					opt => opt.MapFrom(src => src.Principal != null ? src.Principal.DisplayName : null));
 
 			CreateMap<NewPolicyViolationActionLogInfo, PolicyViolationLog>();
 
-			// PolicyName reads PolicyOptions.DisplayName without a null check, unlike the
-			// PolicyViolationInfo map, which guards its Policy reference.
+			// PolicyName is the policy name in the resource's options JSON.
 			CreateMap<PolicyViolationResourceInfo, PolicyViolationDetailsGridViewModel>()
 				.ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.ResourceName))
-				.ForMember(dest => dest.PolicyName, opt => opt.MapFrom(src => src.PolicyOptions.DisplayName))
+				.ForMember(dest => dest.PolicyName, opt => opt.MapFrom(src => PolicyOptions.GetOptionsFromJson<PolicyOptions>(src.PolicyOptions).PolicyName))
 				.ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.URL)))
 				.ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
@@ -75,13 +74,12 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             #endregion //AppliedPoliciesGridViewModel
 
             #region PolicyInfo
-            // When a policy has no stored options, Options stays null. When it has several, only
-            // the first is used. The Any check keeps FirstOrDefault from returning null before
-            // ToPolicyOptionsInfo is called on it.
+            // Options are read from the policy's options JSON; a policy with none stored keeps
+            // Options null.
             CreateMap<Policy, PolicyInfo>()
 				.ForMember(
 					dest => dest.Options,
-					opt => opt.MapFrom(src => src.PolicyOptions.Any() ? src.PolicyOptions.FirstOrDefault().ToPolicyOptionsInfo() : null));
+					opt => opt.MapFrom(src => PolicyOptions.GetOptionsFromJson<PolicyOptions>(src.OptionsJson)));
 
 			// This repeats the PolicyInfo to AppliedPoliciesGridViewModel map declared above with
 			// the same members, so the two must be kept identical.
@@ -132,8 +130,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
 			CreateMap<UnifiedGroupMembershipInfo, GroupOwnersBasePolicyGridViewModel>()
 				.ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalId))
 				.ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
-				.ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.Collaboration))
-				.ForMember(dest => dest.PrincipalType, opt => opt.UseValue(PrincipalTypeEnum.Group))
+				.ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.Collaboration))
+				.ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => PrincipalTypeEnum.Group))
 				.ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted.GetValueOrDefault(false)))
 				.ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled.GetValueOrDefault(true)))
 				.ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.IsExternalUser));
@@ -141,15 +139,15 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
 			// The same membership record is shown as an owner in the max-owners grid and as a
 			// non-owner in the min-owners grid, and only the fixed IsOwner value tells them apart.
 			CreateMap<UnifiedGroupMembershipInfo, MaxGroupOwnersPolicyGridViewModel>().IncludeBase<UnifiedGroupMembershipInfo, GroupOwnersBasePolicyGridViewModel>()
-				.ForMember(dest => dest.IsOwner, opt => opt.UseValue(true));
+				.ForMember(dest => dest.IsOwner, opt => opt.MapFrom(src => true));
 
 			CreateMap<UnifiedGroupMembershipInfo, MinGroupOwnersPolicyGridViewModel>().IncludeBase<UnifiedGroupMembershipInfo, GroupOwnersBasePolicyGridViewModel>()
-				.ForMember(dest => dest.IsOwner, opt => opt.UseValue(false));
+				.ForMember(dest => dest.IsOwner, opt => opt.MapFrom(src => false));
 
 
 			// The voting grid always starts with no member suggested.
 			CreateMap<UnifiedGroupMembershipInfo, OrphanedGroupsAndTeamsPolicyVotingGridViewModel>().IncludeBase<UnifiedGroupMembershipInfo, GroupOwnersBasePolicyGridViewModel>()
-				.ForMember(dest => dest.IsSuggested, opt => opt.UseValue(false));
+				.ForMember(dest => dest.IsSuggested, opt => opt.MapFrom(src => false));
 
 			#endregion // GroupOwnersGridViewModels
 

@@ -37,7 +37,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                 .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                 .ForMember(dest => dest.SharePointObjectId, opt => opt.MapFrom(src => src.ID))
                 .ForMember(dest => dest.SharePointObjectName, opt => opt.MapFrom(src => src.Name));
 
@@ -49,7 +49,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                 .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject));
 
 
             // A site record maps to a Web entry, and SharePointObjectID.Value throws when the id
@@ -60,8 +60,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.SharePointObjectID.Value))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.SiteCollectionId, opt => opt.MapFrom(src => src.DatabaseId))
-                .ForMember(dest => dest.SharePointObjectType, opt => opt.UseValue(SharePointObjectTypeEnum.Web))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+                .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => SharePointObjectTypeEnum.Web))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                 .ForMember(dest => dest.SharePointObjectId, opt => opt.MapFrom(src => src.SharePointObjectID.Value))
                 .ForMember(dest => dest.SharePointObjectName, opt => opt.MapFrom(src => src.SiteName));
 
@@ -73,8 +73,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
              ))
              .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
              .ForMember(dest => dest.SiteCollectionId, opt => opt.MapFrom(src => src.DatabaseId))
-             .ForMember(dest => dest.SharePointObjectType, opt => opt.UseValue(SharePointObjectTypeEnum.Web))
-             .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject));
+             .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => SharePointObjectTypeEnum.Web))
+             .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject));
 
             // The export maps have no member rules, so only properties with matching names and
             // compatible types are copied.
@@ -90,14 +90,14 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments || src.IsRootWeb))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                 .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject));
 
             CreateMap<SpObjectNodeExtended, SiteContentTreeViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
                 .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments || src.IsRootWeb))
                 .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                 .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject));
 
             // Unlike the SpObjectNodeExtended map, this one also carries the node's LastUpdated
             // time into LastModified.
@@ -106,7 +106,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments || src.IsRootWeb))
                .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
-               .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+               .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                .ForMember(dest => dest.LastModified, opt => opt.MapFrom(src => src.LastUpdated));
 
             // The extended view reuses every member rule of the SiteContentTreeViewModel map
@@ -118,7 +118,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // so the member has to be mapped by hand.
             CreateMap<SharePointObjectInfo, BaseSpObjectTreeNode>()
                .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
-               .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+               .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments || src.IsRootWeb))
                .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SPObjectTypeID))
                .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID));
@@ -130,7 +130,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // adjustment.
             CreateMap<SharePointObjectNode, SharePointGroupsViewModel>()
                .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
-               .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+               .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
                .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments));
@@ -143,7 +143,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // as unique; a root web therefore never shows as unique here.
             CreateMap<SharePointObjectNode, ObjectHierarchyTreeViewModel>()
                .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
-               .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharePointObject))
+               .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharePointObject))
                .ForMember(dest => dest.SharePointObjectType, opt => opt.MapFrom(src => src.SharePointObjectTypeID))
                .ForMember(dest => dest.ListTemplateType, opt => opt.MapFrom(src => src.ListTemplateTypeID))
                .ForMember(dest => dest.IsUnique, opt => opt.MapFrom(src => src.HasUniqueRoleAssignments && !src.IsRootWeb))

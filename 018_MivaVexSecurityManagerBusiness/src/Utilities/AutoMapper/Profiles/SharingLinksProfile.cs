@@ -20,7 +20,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.LinkTypeID, opt => opt.MapFrom(src => src.SharingLinkKindID))
                 .ForMember(dest => dest.LinkUrl, opt => opt.MapFrom(src => src.Link))
                 .ForMember(dest => dest.AssociatedSharePointGroupID, opt => opt.MapFrom(src => src.AssociatedSharePointGroupID))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SharingLink))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SharingLink))
                 .ForMember(dest => dest.AuditInfoType, opt => opt.MapFrom(src => getAduitInfoTypeForLinkType(src.SharingLinkKindID)))
                 .ForMember(dest => dest.AuditItem, opt => opt.MapFrom(src => new List<string>() { src.SPGuid.ToString() }))
                 .ForMember(dest => dest.ExpiresOn, opt => opt.NullSubstitute(DateTime.MaxValue));

@@ -78,13 +78,13 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // assignments" are fixed values, whatever the source holds. ID is the SharePoint
             // object id, while SiteID is the database id.
             CreateMap<SiteInfoBase, SharePointObjectNode>()
-                .ForMember(dest => dest.IsRootWeb, opt => opt.UseValue(true))
-                .ForMember(dest => dest.HasUniqueRoleAssignments, opt => opt.UseValue(false))
+                .ForMember(dest => dest.IsRootWeb, opt => opt.MapFrom(src => true))
+                .ForMember(dest => dest.HasUniqueRoleAssignments, opt => opt.MapFrom(src => false))
                 .ForMember(dest => dest.ID, opt => opt.MapFrom(src => src.SharePointObjectID))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.SiteID, opt => opt.MapFrom(src => src.DatabaseId))
                 .ForMember(dest => dest.TenantID, opt => opt.MapFrom(src => src.TenantId))
-                .ForMember(dest => dest.SharePointObjectTypeID, opt => opt.UseValue(SharePointObjectTypeEnum.Web));
+                .ForMember(dest => dest.SharePointObjectTypeID, opt => opt.MapFrom(src => SharePointObjectTypeEnum.Web));
 
 
             // StorageUsed, StorageWarningLevel and StorageLimit are stored in MB and shown in
@@ -95,10 +95,10 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // one-argument form. A null sharing capability shows as an empty string rather than a
             // description.
             CreateMap<SiteInfo, SiteOverviewGridViewModel>()
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SiteCollection))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SiteCollection))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.IsGroupConnected, opt => opt.MapFrom(src => src.SiteType.IsUnifiedGroup()))
-                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => src.Url.GetRelativeUrl()))
+                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.Url)))
                 .ForMember(dest => dest.StorageUsed, opt => opt.MapFrom(src => src.StorageUsedMB* Math.Pow(1024, 2)))
                 .ForMember(dest => dest.DeletedOn, opt => opt.MapFrom(src => src.TimeDeleted))
                 .ForMember(dest => dest.CreatedOn, opt => opt.MapFrom(src => src.TimeCreated))
@@ -133,9 +133,9 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.SiteId, opt => opt.MapFrom(src => src.DatabaseId))
                 .ForMember(dest => dest.SiteUrl, opt => opt.MapFrom(src => src.Url))
-                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => src.Url.GetRelativeUrl()))
+                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.Url)))
                 .ForMember(dest => dest.ExternalSharingState, opt => opt.MapFrom(src => src.ExternalSharingCapability == null ? "" : src.ExternalSharingCapability.GetDescription()))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SiteCollection))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SiteCollection))
                 .ForMember(dest => dest.SiteType, opt => opt.MapFrom(src => src.SiteType));
 
             // A missing SharePointObjectID becomes 0 and a missing crawl status becomes
@@ -154,9 +154,9 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.SiteId, opt => opt.MapFrom(src => src.DatabaseId))
                 .ForMember(dest => dest.SiteUrl, opt => opt.MapFrom(src => src.Url))
-                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => src.Url.GetRelativeUrl()))
+                .ForMember(dest => dest.RelativeUrl, opt => opt.MapFrom(src => UrlUtilities.GetRelativeUrl(src.Url)))
                 .ForMember(dest => dest.ExternalSharingState, opt => opt.MapFrom(src => src.ExternalSharingCapability == null ? "" : src.ExternalSharingCapability.GetDescription()))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SiteCollection))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SiteCollection))
                 .ForMember(dest => dest.SiteType, opt => opt.MapFrom(src => src.SiteType));
 
             // BlockedAdmins starts as a new empty list for each row, never null, and no list is
@@ -166,12 +166,12 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                 .ForMember(dest => dest.SiteType, opt => opt.MapFrom(src => src.SiteType))
                 .ForMember(dest => dest.Url, opt => opt.MapFrom(src => src.SiteUrl))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SiteCollection))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SiteCollection))
                 .ForMember(dest => dest.BlockedAdmins, opt => opt.MapFrom(src => new List<UserBasicViewModel>()));
 
             // The site name and URL fill the group view. EntityType is always SiteCollection.
             CreateMap<SiteInfoBase, SharePointGroupsViewModel>()
-                      .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.SiteCollection))
+                      .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.SiteCollection))
                       .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.SiteName))
                       .ForMember(dest => dest.SiteCollectionUrl, opt => opt.MapFrom(src => src.Url));
         }

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewMode
 using MivaVex.SecurityManager.Business.Models.GridViewModels.Tasks;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels;
-using MivaVex.SecurityManager.Business.Services.ExtensionMethods;
 using MivaVex.SecurityManager.Business.Services.Models;
 using MivaVex.SecurityManager.Business.Utilities.AutoMapper.Resolvers;
 using MivaVex.SecurityManager.DataLayer;
@@ -32,14 +31,14 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             // configured here.
             CreateMap<ConnectedUnifiedGroup, UnifiedGroupData>().ReverseMap();
             
-            // Each raw last-activity value is wrapped by ActivityDateTime.CreateNew, so the grid
+            // Each raw last-activity value is wrapped in a new ActivityDateTime, so the grid
             // works with that type rather than the raw source value. The archived and deleted
             // fields take display names for showing and the matching ids for follow-up actions.
             CreateMap<UnifiedGroupOverviewData, GroupOverviewGridViewModel>()
-                .ForMember(dest => dest.SharePointLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.SharePointLastActivity)))
-                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.ExchangeLastActivity)))
-                .ForMember(dest => dest.YammerLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.YammerLastActivity)))
-                .ForMember(dest => dest.TeamsLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.TeamsLastActivity)))
+                .ForMember(dest => dest.SharePointLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.SharePointLastActivity)))
+                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.ExchangeLastActivity)))
+                .ForMember(dest => dest.YammerLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.YammerLastActivity)))
+                .ForMember(dest => dest.TeamsLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.TeamsLastActivity)))
                 .ForMember(dest => dest.ArchivedBy, opt => opt.MapFrom(src => src.ArchivedByDisplayName))
                 .ForMember(dest => dest.DeletedBy, opt => opt.MapFrom(src => src.DeletedByDisplayName))
                 .ForMember(dest => dest.DeletedByPrincipalId, opt => opt.MapFrom(src => src.DeletedById))
@@ -51,7 +50,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<UnifiedGroupMembershipInfo, UnifiedGroupMembershipViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalId))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
-                .ForMember(dest => dest.RoleType, opt => opt.ResolveUsing<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
+                .ForMember(dest => dest.RoleType, opt => opt.MapFrom<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted));
 
@@ -60,7 +59,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<UnifiedGroupMembershipInfo, GroupMembershipsTreeViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalId))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
-                .ForMember(dest => dest.RoleType, opt => opt.ResolveUsing<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
+                .ForMember(dest => dest.RoleType, opt => opt.MapFrom<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted))
                 .ForMember(dest => dest.GroupId, opt => opt.MapFrom(src => src.GroupId));
@@ -69,7 +68,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<UnifiedGroupMembershipInfo, PermissionsReviewGroupMembershipViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalId))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
-                .ForMember(dest => dest.RoleType, opt => opt.ResolveUsing<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
+                .ForMember(dest => dest.RoleType, opt => opt.MapFrom<GroupMemberRoleResolver, UnifiedGroupMembershipInfo>(src => src))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted))
                 .ForMember(dest => dest.AuditItem, opt => opt.Ignore());
@@ -82,10 +81,10 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.ConnectedSite, opt => opt.MapFrom(src => src.ConnectedSiteCollectionUrl))
                 .ForMember(dest => dest.ConnectedSiteDatabaseId, opt => opt.MapFrom(src => src.ConnectedSiteCollectionID))
                 .ForMember(dest => dest.Privacy, opt => opt.MapFrom(src => src.Visibility))
-                .ForMember(dest => dest.SharePointLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.SharePointLastActivity)))
-                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.ExchangeLastActivity)))
-                .ForMember(dest => dest.YammerLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.YammerLastActivity)))
-                .ForMember(dest => dest.TeamsLastActivity, opt => opt.MapFrom(src => ActivityDateTime.CreateNew(src.TeamsLastActivity)));
+                .ForMember(dest => dest.SharePointLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.SharePointLastActivity)))
+                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.ExchangeLastActivity)))
+                .ForMember(dest => dest.YammerLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.YammerLastActivity)))
+                .ForMember(dest => dest.TeamsLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.TeamsLastActivity)));
 
             // Orphaned groups share a grid with other orphaned resources, so EntityType is fixed
             // to GROUP to tell them apart. BlockedAdmins always starts empty, and Users holds the
@@ -107,8 +106,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DisplayId, opt => opt.MapFrom(src => src.Name))
                 .ForMember(dest => dest.Email, opt => opt.MapFrom(src => src.Email))
                 .ForMember(dest => dest.DisplayName, opt => opt.MapFrom(src => src.DisplayName))
-                .ForMember(dest => dest.PrincipalType, opt => opt.UseValue(PrincipalTypeEnum.M365GROUPOWNER))
-                .ForMember(dest => dest.IsExternalUser, opt => opt.UseValue(false))
+                .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => PrincipalTypeEnum.M365GROUPOWNER))
+                .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => false))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             // LoadingState is ignored, so it stays at the destination type's default and must be
@@ -161,11 +160,11 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<TeamChannelData, TeamsWithPrivateChannelsViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ChannelDbId))
                 .ForMember(dest => dest.Url, opt => opt.MapFrom(src => src.ConnectedSiteUrl))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.PRIVATECHANNEL))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.PRIVATECHANNEL))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.GroupDbId, opt => opt.MapFrom(src => src.GroupDbId))
                 .ForMember(dest => dest.ChannelPrivacy, opt => opt.MapFrom(src => src.Privacy))
-                .ForMember(dest => dest.AuditInfoType, opt => opt.UseValue(AuditInfoEnum.PrivateChannel))
+                .ForMember(dest => dest.AuditInfoType, opt => opt.MapFrom(src => AuditInfoEnum.PrivateChannel))
                 .ForMember(dest => dest.AuditItem, opt => opt.Ignore());
 
             // Tree root for a group or team. Children starts as an empty list so channel nodes can
@@ -175,8 +174,8 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.Title))
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.ID))
                 .ForMember(dest => dest.Url, opt => opt.MapFrom(src => src.ConnectedSiteCollectionUrl))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.GROUP))
-                .ForMember(dest => dest.Children, opt => opt.UseValue(new List<TreeListData>()));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.GROUP))
+                .ForMember(dest => dest.Children, opt => opt.MapFrom(src => new List<TreeListData>()));
 
             // Member row under a private channel node. Null display names and emails become empty
             // strings so the tree never shows or sorts on null. Keep this map in step with the
@@ -189,7 +188,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.PRIVATECHANNELUSER));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.PRIVATECHANNELUSER));
             
             // Grid form of a private channel member, with the same null-to-empty and fixed
             // PRIVATECHANNELUSER rules as the tree map above.
@@ -201,7 +200,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.PRIVATECHANNELUSER));
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.PRIVATECHANNELUSER));
 
             // Only the id and name are renamed here. Other members are matched by name.
             CreateMap<TeamChannelData, PrivateChannelGeneralInfoViewModel>()

@@ -27,7 +27,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                                 ? (x.AdminType == AdminTypeEnum.Primary ? "Owner" : "Site Admin")
                                 : (x.AdminType == AdminTypeEnum.Primary ? "Primary Admin" : "Site Admin")))
                 .ForMember(model => model.PrincipalType, rep => rep.MapFrom(src => src.PrincipalType))
-                .ForMember(model => model.EntityType, rep => rep.UseValue(EntityTypeEnum.User))
+                .ForMember(model => model.EntityType, rep => rep.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(model => model.ExternalUser, rep => rep.MapFrom(src => src.ExternalUser))
                 .ForMember(model => model.AccountEnabled, rep => rep.MapFrom(src => src.AccountEnabled));
             // Only DisplayName and Id are set explicitly here. Role, EntityType and the account

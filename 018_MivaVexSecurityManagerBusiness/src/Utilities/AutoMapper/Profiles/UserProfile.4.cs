@@ -27,7 +27,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<PrincipalInRoleInfo, UserWithPrivilegedAccessViewModel>()
                 .ForMember(opt => opt.Name, x => x.MapFrom(src => src.RoleName))
                 .ForMember(opt => opt.TreeType, x => x.MapFrom(src => src.PrincipalType))
-                .ForMember(opt => opt.Type, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.Type, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.ExternalUser, x => x.MapFrom(src => src.ExternalUser))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
@@ -36,9 +36,9 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<PrincipalOnSiteInfo, UserWithPrivilegedAccessViewModel>()
                 .ForMember(opt => opt.Name, x => x.MapFrom(src => src.DisplayName))
                 .ForMember(opt => opt.EntityID, x => x.MapFrom(src => src.PrincipalID))
-                .ForMember(opt => opt.RoleName, x => x.UseValue("Full Control"))
+                .ForMember(opt => opt.RoleName, x => x.MapFrom(src => "Full Control"))
                 .ForMember(opt => opt.TreeType, x => x.MapFrom(src => src.PrincipalType))
-                .ForMember(opt => opt.Type, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.Type, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.ExternalUser, x => x.MapFrom(src => src.ExternalUser))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
@@ -46,7 +46,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(opt => opt.Name, x => x.MapFrom(src => src.DisplayName))
                 .ForMember(opt => opt.EntityID, x => x.MapFrom(src => src.PrincipalID))
                 .ForMember(opt => opt.TreeType, x => x.MapFrom(src => src.PrincipalType))
-                .ForMember(opt => opt.Type, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.Type, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.ExternalUser, x => x.MapFrom(src => src.ExternalUser))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
@@ -65,7 +65,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(opt => opt.Email, x => x.MapFrom(src => src.Email))
                 .ForMember(opt => opt.Name, x => x.MapFrom(src => src.DisplayName))
                 .ForMember(opt => opt.Type, x => x.MapFrom(src => src.PrincipalType))
-                .ForMember(opt => opt.IsSecurityGroup, x => x.UseValue(false))
+                .ForMember(opt => opt.IsSecurityGroup, x => x.MapFrom(src => false))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
             
             CreateMap<PrincipalInfo, PermissionsReviewPreviewViewModel>()
@@ -75,7 +75,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(opt => opt.IsExternal, x => x.MapFrom(src => src.ExternalUser))
                 .ForMember(opt => opt.Type, x => x.MapFrom(src => src.PrincipalType))
                 .ForMember(opt => opt.IsDeleted, x => x.MapFrom(src => src.IsDeleted))
-                .ForMember(opt => opt.EntityTypeEnum, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.EntityTypeEnum, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
             // Mirrors the permissions review map above, but the external flag lands in
@@ -87,7 +87,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(opt => opt.ExternalUser, x => x.MapFrom(src => src.ExternalUser))
                 .ForMember(opt => opt.Type, x => x.MapFrom(src => src.PrincipalType))
                 .ForMember(opt => opt.IsDeleted, x => x.MapFrom(src => src.IsDeleted))
-                .ForMember(opt => opt.EntityTypeEnum, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.EntityTypeEnum, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
             // Only AccountEnabled and DisplayName are configured here; any other
@@ -103,7 +103,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(opt => opt.Id, x => x.MapFrom(src => src.PrincipalID))
                 .ForMember(opt => opt.Title, x => x.MapFrom(src => src.DisplayName))
                 .ForMember(opt => opt.IsExternal, x => x.MapFrom(src => src.ExternalUser))
-                .ForMember(opt => opt.EntityTypeEnum, x => x.UseValue(EntityTypeEnum.User))
+                .ForMember(opt => opt.EntityTypeEnum, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.AccountEnabled, x => x.MapFrom(src => src.AccountEnabled));
 
             // This map sets only Id and Title, so IsExternal, AccountEnabled and EntityTypeEnum

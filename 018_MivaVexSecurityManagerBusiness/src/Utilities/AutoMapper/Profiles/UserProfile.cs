@@ -214,7 +214,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.Role, opt => opt.MapFrom(src => src.SiteType.IsUnifiedGroup() ? (src.AdminType == AdminTypeEnum.Primary ? "Owner" : "Site Admin") : (src.AdminType == AdminTypeEnum.Primary ? "Primary Admin" : "Site Admin")))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
@@ -223,7 +223,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.Role, opt => opt.MapFrom(src => src.RoleName))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
@@ -233,9 +233,9 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
             CreateMap<PrincipalOnSiteInfo, UserWithPrivilegedAccessViewModel>()
                  .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                  .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
-                 .ForMember(dest => dest.Role, opt => opt.UseValue("Full Control"))
+                 .ForMember(dest => dest.Role, opt => opt.MapFrom(src => "Full Control"))
                  .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
-                 .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                 .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                  .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                  .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
@@ -245,7 +245,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
@@ -266,7 +266,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.Email, opt => opt.MapFrom(src => src.Email))
                 .ForMember(dest => dest.DisplayName, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
-                .ForMember(dest => dest.IsExternalUser, opt => opt.UseValue(false))
+                .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => false))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             CreateMap<PrincipalInfo, PermissionsReviewPreviewViewModel>()
@@ -276,7 +276,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             CreateMap<PrincipalInfo, InactiveContentTargetingPreviewViewModel>()
@@ -286,7 +286,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
                 .ForMember(dest => dest.PrincipalType, opt => opt.MapFrom(src => src.PrincipalType))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             // Only two members are renamed; DatabaseId and the other members rely on name
@@ -300,14 +300,14 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             CreateMap<PrincipalInfo, SharePointGroupsViewModel>()
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.IsExternalUser, opt => opt.MapFrom(src => src.ExternalUser))
-                .ForMember(dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.User))
+                .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
             // RoleType is always Member; no owner role is derived from a UserInfo record.
@@ -315,7 +315,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName))
                 .ForMember(dest => dest.Username, opt => opt.MapFrom(src => src.Name))
-                .ForMember(dest => dest.RoleType, opt => opt.UseValue(UnifiedGroupMemberTypeEnum.Member))
+                .ForMember(dest => dest.RoleType, opt => opt.MapFrom(src => UnifiedGroupMemberTypeEnum.Member))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
                 .ForMember(dest => dest.IsDeleted, opt => opt.MapFrom(src => src.IsDeleted))
                 .ForMember(dest => dest.AuditItem, opt => opt.MapFrom(src => src.AuditItems.Select(x => x.Text).ToList()));

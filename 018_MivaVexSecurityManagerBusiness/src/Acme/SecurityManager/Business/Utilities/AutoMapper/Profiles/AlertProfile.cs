@@ -43,7 +43,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(
                     dest => dest.Name, opt => opt.MapFrom(src => src.Type.GetDescription()))
                 .ForMember(
-                    dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.Alert))
+                    dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.Alert))
                 .ForMember(
                     dest => dest.DatabaseId, opt => opt.MapFrom(src => src.Id))
                 .ForMember(
@@ -51,11 +51,11 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(
                     dest => dest.AlertScope, opt => opt.MapFrom(src => src.Scope))
                 .ForMember(
-                    dest => dest.Object, opt => opt.UseValue("Tenant wide"))
+                    dest => dest.Object, opt => opt.MapFrom(src => "Tenant wide"))
                 .ForMember(
                     dest => dest.ScopeEntityType, opt => opt.MapFrom(src => src.Scope.GetEntityType()))
                 .ForMember(
-                    dest => dest.ScopeDatabaseId, opt => opt.UseValue(-1))
+                    dest => dest.ScopeDatabaseId, opt => opt.MapFrom(src => -1))
                 .ForMember(
                     dest => dest.CreatedOn, opt => opt.MapFrom(src => src.CreatedOnUTC))
                 .ForMember(
@@ -119,7 +119,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(
                     dest => dest.Name, opt => opt.MapFrom(src => src.AlertType.GetDescription()))
                 .ForMember(
-                    dest => dest.EntityType, opt => opt.UseValue(EntityTypeEnum.Alert))
+                    dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.Alert))
                 .ForMember(
                     dest => dest.AlertType, opt => opt.MapFrom(src => src.AlertType))
                 .ForMember(
@@ -127,7 +127,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(
                     dest => dest.AlertInstanceId, opt => opt.MapFrom(src => src.AlertInstanceId))
                 .ForMember(
-                    dest => dest.Scope, opt => opt.UseValue("Tenant wide"))
+                    dest => dest.Scope, opt => opt.MapFrom(src => "Tenant wide"))
                 .ForMember(
                     dest => dest.ScopeEntityType, opt => opt.MapFrom(src => src.AlertScope.GetEntityType()))
                 .ForMember(
