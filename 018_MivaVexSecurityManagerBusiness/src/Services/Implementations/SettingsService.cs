@@ -27,25 +27,17 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Activation;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Enums;
-using MivaVex.SecurityManager.Business.Extensions;
 using MivaVex.SecurityManager.Business.FeatureUsage;
-using MivaVex.SecurityManager.Business.Logging.TenantLogs;
-using MivaVex.SecurityManager.Business.Principals;
 using MivaVex.SecurityManager.Business.Security;
-using MivaVex.SecurityManager.Business.Security.ValidationFilters;
 using MivaVex.SecurityManager.Business.Services.Contracts;
-using MivaVex.SecurityManager.Business.Services.ManageSubscription;
 using MivaVex.SecurityManager.Business.Services.Models;
 using MivaVex.SecurityManager.Business.Settings;
-using MivaVex.SecurityManager.Business.Tasks.PermissionsReview.DTO;
 using MivaVex.SecurityManager.Business.Tasks.Targeting;
 using MivaVex.SecurityManager.Business.Tasks.TaskManager;
 using MivaVex.SecurityManager.Business.Tasks.TaskManager.ManagerImplementations;
 using MivaVex.SecurityManager.Business.Utilities;
-using MivaVex.SecurityManager.Business.Utilities.UtilityTypes;
 using MivaVex.SecurityManager.DataLayer;
 using MivaVex.SecurityManager.DataLayer.Dapper;
-using MivaVex.SecurityManager.DataLayer.Wrappers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -640,7 +632,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         /// stored state. Each step writes on its own, so a failure partway leaves earlier sections
         /// saved and later ones unsaved, and the cache unchanged.
         /// </summary>
-        public async Task<(SettingsDto settings, bool userRolesUpdated)> UpdateSettings(Guid tenantSpId, SettingsDto newSettings)
+        public async Task<(SettingsDto, bool)> UpdateSettings(Guid tenantSpId, SettingsDto newSettings)
         {
             var tenantInfo = await _tenantRepository.GetTenantBySpId(tenantSpId);
             // The settings from before the save are read first, because the inactive content
