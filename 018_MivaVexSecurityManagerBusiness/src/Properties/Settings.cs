@@ -16,5 +16,13 @@ namespace MivaVex.SecurityManager.Business.Properties
         [SettingsSerializeAs(SettingsSerializeAs.String)]
         [DefaultSettingValue("")]
         public string MivaVex_SecurityManager_Business_SecurityService_SecurityService => (string)this[nameof(MivaVex_SecurityManager_Business_SecurityService_SecurityService)];
+
+        /// <summary>
+        /// The address of the version web service.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [SettingsSerializeAs(SettingsSerializeAs.String)]
+        [DefaultSettingValue("")]
+        public string MivaVex_SecurityManager_Business_VersionService_Version => (string)this[nameof(MivaVex_SecurityManager_Business_VersionService_Version)];
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using MivaVex.Common.Windows;
 using MivaVex.SecurityManager.Base.Utilities;
 
 namespace MivaVex.SecurityManager.Business.Utilities

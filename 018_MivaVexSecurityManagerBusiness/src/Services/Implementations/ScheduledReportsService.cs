@@ -1,5 +1,4 @@
 using AutoMapper;
-using MivaVex.Common.WindowsEventLog.Logging;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.DTO;
 using MivaVex.SecurityManager.Base.DTO.Email;
@@ -94,7 +93,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         public async Task<ScheduleReportContextDTO> GetScheduleReportDialogContext(int tenantId, int userId)
         {
             Task<List<Subscription>> subscriptionsTask = _subscriptionsRepository.GetSubscriptionsByOwnerId(tenantId, userId);
-            Task<MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto> emailSettingsTask = _settingsService.GetEmailSettings(tenantId);
+            Task<global::MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto> emailSettingsTask = _settingsService.GetEmailSettings(tenantId);
 
             await Task.WhenAll(subscriptionsTask, emailSettingsTask);
 
@@ -121,7 +120,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 .ToList();
 
             DateTime scheduleTime = await _globalOptionsService.GetOption_DateTime(OptionIDEnum.TimeOfDayToSendReports);
-            bool isEmailConfigured = MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto.IsValid(emailSettingsTask.Result);
+            bool isEmailConfigured = global::MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto.IsValid(emailSettingsTask.Result);
 
             return new ScheduleReportContextDTO
             {
@@ -134,7 +133,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         public async Task<EditSubscriptionContextDTO> GetEditSubscriptionDialogContext(int tenantId, int subscriptionId)
         {
             Task<Subscription> subscriptionTask = GetSubscriptionById(subscriptionId);
-            Task<MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto> emailSettingsTask = _settingsService.GetEmailSettings(tenantId);
+            Task<global::MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto> emailSettingsTask = _settingsService.GetEmailSettings(tenantId);
 
             await Task.WhenAll(subscriptionTask, emailSettingsTask);
 
@@ -146,7 +145,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             }
 
             DateTime scheduleTime = await _globalOptionsService.GetOption_DateTime(OptionIDEnum.TimeOfDayToSendReports);
-            bool isEmailConfigured = MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto.IsValid(emailSettingsTask.Result);
+            bool isEmailConfigured = global::MivaVex.SecurityManager.Base.DTO.Settings.Email.EmailSettingsDto.IsValid(emailSettingsTask.Result);
 
             var subscription = _mapper.Map<Subscription, SubscriptionInfoDTO>(subscriptionTask.Result, opt =>
             {
