@@ -486,7 +486,7 @@ namespace MivaVex.SecurityManager.Repository
                     var site = sites[r.ConnectedSiteID];
                     var siteType = (SiteTypeEnum)(site.Type ?? 0);
                     var roleType = (CollaboratorTypeEnum)r.RoleBaseSecurityType;
-                    var adminType = GetReviewerSharePointRoleType(siteType, roleType,
+                    var adminType = getReviewerSharePointRoleType(siteType, roleType,
                         administrators[new { r.ConnectedSiteID, r.PrincipalID }]);
 
                     return new PermissionsReviewerEntry
@@ -495,7 +495,7 @@ namespace MivaVex.SecurityManager.Repository
                         PrincipalId = r.PrincipalID,
                         RoleBaseSecurityType = roleType,
                         SharePointAdminType = adminType,
-                        EnabledByPolicy = site.Policy != null && (GetPolicyReviewerTypes(site.Policy, siteType) & adminType) != ReviewerSharePointRoleTypeEnum.None,
+                        EnabledByPolicy = site.Policy != null && (getPolicyReviewerTypes(site.Policy, siteType) & adminType) != ReviewerSharePointRoleTypeEnum.None,
                         IsBlacklisted = blacklisted.Contains(Tuple.Create(r.ConnectedSiteID, r.PrincipalID))
                     };
                 }).ToList();
@@ -507,7 +507,7 @@ namespace MivaVex.SecurityManager.Repository
         /// entries (primary, or secondary and the administrators group), a full control role, and
         /// for group and channel sites the administrator role as owners of the group or channel.
         /// </summary>
-        public static ReviewerSharePointRoleTypeEnum GetReviewerSharePointRoleType(SiteTypeEnum siteType, CollaboratorTypeEnum roleType, IEnumerable<AdminTypeEnum> adminTypes)
+        private static ReviewerSharePointRoleTypeEnum getReviewerSharePointRoleType(SiteTypeEnum siteType, CollaboratorTypeEnum roleType, IEnumerable<AdminTypeEnum> adminTypes)
         {
             var rtn = ReviewerSharePointRoleTypeEnum.None;
 
@@ -545,7 +545,7 @@ namespace MivaVex.SecurityManager.Repository
         /// <summary>
         /// The reviewer types the policy takes for a site of the given type.
         /// </summary>
-        public static ReviewerSharePointRoleTypeEnum GetPolicyReviewerTypes(PermissionReviewsPolicies policy, SiteTypeEnum siteType)
+        private static ReviewerSharePointRoleTypeEnum getPolicyReviewerTypes(PermissionReviewsPolicies policy, SiteTypeEnum siteType)
         {
             if (siteType.HasFlag(SiteTypeEnum.PrivateChannel))
             {
