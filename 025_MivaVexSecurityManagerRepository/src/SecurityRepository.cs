@@ -186,7 +186,8 @@ namespace MivaVex.SecurityManager.Repository
         }
 
         /// <summary>
-        /// The flat members of the global roles: one row per role and principal of the tenant.
+        /// The members of the global roles, assigned directly or through the flat assignments: one
+        /// row per role and principal of the tenant.
         /// </summary>
         public async Task<IEnumerable<PrincipalInfoWithPointRoleBasic>> GetPrincipalsInPointGlobalRoles(IEnumerable<int> pointRoleIds, int tenantId)
         {
@@ -382,9 +383,11 @@ namespace MivaVex.SecurityManager.Repository
 
         private static IQueryable<PrincipalInfoWithPointRoleBasic> flatMembers(SSMEntities context, List<int> roleIds, int tenantId)
         {
-            return context.PointRoleAssignments
-                .Where(a => roleIds.Contains(a.PointRoleId))
-                .SelectMany(a => a.Principals, (a, p) => new { a.PointRoleId, p.PrincipalID, p.TenantID })
+            var assignments = context.PointRoleAssignments.Where(a => roleIds.Contains(a.PointRoleId));
+
+            return assignments
+                .Select(a => new { a.PointRoleId, a.Principal.PrincipalID, a.Principal.TenantID })
+                .Union(assignments.SelectMany(a => a.Principals, (a, p) => new { a.PointRoleId, p.PrincipalID, p.TenantID }))
                 .Where(m => m.TenantID == tenantId)
                 .Select(m => new PrincipalInfoWithPointRoleBasic { PointRoleId = m.PointRoleId, PrincipalID = m.PrincipalID })
                 .Distinct();
