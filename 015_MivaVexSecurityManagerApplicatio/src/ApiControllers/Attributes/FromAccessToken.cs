@@ -8,7 +8,6 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Exceptions;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Base.Utilities;
-using MivaVex.SecurityManager.Business.DTO;
 using MivaVex.SecurityManager.Business.Exceptions;
 using MivaVex.SecurityManager.SPO.Authentication;
 
