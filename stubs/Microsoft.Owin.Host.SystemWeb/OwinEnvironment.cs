@@ -37,7 +37,8 @@ namespace Microsoft.Owin.Host.SystemWeb
             Dictionary = new Dictionary<string, object>(StringComparer.Ordinal)
             {
                 { "owin.Version", "1.0" },
-                { "owin.CallCancelled", context.Response.ClientDisconnectedToken },
+                // Mono's HttpResponse has no ClientDisconnectedToken: a token never cancelled.
+                { "owin.CallCancelled", CancellationToken.None },
                 { "owin.RequestMethod", request.HttpMethod },
                 { "owin.RequestScheme", request.Url.Scheme },
                 { "owin.RequestProtocol", request.ServerVariables["SERVER_PROTOCOL"] ?? "HTTP/1.1" },

@@ -69,7 +69,7 @@ namespace Microsoft.Owin.Host.SystemWeb
             string typeName = ConfigurationManager.AppSettings["owin:AppStartup"];
             if (!string.IsNullOrEmpty(typeName))
             {
-                return BuildManager.GetType(typeName, true);
+                return BuildManager.GetType(typeName, false) ?? Type.GetType(typeName, true);
             }
 
             var startup = BuildManager.GetReferencedAssemblies().Cast<Assembly>()
