@@ -18,9 +18,9 @@ namespace Microsoft.Owin.Host.SystemWeb
     /// Registered in Web.config (system.web/httpModules). The first request builds the OWIN
     /// pipeline from the startup class: appSettings "owin:AppStartup" names its type, else the
     /// assembly attribute OwinStartup of a bin assembly does; its Configuration(IAppBuilder) is
-    /// called once. Each request then runs through the pipeline with the OWIN environment taken from
-    /// its HttpContext; a request that reaches the end of the pipeline unhandled goes on to
-    /// ASP.NET's own handlers.
+    /// called once. Each request is handed to an asynchronous handler that runs it through the
+    /// pipeline with the OWIN environment taken from its HttpContext; a request that reaches the
+    /// end of the pipeline unhandled is answered 404.
     /// </summary>
     public class OwinHttpModule : IHttpModule
     {
@@ -31,8 +31,7 @@ namespace Microsoft.Owin.Host.SystemWeb
 
         public void Init(HttpApplication context)
         {
-            var helper = new EventHandlerTaskAsyncHelper(runRequest);
-            context.AddOnBeginRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
+            context.PostMapRequestHandler += (sender, e) => ((HttpApplication)sender).Context.Handler = new OwinHttpHandler();
         }
 
         public void Dispose()
@@ -82,20 +81,18 @@ namespace Microsoft.Owin.Host.SystemWeb
             return startup.StartupType;
         }
 
-        private static async Task runRequest(object sender, EventArgs e)
+        internal static async Task RunRequest(HttpContext context)
         {
-            var application = (HttpApplication)sender;
-            var environment = new OwinEnvironment(application.Context);
+            var environment = new OwinEnvironment(context);
 
             await getAppFunc()(environment.Dictionary);
 
             if (environment.Dictionary.ContainsKey(NotHandledKey))
             {
-                return;
+                environment.Dictionary["owin.ResponseStatusCode"] = 404;
             }
 
             environment.Complete();
-            application.CompleteRequest();
         }
     }
 }
