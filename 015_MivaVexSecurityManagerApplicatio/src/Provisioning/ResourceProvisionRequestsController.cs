@@ -5,7 +5,6 @@ using NJsonSchema.Annotations;
 using NSwag.Annotations;
 using MivaVex.Point.Approvals.Application.ApprovalRequests.GetApprovalRequestDetails;
 using MivaVex.Point.Approvals.Application.Configuration;
-using MivaVex.Point.Approvals.Domain.ValueObjects;
 using MivaVex.Point.Provisioning.Application.Configuration;
 using MivaVex.Point.Provisioning.Application.ResourceProvisionRequests.SubmitResourceProvisionRequest.MicrosoftTeams;
 using MivaVex.Point.Provisioning.Domain.ValueObjects;

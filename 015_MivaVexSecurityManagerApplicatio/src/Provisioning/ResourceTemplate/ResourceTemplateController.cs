@@ -4,7 +4,6 @@ using System.Web.Http;
 using MediatR;
 using NJsonSchema.Annotations;
 using NSwag.Annotations;
-using MivaVex.Point.Application.SeedWork.Services;
 using MivaVex.Point.Provisioning.Application.Configuration;
 using MivaVex.Point.Provisioning.Application.ResourceTemplate.DeleteResourceTemplate;
 using MivaVex.Point.Provisioning.Application.ResourceTemplate.GetAllResourceTemplates;
