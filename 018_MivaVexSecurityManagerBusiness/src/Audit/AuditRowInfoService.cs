@@ -13,7 +13,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.SPCondition;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.SPObject;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Business.Audit.Enum;
-using MivaVex.SecurityManager.Business.Audit.Interfaces;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Enum;

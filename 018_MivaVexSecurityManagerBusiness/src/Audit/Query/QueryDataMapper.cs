@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.HashSetExtensions;
+using static System.HashSetExtensions;
 using System.Linq;
 using MivaVex.SecurityManager.Base.Enums.SPO;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;

@@ -9,7 +9,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Filters.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Governance.Factories;
-using MivaVex.SecurityManager.Business.Interfaces;
 using MivaVex.SecurityManager.Business.Policies.Interfaces;
 using MivaVex.SecurityManager.SPO;
 using MivaVex.SecurityManager.SPO.Authentication;

@@ -10,7 +10,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Exceptions.Policies;
 using MivaVex.SecurityManager.Business.Governance.Factories;
-using MivaVex.SecurityManager.Business.Interfaces;
 using MivaVex.SecurityManager.Business.Policies.Interfaces;
 using MivaVex.SecurityManager.Business.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Services.Factories;

@@ -1,5 +1,5 @@
 using MivaVex.SecurityManager.Base.Policies;
-using MivaVex.SecurityManager.Business.Policies.Managers;
+using OrphanedGroupsAndTeamsPolicy = MivaVex.SecurityManager.Business.Policies.Managers.OrphanedGroupsAndTeamsPolicy;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -307,7 +307,7 @@ return groupThatViolates.Any();
 /// <summary>
 /// Either bound may be null, which leaves that side of the range unchecked.
 /// </summary>
-protected abstract (int? minOwners, int? maxOwners) getOwnersCountsFromOptions();
+protected abstract (int? MinOwners, int? MaxOwners) getOwnersCountsFromOptions();
 protected Task<IEnumerable<GroupThatViolatesOwnersCount>> getGroupsThatViolatePolicy(IEnumerable<int> targetResourceIds)
 {
 (int? minOwners, int? maxOwners) = getOwnersCountsFromOptions();

@@ -73,7 +73,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.FileAndFolderA
         /// Ignored events are removed first; file-scoped alerts are then narrowed by URL, and
         /// TotalResults is the count after both steps.
         /// </summary>
-        protected override (List<TSharePointFileAuditData> AuditData, int TotalResults) processAuditData(
+        protected override (List<TSharePointFileAuditData>, int) processAuditData(
             IAlertContext alertContext, List<TSharePointFileAuditData> rawAuditData)
         {
             List<TSharePointFileAuditData> resultData = rawAuditData

@@ -24,6 +24,9 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SharingActivit
         
         public SharedFileOrFolderAlert(AlertInstanceDTO alertInstance) : base(alertInstance) { }
 
+        // GenerateAlertDetails below builds each details text from its transaction, not per event.
+        protected override string createActionText(SharePointFileAuditData data) => throw new NotSupportedException();
+
         protected override (List<SharePointSharingAuditData>, int) processAuditData(IAlertContext alertContext,
             List<SharePointSharingAuditData> rawAuditData)
         {

@@ -8,7 +8,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
 using MivaVex.SecurityManager.Business.Alerts.Filters.Handlers;
 using MivaVex.SecurityManager.Business.Alerts.Interfaces;
-using MivaVex.SecurityManager.Business.MappingProvider;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SharingActivities
 {

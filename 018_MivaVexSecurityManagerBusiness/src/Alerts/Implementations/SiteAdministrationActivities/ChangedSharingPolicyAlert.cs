@@ -10,7 +10,6 @@ using MivaVex.SecurityManager.Business.Alerts.Interfaces;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Interfaces;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministrationActivities
 {
@@ -39,7 +38,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministra
 		{
 		}
 
-		protected override (List<ChangedSharingPolicyAuditData> filteredData, int totalCount) processAuditData(IAlertContext alertContext, List<ChangedSharingPolicyAuditData> rawAuditData)
+		protected override (List<ChangedSharingPolicyAuditData>, int) processAuditData(IAlertContext alertContext, List<ChangedSharingPolicyAuditData> rawAuditData)
 		{
 			// The total counts distinct CorrelationIds, not events: 5 events under 2 ids give 2. A
 			// null id still counts as one value here, although the detail rows skip it.

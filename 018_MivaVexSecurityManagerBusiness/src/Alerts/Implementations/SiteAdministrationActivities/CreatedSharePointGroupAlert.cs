@@ -3,7 +3,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
 using MivaVex.SecurityManager.Business.Alerts.AlertDetails;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Interfaces;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministrationActivities
 {

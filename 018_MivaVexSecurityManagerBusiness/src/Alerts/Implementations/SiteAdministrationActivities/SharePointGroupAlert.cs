@@ -77,7 +77,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministra
         /// of its records matches an ignored operation. For example, groups {Update} and {Update,
         /// AnonymousLinkCreated} give a single kept record.
         /// </summary>
-        protected override (List<T> auditDataFullList, int auditDataFullCount) processAuditData(
+        protected override (List<T>, int) processAuditData(
             IAlertContext alertContext, List<T> rawAuditData)
         {
             var allEvents = rawAuditData.Where(ad => !string.IsNullOrEmpty(ad.CorrelationId))

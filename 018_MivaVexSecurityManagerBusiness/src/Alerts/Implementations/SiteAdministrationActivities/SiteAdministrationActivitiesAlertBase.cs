@@ -5,8 +5,6 @@ using System.Text.RegularExpressions;
 using MivaVex.SecurityManager.Base.DTO.Alerts;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
 using MivaVex.SecurityManager.Business.Alerts.AlertDetails;
-using MivaVex.SecurityManager.Business.Alerts.AlertProcessors;
-using MivaVex.SecurityManager.Business.Alerts.Implementations.SecurityManagerStatistics;
 using MivaVex.SecurityManager.Business.Alerts.Interfaces;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
@@ -63,7 +61,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministra
         /// Records with an empty CorrelationId are dropped. Any correlation group that contains an
         /// IgnoredEvents operation is removed whole.
         /// </summary>
-        protected override (List<SharePointSharingAuditData> auditDataFullList, int auditDataFullCount) processAuditData(
+        protected override (List<SharePointSharingAuditData>, int) processAuditData(
             IAlertContext alertContext, List<SharePointSharingAuditData> rawAuditData)
         {
             var allEvents = rawAuditData.Where(ad => !string.IsNullOrEmpty(ad.CorrelationId))

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Business.Alerts.Utils;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.MappingProvider;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministrationActivities
 {

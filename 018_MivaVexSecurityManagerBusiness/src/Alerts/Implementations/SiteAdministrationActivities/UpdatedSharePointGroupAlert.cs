@@ -3,9 +3,7 @@ using MivaVex.SecurityManager.Base.Alerts.Options.SiteAdministrationActivities.S
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
 using MivaVex.SecurityManager.Business.Alerts.AlertDetails;
 using MivaVex.SecurityManager.Business.Alerts.Interfaces;
-using MivaVex.SecurityManager.Business.Alerts.Options.SiteAdministrationActivities.SharePointGroupUpdatedAlertOptionsProviders;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Repository.Providers.Interfaces;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministrationActivities
 {

@@ -20,7 +20,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.TeamsActivitie
 		/// Narrows the raw events to the configured team setting before the base counts them, so
 		/// the total reflects only matching events.
 		/// </summary>
-		protected override (List<TeamSettingsAuditData> filteredData, int totalCount)
+		protected override (List<TeamSettingsAuditData>, int)
 			processAuditData(IAlertContext alertContext, List<TeamSettingsAuditData> rawAuditData)
 		{
 			var filter = new TeamSettingsFilterHandler();

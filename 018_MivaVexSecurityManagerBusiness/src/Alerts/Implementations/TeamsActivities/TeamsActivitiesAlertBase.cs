@@ -6,7 +6,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.TeamsAuditData;
 using MivaVex.SecurityManager.Business.Alerts.AlertDetails;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Interfaces;
 using MivaVex.SecurityManager.Base.Enums.Alerts;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Business.Alerts.Interfaces;
@@ -44,7 +43,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.TeamsActivitie
 		}
 
 		protected override
-			(List<TTeamsAuditData> filteredData, int totalCount) processAuditData(IAlertContext alertContext,
+			(List<TTeamsAuditData>, int) processAuditData(IAlertContext alertContext,
 				List<TTeamsAuditData> rawAuditData)
 		{
 			// No filtering happens here; the total equals the raw count, for example 4 events give

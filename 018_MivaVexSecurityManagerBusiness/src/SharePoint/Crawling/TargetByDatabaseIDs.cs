@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
+{
+    /// <summary>
+    /// The objects a crawler target picks by their database IDs. Two instances are equal when
+    /// they hold the same IDs, in any order.
+    /// </summary>
+    [DataContract]
+    public class TargetByDatabaseIDs : IEquatable<TargetByDatabaseIDs>
+    {
+        [DataMember]
+        public List<int> TenantIDs { get; set; } = new List<int>();
+        [DataMember]
+        public List<object> SiteCollectionIDs { get; set; } = new List<object>();
+        [DataMember]
+        public List<int> SiteIDs { get; set; } = new List<int>();
+        [DataMember]
+        public List<int> ListIDs { get; set; } = new List<int>();
+
+        public bool Equals(TargetByDatabaseIDs other)
+        {
+            if (ReferenceEquals(null, other)) return false;
+            if (ReferenceEquals(this, other)) return true;
+            return new HashSet<int>(TenantIDs).SetEquals(other.TenantIDs) &&
+                   new HashSet<object>(SiteCollectionIDs).SetEquals(other.SiteCollectionIDs) &&
+                   new HashSet<int>(SiteIDs).SetEquals(other.SiteIDs) &&
+                   new HashSet<int>(ListIDs).SetEquals(other.ListIDs);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as TargetByDatabaseIDs);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hashCode = TenantIDs.Distinct().Aggregate(0, (h, id) => h ^ id.GetHashCode());
+                hashCode = (hashCode * 397) ^ SiteCollectionIDs.Distinct().Aggregate(0, (h, id) => h ^ (id?.GetHashCode() ?? 0));
+                hashCode = (hashCode * 397) ^ SiteIDs.Distinct().Aggregate(0, (h, id) => h ^ id.GetHashCode());
+                hashCode = (hashCode * 397) ^ ListIDs.Distinct().Aggregate(0, (h, id) => h ^ id.GetHashCode());
+                return hashCode;
+            }
+        }
+    }
+}
