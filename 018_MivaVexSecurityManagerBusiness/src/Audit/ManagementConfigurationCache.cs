@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using MivaVex.Common.Extensions;
 using MivaVex.SecurityManager.Base.Audit.Enums;
 using MivaVex.SecurityManager.Base.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Enum;
@@ -156,7 +155,7 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             // The base scheme is the first one with no parents. If none exists, FirstOrDefault
             // yields a default pair whose Key is 0.
-            int baseSchemeReportType = SchemeConfigurationDictionary.Where(x => ArrayExtensions.IsNullOrEmpty(x.Value.ParentIds)).FirstOrDefault().Key;
+            int baseSchemeReportType = SchemeConfigurationDictionary.Where(x => x.Value.ParentIds.IsNullOrEmpty()).FirstOrDefault().Key;
 
             return PropertyConfigurationDictionary.Where(x => x.Value.ReportType == baseSchemeReportType).Select(x => x.Value).ToList();
         }

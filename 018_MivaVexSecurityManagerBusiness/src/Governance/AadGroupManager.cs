@@ -596,7 +596,7 @@ namespace MivaVex.SecurityManager.Business.Governance
             var groupLookup = groups.Where(x => x.PrincipalID.HasValue).ToDictionary(g => g.PrincipalID.Value);
             // For external users, the Graph id is taken from the GUID embedded in the login name
             // rather than from Id.
-            var principalsLookup = principals.ToDictionary(p => p.PrincipalID, p => new PrincipalLookupDataWithType(p.PrincipalType == PrincipalTypeEnum.ExternalUser ? p.Name.ExtractGuidFromLoginName() : p.Id, p.PrincipalID, p.DisplayName, p.PrincipalType, p.ExternalUser));
+            var principalsLookup = principals.ToDictionary(p => p.PrincipalID, p => new PrincipalLookupDataWithType(p.PrincipalType == PrincipalTypeEnum.ExternalUser ? UsernameUtilities.ExtractGuidFromLoginName(p.Name) : p.Id, p.PrincipalID, p.DisplayName, p.PrincipalType, p.ExternalUser));
 
             return new AadActionHelper()
             {

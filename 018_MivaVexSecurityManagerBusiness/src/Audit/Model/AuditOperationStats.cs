@@ -7,7 +7,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Model
     {
         public string Operation { get; set; }
 
-        public int RecordType { get; set; }
+        public long RecordType { get; set; }
 
         public int Count { get; set; }
 

@@ -10,6 +10,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Actions
     using MivaVex.SecurityManager.Base.Interfaces.Repositories;
     using MivaVex.SecurityManager.Base.Policies;
     using MivaVex.SecurityManager.Business.Policies.Interfaces;
+    using MivaVex.SecurityManager.Business.User;
     using MivaVex.SecurityManager.SPO.Authentication;
 
 

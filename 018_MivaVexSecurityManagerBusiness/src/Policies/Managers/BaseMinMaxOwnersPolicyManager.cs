@@ -234,7 +234,7 @@ PolicyViolationId = pendingViolationInfo.Id
 });
 break;
 default:
-throw new ArgumentOutOfRangeException("Automatic action " + base._policyOptions.AutomaticActionIfNotResolved.GetDescription() + " is not supported for " + base.PolicyType.GetDescription() + " policy.");
+throw new ArgumentOutOfRangeException("Automatic action " + base._policyOptions.AutomaticActionIfNotResolved.GetDescription() + " is not supported for " + PolicyType.GetDescription() + " policy.");
 }
 // Every automatic action except None and Delegate falls through to here and closes the violation
 // without rechecking compliance, because the action itself was taken to settle it.

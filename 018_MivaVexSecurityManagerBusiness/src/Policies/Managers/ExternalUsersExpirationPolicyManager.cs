@@ -240,7 +240,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Managers
             // Example: with UserInactiveDays = 30 and installation 10 days ago this is false, so
             // users with no recorded sign-in are not yet treated as inactive, because the missing
             // data may come from the short tracking period.
-            var shouldAssumeEmptyLastLoggedInAsInactive = _dateTimeProvider.UtcNow > firstInstallationDate.AddDays(_policyOptions.UserInactiveDays);
+            var shouldAssumeEmptyLastLoggedInAsInactive = _dateTimeProvider.UtcNow > firstInstallationDate?.AddDays(_policyOptions.UserInactiveDays);
 
             var users = await _principalRepository.GetAllUsersDetails(_tenantInfo.DatabaseId, externalUsers.Select(x => x.PrincipalID));
             return users

@@ -32,7 +32,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
         /// </summary>
         public CrawlerTarget()
         {
-            TargetingScope = TargetingScopeEnum.SharePointTenants;
+            TargetingScope = TargetingScopeEnum.Tenant;
             TargetingMode = TargetingModeEnum.TargetByDatabase;
             _databaseIDs = new TargetByDatabaseIDs();
             _sharepointIDs = new TargetBySharePointIDs();
@@ -52,22 +52,22 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
                 HashSet<Guid> sharepointSiteIDsSet = new HashSet<Guid>(SharepointIDs.SiteIDs);
                 HashSet<Guid> sharepointListIDsSet = new HashSet<Guid>(SharepointIDs.ListIDs);
 
-                if (TargetingScope == TargetingScopeEnum.SharePointTenants)
+                if (TargetingScope == TargetingScopeEnum.Tenant)
                 {
                     if (sharepointTenantIdsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointSiteCollections)
+                if (TargetingScope == TargetingScopeEnum.SiteCollection)
                 {
                     if (sharepointSiteCollectionIdsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointSites)
+                if (TargetingScope == TargetingScopeEnum.Site)
                 {
                     if (sharepointSiteIDsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointLists)
+                if (TargetingScope == TargetingScopeEnum.List)
                 {
                     if (sharepointListIDsSet.Count == 0)
                         return false;
@@ -82,22 +82,22 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
                 HashSet<int> siteIDsSet = new HashSet<int>(DatabaseIDs.SiteIDs);
                 HashSet<int> listIDsSet = new HashSet<int>(DatabaseIDs.ListIDs);
 
-                if (TargetingScope == TargetingScopeEnum.SharePointTenants)
+                if (TargetingScope == TargetingScopeEnum.Tenant)
                 {
                     if (tenantIdsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointSiteCollections)
+                if (TargetingScope == TargetingScopeEnum.SiteCollection)
                 {
                     if (siteCollectionIdsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointSites)
+                if (TargetingScope == TargetingScopeEnum.Site)
                 {
                     if (siteIDsSet.Count == 0)
                         return false;
                 }
-                if (TargetingScope == TargetingScopeEnum.SharePointLists)
+                if (TargetingScope == TargetingScopeEnum.List)
                 {
                     if (listIDsSet.Count == 0)
                         return false;
@@ -119,13 +119,13 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
                 case SharePointObjectTypeEnum.Site:
                     // A Site is included whenever the scope is whole tenants, whatever the lists
                     // hold. Under any narrower scope it must appear in SiteCollectionIDs.
-                    return (TargetingScope == TargetingScopeEnum.SharePointTenants)
+                    return (TargetingScope == TargetingScopeEnum.Tenant)
                         || SharepointIDs.SiteCollectionIDs.Contains(objectId);
                 case SharePointObjectTypeEnum.Web:
                     // A Web is included under tenant or site-collection scope. Under site or list
                     // scope it must appear in SiteIDs.
-                    return (TargetingScope == TargetingScopeEnum.SharePointTenants)
-                        || (TargetingScope == TargetingScopeEnum.SharePointSiteCollections)
+                    return (TargetingScope == TargetingScopeEnum.Tenant)
+                        || (TargetingScope == TargetingScopeEnum.SiteCollection)
                         || SharepointIDs.SiteIDs.Contains(objectId);
                 default:
                     return false;

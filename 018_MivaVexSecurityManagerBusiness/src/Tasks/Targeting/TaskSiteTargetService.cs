@@ -57,7 +57,7 @@ namespace MivaVex.SecurityManager.Business.Tasks.Targeting
 					return await specificSiteTargetManager.GetSiteIds(specificSiteTargetManager.GetTargetParametersFromOptions(taskTargetOption));
 				case TaskTargetTypeEnum.DynamicSiteTarget:
 					var dynamicSiteTargetManager = new DynamicSiteTargetManager(_sitesRepository, _globalOptionsService);
-					return await dynamicSiteTargetManager.GetSiteIds(tenantId, dynamicSiteTargetManager.GetTargetParametersFromOptions(taskTargetOption));
+					return await dynamicSiteTargetManager.GetSiteIds(tenantId, dynamicSiteTargetManager.GetTargetParametersFromOptions(taskTargetOption), false);
 				default:
 					// Any target type other than the two handled here is rejected for this
 					// category.

@@ -101,7 +101,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministra
                     SiteUrl = ad.SiteUrl,
                     SiteGuid = Guid.TryParse(ad.Site, out var parsedSiteGuid) ? parsedSiteGuid : default(Guid?),
                     SiteDatabaseId = getSiteDatabaseId(),
-                    Details = (isRemoveAuditAction(ad) ? $"Removed {personInvolved.AddCustomMarkupForUsername()} from site administrators" : $"Added {personInvolved.AddCustomMarkupForUsername()} to site administrators")
+                    Details = (isRemoveAuditAction(ad) ? $"Removed {AlertMailUtils.AddCustomMarkupForUsername(personInvolved)} from site administrators" : $"Added {AlertMailUtils.AddCustomMarkupForUsername(personInvolved)} to site administrators")
                 };
 
                 yield return alertDetails;

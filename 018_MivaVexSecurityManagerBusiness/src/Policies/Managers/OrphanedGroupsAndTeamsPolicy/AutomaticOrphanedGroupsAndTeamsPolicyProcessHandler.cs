@@ -230,14 +230,14 @@ namespace MivaVex.SecurityManager.Business.Policies.Managers.OrphanedGroupsAndTe
             AADQueryableProperties query = new AADQueryableProperties
             {
                 OrganizationId = _tenantInfo.TenantId,
-                Operation = QueryDataMapper.CreateQueryableCollection(new List<string> { REMOVE_OWNER_FROM_GROUP }, allowEmptyStrings: false),
+                Operation = QueryDataMapper.CreateQueryableCollection(new List<string> { REMOVE_OWNER_FROM_GROUP }),
                 CreationTime = QueryDataMapper.CreateQueryableRange(_dateTimeProvider.UtcNow.AddDays(-7).Date,
                                                                     _dateTimeProvider.UtcNow.AddDays(1).Date),
-                GroupID = QueryDataMapper.CreateQueryableCollection(new List<string>(groups.Select(x => x.GroupGuid.ToString())), allowEmptyStrings: false)
+                GroupID = QueryDataMapper.CreateQueryableCollection(new List<string>(groups.Select(x => x.GroupGuid.ToString())))
             };
 
             return
-                _auditService.GetAuditReportData<GroupMembershipChangedAuditData, AADQueryableProperties>(query)
+                _auditService.GetAuditReportData<GroupMembershipChangedAuditData, AADQueryableProperties>(query, CancellationToken.None)
                              .Where(x => x.IsSuccess && Guid.TryParse(x.GroupID, out Guid _) && x.TargetUserGuid.HasValue)
                              .OrderByDescending(x => x.CreationTime)
                              .ToList();

@@ -45,7 +45,7 @@ namespace MivaVex.SecurityManager.Business.Tasks.TaskManager.ManagerImplementati
                     Status = (Base.Enums.Tasks.TaskStatusEnum)en.Status,
                     RequestedDate = additionalInfoLookup[en.Id].RequestDate,
                     DueDate = additionalInfoLookup[en.Id].DueDate,
-                    DaysInactive = additionalInfoLookup[en.Id].LastActivity.GetDaysSinceDate(),
+                    DaysInactive = DateTimeUtils.GetDaysSinceDate(additionalInfoLookup[en.Id].LastActivity),
                     ResourceDisplayName = additionalInfoLookup[en.Id].ResourceDisplayName
                 });
         }
@@ -60,7 +60,7 @@ namespace MivaVex.SecurityManager.Business.Tasks.TaskManager.ManagerImplementati
 
             return new InactiveContentTaskCreationResult(
                     await _taskRepository.CreateInactiveContentTasks(
-                        new CreateInactiveContentEntry { TenantId = options.TenantId, RequestDate = options.RequestDate, DueDate = options.DueDate, SiteIds = options.SiteIds }));
+                        new CreateInactiveContentEntry { TenantId = options.TenantId, RequestDate = options.RequestDate, DueDate = options.DueDate, SiteIds = options.SiteIds?.ToList() }));
         }
 
         public bool IsEnabled(int tenantId)

@@ -79,7 +79,7 @@ namespace MivaVex.SecurityManager.Business.Tasks.TaskManager.ManagerImplementati
             var taskEntries = await _taskRepository.CreatePermissionReviewTasks(new CreatePermissionReviewEntry()
             {
                 TenantId = options.TenantId,
-                SiteIds = options.SiteIds,
+                SiteIds = options.SiteIds?.ToList(),
                 PermissionReviewId = options.PermissionReviewId,
                 RoleTypes = accessRoles
             });
