@@ -13,6 +13,7 @@ using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.Cosmos;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Query;
@@ -65,6 +66,17 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             var indexResult = GetRawAuditData(queryableProperty, cancellationToken, maxResultsToReturn, getAdditionalInfos, fieldSelectorType);
             return _auditDataMapper.ConvertIndexResultToAuditData<TAuditData>(indexResult, getAdditionalInfos);
+        }
+
+        public IEnumerable<CosmosAuditLogQueryResultEntry> GetCosmosRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty,
+            CancellationToken cancellationToken,
+            int? maxResultsToReturn = null,
+            bool getAdditionalInfos = false,
+            FieldSelectorTypeEnum fieldSelectorType = FieldSelectorTypeEnum.Full)
+            where TQueryableProperty : BaseQueryableProperties
+        {
+            // The index has no Cosmos entries; use GetRawAuditData for its rows.
+            throw new NotSupportedException();
         }
 
         public IIndexSearchResult GetRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty,
@@ -228,7 +240,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                 };
                 // The result is lazily evaluated, so the filter runs when the caller enumerates
                 // it.
-                details = foundRow.Fields.Where(field => !ignoredProps.ContainsValue(field.Key) && field.Value != null && field.Value.Value.ToString().Length > 0)
+                details = foundRow.Fields.Where(field => !ignoredProps.Contains(field.Key) && field.Value != null && field.Value.Value.ToString().Length > 0)
                     .Select(field => new AuditRowDetailsDTO
                     {
                         PropertyName = field.Key,
