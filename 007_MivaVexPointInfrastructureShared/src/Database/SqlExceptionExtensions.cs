@@ -15,5 +15,13 @@ namespace MivaVex.Point.Infrastructure.Shared.Database
         {
             return exception.Errors.Cast<SqlError>().Any(error => UniqueConstraintViolationNumbers.Contains(error.Number));
         }
+
+        /// <summary>
+        /// SQL Server's error 547: a foreign key (or check) constraint refuses the statement.
+        /// </summary>
+        public static bool IsForeignKeyViolation(this SqlException exception)
+        {
+            return exception.Errors.Cast<SqlError>().Any(error => error.Number == 547);
+        }
     }
 }
