@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MivaVex.SecurityManager.Base.Alerts.Filters;
+using MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
+using MivaVex.SecurityManager.Business.Alerts.Filters.Handlers;
+using Xunit;
+
+namespace Security.Tests.Business
+{
+    public class IpRangeFilterHandlerTests
+    {
+        private static AuditData fromIp(string ip) => new AzureActiveDirectoryAuditData { ActorIpAddress = ip };
+
+        [Theory]
+        [InlineData(IpRangeSelectionFilterEnum.AnyOfSelected, "10.0.3.4", true)]
+        [InlineData(IpRangeSelectionFilterEnum.AnyOfSelected, "192.168.1.1", false)]
+        [InlineData(IpRangeSelectionFilterEnum.NoneOfSelected, "10.0.3.4", false)]
+        public void Filter_KeepsAnEventOnlyWhenItsAddressMatchesTheSelection(IpRangeSelectionFilterEnum selection, string ip, bool kept)
+        {
+            var filterSelection = new IpRangeSelectionDTO { Selection = selection, IpRanges = new List<string> { "10.0.*.*" } };
+
+            var result = new IpRangeFilterHandler().Filter(new List<AuditData> { fromIp(ip) }, (object)filterSelection).ToList();
+
+            Assert.Equal(kept, result.Count == 1);
+        }
+
+        [Fact]
+        public void Filter_ThrowsForASelectionOfAnotherType()
+        {
+            Assert.Throws<ArgumentException>(() => new IpRangeFilterHandler().Filter(new List<AuditData> { fromIp("10.0.3.4") }, (object)"10.0.*.*"));
+        }
+    }
+}
