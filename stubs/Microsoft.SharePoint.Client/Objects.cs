@@ -477,6 +477,8 @@ namespace Microsoft.SharePoint.Client
         public List(ClientRuntimeContext context, ObjectPath objectPath) : base(context, objectPath) { }
         public Guid Id { get; set; }
         public string Title { get; set; }
+        /// <summary>The server-relative URL of the web that holds the list.</summary>
+        public string ParentWebUrl { get; set; }
         public int BaseTemplate { get; set; }
         public BaseType BaseType { get; set; }
         public bool Hidden { get; set; }

@@ -70,6 +70,11 @@ namespace MivaVex.SecurityManager.SPO.Model
         }
 
         /// <summary>
+        /// The members loaded on the group, each wrapped with the group's context.
+        /// </summary>
+        public IEnumerable<ClientUser> Users => _group.Users.Select(u => new ClientUser(u, _context));
+
+        /// <summary>
         /// All users are queued first, then one Update and one round trip save them together.
         /// </summary>
         public void AddMembers(IEnumerable<ClientUser> users)

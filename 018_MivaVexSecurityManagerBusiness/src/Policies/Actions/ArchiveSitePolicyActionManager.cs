@@ -1,4 +1,3 @@
-using MivaVex.Common.Logging;
 using MivaVex.SecurityManager.Base.DTO.Lifecycle;
 using MivaVex.SecurityManager.Base.DTO.Policies.Actions;
 using MivaVex.SecurityManager.Base.Interfaces;
