@@ -17,6 +17,7 @@ using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
