@@ -162,8 +162,7 @@ namespace MivaVex.SecurityManager.Business.Alerts
                         // NullReferenceException.
                         var cosmosDbResult = (_auditService as CosmosAuditService).GetCosmosRawAuditData(alertQuery,
                                                                                                          CancellationToken.None,
-                                                                                                         maxItems: 1000,
-                                                                                                         printQuery: true);
+                                                                                                         maxResultsToReturn: 1000);
                         // At most 1000 raw items are read per alert, so hit counts are limited to
                         // what those items produce.
                         var auditData = alert.ProcessAuditData(cosmosDbResult.ToList(), _auditDataMapper, alertContext);

@@ -15,7 +15,6 @@ using MivaVex.SecurityManager.SPO;
 using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph;
 using MivaVex.SecurityManager.SPO.Model;
-using MivaVex.SecurityManager.Business.Notifier.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -83,7 +83,7 @@ namespace MivaVex.SecurityManager.Business.Governance.PermissionManagement
                     // numbering keeps running over the whole job.
                     ChangeInheritanceDTO changeInheritanceAction = new ChangeInheritanceDTO(databaseId, title, ++counter, connectedScDbId, scTitle)
                     {
-                        EntityType = EntityTypeEnum.ListItem
+                        EntityType = EntityTypeEnum.SharePointObject
                     };
 
                     try
@@ -128,7 +128,7 @@ namespace MivaVex.SecurityManager.Business.Governance.PermissionManagement
                     }
                 };
 
-                using (new SharePointClientProfileScope(ClientLoadProfileEnum.MinimalDataForPermissions))
+                using (new SharePointClientProfileScope(ClientLoadProfileEnum.Structure))
                 {
                     sharePointCrawler.StartCrawlingSingleObject(objectIdentity, _pointAuthenticationContext, CrawlerDepthEnum.OnlyCurrentItem);
                 }
