@@ -10,6 +10,7 @@ using MivaVex.SecurityManager.Business.Alerts.Utils;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.FeatureUsage;
+using MivaVex.SecurityManager.Business.FeatureUsage.Helpers;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using System;
 using System.Collections.Concurrent;

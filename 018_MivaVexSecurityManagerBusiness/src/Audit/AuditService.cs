@@ -13,6 +13,7 @@ using MivaVex.SecurityManager.Base.Helpers;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.Cosmos;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Query;
@@ -65,6 +66,14 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             var indexResult = GetRawAuditData(queryableProperty, cancellationToken, maxResultsToReturn, getAdditionalInfos, fieldSelectorType);
             return _auditDataMapper.ConvertIndexResultToAuditData<TAuditData>(indexResult, getAdditionalInfos);
+        }
+
+        public IEnumerable<CosmosAuditLogQueryResultEntry> GetCosmosRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty, CancellationToken cancellationToken, int? maxResultsToReturn = null, bool getAdditionalInfos = false, FieldSelectorTypeEnum fieldSelectorType = FieldSelectorTypeEnum.Full)
+            where TQueryableProperty : BaseQueryableProperties
+        {
+            // The log index holds no Cosmos entries; use GetRawAuditData for the unmapped index
+            // results.
+            throw new NotSupportedException();
         }
 
         public IIndexSearchResult GetRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty,

@@ -1,5 +1,6 @@
 using MivaVex.SecurityManager.Business.FeatureUsage;
-using MivaVex.SecurityManager.Business.FeatureUsage.AnalyticsMonitor;
+using static MivaVex.SecurityManager.Business.FeatureUsage.AnalyticsMonitor;
+using MivaVex.SecurityManager.Business.FeatureUsage.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
