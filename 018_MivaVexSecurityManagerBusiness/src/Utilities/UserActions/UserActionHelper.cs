@@ -1,4 +1,7 @@
 using System;
+using System.Data.Entity;
+using System.Linq;
+using System.Security.Principal;
 using System.Threading.Tasks;
 using MivaVex.SecurityManager.Base.Interfaces.UserActions;
 using MivaVex.SecurityManager.Base.Notifier;
@@ -6,7 +9,12 @@ using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Notifier.DTO;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.Interfaces;
+using MivaVex.SecurityManager.Base.DTO.Tasks;
+using MivaVex.SecurityManager.Base.Interfaces.Repositories;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes;
+using MivaVex.SecurityManager.Business.Exceptions;
 using MivaVex.SecurityManager.Business.FeatureUsage;
+using MivaVex.SecurityManager.DataLayer;
 
 namespace MivaVex.SecurityManager.Business.Utilities.UserActions
 {
@@ -17,10 +25,68 @@ namespace MivaVex.SecurityManager.Business.Utilities.UserActions
     public class UserActionHelper : IUserActionHelper
     {
         private readonly IUserActionsProgressNotifierService _userActionsProgressNotifierService;
+        private readonly IPointSecurityContextFactory _pointSecurityContextFactory;
+        private readonly IUserActionLogsRepository _userActionLogsRepository;
+        private readonly ITaskRepository _taskRepository;
 
-        public UserActionHelper(IUserActionsProgressNotifierService userActionsProgressNotifierService)
+        public UserActionHelper(IUserActionsProgressNotifierService userActionsProgressNotifierService, IPointSecurityContextFactory pointSecurityContextFactory,
+            IUserActionLogsRepository userActionLogsRepository, ITaskRepository taskRepository)
         {
             _userActionsProgressNotifierService = userActionsProgressNotifierService;
+            _pointSecurityContextFactory = pointSecurityContextFactory;
+            _userActionLogsRepository = userActionLogsRepository;
+            _taskRepository = taskRepository;
+        }
+
+        /// <summary>
+        /// The site the user reviews in the permissions review (or in the review of the task the
+        /// info names) and the review's tenant. Throws when the user reviews no site in it.
+        /// </summary>
+        public async Task<(int siteId, int tenantId)> GetSiteIdAndTenantId(PermissionsReviewInfo permissionsReviewInfo)
+        {
+            using (var context = new SSMEntities())
+            {
+                var userReviews = context.UserPermissionReviews.Where(r => r.UserId == permissionsReviewInfo.UserId);
+
+                userReviews = permissionsReviewInfo.IsPermissionsReviewId
+                    ? userReviews.Where(r => r.PermissionReviewId == permissionsReviewInfo.Id)
+                    : userReviews.Where(r => r.PermissionReview.Tasks.Any(t => t.Id == permissionsReviewInfo.Id));
+
+                var review = await userReviews.Select(r => new { r.SiteId, r.PermissionReview.TenantId }).FirstOrDefaultAsync();
+                if (review == null)
+                {
+                    throw new Exception("The user reviews no site in this Access Review.");
+                }
+
+                return (review.SiteId, review.TenantId);
+            }
+        }
+
+        public Task EnsureCanAccessAndFilterSite(IPrincipal user, int tenantId, int siteId)
+        {
+            if (!_pointSecurityContextFactory.CreateSecurityContext(user).GetSitePermissions(tenantId).CanAccessObject(siteId))
+            {
+                throw new UnauthorizedSiteAccessException(siteId);
+            }
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Records the completed review as a finished user action of the tenant, tied to the
+        /// review's site, so that it is listed among the review's actions. A review another user
+        /// completed first is not recorded again.
+        /// </summary>
+        public async Task LogUserCompletedReview(TenantInfo tenant, int siteId, int tenantId, int permissionsReviewId, CompletedSitePermissionsReviewInfoDTO completedReviewInfo)
+        {
+            if (completedReviewInfo.IsAlreadyCompletedByAnotherUser)
+            {
+                return;
+            }
+
+            int actionId = await _userActionLogsRepository.CreateUserActionLog(tenantId, null, completedReviewInfo.CompletedOn ?? DateTime.UtcNow, ProgressJobTypeEnum.CompletePermissionsReview);
+            await _userActionLogsRepository.UpdateUserActionLog(actionId, ProgressActionStateEnum.Complete);
+            await _taskRepository.CreatePermissionsReviewAction(actionId, permissionsReviewId, siteId);
         }
 
         /// <summary>
