@@ -18,6 +18,7 @@ using MivaVex.SecurityManager.Business.Governance.PermissionManagement;
 using MivaVex.SecurityManager.Business.SharePoint.Crawling;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.SPO.Model;
+using UserInfo = MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal.UserInfo;
 
 namespace MivaVex.SecurityManager.Business.Services.Helpers
 {
