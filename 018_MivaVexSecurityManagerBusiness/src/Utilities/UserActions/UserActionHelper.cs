@@ -46,13 +46,18 @@ namespace MivaVex.SecurityManager.Business.Utilities.UserActions
         {
             using (var context = new SSMEntities())
             {
-                var userReviews = context.UserPermissionReviews.Where(r => r.UserId == permissionsReviewInfo.UserId);
+                int permissionsReviewId = permissionsReviewInfo.Id;
+                if (!permissionsReviewInfo.IsPermissionsReviewId)
+                {
+                    int taskTenantId = await context.PointTasks.Where(t => t.Id == permissionsReviewInfo.Id).Select(t => t.TenantId).FirstOrDefaultAsync();
+                    permissionsReviewId = await _taskRepository.GetPermissionsReviewIdForTask(taskTenantId, permissionsReviewInfo.Id)
+                        ?? throw new Exception("Error while getting the id of the Access Review the passed task id is part of.");
+                }
 
-                userReviews = permissionsReviewInfo.IsPermissionsReviewId
-                    ? userReviews.Where(r => r.PermissionReviewId == permissionsReviewInfo.Id)
-                    : userReviews.Where(r => r.PermissionReview.Tasks.Any(t => t.Id == permissionsReviewInfo.Id));
-
-                var review = await userReviews.Select(r => new { r.SiteId, r.PermissionReview.TenantId }).FirstOrDefaultAsync();
+                var review = await context.UserPermissionReviews
+                    .Where(r => r.PermissionReviewId == permissionsReviewId && r.UserId == permissionsReviewInfo.UserId)
+                    .Select(r => new { r.SiteId, r.PermissionReview.TenantId })
+                    .FirstOrDefaultAsync();
                 if (review == null)
                 {
                     throw new Exception("The user reviews no site in this Access Review.");
