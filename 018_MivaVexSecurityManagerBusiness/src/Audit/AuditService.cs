@@ -68,11 +68,14 @@ namespace MivaVex.SecurityManager.Business.Audit
             return _auditDataMapper.ConvertIndexResultToAuditData<TAuditData>(indexResult, getAdditionalInfos);
         }
 
-        public IEnumerable<CosmosAuditLogQueryResultEntry> GetCosmosRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty, CancellationToken cancellationToken, int? maxResultsToReturn = null, bool getAdditionalInfos = false, FieldSelectorTypeEnum fieldSelectorType = FieldSelectorTypeEnum.Full)
+        public IEnumerable<CosmosAuditLogQueryResultEntry> GetCosmosRawAuditData<TQueryableProperty>(TQueryableProperty queryableProperty,
+            CancellationToken cancellationToken,
+            int? maxResultsToReturn = null,
+            bool getAdditionalInfos = false,
+            FieldSelectorTypeEnum fieldSelectorType = FieldSelectorTypeEnum.Full)
             where TQueryableProperty : BaseQueryableProperties
         {
-            // The log index holds no Cosmos entries; use GetRawAuditData for the unmapped index
-            // results.
+            // The index has no Cosmos entries; use GetRawAuditData for its rows.
             throw new NotSupportedException();
         }
 
@@ -237,7 +240,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                 };
                 // The result is lazily evaluated, so the filter runs when the caller enumerates
                 // it.
-                details = foundRow.Fields.Where(field => !ignoredProps.ContainsValue(field.Key) && field.Value != null && field.Value.Value.ToString().Length > 0)
+                details = foundRow.Fields.Where(field => !ignoredProps.Contains(field.Key) && field.Value != null && field.Value.Value.ToString().Length > 0)
                     .Select(field => new AuditRowDetailsDTO
                     {
                         PropertyName = field.Key,
