@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using System.Web;
+using System.Net;
 
 namespace IronPdf
 {
@@ -28,7 +28,7 @@ namespace IronPdf
             text = Regex.Replace(text, @"<(br|/p|/div|/tr|/h\d|/li|/table)\b[^>]*>", "\n", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"</t[dh]>", " ", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"<[^>]*>", string.Empty);
-            text = HttpUtility.HtmlDecode(text);
+            text = WebUtility.HtmlDecode(text);
             text = Regex.Replace(text, @"[ \t\r\f\v]+", " ");
             text = Regex.Replace(text, @" *\n[ \n]*", "\n");
             return text.Trim();
