@@ -1,0 +1,7 @@
+namespace MivaVex.XCellKit
+{
+    public class SpreadsheetTableColumn
+    {
+        public string Name { get; set; }
+    }
+}
