@@ -16,10 +16,10 @@ using System.Threading.Tasks;
 namespace MivaVex.SecurityManager.Reports.Audit
 {
     [ReportDescriptor(
-        (int)ReportTypeEnum.RM_Audit_Overview,
-        caption: "Audit Logs Overview",
-        description: "$Resources:Business,Reports.ReportDescription.AuditOverviewReport",
-        tags: ReportTagEnum.PolicyEnforcement,
+        ReportTypeEnum.RM_Audit_Overview,
+        name: "Audit Logs Overview",
+        reportDescription: "$Resources:Business,Reports.ReportDescription.AuditOverviewReport",
+        reportTags: ReportTagEnum.PolicyEnforcement,
         SelectionType = Business.Enums.GridSelectionTypeEnum.None)]
     [ReportSecurity]
     public class AuditOverviewReport : AuditReportBase<AuditOverviewGridViewModel>

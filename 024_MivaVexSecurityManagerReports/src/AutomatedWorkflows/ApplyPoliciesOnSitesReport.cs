@@ -22,8 +22,8 @@ namespace MivaVex.SecurityManager.Reports.AutomatedWorkflows
     /// must change together.
     /// </summary>
     [ReportDescriptor(
-        (int)ReportTypeEnum.RM_AutomatedWorkflows_ApplyPoliciesOnSites,
-        caption: "Apply Policies on Sites")]
+        ReportTypeEnum.RM_AutomatedWorkflows_ApplyPoliciesOnSites,
+        name: "Apply Policies on Sites")]
     [ReportSecurity(PointRBSBasePermissionsEnum.Manage)]
     public class ApplyPoliciesOnSitesReport : BaseSiteOverviewReport<ApplyPolicyOnSiteGridViewModel>
     {

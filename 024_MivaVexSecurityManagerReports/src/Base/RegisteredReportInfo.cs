@@ -5,7 +5,6 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Filters.FilterControlConfiguration;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System;
 using System.Collections.Generic;

@@ -24,9 +24,7 @@ using MivaVex.SecurityManager.Business.Data.Fields;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Extensions;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Filters.FilterControlConfiguration;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.Helpers;
 
 namespace MivaVex.SecurityManager.Reports.Base
 {

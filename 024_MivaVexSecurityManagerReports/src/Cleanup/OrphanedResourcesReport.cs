@@ -19,7 +19,7 @@ namespace MivaVex.SecurityManager.Reports.Cleanup
     /// orphaned group or an orphaned site, and several rows can be selected at once.
     /// </summary>
     [ReportSecurity(PointRBSBasePermissionsEnum.Admin)]
-    [ReportDescriptor(ReportTypeEnum.OrphanedResources, "Orphaned Resources", "$Resources:Business,Reports.ReportDescription.OrphanedResources", new [] { ReportTagEnum.Directories, ReportTagEnum.Security }, SelectionType = Business.Enums.GridSelectionTypeEnum.MultipleSelection, AutoGenerateReportInWizard = true)]
+    [ReportDescriptor(ReportTypeEnum.OrphanedResources, "Orphaned Resources", "$Resources:Business,Reports.ReportDescription.OrphanedResources", new [] { ReportTagEnum.Directories, ReportTagEnum.Security }, SelectionType = Business.Enums.GridSelectionTypeEnum.Multi, AutoGenerateReportInWizard = true)]
     public class OrphanedResourcesReport : ReportBase<OrphanedResourcesGridViewModel, IEnumerable<OrphanedResourcesGridViewModel>>
     {
         private readonly IReportRepository _reportRepository;

@@ -52,7 +52,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             registerFilter(BuiltinFilters.TenantsFilter);
         }
 
-        protected override List<Base.Reports.ColumnDefinition> generateReportColumnDefinitions(Type dataType = null)
+        protected override List<SecurityManager.Base.Reports.ColumnDefinition> generateReportColumnDefinitions(Type dataType = null)
         {
             return base.generateReportColumnDefinitions(typeof(GroupAccessExportViewModel));
         }

@@ -17,7 +17,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
     /// <summary>
     /// Lists the users of one private team channel as a flat grid with standard row selection.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.PrivateChannelMemberships, "Channel Memberships", "", SelectionType = GridSelectionTypeEnum.Standard)]
+    [ReportDescriptor(ReportTypeEnum.PrivateChannelMemberships, "Channel Memberships", "", SelectionType = GridSelectionTypeEnum.Single)]
     public class PrivateChannelMembershipsReport : ReportBase<PrivateChannelMembershipsGridViewModel, IEnumerable<PrivateChannelMembershipsGridViewModel>>
 
     {

@@ -17,7 +17,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
     /// Shows the channels of one team. The grid allows only a single selected item.
     /// </summary>
     [ReportDescriptor(ReportTypeEnum.TeamChannels, "Channels", typeof(ReportDescription), nameof(ReportDescription.TeamChannelsReportDescription),
-        ReportExportName = "Team Channels", SelectionType = GridSelectionTypeEnum.SingleItemSelected)]
+        ReportExportName = "Team Channels", SelectionType = GridSelectionTypeEnum.Single)]
     public class TeamChannelsReport : ReportBase<TeamChannelGridViewModel, IEnumerable<TeamChannelGridViewModel>>
     {
         private readonly IUnifiedGroupsRepository _groupsRepository;

@@ -22,7 +22,7 @@ namespace MivaVex.SecurityManager.Reports.Licenses
     /// tenant configuration permission.
     /// </summary>
     [ReportDescriptor(ReportTypeEnum.LICENSES_OVERVIEW_REPORT, "Licenses Overview", "$Resources:Business,Reports.ReportDescription.LicensesOverview", new[] { ReportTagEnum.MICROSOFT_365 },
-        AutoGenerateReportInWizard = true, SelectionType = GridSelectionTypeEnum.SINGLE)]
+        AutoGenerateReportInWizard = true, SelectionType = GridSelectionTypeEnum.Single)]
     [ReportSecurity(PointRBSBasePermissionsEnum.TENANT_CONFIGURATION)]
     public class LicensesOverviewReport : ReportBase<LicensesOverviewGridViewModel, IEnumerable<LicensesOverviewGridViewModel>>
     {

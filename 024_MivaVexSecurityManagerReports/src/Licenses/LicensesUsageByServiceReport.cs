@@ -22,7 +22,7 @@ namespace MivaVex.SecurityManager.Reports.Licenses
     /// service enum values.
     /// </summary>
     [ReportDescriptor(ReportTypeEnum.LICENSES_USAGE_BY_SERVICE_REPORT, "Licenses Usage by Service", "$Resources:Business,Reports.ReportDescription.LicensesUsageByService", new[] { ReportTagEnum.MICROSOFT_365 },
-        AutoGenerateReportInWizard = true, SelectionType = GridSelectionTypeEnum.SINGLE, IsReportGridGroupable = true)]
+        AutoGenerateReportInWizard = true, SelectionType = GridSelectionTypeEnum.Single, IsReportGridGroupable = true)]
     [ReportSecurity(PointRBSBasePermissionsEnum.USERS, PointRBSBasePermissionsOperationEnum.READ)]
     public class LicensesUsageByServiceReport : ReportBase<LicensesUsageByServiceViewModel, IEnumerable<LicensesUsageByServiceViewModel>>
     {

@@ -7,7 +7,6 @@ using MivaVex.SecurityManager.Base.Exceptions.Generic;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UnifiedGroupsViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
-using MivaVex.SecurityManager.Reports.Excel;
 using System.Collections.Generic;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -21,8 +21,6 @@ using MivaVex.SecurityManager.Business.Models.ViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
-using MivaVex.SecurityManager.Reports.Excel;
-using MivaVex.SecurityManager.Reports.ManageAccess.RoleAssignmentsReportData;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Base.BaseModels;
 using MivaVex.SecurityManager.Base.Enums;
@@ -32,7 +30,6 @@ using MivaVex.SecurityManager.Base.Filters;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Filters.Contracts;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.SampleData;
 
 namespace MivaVex.SecurityManager.Reports.ManageAccess
 {

@@ -15,7 +15,7 @@ using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.HierarchyTreeViewModels;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
-using MivaVex.SecurityManager.Reports.Base.HierarchyReportBase;
+using static MivaVex.SecurityManager.Reports.Base.HierarchyReportBase;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 
 namespace MivaVex.SecurityManager.Reports.PermissionReports

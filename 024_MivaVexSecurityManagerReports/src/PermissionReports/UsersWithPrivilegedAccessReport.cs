@@ -22,7 +22,7 @@ using MivaVex.SecurityManager.Business.Utilities.Extensions;
 
 namespace MivaVex.SecurityManager.Reports.PermissionReports
 {
-    [ReportDescriptor(ReportTypeEnum.UsersWithPrivilegedAccessReport, "Users with Privileged Access", "$Resources:Business,Reports.ReportDescription.UsersWithPrivilegedAccess", ReportTagEnum.UserReport, ReportTagEnum.UsersReport, SelectionType = Business.Enums.GridSelectionTypeEnum.Multiple)]
+    [ReportDescriptor(ReportTypeEnum.UsersWithPrivilegedAccessReport, "Users with Privileged Access", "$Resources:Business,Reports.ReportDescription.UsersWithPrivilegedAccess", ReportTagEnum.UserReport, ReportTagEnum.UsersReport, SelectionType = Business.Enums.GridSelectionTypeEnum.Multi)]
     public class UsersWithPrivilegedAccessReport : ReportBase<UserWithPrivilegedAccessViewModel, UserWithPrivilegedAccessViewModel>
     {
         private readonly ISitesRepository _sitesRepository;

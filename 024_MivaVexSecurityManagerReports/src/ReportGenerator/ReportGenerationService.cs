@@ -20,7 +20,7 @@ using MivaVex.SecurityManager.Base.Exceptions;
 using System.Linq;
 using System.Data.SqlClient;
 using MivaVex.SecurityManager.Business.Exceptions.ReportGeneration;
-using MivaVex.SecurityManager.Business.FeatureUsage.ApplicationInsightsMonitor;
+using static MivaVex.SecurityManager.Business.FeatureUsage.ApplicationInsightsMonitor;
 using MivaVex.Point.Voyager.Exceptions;
 
 

@@ -15,7 +15,7 @@ using MivaVex.SecurityManager.SPO.Graph.Exceptions;
 using MivaVex.SecurityManager.SPO.Exceptions;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.Exceptions;
-using MivaVex.SecurityManager.Business.FeatureUsage.ApplicationInsightsMonitor;
+using static MivaVex.SecurityManager.Business.FeatureUsage.ApplicationInsightsMonitor;
 using MivaVex.Point.Voyager.Exceptions;
 
 

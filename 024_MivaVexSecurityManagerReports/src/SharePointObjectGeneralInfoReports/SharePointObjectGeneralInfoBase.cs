@@ -8,7 +8,6 @@ using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewModels;
 using MivaVex.SecurityManager.Reports.Base;
-using MivaVex.SecurityManager.Reports.ReportsData;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,7 +12,6 @@ using MivaVex.SecurityManager.Business.Models;
 using MivaVex.SecurityManager.Business.Models.FilterModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Reports.Base;
-using MivaVex.SecurityManager.Reports.Models.ReportDataTypes;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System.Linq;
 using System.Threading.Tasks;

@@ -24,7 +24,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
     /// only external users, the tree is cut down to external users and the groups that still lead
     /// to one.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.PermissionsReview_Permissions, "Users", SelectionType = Business.Enums.GridSelectionTypeEnum.Multiple)]
+    [ReportDescriptor(ReportTypeEnum.PermissionsReview_Permissions, "Users", SelectionType = Business.Enums.GridSelectionTypeEnum.Multi)]
     public class PermissionsReviewPermissionsReport : PermissionsReport
     {
         private readonly ISitesRepository _siteRepository;

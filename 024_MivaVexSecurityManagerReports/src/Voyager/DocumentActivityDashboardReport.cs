@@ -23,7 +23,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// Document activity dashboard for the sites chosen by the base class. Top visitors and top
     /// documents are filled in from the local store after mapping.
     /// </summary>
-    [ReportDescriptor((int)ReportTypeEnum.DocumentActivity, "Document Activity", "")]
+    [ReportDescriptor(ReportTypeEnum.DocumentActivity, "Document Activity", "")]
     public class DocumentActivityDashboardReport : SpAnalyticsDashboardSubReportBase<DocumentActivityDashboardViewModel>
     {
         private readonly ITenantService _tenantService;

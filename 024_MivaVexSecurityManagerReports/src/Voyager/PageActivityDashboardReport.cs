@@ -18,7 +18,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// Page activity dashboard for the sites chosen by the base class. Top pages are filled in from
     /// the local store after mapping.
     /// </summary>
-    [ReportDescriptor((int)ReportTypeEnum.PageActivity, "Page Activity", "")]
+    [ReportDescriptor(ReportTypeEnum.PageActivity, "Page Activity", "")]
     public class PageActivityDashboardReport : SpAnalyticsDashboardSubReportBase<PageActivityDashboardViewModel>
     {
         private readonly ISharePointObjectsRepository _sharePointObjectsRepository;

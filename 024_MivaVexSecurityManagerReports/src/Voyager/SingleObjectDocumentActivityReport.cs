@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace MivaVex.SecurityManager.Reports.Voyager
 {
-    [ReportDescriptor((int)ReportTypeEnum.DocumentActivitySingleObject, "Analytics - Document Activity", "")]
+    [ReportDescriptor(ReportTypeEnum.DocumentActivitySingleObject, "Analytics - Document Activity", "")]
     public class SingleObjectDocumentActivityReport : SingleObjectActivityReportBase<SingleObjectDocumentActivityViewModel>
     {
         public SingleObjectDocumentActivityReport(

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace MivaVex.SecurityManager.Reports.Voyager
 {
-    [ReportDescriptor((int)ReportTypeEnum.PageActivitySingleObject, "Analytics - Page Activity", "")]
+    [ReportDescriptor(ReportTypeEnum.PageActivitySingleObject, "Analytics - Page Activity", "")]
     public class SingleObjectPageActivityReport : SingleObjectActivityReportBase<SingleObjectPageActivityViewModel>
     {
         public SingleObjectPageActivityReport(

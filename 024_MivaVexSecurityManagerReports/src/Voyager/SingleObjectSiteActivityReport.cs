@@ -15,7 +15,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// Activity for a single site, mapped directly by the base class with no extra object
     /// resolution.
     /// </summary>
-    [ReportDescriptor((int)ReportTypeEnum.SiteActivitySingleObject, "Analytics - Site Activity", "")]
+    [ReportDescriptor(ReportTypeEnum.SiteActivitySingleObject, "Analytics - Site Activity", "")]
     public class SingleObjectSiteActivityReport : SingleObjectActivityReportBase<SingleObjectSiteActivityViewModel>
     {
         public SingleObjectSiteActivityReport(

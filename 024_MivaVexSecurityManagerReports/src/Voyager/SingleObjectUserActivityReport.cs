@@ -11,7 +11,6 @@ using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Factories;
 using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Voyager.StatusCounters.Base;
 using MivaVex.Point.Voyager;
 using MivaVex.SecurityManager.Base.BaseModels.BaseDashboardModels;
 using MivaVex.SecurityManager.Business.Helpers;

@@ -11,7 +11,6 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewMode
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Factories;
-using MivaVex.SecurityManager.Reports.Core.ReportRenderers.Overview;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System.Collections.Generic;
 using System.Linq;

@@ -59,7 +59,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             // instead of using the connected site's type.
             var siteType = spoData != null ? connectedSite.SiteType : SiteTypeEnum.SharePointOnline;
             var structure = await _sharePointObjectsRepository.GetMappedStructureAsync(tenantId, new List<int> { objectId },
-                Base.Enums.Filters.ContentLevelDisplayEnum.All, _cancellationToken);
+                SecurityManager.Base.Enums.Filters.ContentLevelDisplayEnum.All, _cancellationToken);
 
             List<TreeListData> treeNodes;
             var activityDictionary = new Dictionary<string, SharePointSiteContentActivity>();

@@ -9,7 +9,6 @@ using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.PdfReportData.OverviewTabs.TeamsCollaborationNetworks;
-using MivaVex.SecurityManager.Reports.Utilities.ReportGenerators.Pdf.Enums;
 using collabNetworks = MivaVex.SecurityManager.Base.Reports.PdfReportData.OverviewTabs.TeamsCollaborationNetworks;
 
 namespace MivaVex.SecurityManager.Reports.Voyager
@@ -18,7 +17,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// Meeting interactions graph: the collaboration network base does the work, and this report
     /// only chooses which count weights a user pair.
     /// </summary>
-    [ReportDescriptor((int)ReportTypeEnum.UserCallCollaboration, "Meeting Interactions", "$Resources:Business,Reports.ReportDescription.MeetingInteractionsDetailsDescription",
+    [ReportDescriptor(ReportTypeEnum.UserCallCollaboration, "Meeting Interactions", "$Resources:Business,Reports.ReportDescription.MeetingInteractionsDetailsDescription",
         ReportTags = new ReportTagEnum[] { ReportTagEnum.TeamsCollaboration, ReportTagEnum.FeatureAdoption })]
     public class UserCallCollaborationReport : UserCollaborationNetworkGraphReportBase
     {

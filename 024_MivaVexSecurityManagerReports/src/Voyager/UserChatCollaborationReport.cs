@@ -11,7 +11,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Models.Enums;
 using MivaVex.SecurityManager.Reports.Voyager.ViewModel;
-using MivaVex.SecurityManager.Reports.Voyager.ViewModel.Wrappers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

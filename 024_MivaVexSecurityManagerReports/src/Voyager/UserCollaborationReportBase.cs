@@ -25,7 +25,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
         where TViewModel : class
     {
         private readonly IVoyagerReportMultiplexingService _multiplexor;
-        private readonly Base.Interfaces.Repositories.IPrincipalRepository _principalRepository;
+        private readonly SecurityManager.Base.Interfaces.Repositories.IPrincipalRepository _principalRepository;
         protected int _tenantId;
         /// <summary>
         /// Set by loadCollaborationData and read by setReportStateAfterLoad, so the report state
@@ -35,8 +35,8 @@ namespace MivaVex.SecurityManager.Reports.Voyager
         protected UserCollaborationReportBase(
             Business.Services.Factories.IVoyagerServiceClientFactory voyagerServiceClientFactory,
             IVoyagerReportMultiplexingService multiplexor,
-            Base.Interfaces.Repositories.ITenantRepository tenantRepository,
-            Base.Interfaces.Repositories.IPrincipalRepository principalRepository, IMapper mapper)
+            SecurityManager.Base.Interfaces.Repositories.ITenantRepository tenantRepository,
+            SecurityManager.Base.Interfaces.Repositories.IPrincipalRepository principalRepository, IMapper mapper)
             : base(voyagerServiceClientFactory, tenantRepository)
         {
             _multiplexor = multiplexor;
@@ -59,7 +59,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             Point.Voyager.IVoyagerServiceClient client = createVoyagerServiceClient();
 
             Business.Filters.DTOs.DateFilterDTO dateFilter = getAnalyticsDateFilterValue();
-            Base.Reports.FilterValue<string> departments = _currentFilters.GetFilterValue<string>(BuiltinFilters.AnalyticsDepartmentFilter, false);
+            SecurityManager.Base.Reports.FilterValue<string> departments = _currentFilters.GetFilterValue<string>(BuiltinFilters.AnalyticsDepartmentFilter, false);
             // Only the first selected tenant is used; First throws if the tenant filter holds no
             // value.
             _tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter, false).First();

@@ -23,7 +23,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// </summary>
     [ReportDescriptor(
         ReportTypeEnum.UserCollaborationSummary,
-        reportName: "User Collaboration Summary",
+        name: "User Collaboration Summary",
         reportDescription: "")]
     public class UserCollaborationSummaryReport : UserCollaborationReportBase<ViewModel.UserCollaborationSummaryViewModel, IEnumerable<ViewModel.UserCollaborationSummaryViewModel>>
     {
@@ -34,10 +34,10 @@ namespace MivaVex.SecurityManager.Reports.Voyager
         public UserCollaborationSummaryReport(
             Business.Services.Factories.IVoyagerServiceClientFactory voyagerServiceClientFactory,
             IVoyagerReportMultiplexingService multiplexor,
-            Base.Interfaces.Repositories.ITenantRepository tenantRepository,
+            SecurityManager.Base.Interfaces.Repositories.ITenantRepository tenantRepository,
             Business.Services.Contracts.ITenantService tenantService,
             Business.Services.Contracts.IPrincipalService principalService,
-            Base.Interfaces.Repositories.IPrincipalRepository principalRepository,
+            SecurityManager.Base.Interfaces.Repositories.IPrincipalRepository principalRepository,
             IMapper mapper)
             : base(voyagerServiceClientFactory, multiplexor, tenantRepository, principalRepository, mapper)
         {

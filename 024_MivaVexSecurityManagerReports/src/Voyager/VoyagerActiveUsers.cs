@@ -22,7 +22,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// </summary>
     [ReportDescriptor(
         ReportTypeEnum.VoyagerActiveUsersReport,
-        reportName: "Active Users Report",
+        name: "Active Users Report",
         reportDescription: "")]
     public class VoyagerActiveUsers :
         VoyagerActiveUsersBase<ActiveUsersReportViewModel, ActiveUsersReportViewModel>

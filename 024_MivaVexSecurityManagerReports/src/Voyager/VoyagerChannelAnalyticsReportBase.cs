@@ -19,7 +19,6 @@ using MivaVex.SecurityManager.Base.Reports;
 using System.Collections;
 using System.Data;
 using MivaVex.SecurityManager.Base.Enums.Reports;
-using MivaVex.SecurityManager.Reports.Utilities.ReportGenerators.Pdf.Enums;
 
 namespace MivaVex.SecurityManager.Reports.Voyager
 {

@@ -30,7 +30,6 @@ using MivaVex.SecurityManager.Business.Services.PointPermisions;
 using MivaVex.SecurityManager.Business.Site;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 namespace MivaVex.SecurityManager.Reports.Audit.Activities
 {
     [ReportDescriptor(ReportTypeEnum.FileAndPageActivitiesReport, "File and Page Activities", "$Resources:Business,Reports.ReportDescription.FileAndPageActivitiesReport", ReportTagEnum.POINT17, ReportTagEnum.POINTTresor)]

@@ -13,12 +13,10 @@ using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Filters.DefaultDateFilter;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Filters.Enums;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Services.Implementations;
-using MivaVex.SecurityManager.Reports.Audit.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System;
 using System.Collections.Generic;
@@ -33,7 +31,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Activities
     /// </summary>
     [ReportDescriptor(ReportTypeEnum.UserActivitiesReport, "User Activity",
         "$Resources:Business,Reports.ReportDescription.UserActivitiesReport",
-        new[] { ReportTagEnum.AuditReport, ReportTagEnum.User, ReportTagEnum.MainReport }, SelectionType = GridSelectionTypeEnum.AllSelected)]
+        new[] { ReportTagEnum.AuditReport, ReportTagEnum.User, ReportTagEnum.MainReport }, SelectionType = GridSelectionTypeEnum.Multi)]
     public class UserActivitiesReport : AuditReportBase<AuditOverviewGridViewModel>
     {
         private readonly ISharePointObjectsRepository _sharePointObjectsRepository;

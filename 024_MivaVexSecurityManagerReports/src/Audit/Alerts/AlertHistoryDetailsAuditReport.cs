@@ -18,7 +18,6 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 
 namespace MivaVex.SecurityManager.Reports.Audit.Alerts
 {

@@ -22,7 +22,6 @@ using MivaVex.SecurityManager.Business.Filters.Enums;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 
 namespace MivaVex.SecurityManager.Reports.Audit.Exchange
 {

@@ -12,7 +12,6 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels.LifecycleManagement
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
-using MivaVex.SecurityManager.Reports.Utilities.Builders;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,6 @@ using MivaVex.SecurityManager.Business.Models.GridViewModels.LifecycleManagement
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.Builders;
 using System;
 using System.Collections.Generic;
 

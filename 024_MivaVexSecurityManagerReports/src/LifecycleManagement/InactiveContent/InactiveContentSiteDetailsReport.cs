@@ -24,7 +24,6 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Filters;
 using MivaVex.SecurityManager.Base.Model.BaseModels;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.SampleData;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.DTO.Settings;
 using MivaVex.SecurityManager.Base.DTO.Settings.InactiveContent;

@@ -29,7 +29,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager.ViewModel
     [TypeScript]
     public class AdoptionEngagementUserReportViewModel : TreeListData
     {
-        [Base.Reports.ColumnDefinition(HeaderText = "Department", Position = 2, MinWidth = 150)]
+        [SecurityManager.Base.Reports.ColumnDefinition(HeaderText = "Department", Position = 2, MinWidth = 150)]
         public string Department { get; set; }
 
         [ProgressBarColumnDefinition(HeaderText = "SharePoint", Position = 3, MinWidth = 150)]

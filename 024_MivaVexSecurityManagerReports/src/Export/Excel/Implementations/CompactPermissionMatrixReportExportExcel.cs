@@ -1,7 +1,7 @@
 using AutoMapper;
 using MivaVex.SecurityManager.Reports.Export.Utils;
 using System.Collections.Generic;
-using System.IEnumerableExtensions;
+using static System.IEnumerableExtensions;
 using System.Linq;
 
 namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
@@ -19,7 +19,7 @@ namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
 
         protected override IEnumerable<object> getDataSource()
         {
-            var startingNode = _exportData.Data as Base.BaseModels.BaseTreeModels.TreeListData;
+            var startingNode = _exportData.Data as SecurityManager.Base.BaseModels.BaseTreeModels.TreeListData;
 
             if (startingNode == null)
             {
@@ -57,7 +57,7 @@ namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
                     // sibling groups.
                     for (int i = current.Node.Children.Count - 1; i >= 0; i--)
                     {
-                        if (children[i].EntityType == Base.Enums.EntityTypeEnum.Group)
+                        if (children[i].EntityType == SecurityManager.Base.Enums.EntityTypeEnum.Group)
                         {
                             nodesToMap.Push(new ExportHierarchyHelperClass(children[i], realObjectNode));
                         }
@@ -65,7 +65,7 @@ namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
                         {
                             // The principal itself produces no row. Each of its children is mapped
                             // under the current object instead, whatever that child's own type.
-                            if (children[i].HasChildren && children[i].Children.Any(x => x is Base.BaseModels.BaseTreeModels.FlatTreeListData && (x as Base.BaseModels.BaseTreeModels.FlatTreeListData).IsHidden))
+                            if (children[i].HasChildren && children[i].Children.Any(x => x is SecurityManager.Base.BaseModels.BaseTreeModels.FlatTreeListData && (x as SecurityManager.Base.BaseModels.BaseTreeModels.FlatTreeListData).IsHidden))
                             {
                                 foreach (var un in children[i].Children)
                                 {

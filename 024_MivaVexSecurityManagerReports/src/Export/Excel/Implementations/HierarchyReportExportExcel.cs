@@ -6,7 +6,7 @@ using MivaVex.SecurityManager.Business.Models.TreeViewModels.HierarchyTreeViewMo
 using MivaVex.SecurityManager.Reports.Export.Utils;
 using MivaVex.XCellKit;
 using System.Collections.Generic;
-using System.IEnumerableExtensions;
+using static System.IEnumerableExtensions;
 using System.Linq;
 
 namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
@@ -123,7 +123,7 @@ namespace MivaVex.SecurityManager.Reports.Export.Excel.Implementations
             return null;
         }
 
-        protected override SpreadsheetCell createCell(ColumnDefinition column, Base.BaseModels.BaseGridModels.GridRowData rowData)
+        protected override SpreadsheetCell createCell(ColumnDefinition column, SecurityManager.Base.BaseModels.BaseGridModels.GridRowData rowData)
         {
             // A permission column counts as granted when its display value is a key in the
             // principal's DynamicPermissions. Any other case, including a null dictionary, falls

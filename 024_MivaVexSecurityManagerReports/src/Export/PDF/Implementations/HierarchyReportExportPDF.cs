@@ -11,7 +11,7 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.Implementations
         {
         }
 
-        protected override void addCell(HtmlRow row, Base.Reports.ColumnDefinition column, Base.BaseModels.BaseGridModels.GridRowData rowData)
+        protected override void addCell(HtmlRow row, SecurityManager.Base.Reports.ColumnDefinition column, SecurityManager.Base.BaseModels.BaseGridModels.GridRowData rowData)
         {
             var fieldName = column.DisplayValue;
             // A tick appears whenever the column's display name is a key in DynamicPermissions,

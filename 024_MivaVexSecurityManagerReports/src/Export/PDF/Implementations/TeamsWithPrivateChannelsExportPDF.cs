@@ -12,7 +12,7 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.Implementations
         {
         }
 
-        protected override void addCell(HtmlRow row, Base.Reports.ColumnDefinition column, Base.BaseModels.BaseGridModels.GridRowData rowData)
+        protected override void addCell(HtmlRow row, SecurityManager.Base.Reports.ColumnDefinition column, SecurityManager.Base.BaseModels.BaseGridModels.GridRowData rowData)
         {
             var item = rowData as TeamsWithPrivateChannelsViewModel;
             // Only the DatabaseId column of private-channel rows gets the icon, matched

@@ -13,7 +13,7 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.Implementations
         {
         }
 
-        protected override void addCell(HtmlRow row, Base.Reports.ColumnDefinition column, Base.BaseModels.BaseGridModels.GridRowData rowData)
+        protected override void addCell(HtmlRow row, SecurityManager.Base.Reports.ColumnDefinition column, SecurityManager.Base.BaseModels.BaseGridModels.GridRowData rowData)
         {
             // The Details column is matched case-insensitively on DataField and rendered as a list
             // of entries, each with its own icon. Every other column uses the base cell.
