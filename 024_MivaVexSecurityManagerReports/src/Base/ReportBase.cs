@@ -20,9 +20,7 @@ using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Data;
-using MivaVex.SecurityManager.Business.Data.Fields;
 using MivaVex.SecurityManager.Business.Enums;
-using MivaVex.SecurityManager.Business.Extensions;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 
