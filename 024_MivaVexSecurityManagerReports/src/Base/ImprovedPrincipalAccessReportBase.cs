@@ -18,7 +18,7 @@ using System.Linq;
 
 namespace MivaVex.SecurityManager.Reports.Base
 {
-    public class ImprovedPrincipalAccessReportBase<TViewModel, TReportData> : ReportBase<TViewModel, TReportData>
+    public abstract class ImprovedPrincipalAccessReportBase<TViewModel, TReportData> : ReportBase<TViewModel, TReportData>
     where TViewModel : TreeListData, new()
     {
         protected readonly ISitesRepository _sitesRepository;

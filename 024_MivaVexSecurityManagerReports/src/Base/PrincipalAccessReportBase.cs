@@ -18,7 +18,7 @@ using System.Linq;
 
 namespace MivaVex.SecurityManager.Reports.Base
 {
-    public class PrincipalAccessReportBase<TViewModel, TReportData> : ReportBase<TViewModel, TReportData>
+    public abstract class PrincipalAccessReportBase<TViewModel, TReportData> : ReportBase<TViewModel, TReportData>
         where TViewModel : TreeListData, new()
     {
         #region Fields

@@ -131,7 +131,7 @@ namespace MivaVex.SecurityManager.Reports.Base
             _securityContext = securityContext;
             _cancellationToken = cancellationToken;
 
-            CurrencyCodeEnum baseCurrency = (CurrencyCodeEnum)OptionsRepositoryObsolete.GetOption_Integer(OptionIDEnum.Setting_CurrencyCode_System);
+            CurrencyCodeEnum baseCurrency = (CurrencyCodeEnum)OptionsRepositoryObsolete.GetOption_Integer(OptionIDEnum.CurrencyCode);
             // Finds the first specific culture whose region uses the system currency code and
             // takes its symbol. If no region matches, "$" is used.
             _currencySign = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.LCID)).FirstOrDefault(r => r.ISOCurrencySymbol == baseCurrency.ToString())?.CurrencySymbol ?? "$";
