@@ -45,7 +45,7 @@ namespace MivaVex.SecurityManager.Reports.PolicyReports
             var list = new List<PolicyViolationsGovernanceGridViewModel>();
             // Every policy type gets a row, so types with no violations still appear with a count
             // of 0.
-            foreach (PolicyTypeEnum type in Enum.GetValues(typeof(PolicyTypeEnum)))
+            foreach (PolicyTypeEnum type in Enum.GetValues(typeof(PolicyTypeEnum)).Cast<PolicyTypeEnum>().Distinct())
             {
                 // Broken-permissions site policies are left out of this report entirely.
                 if (type != PolicyTypeEnum.SiteConfigurationPolicy_BrokenPermissions)
