@@ -48,7 +48,7 @@ namespace MivaVex.SecurityManager.Reports.SiteDetailsReports
             ReportSettings.ControlType = ReportControlTypeEnum.Grid;
         }
 
-        protected async override Task<(IEnumerable<TViewModel> viewModel, HeaderFilterOptionsAdditionalData additionalData)> loadDataAndAdditionalDataInternal()
+        protected async override Task<(IEnumerable<TViewModel>, HeaderFilterOptionsAdditionalData)> loadDataAndAdditionalDataInternal()
         {
             // Only the first selected tenant is used; with no tenant selected this is 0.
             _tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter).FirstOrDefault();
