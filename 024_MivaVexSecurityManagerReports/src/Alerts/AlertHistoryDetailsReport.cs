@@ -18,7 +18,6 @@ using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using MivaVex.Standard.Linq;
-using MivaVex.SecurityManager.Business.Admin;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -85,7 +85,7 @@ namespace MivaVex.SecurityManager.Reports.Alerts
             // not listed twice; a value with CustomUsers and one other bit yields two descriptions
             // joined by ", ".
             var result =
-                Enum.GetValues(recipientType.GetType()).Cast<AlertMailingUserTypeEnum>()
+                Enum.GetValues(recipientType.GetType()).Cast<AlertMailingUserTypeEnum>().Distinct()
                     .Where(e => recipientType.HasFlag(e))
                         .Where(e => ((int)e & ((int)e - 1)) == 0)
                         .Select(r => r.GetDescription());

@@ -5,7 +5,6 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
-using MivaVex.SecurityManager.Business.Models.GridViewModels.ReportSettingsViewModels;
 using MivaVex.SecurityManager.Reports.Base;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using MivaVex.SecurityManager.Base.Models;
 using MivaVex.SecurityManager.Base.Policies.Configurations;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Tasks;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.AutomatedWorkflows;
-using MivaVex.SecurityManager.Business.Models.GridViewModels.Policies;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.Licenses;
-using MivaVex.SecurityManager.Business.Reporting.Utilities;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;

@@ -5,7 +5,6 @@ using MivaVex.SecurityManager.Base.Filters;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Exceptions.Generic;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
-using MivaVex.SecurityManager.Business.Models.GridViewModels.UnifiedGroupsViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
 using System.Collections.Generic;
 using MivaVex.SecurityManager.Business.Filters;

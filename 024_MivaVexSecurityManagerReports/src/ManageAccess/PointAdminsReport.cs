@@ -17,7 +17,6 @@ using MivaVex.SecurityManager.Base.ViewModels.ViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Models.CustomModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.ManageAccess;
-using MivaVex.SecurityManager.Business.Models.ViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
@@ -28,7 +27,6 @@ using MivaVex.SecurityManager.Base.Enums.Principal;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Filters;
 using MivaVex.SecurityManager.Base.Utilities;
-using MivaVex.SecurityManager.Business.Filters.Contracts;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 
 namespace MivaVex.SecurityManager.Reports.ManageAccess

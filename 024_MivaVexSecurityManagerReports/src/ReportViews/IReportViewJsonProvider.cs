@@ -1,4 +1,3 @@
-using MivaVex.SecurityManager.Business.Models.JSonConfig.Reports;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Reports;

@@ -4,7 +4,6 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Business.Models;
 using MivaVex.SecurityManager.Business.Models.AdditionalDataModels;
-using MivaVex.SecurityManager.Business.Models.FilterModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Tasks;
 using MivaVex.SecurityManager.Reports.ReportViews;

@@ -9,7 +9,6 @@ using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models;
-using MivaVex.SecurityManager.Business.Models.FilterModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -21,7 +21,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
-using MivaVex.SecurityManager.Business.QueryModifiers;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using MivaVex.Point.Contracts.Enums;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
@@ -7,7 +6,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Request;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
-using MivaVex.SecurityManager.Business.Helpers;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Factories;

@@ -13,7 +13,6 @@ using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using MivaVex.Point.Voyager;
 using MivaVex.SecurityManager.Base.BaseModels.BaseDashboardModels;
-using MivaVex.SecurityManager.Business.Helpers;
 using MivaVex.SecurityManager.Base.Reports;
 
 namespace MivaVex.SecurityManager.Reports.Voyager;

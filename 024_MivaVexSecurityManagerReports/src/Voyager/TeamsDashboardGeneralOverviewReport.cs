@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
-using MivaVex.SecurityManager.Business.Models.Calisto;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewModels;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Contracts;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Business.Models.Voyager;
-using MivaVex.SecurityManager.Business.Reports.Utilities;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Factories;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

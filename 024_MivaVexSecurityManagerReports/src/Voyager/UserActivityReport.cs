@@ -1,4 +1,3 @@
-using MivaVex.Point.Contracts.Enums;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Filters;

@@ -1,11 +1,8 @@
 using AutoMapper;
-using MivaVex.Point.Voyager.Filters;
 using MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
-using MivaVex.SecurityManager.Business.Factories;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Models.BaseModels;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

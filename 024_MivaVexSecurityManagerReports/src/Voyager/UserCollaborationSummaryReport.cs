@@ -1,6 +1,4 @@
-using MivaVex.Point.Voyager.Filters;
 using MivaVex.SecurityManager.Base.Enums.Reports;
-using MivaVex.SecurityManager.Business.Factories;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Implementations;

@@ -6,7 +6,6 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
-using MivaVex.SecurityManager.Business.Factories;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using MivaVex.Point.Voyager;
-using MivaVex.Point.Voyager.Data;
 using MivaVex.Point.Voyager.Dtos;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Audit.Query.Queries;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
