@@ -1,15 +1,11 @@
 using Newtonsoft.Json;
-using MivaVex.Common.Extensions;
 using MivaVex.SecurityManager.Base.Audit.Enums;
 using MivaVex.SecurityManager.Base.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Properties;
-using MivaVex.SecurityManager.Business.Services.Biz;
 using MivaVex.SecurityManager.Business.Services.Contracts;
-using MivaVex.SecurityManager.Business.Store.ComponentComposition;
-using MivaVex.SecurityManager.Repository.Audit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -159,7 +155,7 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             // The base scheme is the first one with no parents. If none exists, FirstOrDefault
             // yields a default pair whose Key is 0.
-            int baseSchemeReportType = SchemeConfigurationDictionary.Where(x => ArrayExtensions.IsNullOrEmpty(x.Value.ParentIds)).FirstOrDefault().Key;
+            int baseSchemeReportType = SchemeConfigurationDictionary.Where(x => x.Value.ParentIds.IsNullOrEmpty()).FirstOrDefault().Key;
 
             return PropertyConfigurationDictionary.Where(x => x.Value.ReportType == baseSchemeReportType).Select(x => x.Value).ToList();
         }

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Business.Alerts.Utils;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.MappingProvider;
 
 namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministrationActivities
 {
@@ -102,7 +101,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.SiteAdministra
                     SiteUrl = ad.SiteUrl,
                     SiteGuid = Guid.TryParse(ad.Site, out var parsedSiteGuid) ? parsedSiteGuid : default(Guid?),
                     SiteDatabaseId = getSiteDatabaseId(),
-                    Details = (isRemoveAuditAction(ad) ? $"Removed {personInvolved.AddCustomMarkupForUsername()} from site administrators" : $"Added {personInvolved.AddCustomMarkupForUsername()} to site administrators")
+                    Details = (isRemoveAuditAction(ad) ? $"Removed {AlertMailUtils.AddCustomMarkupForUsername(personInvolved)} from site administrators" : $"Added {AlertMailUtils.AddCustomMarkupForUsername(personInvolved)} to site administrators")
                 };
 
                 yield return alertDetails;
