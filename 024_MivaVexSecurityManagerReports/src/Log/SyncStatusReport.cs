@@ -7,6 +7,7 @@ using MivaVex.SecurityManager.Base.Exceptions.Generic;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Business.Utilities;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 
@@ -23,6 +24,14 @@ namespace MivaVex.SecurityManager.Reports.Log
         /// </summary>
         public SyncStatusReport(ITenantRepository tenantRepository) : base(tenantRepository)
         {
+        }
+
+        /// <summary>
+        /// The report loads no data of its own, so it has none to show once loaded.
+        /// </summary>
+        protected override Task<IEnumerable<object>> loadDataInternal()
+        {
+            return Task.FromResult<IEnumerable<object>>(null);
         }
     }
 }
