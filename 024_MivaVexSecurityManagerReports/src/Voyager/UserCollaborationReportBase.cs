@@ -63,7 +63,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             // Restricts the user lookup to the current user's subordinates, which in turn limits
             // which pairs survive the filter below.
             PointUserSubordinates pointUserSubordinatesIds = _securityContext.GetSubordinates(_tenantId);
-            foreach (Base.RepositoryDataTypes.Principal.UserInfo user in await _principalRepository.GetAllUsersDetails(_tenantId, pointUserSubordinatesIds,
+            foreach (SecurityManager.Base.RepositoryDataTypes.Principal.UserInfo user in await _principalRepository.GetAllUsersDetails(_tenantId, pointUserSubordinatesIds,
                 _cancellationToken, true))
             {
                 // Users without an Id are never added, so pairs involving them are dropped. A
