@@ -1,3 +1,4 @@
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Concurrent;

@@ -1,3 +1,4 @@
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using AutoMapper;
 using MivaVex.Point.Voyager;
 using MivaVex.Point.Voyager.Dtos;

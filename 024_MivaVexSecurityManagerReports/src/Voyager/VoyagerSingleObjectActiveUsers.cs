@@ -21,7 +21,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             ITenantRepository tenantRepository, IPrincipalService principalService, ISitesRepository sitesRepository, ISharePointObjectsRepository sharePointObjectsRepository, IPrincipalRepository principalRepository) : base(voyagerServiceClientFactory, tenantRepository, principalService,sitesRepository,sharePointObjectsRepository, principalRepository)
         {
             ReportSettings.ControlType = ReportControlTypeEnum.Separate;
-            this.registerFilter(filter: BuiltinFilters.SharePointObjectsFilter);
+            this.registerFilter(filterId: BuiltinFilters.SharePointObjectsFilter);
         }
         
 

@@ -31,7 +31,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager.SingleTeamActivity
             // This is a separate report control that adds a date range on top of the group filter
             // registered in the base class.
             ReportSettings.ControlType = ReportControlTypeEnum.Separate;
-            this.registerFilter(filter: BuiltinFilters.AnalyticsDateFilter);
+            this.registerFilter(filterId: BuiltinFilters.AnalyticsDateFilter);
         }
 
         protected override SingleTeamActivityReportParams createAnalyticsReportParams(Guid groupObjectId)
