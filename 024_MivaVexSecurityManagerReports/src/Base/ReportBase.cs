@@ -20,13 +20,9 @@ using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
 using MivaVex.SecurityManager.Base.TypeScriptGenerationAttribute;
 using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Data;
-using MivaVex.SecurityManager.Business.Data.Fields;
 using MivaVex.SecurityManager.Business.Enums;
-using MivaVex.SecurityManager.Business.Extensions;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Filters.FilterControlConfiguration;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.Helpers;
 
 namespace MivaVex.SecurityManager.Reports.Base
 {
@@ -135,7 +131,7 @@ namespace MivaVex.SecurityManager.Reports.Base
             _securityContext = securityContext;
             _cancellationToken = cancellationToken;
 
-            CurrencyCodeEnum baseCurrency = (CurrencyCodeEnum)OptionsRepositoryObsolete.GetOption_Integer(OptionIDEnum.Setting_CurrencyCode_System);
+            CurrencyCodeEnum baseCurrency = (CurrencyCodeEnum)OptionsRepositoryObsolete.GetOption_Integer(OptionIDEnum.CurrencyCode);
             // Finds the first specific culture whose region uses the system currency code and
             // takes its symbol. If no region matches, "$" is used.
             _currencySign = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.LCID)).FirstOrDefault(r => r.ISOCurrencySymbol == baseCurrency.ToString())?.CurrencySymbol ?? "$";

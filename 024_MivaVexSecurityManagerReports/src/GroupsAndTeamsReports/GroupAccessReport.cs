@@ -9,9 +9,7 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal.UserAccessManager;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.SecurityGroup;
-using MivaVex.SecurityManager.Business.AppContext;
 using MivaVex.SecurityManager.Business.Exceptions;
-using MivaVex.SecurityManager.Business.Extensions;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.UserAccessTreeViewModels;
@@ -52,7 +50,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             registerFilter(BuiltinFilters.TenantsFilter);
         }
 
-        protected override List<Base.Reports.ColumnDefinition> generateReportColumnDefinitions(Type dataType = null)
+        protected override List<SecurityManager.Base.Reports.ColumnDefinition> generateReportColumnDefinitions(Type dataType = null)
         {
             return base.generateReportColumnDefinitions(typeof(GroupAccessExportViewModel));
         }

@@ -17,12 +17,9 @@ using MivaVex.SecurityManager.Base.ViewModels.ViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Models.CustomModels;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels.ManageAccess;
-using MivaVex.SecurityManager.Business.Models.ViewModels.ManageAccess;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
-using MivaVex.SecurityManager.Reports.Excel;
-using MivaVex.SecurityManager.Reports.ManageAccess.RoleAssignmentsReportData;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Base.BaseModels;
 using MivaVex.SecurityManager.Base.Enums;
@@ -30,9 +27,7 @@ using MivaVex.SecurityManager.Base.Enums.Principal;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Filters;
 using MivaVex.SecurityManager.Base.Utilities;
-using MivaVex.SecurityManager.Business.Filters.Contracts;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.SampleData;
 
 namespace MivaVex.SecurityManager.Reports.ManageAccess
 {

@@ -1,3 +1,4 @@
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Concurrent;
@@ -21,7 +22,6 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
-using MivaVex.SecurityManager.Business.QueryModifiers;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;

@@ -11,10 +11,8 @@ using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Factories;
 using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Voyager.StatusCounters.Base;
 using MivaVex.Point.Voyager;
 using MivaVex.SecurityManager.Base.BaseModels.BaseDashboardModels;
-using MivaVex.SecurityManager.Business.Helpers;
 using MivaVex.SecurityManager.Base.Reports;
 
 namespace MivaVex.SecurityManager.Reports.Voyager;

@@ -1,11 +1,8 @@
 using AutoMapper;
-using MivaVex.Point.Voyager.Filters;
 using MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
-using MivaVex.SecurityManager.Business.Factories;
 using MivaVex.SecurityManager.Business.Filters;
-using MivaVex.SecurityManager.Business.Models.BaseModels;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
@@ -25,7 +22,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
         where TViewModel : class
     {
         private readonly IVoyagerReportMultiplexingService _multiplexor;
-        private readonly Base.Interfaces.Repositories.IPrincipalRepository _principalRepository;
+        private readonly SecurityManager.Base.Interfaces.Repositories.IPrincipalRepository _principalRepository;
         protected int _tenantId;
         /// <summary>
         /// Set by loadCollaborationData and read by setReportStateAfterLoad, so the report state
@@ -35,8 +32,8 @@ namespace MivaVex.SecurityManager.Reports.Voyager
         protected UserCollaborationReportBase(
             Business.Services.Factories.IVoyagerServiceClientFactory voyagerServiceClientFactory,
             IVoyagerReportMultiplexingService multiplexor,
-            Base.Interfaces.Repositories.ITenantRepository tenantRepository,
-            Base.Interfaces.Repositories.IPrincipalRepository principalRepository, IMapper mapper)
+            SecurityManager.Base.Interfaces.Repositories.ITenantRepository tenantRepository,
+            SecurityManager.Base.Interfaces.Repositories.IPrincipalRepository principalRepository, IMapper mapper)
             : base(voyagerServiceClientFactory, tenantRepository)
         {
             _multiplexor = multiplexor;
@@ -59,14 +56,14 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             Point.Voyager.IVoyagerServiceClient client = createVoyagerServiceClient();
 
             Business.Filters.DTOs.DateFilterDTO dateFilter = getAnalyticsDateFilterValue();
-            Base.Reports.FilterValue<string> departments = _currentFilters.GetFilterValue<string>(BuiltinFilters.AnalyticsDepartmentFilter, false);
+            SecurityManager.Base.Reports.FilterValue<string> departments = _currentFilters.GetFilterValue<string>(BuiltinFilters.AnalyticsDepartmentFilter, false);
             // Only the first selected tenant is used; First throws if the tenant filter holds no
             // value.
             _tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter, false).First();
             // Restricts the user lookup to the current user's subordinates, which in turn limits
             // which pairs survive the filter below.
             PointUserSubordinates pointUserSubordinatesIds = _securityContext.GetSubordinates(_tenantId);
-            foreach (Base.RepositoryDataTypes.Principal.UserInfo user in await _principalRepository.GetAllUsersDetails(_tenantId, pointUserSubordinatesIds,
+            foreach (SecurityManager.Base.RepositoryDataTypes.Principal.UserInfo user in await _principalRepository.GetAllUsersDetails(_tenantId, pointUserSubordinatesIds,
                 _cancellationToken, true))
             {
                 // Users without an Id are never added, so pairs involving them are dropped. A

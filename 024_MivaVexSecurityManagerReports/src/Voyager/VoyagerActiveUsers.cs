@@ -6,7 +6,6 @@ using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
-using MivaVex.SecurityManager.Business.Factories;
 using MivaVex.SecurityManager.Business.Models.Voyager;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
@@ -22,7 +21,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// </summary>
     [ReportDescriptor(
         ReportTypeEnum.VoyagerActiveUsersReport,
-        reportName: "Active Users Report",
+        name: "Active Users Report",
         reportDescription: "")]
     public class VoyagerActiveUsers :
         VoyagerActiveUsersBase<ActiveUsersReportViewModel, ActiveUsersReportViewModel>

@@ -1,6 +1,6 @@
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using AutoMapper;
 using MivaVex.Point.Voyager;
-using MivaVex.Point.Voyager.Data;
 using MivaVex.Point.Voyager.Dtos;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
@@ -19,7 +19,6 @@ using MivaVex.SecurityManager.Base.Reports;
 using System.Collections;
 using System.Data;
 using MivaVex.SecurityManager.Base.Enums.Reports;
-using MivaVex.SecurityManager.Reports.Utilities.ReportGenerators.Pdf.Enums;
 
 namespace MivaVex.SecurityManager.Reports.Voyager
 {

@@ -15,10 +15,8 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
 using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Audit.Enum;
-using MivaVex.SecurityManager.Business.Audit.Extensions;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Audit.Query.Queries;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
@@ -26,11 +24,8 @@ using MivaVex.SecurityManager.Business.Filters.Enums;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Services.Factories;
 using MivaVex.SecurityManager.Business.Services.Implementations;
-using MivaVex.SecurityManager.Business.Services.PointPermisions;
-using MivaVex.SecurityManager.Business.Site;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 namespace MivaVex.SecurityManager.Reports.Audit.Activities
 {
     [ReportDescriptor(ReportTypeEnum.FileAndPageActivitiesReport, "File and Page Activities", "$Resources:Business,Reports.ReportDescription.FileAndPageActivitiesReport", ReportTagEnum.POINT17, ReportTagEnum.POINTTresor)]

@@ -9,16 +9,12 @@ using MivaVex.SecurityManager.Base.Enums.Setup;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Business.Audit;
-using MivaVex.SecurityManager.Business.Audit.Extensions;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Audit.Query.Queries;
-using MivaVex.SecurityManager.Business.Enums.Audit;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 
 namespace MivaVex.SecurityManager.Reports.Audit.Alerts
 {

@@ -14,7 +14,6 @@ using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Audit.Enum;
 using MivaVex.SecurityManager.Business.Audit.Query;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
-using MivaVex.SecurityManager.Business.Audit.Query.Queries;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
@@ -22,7 +21,6 @@ using MivaVex.SecurityManager.Business.Filters.Enums;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
-using MivaVex.SecurityManager.Reports.Utilities.DataMaskingAttributes;
 
 namespace MivaVex.SecurityManager.Reports.Audit.Exchange
 {
