@@ -279,7 +279,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
         {
             try
             {
-                using (new SharePointClientProfileScope(ClientLoadProfileEnum.CompleteData))
+                using (new SharePointClientProfileScope(ClientLoadProfileEnum.LoadProcess))
                 {
                     if(_token.IsCancellationRequested) return;
 
@@ -296,7 +296,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
 
         protected void startLoad()
         {
-            using (new SharePointClientProfileScope(ClientLoadProfileEnum.CompleteData))
+            using (new SharePointClientProfileScope(ClientLoadProfileEnum.LoadProcess))
             {
                 _crawler.StartCrawlingSiteCollection(_targetSiteCollectionData, PointAuthenticationManager.Instance.CreateBackEndAppOnlyAuthenticationContext(_targetSiteCollectionData.TenantId));
             }
