@@ -63,10 +63,9 @@ namespace MivaVex.SecurityManager.ExportQueueWorker
                 // subscriber throws and the export ends in the catch block.
                 progressNotifier.ProgressChanged.Invoke(0, "Exporting report");
 
-                var exportPreparationResult = _exportService.ExtractReportDataFromQueue(queuedReport, progressNotifier);
                 // The upload must finish before the report is marked ready, so a report is never
                 // flagged ready without a stored file.
-                _operationDetails.ReportKey = await _exportService.SaveAndUploadExportFile(queuedReport, exportPreparationResult.CollectedFilesRelativePath, exportPreparationResult.FileName, progressNotifier);
+                _operationDetails.ReportKey = await _exportService.ExportWithProgress(queuedReport, progressNotifier);
 
                 // The original data is dropped before marking the report ready, so the saved queue
                 // entry no longer carries it.
@@ -91,7 +90,7 @@ namespace MivaVex.SecurityManager.ExportQueueWorker
             {
                 // The null-conditional keeps the warning from throwing if queuedReport itself was
                 // null.
-                LogManager.WriteWarning($"Failed to export report with id: {queuedReport?.Id}");
+                LogManager.WriteWarning($"Failed to export report with id: {queuedReport?.ReportKey}");
                 LogManager.WriteException(ex);
             }
 

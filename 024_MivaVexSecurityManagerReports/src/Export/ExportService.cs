@@ -134,6 +134,14 @@ namespace MivaVex.SecurityManager.Reports.Export
         }
 
         /// <summary>
+        /// Nothing is left to change here: the report left the in-memory queue when it was taken,
+        /// and its file, stored under its key by the export, is what the download reads.
+        /// </summary>
+        public void SetQueuedReportAsReady(QueuedReport queuedReport)
+        {
+        }
+
+        /// <summary>
         /// Notifies that the job has started before any generation work, then returns the storage
         /// key of the uploaded file.
         /// </summary>

@@ -23,6 +23,10 @@ namespace MivaVex.SecurityManager.Business.Services.Contracts
         /// </summary>
         QueuedReport GetNextReportFromExportQueue();
         /// <summary>
+        /// Marks a queued report whose file has been stored as ready.
+        /// </summary>
+        void SetQueuedReportAsReady(QueuedReport queuedReport);
+        /// <summary>
         /// Stored reports are found by their string key, and FileExists takes the same key.
         /// </summary>
         Task<Stream> GetExportedReportFromStorage(string reportKey);
