@@ -16,7 +16,7 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Activation;
 using MivaVex.SecurityManager.Business.Email;
 using MivaVex.SecurityManager.Business.Email.Templates.PermissionsReview.Admin;
-using MivaVex.SecurityManager.Business.FeatureUsage.AnalyticsMonitor;
+using static MivaVex.SecurityManager.Business.FeatureUsage.AnalyticsMonitor;
 using MivaVex.SecurityManager.Business.Tasks;
 using MivaVex.SecurityManager.Business.Tasks.TaskManager;
 using MivaVex.SecurityManager.Business.Tasks.TaskManager.ManagerImplementations;
