@@ -124,5 +124,7 @@ namespace MivaVex.SecurityManager.Business.Audit
         /// <param name="id">ID of the record to retrieve</param>
         /// <returns></returns>
         IEnumerable<AuditRowDetailsDTO> GetRowDetailsByGuidId(Guid tenantGuid, Guid id, DateTime creationTime, CancellationToken cancellationToken);
+
+        Task<long> GetIndexEventNumber(CancellationToken cancellationToken);
     }
 }

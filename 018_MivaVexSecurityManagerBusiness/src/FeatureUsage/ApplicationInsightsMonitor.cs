@@ -12,7 +12,7 @@ using Microsoft.ApplicationInsights.WindowsServer.TelemetryChannel;
 using Microsoft.ApplicationInsights.Web;
 using MivaVex.SecurityManager.Repository;
 using MivaVex.SecurityManager.Business.Services.Implementations;
-using MivaVex.SecurityManager.Repository.Interfaces;
+using MivaVex.SecurityManager.Business.FeatureUsage.Helpers;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Business.Utilities.AutoMapper;
 using System.Threading.Tasks;

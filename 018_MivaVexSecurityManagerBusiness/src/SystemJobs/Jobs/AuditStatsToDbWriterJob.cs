@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.FeatureUsage;
+using MivaVex.SecurityManager.Business.FeatureUsage.Helpers;
 using MivaVex.SecurityManager.DataLayer;
 using MivaVex.SecurityManager.Repository;
 
