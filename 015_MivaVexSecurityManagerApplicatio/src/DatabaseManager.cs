@@ -2,7 +2,7 @@ using System;
 using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Database;
 using MivaVex.SecurityManager.Business.Enums;
-using MivaVex.SecurityManager.Business.Installation.DatabaseInstallation;
+using MivaVex.SecurityManager.Business.Installation;
 using MivaVex.SecurityManager.Business.Mutex;
 using MivaVex.SecurityManager.Base;
 using MivaVex.SecurityManager.Base.SaaSComponents;
