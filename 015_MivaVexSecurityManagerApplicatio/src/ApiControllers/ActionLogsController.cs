@@ -26,7 +26,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
         [Route("details/{actionLogId}")]
         [HttpGet]
-        public async Task<MivaVex.SecurityManager.Business.Models.GridViewModels.ActionDetailsViewModel> ActionLogDetails(int actionLogId)
+        public async Task<MivaVex.SecurityManager.Business.Models.GridViewModels.Actions.ActionDetailsViewModel> ActionLogDetails(int actionLogId)
         {
             await new SynchronizationContextRemover();
             // The security context is built from the current principal and passed to the service

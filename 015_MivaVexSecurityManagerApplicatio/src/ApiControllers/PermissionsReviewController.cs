@@ -22,7 +22,6 @@ using MivaVex.SecurityManager.Application.Bus;
 using MivaVex.SecurityManager.Base.DTO.Tasks.Policy;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Tasks;
 using MivaVex.SecurityManager.SPO;
-using MivaVex.SecurityManager.Business.DTO.Tasks.Policy;
 
 namespace MivaVex.SecurityManager.Application.ApiControllers
 {
@@ -242,7 +241,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             await _settingsService.UpdatePermissionsReviewSettings(currentUser.TenantId, settings);
 
-            await _bus.Publish(new SettingsUpdateCommand(forceUpdate: false), Parameters.BackendSyncQueueName);
+            await _bus.Publish(new SettingsUpdateCommand(pointSecuritySettingsUpdated: false), Parameters.BackendSyncQueueName);
 
             return Ok();
         }

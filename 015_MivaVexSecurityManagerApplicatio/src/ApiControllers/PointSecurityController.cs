@@ -50,7 +50,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
                 {
                     await _pointRolesService.RemoveAccessFromPointRole(removeAccessData, progressNotifier, pointSecurityContext);
                     
-                    await _bus.Publish(new SettingsUpdateCommand(forceUpdate:true), Parameters.BackendSyncQueueName);
+                    await _bus.Publish(new SettingsUpdateCommand(pointSecuritySettingsUpdated:true), Parameters.BackendSyncQueueName);
                 });
             return Ok();
         }
@@ -68,7 +68,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
                 {
                     await _pointRolesService.AssignUsersToPointRole(assingUsersToRoleData, progressNotifier);
 
-                    await _bus.Publish(new SettingsUpdateCommand(forceUpdate: true), Parameters.BackendSyncQueueName);
+                    await _bus.Publish(new SettingsUpdateCommand(pointSecuritySettingsUpdated: true), Parameters.BackendSyncQueueName);
                 });
 
             return Ok();

@@ -19,7 +19,6 @@ using MivaVex.SecurityManager.Base.Interfaces;
 using MivaVex.SecurityManager.Base.Interfaces.ActionFilters;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Business;
-using MivaVex.SecurityManager.Business.Contracts;
 using MivaVex.SecurityManager.Business.Email.Templates;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Email;

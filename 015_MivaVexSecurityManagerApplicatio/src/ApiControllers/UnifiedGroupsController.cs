@@ -16,13 +16,10 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Governance;
-using MivaVex.SecurityManager.Business.Governance.CommandQueries;
-using MivaVex.SecurityManager.Business.Governance.DTO;
 using MivaVex.SecurityManager.Business.Governance.Factories;
 using MivaVex.SecurityManager.Business.LoadingStateService;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Models;
-using MivaVex.SecurityManager.Business.Slo.Uploador.DTO;
 using MivaVex.SecurityManager.ServiceBus.Abstractions;
 using MivaVex.SecurityManager.SPO.Authentication;
 

@@ -13,7 +13,6 @@ using MivaVex.SecurityManager.Base.Interfaces.UserActions;
 using MivaVex.SecurityManager.Base.Notifier;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Exceptions;
-using MivaVex.SecurityManager.Business.User;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.ServiceBus.Abstractions;

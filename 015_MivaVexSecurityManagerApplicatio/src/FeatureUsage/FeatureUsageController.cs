@@ -5,7 +5,7 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Activation;
-using MivaVex.SecurityManager.Business.AppProperties;
+using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.FeatureUsage;
 using MivaVex.SecurityManager.Business.Services.Contracts;
