@@ -3,7 +3,8 @@ using System.Resources;
 namespace MivaVex.SecurityManager.Business.Properties
 {
     /// <summary>
-    /// The strings of the licence checks, looked up in the embedded Properties.Resources.
+    /// The strings of the licence checks and the audit management configuration (JSON), looked up
+    /// in the embedded Properties.Resources.
     /// </summary>
     internal class Resources
     {
@@ -36,5 +37,15 @@ namespace MivaVex.SecurityManager.Business.Properties
         internal static string Licensing_TheLicenseOlderThan72H => ResourceManager.GetString("Licensing_TheLicenseOlderThan72H");
 
         internal static string Licensing_ThisLicenseHasAlreadyExpired => ResourceManager.GetString("Licensing_ThisLicenseHasAlreadyExpired");
+
+        internal static string ManagementConfigurationHiddenOperations => ResourceManager.GetString("ManagementConfigurationHiddenOperations");
+
+        internal static string ManagementConfigurationOperations => ResourceManager.GetString("ManagementConfigurationOperations");
+
+        internal static string ManagementConfigurationParameters => ResourceManager.GetString("ManagementConfigurationParameters");
+
+        internal static string ManagementConfigurationParametersNew => ResourceManager.GetString("ManagementConfigurationParametersNew");
+
+        internal static string ManagementConfigurationSchemes => ResourceManager.GetString("ManagementConfigurationSchemes");
     }
 }
