@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNet.SignalR;
 using MivaVex.SecurityManager.Application.SignalR.Hubs;
+using MivaVex.SecurityManager.Application.SignalR.Model;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Business.LoadingStateService;
 using MivaVex.SecurityManager.Office365GroupsWorker.Bus;
@@ -24,6 +25,13 @@ namespace MivaVex.SecurityManager.Application.SignalR.Notifiers
             var hubContext = GlobalHost.ConnectionManager.GetHubContext<GroupHub>();
 
             hubContext.Clients.All.syncGroupMetaDataBatch(returnCommands.Select(mapData).ToList());
+        }
+
+        public static void UpdateGroupStateData(StateUpdateData groupStateData)
+        {
+            var hubContext = GlobalHost.ConnectionManager.GetHubContext<GroupHub>();
+
+            hubContext.Clients.All.updateGroupState(groupStateData);
         }
 
         private static BaseLoadingStateInfo mapData(CollectOffice365GroupReturnCommand command) =>
