@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.ModelBinding;
 using MediatR;
 using MivaVex.Point.Approvals.Application.ApprovalRequests.ApproveApprovalRequest;
 using MivaVex.Point.Approvals.Application.ApprovalRequests.CancelApprovalRequest;
@@ -53,7 +52,7 @@ namespace MivaVex.SecurityManager.Application.Approvals
         [HttpGet]
         [SwaggerResponse(typeof(IEnumerable<ApprovalRequestsDto>))]
         public async Task<IHttpActionResult> All([FromAccessToken][OpenApiIgnore] IPointAuthenticationContext authenticationContext,
-            [QueryString] ApprovalRequestsTypeEnum type = ApprovalRequestsTypeEnum.All)
+            [FromUri] ApprovalRequestsTypeEnum type = ApprovalRequestsTypeEnum.All)
         {
             // Awaiting this drops the ASP.NET synchronization context, so the awaits that follow
             // continue on pool threads instead of the request context.
