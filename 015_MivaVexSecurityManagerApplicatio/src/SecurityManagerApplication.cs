@@ -153,8 +153,8 @@ namespace MivaVex.SecurityManager.Application
 
         private async Task saveHostFuData()
         {
-            await _globalOptionsService.UpdateOption(OptionIDEnum.NumberOfProcessors, AzureResourceDataHelper.GetNumberOfProcessors());
-            await _globalOptionsService.UpdateOption(OptionIDEnum.WebSiteSku, AzureResourceDataHelper.GetWebSiteSku());
+            await _globalOptionsService.UpdateOption(OptionIDEnum.HostAppNumberOfProcessors, AzureResourceDataHelper.GetNumberOfProcessors());
+            await _globalOptionsService.UpdateOption(OptionIDEnum.HostAppSku, AzureResourceDataHelper.GetWebSiteSku());
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace MivaVex.SecurityManager.Application
 
                 WorkerUtils.Database.DatabaseManager.SetConnectionString(AppProperties.ConnectionString);
 
-                var commandTimeout = _globalOptionsService.GetOption_Integer(OptionIDEnum.DatabaseCommandsTimeout).GetAwaiter().GetResult();
+                var commandTimeout = _globalOptionsService.GetOption_Integer(OptionIDEnum.SqlCommandTimeout).GetAwaiter().GetResult();
                 // Applies the same timeout option to both the worker database manager and
                 // SSMEntities.
                 WorkerUtils.Database.DatabaseManager.SetCommandTimeout(commandTimeout);

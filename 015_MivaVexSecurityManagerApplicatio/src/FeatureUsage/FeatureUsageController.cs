@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Application.FeatureUsage
                 ApiUrl = CountlyConfiguration.ApiUrl,
                 EnterpriseAppKey = CountlyConfiguration.EnterpriseAppKey,
                 DeviceId = CountlyConfiguration.DeviceId,
-                FeatureUsageEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FeatureUsageEnabledFlag),
+                FeatureUsageEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FeatureUsageEnabled),
                 Domain = tenantInfo.DomainName,
                 ApplicationVersion = ApplicationVersion.ToString(4),
                 InstrumentationKey = ApplicationInsightsConfiguration.InstrumentationKey,
