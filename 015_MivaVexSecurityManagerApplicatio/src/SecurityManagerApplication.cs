@@ -11,7 +11,6 @@ using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Database;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.FeatureUsage;
-using MivaVex.SecurityManager.Business.FeatureUsage.Attributes;
 using MivaVex.SecurityManager.Business.LogsStorage;
 using MivaVex.SecurityManager.Business.Security;
 using MivaVex.SecurityManager.Business.Services.Contracts;
@@ -38,9 +37,6 @@ using MivaVex.SecurityManager.Base.CustomerManagementService;
 using MivaVex.SecurityManager.Base.Interfaces;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Interfaces.Tenants;
-using MivaVex.SecurityManager.Business.MsGraphDomains.Groups;
-using MivaVex.SecurityManager.Business.MsGraphDomains.Users;
-using MivaVex.SecurityManager.Business.Services.SecurityProfile;
 using MivaVex.SecurityManager.ServiceBus.Abstractions;
 using Unity;
 using OptionIDEnum = MivaVex.SecurityManager.Business.Enums.OptionIDEnum;
@@ -157,8 +153,8 @@ namespace MivaVex.SecurityManager.Application
 
         private async Task saveHostFuData()
         {
-            await _globalOptionsService.UpdateOption(OptionIDEnum.NumberOfProcessors, AzureResourceDataHelper.GetNumberOfProcessors());
-            await _globalOptionsService.UpdateOption(OptionIDEnum.WebSiteSku, AzureResourceDataHelper.GetWebSiteSku());
+            await _globalOptionsService.UpdateOption(OptionIDEnum.HostAppNumberOfProcessors, AzureResourceDataHelper.GetNumberOfProcessors());
+            await _globalOptionsService.UpdateOption(OptionIDEnum.HostAppSku, AzureResourceDataHelper.GetWebSiteSku());
         }
 
         /// <summary>
@@ -175,7 +171,7 @@ namespace MivaVex.SecurityManager.Application
 
                 WorkerUtils.Database.DatabaseManager.SetConnectionString(AppProperties.ConnectionString);
 
-                var commandTimeout = _globalOptionsService.GetOption_Integer(OptionIDEnum.DatabaseCommandsTimeout).GetAwaiter().GetResult();
+                var commandTimeout = _globalOptionsService.GetOption_Integer(OptionIDEnum.SqlCommandTimeout).GetAwaiter().GetResult();
                 // Applies the same timeout option to both the worker database manager and
                 // SSMEntities.
                 WorkerUtils.Database.DatabaseManager.SetCommandTimeout(commandTimeout);

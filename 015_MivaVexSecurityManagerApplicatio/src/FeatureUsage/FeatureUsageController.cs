@@ -5,7 +5,7 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Activation;
-using MivaVex.SecurityManager.Business.AppProperties;
+using MivaVex.SecurityManager.Business;
 using MivaVex.SecurityManager.Business.Enums;
 using MivaVex.SecurityManager.Business.FeatureUsage;
 using MivaVex.SecurityManager.Business.Services.Contracts;
@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Application.FeatureUsage
                 ApiUrl = CountlyConfiguration.ApiUrl,
                 EnterpriseAppKey = CountlyConfiguration.EnterpriseAppKey,
                 DeviceId = CountlyConfiguration.DeviceId,
-                FeatureUsageEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FeatureUsageEnabledFlag),
+                FeatureUsageEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FeatureUsageEnabled),
                 Domain = tenantInfo.DomainName,
                 ApplicationVersion = ApplicationVersion.ToString(4),
                 InstrumentationKey = ApplicationInsightsConfiguration.InstrumentationKey,
