@@ -9,5 +9,6 @@ namespace MivaVex.SecurityManager.SPO.Enums
         Full,
         LoadProcess,
         OwnershipData = Full,
+        LoadSharePointGroups = Full,
     }
 }

@@ -92,7 +92,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
             var memberships = await _principalRepository.GetPrincipalUnifiedGroupMembershipsAsync(copyPermissionsDTO.PrincipalId, cancellationToken);
 
             // Crawler
-            var crawler = _sharePointCrawlerFactory.Create(copyPermissionsDTO.TenantId, _pointSecurityContext, calledFromManagement: true);
+            var crawler = _sharePointCrawlerFactory.Create(copyPermissionsDTO.TenantId, _pointSecurityContext, true);
 
             // The helper is initialized once with the source, the recipients and the source's
             // group roles, and then only the crawler runs per site, so it presumably acts through
@@ -202,7 +202,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                                     Users = copyToUsers,
                                     Groups = membersUpdateList,
                                     AddOwners = false
-                                });
+                                }, null);
                             }
 
                             if (ownershipsToUpdate.Any())
@@ -213,7 +213,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                                     Users = copyToUsers,
                                     Groups = ownershipsToUpdate,
                                     AddOwners = true
-                                });
+                                }, null);
                             }
                         }
 
@@ -240,7 +240,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                                         RoleType = UnifiedGroupMemberTypeEnum.Owner,
                                         GroupDatabaseId = x
                                     }).ToList()
-                                });
+                                }, null);
                             }
 
                             if (membershipsToUpdate.Any())
@@ -254,7 +254,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                                         RoleType = UnifiedGroupMemberTypeEnum.Member,
                                         GroupDatabaseId = x
                                     }).ToList()
-                                });
+                                }, null);
                             }
                         }
                     }

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Microsoft.SharePoint.Client;
 using MivaVex.SecurityManager.Application.DTOs;
-using MivaVex.SecurityManager.Application.Interfaces;
 using MivaVex.SecurityManager.Base.DataTypes;
 using MivaVex.SecurityManager.Base.Dependency;
 using MivaVex.SecurityManager.Base.DTO;
@@ -186,7 +185,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 var sharePointPermissionInfo = sharePointSitePermissionRolesDtos
                     .Where(perm => selectedPermissionSet.Contains(perm.SpId));
 
-                var crawler = _sharePointCrawlerFactory.Create(removeAccessDTO.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(removeAccessDTO.TenantId, _pointSecurityContext, true);
                 crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
                 {
                     // The crawled object counts as the whole site when it is the root web of its
@@ -277,7 +276,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
                 await Task.WhenAll(sharePointObjectTask, objectIdentityTask);
 
-                var crawler = _sharePointCrawlerFactory.Create(removeUserFromSiteDTO.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(removeUserFromSiteDTO.TenantId, _pointSecurityContext, true);
                 try
                 {
                     crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
@@ -314,7 +313,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                                 var membershipInfos = _unifiedGroupsRepository.GetUnifiedGroupMembershipsAsync(unifiedGroup.TenantID, userGroupPermissions, default(CancellationToken)).GetAwaiter().GetResult().ToList();
                                 if (membershipInfos.Any(x => x.IsMember && x.PrincipalId == principal.PrincipalID))
                                 {
-                                    var memberPermissions = new UserRemovedEntityDTO(principal.PrincipalID, principal.DisplayName, RemoveUserActionTypeEnum.MemberRemove, unifiedGroup.Title, unifiedGroup.ID, index);
+                                    var memberPermissions = new UserRemovedEntityDTO(principal.PrincipalID, principal.DisplayName, RemoveUserActionTypeEnum.RemovedFromUnifiedGroupMembers, unifiedGroup.Title, unifiedGroup.ID, index);
                                     try
                                     {
                                         _graphGroupManager.RemoveMember(unifiedGroup.GroupObjectID.ToString(), principal.Id).GetAwaiter().GetResult(); ;
@@ -345,7 +344,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
                                 if (membershipInfos.Any(x => x.IsOwner && x.PrincipalId == principal.PrincipalID))
                                 {
-                                    var ownerPermissions = new UserRemovedEntityDTO(principal.PrincipalID, principal.DisplayName, RemoveUserActionTypeEnum.OwnerRemove, unifiedGroup.Title, unifiedGroup.ID, index);
+                                    var ownerPermissions = new UserRemovedEntityDTO(principal.PrincipalID, principal.DisplayName, RemoveUserActionTypeEnum.RemovedFromUnifiedGroupOwners, unifiedGroup.Title, unifiedGroup.ID, index);
                                     try
                                     {
                                         _graphGroupManager.RemoveOwner(unifiedGroup.GroupObjectID.ToString(), principal.Id).GetAwaiter().GetResult();
@@ -494,7 +493,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
         {
             progressNotifier.OnJobStarted(new InitialEntityDTO(actionInfo.SelectedPrincipals.Count));
 
-            var crawler = _sharePointCrawlerFactory.Create(tenantId, _pointSecurityContext);
+            var crawler = _sharePointCrawlerFactory.Create(tenantId, _pointSecurityContext, true);
             crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
             {
                 ManagePrincipalPermissions(actionInfo, progressNotifier, args);
@@ -528,7 +527,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 var siteId = sharePointObjectTask.Result.ConnectedSiteID;
                 var documentName = sharePointObjectTask.Result.Name;
 
-                var crawler = _sharePointCrawlerFactory.Create(sharingLinksDTO.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(sharingLinksDTO.TenantId, _pointSecurityContext, true);
                 crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
                 {
                     string sharePointSiteTitle = args.SpDocKitSpObject.SiteCollection.RootWeb.Title;
@@ -593,7 +592,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
                 await Task.WhenAll(sharePointObjectTask, objectIdentityTask, principalsTask);
 
-                var crawler = _sharePointCrawlerFactory.Create(selectedUsersDto.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(selectedUsersDto.TenantId, _pointSecurityContext, true);
                 crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
                 {
                     // The associated group is read as a user record. Its Id is used both for the
@@ -713,7 +712,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 if (siteInfo.SharePointObjectID.HasValue)
                 {
                     var objectIdentity = await _objectIdentityService.CreateClientObjectIdentity(siteInfo.SharePointObjectID.Value);
-                    var crawler = _sharePointCrawlerFactory.Create(selectedSharePointGroupsDto.TenantId, _pointSecurityContext);
+                    var crawler = _sharePointCrawlerFactory.Create(selectedSharePointGroupsDto.TenantId, _pointSecurityContext, true);
                     crawler.SpObjectCrawlingStarted += (object sender, SpObjectCrawlingEventArgs args) =>
                     {
                         var siteCollection = args.SpDocKitSpObject.SiteCollection;
@@ -804,7 +803,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             var currentStep = 0;
             foreach (var site in sharePointSites)
             {
-                var crawler = _sharePointCrawlerFactory.Create(sharePointGroupMembershipData.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(sharePointGroupMembershipData.TenantId, _pointSecurityContext, true);
                 crawler.CrawlDepth = CrawlerDepthEnum.Logins;
                 crawler.SiteCollectionCrawlingStarted += (object sender, SiteCollectionCrawlingEventArgs args) =>
                 {
@@ -908,7 +907,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
             foreach (var site in sitesToUpdate)
             {
-                var crawler = _sharePointCrawlerFactory.Create(addRemoveData.TenantId, _pointSecurityContext);
+                var crawler = _sharePointCrawlerFactory.Create(addRemoveData.TenantId, _pointSecurityContext, true);
                 crawler.CrawlDepth = CrawlerDepthEnum.Logins;
                 crawler.SiteCollectionCrawlingStarted += (object sender, SiteCollectionCrawlingEventArgs args) =>
                 {
@@ -996,7 +995,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                                 if (principal.Name.Equals(primaryadminName, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     updateProgress.LoadingStepStatus = LoadingStepStatusEnum.Skipped;
-                                    updateProgress.ErrorReason = AddRemoveAdminFailedActionReasonEnum.PrimaryAdmin;
+                                    updateProgress.ErrorReason = AddRemoveAdminFailedActionReasonEnum.FailedToRemovePrimaryAdmin;
                                     progressNotifier.OnJobUpdated(updateProgress);
                                     continue;
                                 }
@@ -1093,7 +1092,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             var hadErrors = false;
             var needToChangeSiteOwner = false;
 
-            var crawler = _sharePointCrawlerFactory.Create(changeAdministratorsInfo.TenantId, _pointSecurityContext);
+            var crawler = _sharePointCrawlerFactory.Create(changeAdministratorsInfo.TenantId, _pointSecurityContext, true);
             crawler.CrawlDepth = CrawlerDepthEnum.Logins;
             crawler.SiteCollectionCrawlingStarted += (object sender, SiteCollectionCrawlingEventArgs args) =>
             {
@@ -1108,7 +1107,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 {
                     // currentStep is incremented after use, so steps number 0, 1, 2 and so on
                     // within this site.
-                    var updateProgress = new ChangeSiteAdministratorsDTO(admin.PrincipalID, admin.DisplayName, currentStep++, AdminTypeEnum.Secondary, admin.PrincipalType, siteId, site.SiteName);
+                    var updateProgress = new ChangeSiteAdministratorsDTO(admin.PrincipalID, admin.DisplayName, currentStep++, AdminTypeEnum.Secondary, admin.PrincipalType, siteId, site.SiteName, false);
                     try
                     {
                         siteCollection.RemoveFromSiteAdministratorGroup(admin.Name);
