@@ -44,12 +44,12 @@ namespace MivaVex.SecurityManager.Application
                 var result = databaseInitializer.EnsureDatabaseAsync(new SecurityManagerApplication.DbEnsureProgress(applicationInitializationState.SetDbState)).GetAwaiter().GetResult();
                 var isConnectionOk = result.isConnectionOK;
                 var connectionTestResult = result.testConnectionResult;
-                // Installs only when the check failed and the reported state is NoDatabase. A
+                // Installs only when the check failed and the test found no database. A
                 // database that exists but has conflicts is never reinstalled here; it falls
                 // through to the fault path.
-                if (!isConnectionOk && applicationInitializationState.DatabaseState == DatabaseStateEnum.NoDatabase)
+                if (!isConnectionOk && connectionTestResult == Base.Enums.TestConnectionEnum.NoDatabase)
                 {
-                    databaseInitializer.DbInstallation.InstallDatabase(DatabaseInstallTypeEnum.InstallProduction);
+                    databaseInitializer.DbInstallation.InstallDatabase(DatabaseInstallation.DatabaseInstallTypeEnum.New, null);
                     // Checks again after the install so that a failed install still ends in the
                     // fault path below.
                     var databaseExistAndStructureAreOk = databaseInitializer.EnsureDatabaseAsync(new SecurityManagerApplication.DbEnsureProgress(applicationInitializationState.SetDbState)).GetAwaiter().GetResult();

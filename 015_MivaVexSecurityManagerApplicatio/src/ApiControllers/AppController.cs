@@ -79,7 +79,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
                 LicensedUsersInTenant = licensedUsersInTenant
             };
 
-            var defaultCurrencyCode = (CurrencyCodeEnum) await _globalOptionsService.GetOption_Integer(OptionIDEnum.DefaultCurrency);
+            var defaultCurrencyCode = (CurrencyCodeEnum) await _globalOptionsService.GetOption_Integer(OptionIDEnum.CurrencyCode);
         
         var initialData = new InitialDataDto
             {
@@ -91,7 +91,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
                 License = licenseInitialData,
                 MaxDataTransferSizeInBytes = (int)(await _globalOptionsService.GetOption_Integer(OptionIDEnum.MaxDataTransferSizeInBytes)),
                 VoyagerEnabledTenants = _voyagerServiceClientFactory.GetVoyagerEnabledTenantGuids(),
-                UnusedContentDays = (int)(await _globalOptionsService.GetOption_Integer(OptionIDEnum.UnusedContentDays)),
+                UnusedContentDays = (int)(await _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays)),
                 AuditDriveState = AuditDriveStateEnum.Enabled,
                 DefaultCurrencyCode = defaultCurrencyCode
             };

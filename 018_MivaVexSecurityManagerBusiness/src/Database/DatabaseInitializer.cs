@@ -27,7 +27,7 @@ namespace MivaVex.SecurityManager.Business.Database
         /// Returns true only when the test result is OK; every other outcome returns false with the
         /// test result so callers can tell upgrade from fault.
         /// </summary>
-        public virtual async Task<(bool, TestConnectionEnum)> EnsureDatabaseAsync(IProgress<DatabaseStateEnum> reportProgress)
+        public virtual async Task<(bool isConnectionOK, TestConnectionEnum testConnectionResult)> EnsureDatabaseAsync(IProgress<DatabaseStateEnum> reportProgress)
         {
             // Nothing is tested without a connection string, so the caller sees
             // InvalidInstallation rather than a connection error.

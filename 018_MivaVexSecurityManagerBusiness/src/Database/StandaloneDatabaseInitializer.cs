@@ -24,7 +24,7 @@ namespace MivaVex.SecurityManager.Business.Database
 
         }
 
-        public override async Task<(bool, TestConnectionEnum)> EnsureDatabaseAsync(IProgress<DatabaseStateEnum> reportProgress)
+        public override async Task<(bool isConnectionOK, TestConnectionEnum testConnectionResult)> EnsureDatabaseAsync(IProgress<DatabaseStateEnum> reportProgress)
         {          
 #if !UNITTESTS
             await ensureLocalDbInstance();

@@ -5,6 +5,7 @@ namespace MivaVex.SecurityManager.Business.Enums
     /// </summary>
     public enum DatabaseStateEnum
     {
+        Undefined = 0,
         Offline = 1,
         Online = 2,
         CreatingDatabase = 3,
