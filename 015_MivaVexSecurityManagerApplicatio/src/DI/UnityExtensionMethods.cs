@@ -55,8 +55,6 @@ using MivaVex.SecurityManager.Reports.ReportViews;
 using Unity;
 using Unity.Injection;
 using Unity.Lifetime;
-using MivaVex.SecurityManager.Business.Tasks.TaskManager.PermissionReviewTaskManager;
-using MivaVex.SecurityManager.Business.Utilities.UserActions.ContextResolver;
 using MivaVex.SecurityManager.Reports.Export;
 
 namespace MivaVex.SecurityManager.Application.DI
