@@ -5,7 +5,7 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes
     /// given through a group, the group's display name. GivenDirectly is 1 for a direct
     /// assignment.
     /// </summary>
-    public class SpObjectPermission
+    public class SpObjectPermission : Interfaces.IPrincipalFilterValues
     {
         public int ScopeID { get; set; }
         public int ID { get; set; }

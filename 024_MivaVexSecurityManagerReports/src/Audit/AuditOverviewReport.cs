@@ -21,7 +21,7 @@ namespace MivaVex.SecurityManager.Reports.Audit
         reportDescription: "$Resources:Business,Reports.ReportDescription.AuditOverviewReport",
         reportTags: ReportTagEnum.PolicyEnforcement,
         SelectionType = Business.Enums.GridSelectionTypeEnum.None)]
-    [ReportSecurity]
+    [ReportSecurity(SecurityManager.Base.Enums.PointRBSBasePermissionsEnum.Read)]
     public class AuditOverviewReport : AuditReportBase<AuditOverviewGridViewModel>
     {
         public AuditOverviewReport(

@@ -153,7 +153,7 @@ namespace MivaVex.SecurityManager.Reports.Audit
                     return Enumerable.Empty<string>();
                 // AllOperations shares the AllConfigurationOperations branch and returns the same
                 // SpecialEvent operation names.
-                case AuditActionsFilterEnum.AllOperations:
+                case AuditActionsFilterEnum.All:
                 case AuditActionsFilterEnum.AllConfigurationOperations:
                     return ManagementConfigurationCache.Instance.OperationConfigurationDictionary.Values
                         .Where(x => x.OperationType == Business.Audit.Enum.ManagementConfigurationOperationTypeEnum.SpecialEvent)
@@ -162,7 +162,7 @@ namespace MivaVex.SecurityManager.Reports.Audit
                     return ManagementConfigurationCache.Instance.OperationConfigurationDictionary.Values
                         .Where(x => x.OperationType == Business.Audit.Enum.ManagementConfigurationOperationTypeEnum.UserLogon)
                         .Select(x => x.Name);
-                case AuditActionsFilterEnum.SpecificOperations:
+                case AuditActionsFilterEnum.Specific:
                     // Specific actions come straight from the filter, and may be null if none were
                     // set.
                     return filter.SpecificActions;

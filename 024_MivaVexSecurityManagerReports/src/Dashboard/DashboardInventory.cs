@@ -69,7 +69,7 @@ namespace MivaVex.SecurityManager.Reports.Dashboard
 
             // Example: first installed on day 0 with a grace of 30 days gives a threshold of day
             // 30; before that date no site is counted as inactive.
-            var orphanThresholdDate = tenantFirstInstalledDate.AddDays(graceDaysBeforeOrphanStatus);
+            var orphanThresholdDate = tenantFirstInstalledDate.GetValueOrDefault().AddDays(graceDaysBeforeOrphanStatus);
             var now = DateTime.Now;
             var dashboardInventory = new DashboardInventoryViewModel();
             foreach (var siteDetail in siteDetails)

@@ -9,7 +9,6 @@ using MivaVex.SecurityManager.Base.Enums.SPO;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models.TreeViewModels;
-using MivaVex.SecurityManager.Business.Resources.Business.Reports;
 using MivaVex.SecurityManager.Business.Utilities;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
@@ -20,7 +19,7 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
     /// Lists anonymous sharing links under the selected SharePoint objects. Items come first,
     /// sorted by type, and sites come last.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.AnonymousAccessLinks, "Anonymous Access Links", typeof(ReportDescription), nameof(ReportDescription.ReportsReportsAnonymousAccessLinksGDPRDescription))]
+    [ReportDescriptor(ReportTypeEnum.AnonymousAccessLinks, "Anonymous Access Links", "$Resources:Business,Reports.ReportDescription.ReportsReportsAnonymousAccessLinksGDPRDescription")]
     public class AnonymousLinksReport : ReportBase<SharingLinksTreeViewModel, IEnumerable<SharingLinksTreeViewModel>>
     {
         private readonly IReportRepository _reportRepository;
@@ -46,10 +45,10 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
 
             var linksForSite = await _reportRepository.GetAnonymousAccessLinksForDescendants(tenantId, selectedObjectIds, _cancellationToken);
             var anonymousAccessLinks = _mapper.Map<IEnumerable<SharingLinksTreeViewModel>>(linksForSite, opt => opt.AfterMap((src, dest) => {
-                dest.ForEach(link =>
+                ((List<SharingLinksTreeViewModel>)dest).ForEach(link =>
                 {
-                    // Every row is marked as a sharing-link-created audit entry.
-                    link.AuditInfoType = AuditInfoEnum.SharingLinkCreated;
+                    // Every row is marked as an anonymous access link audit entry.
+                    link.AuditInfoType = AuditInfoEnum.AnonymousAccessLinks;
 
                     link.Actions = ActionsHelper.GetActions(link, ReportType);
                 });

@@ -20,11 +20,11 @@ namespace MivaVex.SecurityManager.Reports.ExternallySharedReports
     /// A permission matrix limited to unique permissions held by external users. The fixed filter
     /// values are set in setFilterValues.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.ExternallySharedContent, "Externally Shared Content", typeof(Business.Resources.Business.Reports.ReportDescription), nameof(Business.Resources.Business.Reports.ReportDescription.PermissionsReportsExternallySharedContent),
-        ReportGroups.ContentAccess,
-        ReportGroups.TenantSecurityState,
-        ReportGroups.ExternalParticipation,
-        ReportGroups.AuditAndCompliance)]
+    [ReportDescriptor(ReportTypeEnum.ExternallySharedContent, "Externally Shared Content", "$Resources:Business,Reports.ReportDescription.PermissionsReportsExternallySharedContent",
+        ReportTagEnum.Permissions,
+        ReportTagEnum.Security,
+        ReportTagEnum.ExternalSharing,
+        ReportTagEnum.AuditLogs)]
     public class ExternallySharedContentReport : PermissionsMatrixReport
     {
         public ExternallySharedContentReport(ISiteService siteService, ITenantRepository tenantRepository,

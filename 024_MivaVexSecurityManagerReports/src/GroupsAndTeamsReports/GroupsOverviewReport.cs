@@ -21,7 +21,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
     /// Lists every group in one tenant. Each row gets its own actions and, where the lookup has an
     /// entry, its team channel counts.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.GroupOverview, "All Groups", typeof(Business.Resources.Business.Reports.ReportDescription), nameof(Business.Resources.Business.Reports.ReportDescription.GroupsReportsGroupsOverviewReport))]
+    [ReportDescriptor(ReportTypeEnum.GroupOverview, "All Groups", "$Resources:Business,Reports.ReportDescription.GroupsReportsGroupsOverviewReport")]
     public class GroupsOverviewReport : ReportBase<GroupOverviewGridViewModel, IEnumerable<GroupOverviewGridViewModel>>
     {
         #region Private Properties
@@ -66,7 +66,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
                 opt => opt.AfterMap((src, dest) =>
                 {
 
-                    dest.ForEach(group =>
+                    ((List<GroupOverviewGridViewModel>)dest).ForEach(group =>
                     {
                         // This replaces any Actions the mapper set. The AddRange below must run
                         // after it, or the site actions would be lost.

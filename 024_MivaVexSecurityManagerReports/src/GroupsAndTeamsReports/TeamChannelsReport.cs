@@ -9,14 +9,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MivaVex.SecurityManager.Business.Enums;
-using MivaVex.SecurityManager.Business.Resources.Business.Reports;
 
 namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
 {
     /// <summary>
     /// Shows the channels of one team. The grid allows only a single selected item.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.TeamChannels, "Channels", typeof(ReportDescription), nameof(ReportDescription.TeamChannelsReportDescription),
+    [ReportDescriptor(ReportTypeEnum.TeamChannels, "Channels", "$Resources:Business,Reports.ReportDescription.TeamChannelsReportDescription",
         ReportExportName = "Team Channels", SelectionType = GridSelectionTypeEnum.Single)]
     public class TeamChannelsReport : ReportBase<TeamChannelGridViewModel, IEnumerable<TeamChannelGridViewModel>>
     {

@@ -16,7 +16,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
     /// Lists group members. Loading the data is left to MembershipReportBase; this class only maps
     /// the rows and sets their actions.
     /// </summary>
-    [ReportDescriptor(ReportTypeEnum.UnifiedGroupMembership, "Members", typeof(Business.Resources.Business.Reports.ReportDescription), nameof(Business.Resources.Business.Reports.ReportDescription.GroupsReportsUnifiedGroupMembershipReport), ReportExportName = "Group Members")]
+    [ReportDescriptor(ReportTypeEnum.UnifiedGroupMembership, "Members", "$Resources:Business,Reports.ReportDescription.GroupsReportsUnifiedGroupMembershipReport", ReportExportName = "Group Members")]
     public class UnifiedGroupMembershipReport : MembershipReportBase<UnifiedGroupMembershipViewModel, IEnumerable<UnifiedGroupMembershipViewModel>>
     {
         public UnifiedGroupMembershipReport(ITenantRepository tenantRepository,
@@ -30,7 +30,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             return _mapper.Map<IEnumerable<UnifiedGroupMembershipViewModel>>(repositoryData,
                 opt => opt.AfterMap((src, dest) =>
                 {
-                    dest.ForEach(group =>
+                    ((List<UnifiedGroupMembershipViewModel>)dest).ForEach(group =>
                     {
                         // HasFlag is used because RoleType can carry several flags. A member who
                         // is both owner and member still gets the owner actions.

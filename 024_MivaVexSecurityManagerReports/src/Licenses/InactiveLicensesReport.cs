@@ -61,7 +61,7 @@ namespace MivaVex.SecurityManager.Reports.Licenses
                 licensedInactiveUsersList = licensedInactiveUsersList.Where(x => subordinateIds.Contains(x.PrincipalId));
             }
 
-            var filteredData = filterUsersWithEmptyLastLoggedInProperty(licensedInactiveUsersList, licenseInactivityDays, firstInstallationDate);
+            var filteredData = filterUsersWithEmptyLastLoggedInProperty(licensedInactiveUsersList, licenseInactivityDays, firstInstallationDate.GetValueOrDefault());
 
             return mapRepositoryDataToViewModel(filteredData);
         }

@@ -53,7 +53,7 @@ namespace MivaVex.SecurityManager.Reports.Licenses
             // and is enumerated only in mapping.
             var firstInstallationDate = (await _tenantRepository.GetTenantByDatabaseId(tenantId)).FirstInstallationDate;
             int licenseInactivityDays = (await (_settingsService.GetLicensesReportsSettings(tenantId))).DaysToConsiderInactive;
-            return mapLicensesDataToGridViewModel(licensesData, groupByFilter, firstInstallationDate, licenseInactivityDays);
+            return mapLicensesDataToGridViewModel(licensesData, groupByFilter, firstInstallationDate.GetValueOrDefault(), licenseInactivityDays);
         }
 
         private IEnumerable<LicensesDistributionBaseGridViewModel> mapLicensesDataToGridViewModel(IEnumerable<LicensesCostEntry> licensesData, LicensesGroupByFilterEnum groupByFilter, DateTime firstInstallationDate, int inactivityDays)

@@ -69,7 +69,7 @@ namespace MivaVex.SecurityManager.Reports.ManageAccess
             var tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter).FirstOrDefault();
             // Made per call with the tenant taken from the filter, so group members resolved here
             // belong only to that tenant.
-            _securityGroupMembersCache = new SecurityGroupMembersCache(tenantId, _principalRepository, shouldLoadEmailData: true);
+            _securityGroupMembersCache = new SecurityGroupMembersCache(tenantId, _principalRepository);
             // Asks for one role only, so the returned dictionary holds at most that role's key.
             var roleMembers = await _pointRolesService.GetRootPointRoleMembers(new List<int> { (int)rbsRole }, tenantId);
             // A role with no members gives an empty list, not an error, so the report shows an

@@ -51,7 +51,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             var fullControlPermissionMap = await _siteService.GetFullControlPermissionMapForSiteId(siteIds.FirstOrDefault());
 
             var siteInfosById = await SitesRepository.GetBasicSiteInfosByIdAsync(tenantId, _cancellationToken, siteIds);
-            var siteAdminLookup = await createSiteAdminsLookup(tenantId, siteIds);
+            var siteAdminLookup = await createSiteAdminsLookup(tenantId, new FilterValue<int>(siteIds), null);
 
             var roleAssignmentMappings = createRoleAssignmentMap(scopeIds, roleAssignments, out var groupIds);
             // Security groups found among site admins are added so their members and owners are
@@ -100,7 +100,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
                     // Group filters are ignored at this point so a group survives until its
                     // members are checked; the group filter is applied again below, after the
                     // membership tree is built.
-                    if (isPrincipalFilteredOut(principalId, (PrincipalTypeEnum)roleAssignments[0].PrincipalTypeID, roleAssignments[0], ignoreGroupFilter: true))
+                    if (isPrincipalFilteredOut(principalId, (PrincipalTypeEnum)roleAssignments[0].PrincipalTypeID, roleAssignments[0], filterOnlyUsers: true))
                     {
                         continue;
                     }
@@ -149,7 +149,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
                         // always-visible groups; 30 is passed to the membership tree builder as
                         // given.
                         keepGroupAndChildren = buildGroupMembershipTree(spObject, principalNode, 30) ||
-                                               !isPrincipalFilteredOut(principalNode.DatabaseId, principalNode.PrincipalType, firstRoleAssignment, ignoreGroupFilter: false) ||
+                                               !isPrincipalFilteredOut(principalNode.DatabaseId, principalNode.PrincipalType, firstRoleAssignment, filterOnlyUsers: false) ||
                                                isAlwaysVisibleGroup(firstRoleAssignment.PrincipalUsername, firstRoleAssignment.GroupSharingLinkKindID);
                     }
                     

@@ -139,7 +139,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             var siteInfosById = await SitesRepository.GetBasicSiteInfosByIdAsync(tenantId, _cancellationToken, siteIds);
             // Passing null as the site filter value leaves the administrator query unrestricted by
             // site, and null for the account state leaves enabled and disabled accounts both in.
-            var siteAdminLookup = await createSiteAdminsLookup(tenantId, siteIds, null);
+            var siteAdminLookup = await createSiteAdminsLookup(tenantId, new FilterValue<int>(siteIds), null);
 
             // Role assignments must be mapped first because this also collects the non-user
             // principal ids that the member and owner lookups below need.

@@ -137,7 +137,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             // ID passed is 0.
             var fullControlPermissionMap = await _siteService.GetFullControlPermissionMapForSiteId(siteIds.FirstOrDefault());
             var siteInfosById = await SitesRepository.GetBasicSiteInfosByIdAsync(tenantId, _cancellationToken, siteIds);
-            var siteAdminLookup = await createSiteAdminsLookup(tenantId, siteIds);
+            var siteAdminLookup = await createSiteAdminsLookup(tenantId, new FilterValue<int>(siteIds), null);
             var roleAssignmentMappings = createRoleAssignmentMap(scopeIds, roleAssignments, out var groupIds);
             // Security groups from the site admin lookup are added before the member and owner
             // lookups are loaded, so their members get expanded as well.

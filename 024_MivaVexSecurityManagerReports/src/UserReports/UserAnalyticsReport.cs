@@ -95,7 +95,7 @@ namespace MivaVex.SecurityManager.Reports.UserReports
 
             var queryParams = QueryDataMapper.MapPrincipalQueryParams(tenantGuid, filters, null, date, siteGuids, null, unifiedGroups);
 
-            var allUsersActivity = _auditService.GetAuditReportData<BaseQueryableProperties>(queryParams, _cancellationToken, itemSize, hideMivaVex: false, fieldSelectorType: FieldSelectorTypeEnum.FullData);
+            var allUsersActivity = _auditService.GetAuditReportData<BaseQueryableProperties>(queryParams, _cancellationToken, itemSize, fieldSelectorType: FieldSelectorTypeEnum.FullData);
 
             // Sets count distinct object ids, so repeated views or edits of the same file count
             // once.

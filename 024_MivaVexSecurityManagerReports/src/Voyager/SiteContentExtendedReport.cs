@@ -97,7 +97,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
                     result = await client.GetSharePointContentActivityReport(dateFilter.From, dateFilter.To, site?.Guid.ToString(), objType, objectGuid);
                     break;
                 case 6:
-                    objType = ObjectTypeEnum.Library;
+                    objType = ObjectTypeEnum.DocumentLibrary;
                     result = await client.GetSharePointContentActivityReport(dateFilter.From, dateFilter.To, site?.Guid.ToString(), objType, objectGuid);
                     break;
                 default: 

@@ -291,7 +291,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
                     return ObjectTypeEnum.List;
                 case SharePointObjectTypeEnum.ListItem:
                 case SharePointObjectTypeEnum.Document:
-                    return ObjectTypeEnum.Item;
+                    return ObjectTypeEnum.ListItem;
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(pointType), pointType, null);

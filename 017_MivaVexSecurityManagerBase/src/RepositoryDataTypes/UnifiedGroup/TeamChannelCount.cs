@@ -6,5 +6,7 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.UnifiedGroup
     public class TeamChannelCount
     {
         public int ConnectedUnifiedGroupID { get; set; }
+        public int PrivateChannels { get; set; }
+        public int StandardChannels { get; set; }
     }
 }

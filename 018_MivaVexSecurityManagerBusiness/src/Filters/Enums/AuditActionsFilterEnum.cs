@@ -26,5 +26,20 @@ namespace MivaVex.SecurityManager.Business.Filters.Enums
 
         [Description("exchange")]
         Exchange = 5,
+
+        [Description("none")]
+        None = 6,
+
+        [Description("all configuration")]
+        AllConfigurationOperations = 7,
+
+        [Description("all tracking")]
+        AllTrackingOperations = 8,
+
+        [Description("SharePoint setting changed by admin")]
+        SpoSettingChangedByAdmin = 9,
+
+        [Description("source object")]
+        SourceObject = 10,
     }
 }

@@ -83,7 +83,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Activities
             bool isVoyagerConfigured = _voyagerServiceClientFactory.TryGetVoyagerTenantConfiguration(tenantGuid, out var _);
             var auditActionsData = _currentFilters.GetFilterValue<AuditActionsFilterDTO>(BuiltinFilters.AuditActionsFilter).First();
             // if no actions are selected, use all
-            auditActionsData.SelectedOption = (auditActionsData.SelectedOption == AuditActionsFilterEnum.None) ? AuditActionsFilterEnum.FileAndPageOperations : auditActionsData.SelectedOption;
+            auditActionsData.SelectedOption = (auditActionsData.SelectedOption == AuditActionsFilterEnum.None) ? AuditActionsFilterEnum.FileAndPage : auditActionsData.SelectedOption;
             var auditActions = calculateAuditActions(auditActionsData);
 
             // Site details are fetched through the caller's security context, so sites the user

@@ -95,7 +95,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Activities
             // is fetched so overflow can be detected.
             int? maxResultsToReturn = (userSelectionFilter.SelectionType == UserSelectionWithSpecificFilterEnum.UsersNOTAssignedWithPoint
                                        || userSelectionFilter.SelectionType == UserSelectionWithSpecificFilterEnum.AllUsers
-                                       || auditActionsData.SelectedOption == AuditActionsFilterEnum.ExternalSharingEvents)
+                                       || auditActionsData.SelectedOption == AuditActionsFilterEnum.ExternalSharing)
                                        ? MaxRowsToReturnWhenFilteringForExternalUsers : _auditService.MaxRowsInReport + 1;
 
             var returnOriginalFormat = _currentFilters.GetFilterValue<bool>(BuiltinFilters.ExportModeFilter).FirstOrDefault();

@@ -99,7 +99,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Activities
 
             // Only the external sharing option needs the larger limit here; otherwise one row past
             // MaxRowsInReport is fetched so overflow can be detected.
-            int? maxResultsToReturn = auditActionsData.SelectedOption == AuditActionsFilterEnum.ExternalSharingEvents
+            int? maxResultsToReturn = auditActionsData.SelectedOption == AuditActionsFilterEnum.ExternalSharing
                 ? MaxRowsToReturnWhenFilteringForExternalUsers : _auditService.MaxRowsInReport + 1;
 
             IEnumerable<UnifiedGroupData> groupInfos = null;

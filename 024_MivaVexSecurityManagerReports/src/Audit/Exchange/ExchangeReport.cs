@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Exchange
             var auditActionsData = _currentFilters.GetFilterValue<AuditActionsFilterDTO>(BuiltinFilters.AuditActionsFilter).First();
             // "None" means no action was picked, so it is widened to every Exchange item operation
             // before the action list is calculated.
-            auditActionsData.SelectedOption = (auditActionsData.SelectedOption == AuditActionsFilterEnum.None) ? AuditActionsFilterEnum.AllExchangeItemOperations : auditActionsData.SelectedOption;
+            auditActionsData.SelectedOption = (auditActionsData.SelectedOption == AuditActionsFilterEnum.None) ? AuditActionsFilterEnum.Exchange : auditActionsData.SelectedOption;
             var auditActions = calculateAuditActions(auditActionsData);
 
             var auditQuery = QueryDataMapper.MapExchangeQueryObject(tenantGuid, auditActions, dateFilterDto, expandedEmailAddresses);

@@ -100,9 +100,9 @@ namespace MivaVex.SecurityManager.Reports.Tasks.Policies
 
                         // A reviewer counts as enabled only when not blacklisted and enabled by
                         // policy; either condition alone blacklists them.
-                        var status = reviewer.IsBlacklisted || !reviewer.EnabledByPolicy ? ReviewingStatusEnum.Blacklisted : ReviewingStatusEnum.Enabled;
+                        var status = reviewer.IsBlacklisted || !reviewer.EnabledByPolicy ? ReviewingStatusEnum.NotReviewing : ReviewingStatusEnum.Reviewing;
 
-                        var reviewerActions = status == ReviewingStatusEnum.Enabled ? ActionsHelper.GetPermissionsReviewNodeActions(node.SiteType, false, true) :
+                        var reviewerActions = status == ReviewingStatusEnum.Reviewing ? ActionsHelper.GetPermissionsReviewNodeActions(node.SiteType, false, true) :
                             ActionsHelper.GetPermissionsReviewNodeActions(node.SiteType, false, false);
 
                         // An unknown account state is taken as enabled, and a deleted principal
@@ -115,7 +115,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks.Policies
                         // The site's active count includes only reviewers who are both enabled and
                         // able to sign in; for example, three reviewers with one blacklisted and
                         // one deleted give 1.
-                        enabledPolicyPrincipalCnt += (status == ReviewingStatusEnum.Enabled && signInEnabled) ? 1 : 0;
+                        enabledPolicyPrincipalCnt += (status == ReviewingStatusEnum.Reviewing && signInEnabled) ? 1 : 0;
 
 
                         var reviewerNode = new PermissionsReviewReviewersTreeViewModel()

@@ -79,7 +79,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks.Policies
                 var userModel = user as PermissionsReviewReviewersTreeViewModel;
                 // A person row spans several sites, so per-site status and role are cleared at
                 // this level.
-                userModel.Reviewing = ReviewingStatusEnum.Default;
+                userModel.Reviewing = ReviewingStatusEnum.None;
 
                 userModel.Role = string.Empty;
 
@@ -98,7 +98,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks.Policies
                      
                     // The toggle offered is the opposite of the current status: blacklisted sites
                     // get enable, others get disable.
-                    siteNode.Actions.Add(siteModel.Reviewing == ReviewingStatusEnum.Blacklisted ? RowActions.EnableUserAsReviewer : RowActions.DisableUserAsReviewer);
+                    siteNode.Actions.Add(siteModel.Reviewing == ReviewingStatusEnum.NotReviewing ? RowActions.EnableUserAsReviewer : RowActions.DisableUserAsReviewer);
                     siteModel.ParentId = user.DatabaseId;
                     // Sign-in state belongs to the person, so every site row copies it from the
                     // person row.
