@@ -107,37 +107,37 @@ namespace MivaVex.SecurityManager.Reports.Licenses
         {
             switch (serviceType)
             {
-                case Microsoft365ServiceTypeEnum.EXCHANGE:
+                case Microsoft365ServiceTypeEnum.Exchange:
                     row.IsServiceLicenseAssigned = userData.HasExchangeLicense;
                     row.ServiceLastActivityDate = userData.ExchangeLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.ExchangeLicenseAssignDate;
                     row.ServiceUnusedForNumberOfDays = getNumberOfInactiveDaysForService(userData.ExchangeLastActivityDate);
                     break;
-                case Microsoft365ServiceTypeEnum.ONEDRIVE:
+                case Microsoft365ServiceTypeEnum.OneDrive:
                     row.IsServiceLicenseAssigned = userData.HasOneDriveLicense;
                     row.ServiceLastActivityDate = userData.OneDriveLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.OneDriveLicenseAssignDate;
                     row.ServiceUnusedForNumberOfDays = getNumberOfInactiveDaysForService(userData.OneDriveLastActivityDate);
                     break;
-                case Microsoft365ServiceTypeEnum.SHAREPOINT:
+                case Microsoft365ServiceTypeEnum.SharePoint:
                     row.IsServiceLicenseAssigned = userData.HasSharePointLicense;
                     row.ServiceLastActivityDate = userData.SharePointLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.SharePointLicenseAssignDate;
                     row.ServiceUnusedForNumberOfDays = getNumberOfInactiveDaysForService(userData.SharePointLastActivityDate);
                     break;
-                case Microsoft365ServiceTypeEnum.TEAMS:
+                case Microsoft365ServiceTypeEnum.MicrosoftTeams:
                     row.IsServiceLicenseAssigned = userData.HasTeamsLicense;
                     row.ServiceLastActivityDate = userData.TeamsLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.TeamsLicenseAssignDate;
                     row.ServiceUnusedForNumberOfDays = getNumberOfInactiveDaysForService(userData.TeamsLastActivityDate);
                     break;
-                case Microsoft365ServiceTypeEnum.SKYPE_FOR_BUSINESS:
+                case Microsoft365ServiceTypeEnum.SkypeForBusiness:
                     row.IsServiceLicenseAssigned = userData.HasSkypeForBusinessLicense;
                     row.ServiceLastActivityDate = userData.SkypeForBusinessLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.SkypeForBusinessLicenseAssignDate;
                     row.ServiceUnusedForNumberOfDays = getNumberOfInactiveDaysForService(userData.SkypeForBusinessLastActivityDate);
                     break;
-                case Microsoft365ServiceTypeEnum.YAMMER:
+                case Microsoft365ServiceTypeEnum.Yammer:
                     row.IsServiceLicenseAssigned = userData.HasYammerLicense;
                     row.ServiceLastActivityDate = userData.YammerLastActivityDate;
                     row.ServiceLicenseAssignDate = userData.YammerLicenseAssignDate;

@@ -84,7 +84,7 @@ namespace MivaVex.SecurityManager.Reports.SiteDetailsReports
                             // Site type is set before actions are computed, since GetActions
                             // receives the node with its type.
                             dest.SiteType = siteType;
-                            dest.Actions = ActionsHelper.GetActions(dest, ReportType, default);
+                            dest.Actions = ActionsHelper.GetActions(dest, ReportType);
                         }));
                         rootData.Children.AddRange(TreeStructureBuilder.CreateTreeStructure<SiteContentTreeViewModel>(rootSharePointObjectModels, rootObjectId, siteType, ReportType, _mapper));
                         rootDataList.Add(rootData);

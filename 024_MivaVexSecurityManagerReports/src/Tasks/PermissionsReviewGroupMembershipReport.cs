@@ -17,6 +17,7 @@ using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.Tasks;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Utilities;
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System;
@@ -156,7 +157,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             };
 
             var query = QueryDataMapper.MapGroupMembershipChangesParams(tenantGuid, dateFilter, new List<UnifiedGroupData> { groupInfo });
-            return await _auditService.GetAuditReportData<GroupMembershipChangedAuditData,
+            return _auditService.GetAuditReportData<GroupMembershipChangedAuditData,
                 BaseQueryableProperties>(query, _cancellationToken, null, false, FieldSelectorTypeEnum.FullData);
         }
 

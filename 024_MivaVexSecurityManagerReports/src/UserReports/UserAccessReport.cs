@@ -1,3 +1,6 @@
+
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
+
 namespace MivaVex.SecurityManager.Reports.UserReports
 {
     #region Using directives
@@ -139,12 +142,12 @@ namespace MivaVex.SecurityManager.Reports.UserReports
             });
 
             var groupPermissionOwnerAssignmentsTask = _reportRepository.GetFlattenedGroupOwnersBasicInfo(tenantId, groupIds.ToArray(), principalIds.ToArray(),
-                showPrincipalWithoutPermissions: false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
+                false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
 
             // This call passes the Owner membership type as well; the member lookup is filled from
             // GetFlattenedGroupMembersBasicInfo with that argument.
             var groupPermissionMemberAssignmentsTask = _reportRepository.GetFlattenedGroupMembersBasicInfo(tenantId, groupIds.ToArray(), principalIds.ToArray(),
-                showPrincipalWithoutPermissions: false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
+                false, _cancellationToken, (int)UnifiedGroupMemberTypeEnum.Owner);
 
             var orderedPermissionLvlSPIDsTask = _sharePointObjectsRepository.GetOrderedSharePointSiteRoleIds(tenantId, _cancellationToken);
             // All independent queries run concurrently; results are read with .Result only after
