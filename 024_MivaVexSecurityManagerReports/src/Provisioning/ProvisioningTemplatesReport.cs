@@ -63,7 +63,7 @@ namespace MivaVex.SecurityManager.Reports.Provisioning
             {
                     DatabaseId = x.Id,
                     Name = x.Name,
-                    ResourceType = x.ResourceProvisionType,
+                    ResourceType = (ResourceTypeEnum)x.ResourceProvisionType,
                     AppliedToCount = x.AppliedToCount,
                     CreatedBy = x.CreatedBy,
                     CreatedByPrincipalId = x.CreatedByPrincipalId,

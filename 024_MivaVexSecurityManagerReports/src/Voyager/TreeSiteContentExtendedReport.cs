@@ -59,7 +59,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             // instead of using the connected site's type.
             var siteType = spoData != null ? connectedSite.SiteType : SiteTypeEnum.SharePointOnline;
             var structure = await _sharePointObjectsRepository.GetMappedStructureAsync(tenantId, new List<int> { objectId },
-                SecurityManager.Base.Enums.Filters.ContentLevelDisplayEnum.All, _cancellationToken);
+                SecurityManager.Base.Enums.Filters.ContentLevelDisplayEnum.AllObjects, _cancellationToken);
 
             List<TreeListData> treeNodes;
             var activityDictionary = new Dictionary<string, SharePointSiteContentActivity>();
@@ -74,7 +74,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             switch (spoData?.SPObjectTypeID)
             {
                 case 3:
-                    type = ObjectTypeEnum.File;
+                    type = ObjectTypeEnum.Document;
                     break;
                 case 2:
                     type = ObjectTypeEnum.Folder;
