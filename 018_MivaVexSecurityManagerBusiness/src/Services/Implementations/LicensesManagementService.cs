@@ -57,7 +57,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     removeLicenses.Add(item.SkuID);
                     // Graph is called first; the database row is removed only when Graph returns a
                     // user, so a failed Graph call leaves the stored licence as it was.
-                    User result = await _tenantGraphLoader.ManageUserLicensesAsync(item.UserGuid, addLicenses, removeLicenses);
+                    Microsoft.Graph.User result = await _tenantGraphLoader.ManageUserLicensesAsync(item.UserGuid, addLicenses, removeLicenses);
 
                     // A null result marks the run as having errors but sends no update for this
                     // item.
