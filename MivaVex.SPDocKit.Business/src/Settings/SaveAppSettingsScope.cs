@@ -1,5 +1,4 @@
-using System;
-using System.Threading;
+using MivaVex.SPDocKit.Business.Utilities.Synchronization;
 
 namespace MivaVex.SPDocKit.Business.Settings
 {
@@ -7,27 +6,10 @@ namespace MivaVex.SPDocKit.Business.Settings
     /// Held while settings are changed and saved, so that the programs sharing the settings file
     /// do not save over each other.
     /// </summary>
-    public class SaveAppSettingsScope : IDisposable
+    public class SaveAppSettingsScope : NamedMutexScope
     {
-        private readonly Mutex _mutex;
-
-        public SaveAppSettingsScope()
+        public SaveAppSettingsScope() : base(AppProperties.ApplicationNameAbbreviated + "AppSettingsSave")
         {
-            _mutex = new Mutex(false, AppProperties.ApplicationNameAbbreviated + "AppSettingsSave");
-            try
-            {
-                _mutex.WaitOne();
-            }
-            catch (AbandonedMutexException)
-            {
-                // Its last holder ended without releasing it; it is now held here.
-            }
-        }
-
-        public void Dispose()
-        {
-            _mutex.ReleaseMutex();
-            _mutex.Dispose();
         }
     }
 }
