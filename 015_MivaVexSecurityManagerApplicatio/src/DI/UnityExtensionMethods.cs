@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Options;
 using MivaVex.Point.AzureServiceBus;
 using MivaVex.Point.AzureServiceBus.Options;
+using MivaVex.SecurityManager.Application.Bus;
 using MivaVex.SecurityManager.Application.Services;
 using MivaVex.SecurityManager.Application.SignalR.Notifiers;
 using MivaVex.SecurityManager.Application.Utils;

@@ -38,7 +38,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Actions
             var lifecycleManagementService = _lifecycleManagementServiceFactory.Create(authContext, actionContext);
             // The action runs under progress tracking. The tuple says whether the work was handed
             // off to a queued provisioning job or finished inline with a result.
-            var (isProvisioningJobQueued, actionResult) = await _policyActionProgressNotifierService.ExecuteActionWithResult<BaseLifecycleActionDto, Services.Models.LifecycleManagementActionResult>(
+            var (isProvisioningJobQueued, actionResult) = await _policyActionProgressNotifierService.ExecuteActionWithResult<BaseLifecycleActionDto, Business.Services.Models.LifecycleManagementActionResult>(
                 mappedAction,
                 createProgressNotifierInitialState(Base.Enums.ProgressJobTypeEnum.SiteArchive, actionInfo),
                 lifecycleManagementService.ArchiveSite

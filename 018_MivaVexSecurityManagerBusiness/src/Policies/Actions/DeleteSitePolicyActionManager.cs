@@ -38,7 +38,7 @@ namespace MivaVex.SecurityManager.Business.Policies.Actions
             var lifecycleManagementService = _lifecycleManagementServiceFactory.Create(authContext, actionContext);
             // The tuple says whether the deletion was queued as a provisioning job or completed
             // with a result.
-            var (isProvisioningJobQueued, actionResult) = await _policyActionProgressNotifierService.ExecuteActionWithResult<BaseLifecycleActionDto, Services.Models.LifecycleManagementActionResult>(
+            var (isProvisioningJobQueued, actionResult) = await _policyActionProgressNotifierService.ExecuteActionWithResult<BaseLifecycleActionDto, Business.Services.Models.LifecycleManagementActionResult>(
                 mappedAction,
                 createProgressNotifierInitialState(Base.Enums.ProgressJobTypeEnum.SiteDelete, actionInfo),
                 lifecycleManagementService.DeleteSite
