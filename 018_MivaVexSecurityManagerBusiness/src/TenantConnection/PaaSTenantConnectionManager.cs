@@ -96,7 +96,7 @@ namespace MivaVex.SecurityManager.Business.TenantConnection
             clientAppPreparer.PrepareAzureServiceApplication().GetAwaiter().GetResult();
 
             // finally ensure connected tenants once both Apps are created on target environment
-            IDatabaseInitializer db = new DatabaseInitializerFactory().FromConnectionString(AppProperties.ConnectionString);
+            DatabaseInitializer db = new DatabaseInitializerFactory().FromConnectionString(AppProperties.ConnectionString);
             db.DbInstallation.EnsureConnectedTenants(
                 new List<ConnectedTenantInfo>
                 {
@@ -171,7 +171,7 @@ namespace MivaVex.SecurityManager.Business.TenantConnection
 
         public ConnectedTenantInfo GetExistingTenantInfo(Guid tenantGuid)
         {
-            IDatabaseInitializer db = new DatabaseInitializerFactory().FromConnectionString(AppProperties.ConnectionString);
+            DatabaseInitializer db = new DatabaseInitializerFactory().FromConnectionString(AppProperties.ConnectionString);
             // First throws when the tenant is not connected.
             return db.DbInstallation.GetConnectedTenants().First(t => t.TenantGuid == tenantGuid);
         }
