@@ -25,5 +25,7 @@ public enum ResourceProvisionStateEnum
     [Description("Failed")]
     Fail = 6,
     [Description("Canceled")]
-    Canceled = 7
+    Canceled = 7,
+    [Description("Approval Request Created")]
+    ApprovalRequestCreated = 8
 }

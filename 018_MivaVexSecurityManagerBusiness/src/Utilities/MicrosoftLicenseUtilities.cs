@@ -15,7 +15,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
             return GetRoundedCost(numberOfLicenses * pricePerUser.Value);
         }
 
-        public static double GetRoundedCost(double cost)
+        public static double GetRoundedCost(this double cost)
         {
             return Math.Round(cost, 2, MidpointRounding.AwayFromZero);
         }
@@ -30,12 +30,12 @@ namespace MivaVex.SecurityManager.Business.Utilities
             return GetPricePerUser(licenseData.LicensePrice, licenseData.CustomLicensePrice);
         }
 
-        public static bool IsLicenseEnabled(string capabilityStatus)
+        public static bool IsLicenseEnabled(this string capabilityStatus)
         {
             return capabilityStatus == "Enabled";
         }
 
-        public static int GetUnassignedLicensesCount(int totalLicensesCount, int assignedLicensesCount)
+        public static int GetUnassignedLicensesCount(this int totalLicensesCount, int assignedLicensesCount)
         {
             if (totalLicensesCount <= assignedLicensesCount)
             {

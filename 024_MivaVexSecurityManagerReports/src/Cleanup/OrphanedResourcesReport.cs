@@ -69,7 +69,7 @@ namespace MivaVex.SecurityManager.Reports.Cleanup
                 {
                     if (blockedAdmin.PrincipalID != null)
                     {
-                        orphanedGroup.BlockedAdmins.Add(_mapper.Map<OrphanedGroupData, UserViewModels.UserBasicViewModel>(blockedAdmin));
+                        orphanedGroup.BlockedAdmins.Add(_mapper.Map<OrphanedGroupData, Business.Models.GridViewModels.UserViewModels.UserBasicViewModel>(blockedAdmin));
                     }
                 }
 
@@ -113,7 +113,7 @@ namespace MivaVex.SecurityManager.Reports.Cleanup
                 {
                     if (blockedAdmin.PrincipalID != null)
                     {
-                        orphanedSite.BlockedAdmins.Add(_mapper.Map<UserViewModels.UserBasicViewModel>(blockedAdmin));
+                        orphanedSite.BlockedAdmins.Add(_mapper.Map<Business.Models.GridViewModels.UserViewModels.UserBasicViewModel>(blockedAdmin));
                     }
                 }
 

@@ -65,7 +65,7 @@ namespace MivaVex.SecurityManager.Reports.Dashboard
             var siteDetails = siteDetailsTask.Result;
             var tenantFirstInstalledDate = tenantInfoTask.Result.FirstInstallationDate;
             var graceDaysBeforeOrphanStatus = await _globalOptionsService.GetOption_Integer(
-                OptionIDEnum.Integer_NumberOfDaysBeforeResourcesHaveOrphanStatus);
+                OptionIDEnum.InactiveContentDays);
 
             // Example: first installed on day 0 with a grace of 30 days gives a threshold of day
             // 30; before that date no site is counted as inactive.

@@ -223,7 +223,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         {
             // The row limit comes from a global option. The option is read synchronously here
             // because exporter selection is not async.
-            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.ExcelExportMaxRowCount).GetAwaiter().GetResult();
+            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.MaxNumberOfRowsInReportExport).GetAwaiter().GetResult();
             
             switch (data.ReportType)
             {
@@ -265,7 +265,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         private IExportImplementation getPDFExporter(ExportDataSet data)
         {
             // PDF has its own row limit option, separate from the Excel one.
-            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.PdfExportMaxRowCount).GetAwaiter().GetResult();
+            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.MaxNumberOfRowsInReportExportPdf).GetAwaiter().GetResult();
             
             switch (data.ReportType)
             {

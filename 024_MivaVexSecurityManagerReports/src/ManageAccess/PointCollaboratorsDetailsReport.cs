@@ -84,7 +84,7 @@ namespace MivaVex.SecurityManager.Reports.ManageAccess
             List<UserPermissionAssignment> fullControlAssignements = null;
             // Full-control assignments are fetched only when this option is on; otherwise the list
             // stays null and non-admin sites are left out of the result.
-            var rootOptionEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FullControlChecksOnRootOption);
+            var rootOptionEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.AllowFullControl);
             if (rootOptionEnabled)
             {
                 var fullControlSiteRoleIds = fullControlSPIDTask.Result.Select(role => role.SpId).ToList();

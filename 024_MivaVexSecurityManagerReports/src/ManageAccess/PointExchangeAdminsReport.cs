@@ -34,7 +34,7 @@ namespace MivaVex.SecurityManager.Reports.ManageAccess
 
             // Group members are resolved after the role load and before the nodes are attached to
             // the root.
-            resolveGroupMembers(response, loginTimes, PointUsersTypeEnum.ExchangeAdmins);
+            resolveGroupMembers(response, loginTimes);
 
             rootNode.Children.AddRange(response);
 

@@ -270,11 +270,11 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
                     {
                         treeNode.Children = treeNode.Children.Cast<UserPermissionsTreeViewModel>()
                                                                         .Where(x => x.SignInEnabled != false)
-                                                                        .OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList();
+                                                                        .OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList<TreeListData>();
                     }
                     else
                     {
-                        treeNode.Children = treeNode.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList();
+                        treeNode.Children = treeNode.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList<TreeListData>();
                     }
 
                 }
@@ -284,7 +284,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
 
             // Top-level rows, the Site Admins node included, are sorted by principal type then
             // name, so Site Admins is placed by this sort and not by the order it was added.
-            root.Children = root.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList();
+            root.Children = root.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList<TreeListData>();
             // Actions are applied after all sorting and filtering, so each node's actions are
             // computed against its final parent; top-level nodes get a null parent.
             ApplyActionCommandsRecursively(root.Children.Cast<UserPermissionsTreeViewModel>(), null, spoHasUniqueRoleAssignments);
@@ -322,7 +322,7 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
                         // members; both passes add to one Children list.
                         buildPermissionSubTree(childTreeNode, groupOwnersLookup, groupOwnersLookup, unifiedGroupPrincipals, currentDepth + 1, maxDepth);
                     }
-                    childTreeNode.Children = childTreeNode.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList();
+                    childTreeNode.Children = childTreeNode.Children.Cast<UserPermissionsTreeViewModel>().OrderBy(x => x.PrincipalType).ThenBy(x => x.Name).ToList<TreeListData>();
                 }
 
                 // Children of a connected-site group get the group's connected id and role type

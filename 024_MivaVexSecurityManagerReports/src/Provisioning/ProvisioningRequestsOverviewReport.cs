@@ -56,7 +56,7 @@ namespace MivaVex.SecurityManager.Reports.Provisioning
 
                 var pendingStates = new HashSet<ResourceProvisionStateEnum>
                 {
-                    ResourceProvisionStateEnum.Configuration,
+                    ResourceProvisionStateEnum.New,
                     ResourceProvisionStateEnum.ApprovalRequestCreated
                 };
 
@@ -136,13 +136,13 @@ namespace MivaVex.SecurityManager.Reports.Provisioning
             }
         }
 
-        // Maps the provisioning type onto the report resource type; any type other than a Teams
-        // channel throws while the rows are enumerated.
+        // Maps the provisioning type onto the report resource type; any type other than a Microsoft
+        // team throws while the rows are enumerated.
         private ResourceTypeEnum getResourceType(ResourceProvisionTypeEnum type)
         {
             switch (type)
             {
-                case ResourceProvisionTypeEnum.MicrosoftTeamChannel: return ResourceTypeEnum.MicrosoftTeamChannel;
+                case ResourceProvisionTypeEnum.MicrosoftTeam: return ResourceTypeEnum.Teams;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);
             }

@@ -45,7 +45,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             // Masking with Internal|External and comparing to External holds only when External is
             // set and Internal is not, so a policy with both scopes, or with no policy at all,
             // keeps the full tree.
-            if (siteConfig != null && (siteConfig.ReviewScope & (Business.Enums.Tasks.PermissionsReviewScopeEnum.Internal | Business.Enums.Tasks.PermissionsReviewScopeEnum.External)) == Business.Enums.Tasks.PermissionsReviewScopeEnum.External)
+            if (siteConfig != null && (siteConfig.ReviewScope & (MivaVex.SecurityManager.Base.Enums.Tasks.Policies.ReviewScopeEnum.InternalMembers | MivaVex.SecurityManager.Base.Enums.Tasks.Policies.ReviewScopeEnum.GuestMembers)) == MivaVex.SecurityManager.Base.Enums.Tasks.Policies.ReviewScopeEnum.GuestMembers)
             {
                 return pruneGuestMembers(data);
             }

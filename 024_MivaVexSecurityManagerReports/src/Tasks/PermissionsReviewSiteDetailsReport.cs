@@ -144,7 +144,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
                 SiteAdmins = admins,
                 TaskRecipients = reviewersModels.ToList(),
                 Url = siteInfo.Url,
-                RelativeUrl = siteInfo.Url.GetRelativeUrl(),
+                RelativeUrl = UrlUtilities.GetRelativeUrl(siteInfo.Url),
                 SiteName = siteInfo.SiteName,
                 SiteType = siteInfo.SiteType,
                 SiteTemplate = siteInfo.Template,

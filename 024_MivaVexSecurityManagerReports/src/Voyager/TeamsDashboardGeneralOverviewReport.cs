@@ -154,7 +154,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
 
             var teams = siteDetailsTask.Result.Where(x =>x.SiteType.IsTeam());
             DateTime overviewStartDate = tenantInfoTask.Result.FirstInstallationDate;
-            double notification = await _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveTeamsTimePeriod);
+            double notification = await _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays);
             // The inactivity window starts at the tenant's first installation plus the configured
             // number of days. Until that date has passed, the count is always zero, because
             // activity data may not yet cover a full period.

@@ -30,15 +30,15 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
         protected override bool getFilterPredicate(InactiveSiteContentGovernanceInfo info) =>
             info.Status != TaskStatusEnum.Complete;
 
-        // Counts rows whose status is Required or InProgress, meaning anything but Normal; for
-        // example three rows with Normal, Required, InProgress give a count of 2. No rows give 0.
+        // Counts rows whose status is Overdue or Orphaned, meaning anything but Active; for
+        // example three rows with Active, Overdue, Orphaned give a count of 2. No rows give 0.
         protected override AwaitingResponseGridViewModelAdditionalData getAdditionalData(IEnumerable<AwaitingResponseGridViewModel> rows)
         {
             var retObj = new AwaitingResponseGridViewModelAdditionalData();
 
             foreach (AwaitingResponseGridViewModel row in rows)
             {
-                if(row.AwaitingResponseStatus != AwaitingResponseStatusEnum.Normal)
+                if(row.AwaitingResponseStatus != AwaitingResponseStatusEnum.Active)
                    retObj.RequireAttentionCount++;
             }
 

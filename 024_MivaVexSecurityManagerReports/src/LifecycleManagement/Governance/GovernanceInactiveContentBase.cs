@@ -11,6 +11,7 @@ using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.LifecycleManagement;
 using MivaVex.SecurityManager.Business.Models.GridViewModels.UserViewModels;
 using MivaVex.SecurityManager.Business.Utilities;
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using MivaVex.SecurityManager.Reports.Base;
 using System;
 using System.Collections.Generic;
@@ -87,22 +88,22 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
                     .With(x => x.Name = firstValue.SiteName)
                     .With(x => x.DueDate = firstValue.DueDate)
                     .With(x => x.RequestDate = firstValue.RequestDate)
-                    .With(x => x.AwaitingResponseStatus = AwaitingResponseStatusEnum.Normal)
+                    .With(x => x.AwaitingResponseStatus = AwaitingResponseStatusEnum.Active)
                     .With(x => x.StorageUsed = firstValue.StorageUsedMB)
                     .With(x => x.SiteType = firstValue.SiteType)
                     .With(x => x.DaysSinceLastActivity = "N/A")
                     .With(x => x.State = firstValue.State)
                     .With(x => x.GroupDatabaseId = firstValue.GroupDatabaseId);
 
-                // A due date before today escalates the status to Required; comparing against
+                // A due date before today escalates the status to Overdue; comparing against
                 // Today ignores the time of day.
                 if (firstValue.DueDate < DateTime.Today)
-                    model.AwaitingResponseStatus = AwaitingResponseStatusEnum.Required;
+                    model.AwaitingResponseStatus = AwaitingResponseStatusEnum.Overdue;
 
                 // This check runs after the due date check, so a group with no TaskId on any entry
-                // shows InProgress even when overdue.
+                // shows Orphaned even when overdue.
                 if (!key.Any(g => g.TaskId.HasValue))
-                    model.AwaitingResponseStatus = AwaitingResponseStatusEnum.InProgress;
+                    model.AwaitingResponseStatus = AwaitingResponseStatusEnum.Orphaned;
 
                 // The latest of the four workload activity dates counts; if all are null the row
                 // keeps "N/A".
@@ -113,7 +114,7 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
                     firstValue.TeamsLastActivity);
 
                 if (lastActivity.HasValue)
-                    model.DaysSinceLastActivity = lastActivity.GetDaysSinceDate().ToString();
+                    model.DaysSinceLastActivity = DateTimeUtils.GetDaysSinceDate(lastActivity).ToString();
 
                 // Owner id 0 is skipped, but any other owner id missing from the principal lookup
                 // makes the indexer throw KeyNotFoundException.

@@ -116,7 +116,7 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
         {
             // The option is read once per mapping call and stamped onto every source row before
             // mapping, since IsActive on the mapped rows depends on UnusedDays.
-            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.StaticReportsUnusedDays).GetAwaiter().GetResult();
+            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays).GetAwaiter().GetResult();
 
             opts.BeforeMap((src, dest) =>
             {

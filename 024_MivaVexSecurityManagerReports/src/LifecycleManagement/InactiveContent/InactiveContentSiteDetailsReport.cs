@@ -162,7 +162,7 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.InactiveContent
                 TaskCompletedBy = additionalTaskData.CompletedBy,
                 TaskCompletedOn = additionalTaskData.CompletedOn,
                 TaskCompletedWithAction = additionalTaskData.CompletedAction,
-                ContentIsInactiveAfterDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContent_Main_ContentIsInactiveAfterDays).GetAwaiter().GetResult(),
+                ContentIsInactiveAfterDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays).GetAwaiter().GetResult(),
                 AvailableActions = icSettings.AutomationSettings.SupportedActions
             };
 

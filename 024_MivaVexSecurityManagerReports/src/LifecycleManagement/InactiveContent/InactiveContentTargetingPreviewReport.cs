@@ -53,7 +53,7 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.InactiveContent
         protected override async Task<(FlatTreeListData, InactiveContentTargetingPreviewAdditionalData)> loadDataAndAdditionalDataInternal()
         {
             int tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter).FirstOrDefault();
-            var siteIdsForInactiveContent = (await _taskSiteTargetService.GetSiteIdsForInactiveCategory(tenantId, isAdministratorSelection: true))?.ToList();
+            var siteIdsForInactiveContent = (await _taskSiteTargetService.GetSiteIdsForInactiveCategory(tenantId, isPreview: true))?.ToList();
 
             // An empty selection yields an empty tree and a zero orphan count rather than querying
             // sites with no IDs.
@@ -159,8 +159,8 @@ namespace MivaVex.SecurityManager.Reports.LifecycleManagement.InactiveContent
             }
 
             // This blocks on the option lookup once per site.
-            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.StaticReportsUnusedDays).GetAwaiter().GetResult();
-            var workDays = lastActivity.GetDaysSinceDate();
+            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays).GetAwaiter().GetResult();
+            var workDays = DateTimeUtils.GetDaysSinceDate(lastActivity);
 
             // A site with no activity date is Inactive. Otherwise it counts as active only while
             // days since activity stay below the option: with 90 unused days, 89 days is Active

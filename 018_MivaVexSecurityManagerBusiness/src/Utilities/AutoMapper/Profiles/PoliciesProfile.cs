@@ -122,6 +122,16 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
 				.ForMember(dest => dest.Enabled, opt => opt.MapFrom(src => src.IsEnabled));
 			#endregion // AppliedPermissionsReviewPolicyGridViewModel
 
+			#region AppliedAutomatedWorkflowPolicyGridViewModel
+			// The source pairs the stored policy with the number of sites it is applied to.
+			CreateMap<ValueTuple<TenantPolicyInfo, int>, AppliedAutomatedWorkflowPolicyGridViewModel>()
+				.ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.Item1.Id))
+				.ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.Item1.Name))
+				.ForMember(dest => dest.PolicyType, opt => opt.MapFrom(src => src.Item1.Type))
+				.ForMember(dest => dest.Enabled, opt => opt.MapFrom(src => src.Item1.IsEnabled))
+				.ForMember(dest => dest.AppliedToCount, opt => opt.MapFrom(src => src.Item2));
+			#endregion // AppliedAutomatedWorkflowPolicyGridViewModel
+
 			#region GroupOwnersGridViewModels
 
 			// Missing flags resolve this way: an unknown IsDeleted counts as not deleted, and an
