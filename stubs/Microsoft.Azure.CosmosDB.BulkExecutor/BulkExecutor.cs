@@ -4,7 +4,6 @@
 // itself, and counts what was imported, what the server refused as bad input and what failed.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -55,7 +54,6 @@ namespace Microsoft.Azure.CosmosDB.BulkExecutor
 
             var response = new BulkImportResponse();
             var failures = new Dictionary<string, BulkImportFailure>();
-            var stopwatch = Stopwatch.StartNew();
             var partitionKeyPath = _collection.PartitionKey?.Paths.FirstOrDefault();
 
             foreach (var document in documents)
@@ -112,7 +110,6 @@ namespace Microsoft.Azure.CosmosDB.BulkExecutor
                 }
             }
 
-            response.TotalTimeTaken = stopwatch.Elapsed;
             return response;
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for Microsoft.Azure.CosmosDB.BulkExecutor (the Cosmos DB bulk executor library), which no
 // registry here serves. The README names it. The outcome of one BulkImportAsync call.
-using System;
 using System.Collections.Generic;
 
 namespace Microsoft.Azure.CosmosDB.BulkExecutor.BulkImport
@@ -10,8 +9,6 @@ namespace Microsoft.Azure.CosmosDB.BulkExecutor.BulkImport
         public long NumberOfDocumentsImported { get; internal set; }
 
         public double TotalRequestUnitsConsumed { get; internal set; }
-
-        public TimeSpan TotalTimeTaken { get; internal set; }
 
         /// <summary>Documents the server refused as bad input (no id, malformed, too large).</summary>
         public List<object> BadInputDocuments { get; } = new List<object>();
