@@ -42,8 +42,8 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
             await new SynchronizationContextRemover();
 
             var eventsState =
-                await _auditService.GetAuditEventsStateAsync(User.Identity as ClaimsIdentity, onlyCollectedActions,
-                    actionType);
+                new Business.Filters.FilterImplementations.AuditActionsFilter().LoadAuditActions(onlyCollectedActions,
+                    (Business.Audit.Enum.ManagementConfigurationOperationTypeEnum?)actionType);
 
             return Ok(eventsState);
         }

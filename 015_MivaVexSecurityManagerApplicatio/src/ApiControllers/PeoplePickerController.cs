@@ -4,6 +4,7 @@ using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Exceptions;
 using MivaVex.SecurityManager.Business.PeoplePicker;
+using MivaVex.SecurityManager.Business.Utilities.Extensions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -58,8 +58,8 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.CreatePermissionsReviewPolicy(currentUser.TenantId,
-                currentUser.Id, data);
+            await _userActionHelper.ExecuteActionWithResult(new CreateEditPolicyActionDto { TenantId = currentUser.TenantId, CreatedOrEditedById = currentUser.Id, Data = data },
+                new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.CreatePermissionsReviewPolicy, data.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.CreateNewPermissionsReviewPolicy);
 
             return Ok();
         }
@@ -75,8 +75,8 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             data.DatabaseId = policyId;
 
-            await _permissionsReviewPolicyService.UpdatePermissionsReviewPolicy(currentUser.TenantId,
-                currentUser.Id, data);
+            await _userActionHelper.ExecuteActionWithResult(new CreateEditPolicyActionDto { TenantId = currentUser.TenantId, CreatedOrEditedById = currentUser.Id, Data = data },
+                new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.EditPermissionsReviewPolicy, data.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.UpdatePermissionsReviewPolicy);
 
             return Ok();
         }
@@ -90,8 +90,8 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.DeletePermissionsReviewPolicy(currentUser.TenantId,
-                currentUser.Id, policiesDTO.DatabaseIds);
+            await _userActionHelper.ExecuteActionWithResult(new DeletePolicyActionDto { TenantId = currentUser.TenantId, DeletedPolicyIds = policiesDTO.DatabaseIds },
+                new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.DeletePermissionsReviewPolicy, policiesDTO.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.DeletePermissionsReviewPolicies);
 
             return Ok();
         }
@@ -105,7 +105,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.DatabaseIds, Status.Enabled);
+            await _userActionHelper.ExecuteActionWithResult(new ChangePoliciesStateDTO { TenantId = currentUser.TenantId, EditedById = currentUser.Id, PolicyIds = policiesDTO.DatabaseIds, IsEnabled = true }, new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.EnablePermissionsReviewPolicy, policiesDTO.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.SetPermissionsReviewPoliciesState);
 
             return Ok();
         }
@@ -119,7 +119,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangePermissionReviewPoliciesStates(currentUser.TenantId, currentUser.Id, policiesDTO.DatabaseIds, Status.Disabled);
+            await _userActionHelper.ExecuteActionWithResult(new ChangePoliciesStateDTO { TenantId = currentUser.TenantId, EditedById = currentUser.Id, PolicyIds = policiesDTO.DatabaseIds, IsEnabled = false }, new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.DisablePermissionsReviewPolicy, policiesDTO.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.SetPermissionsReviewPoliciesState);
 
             return Ok();
         }
@@ -133,7 +133,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangeUserAsReviewerOnSiteUserProperty(currentUser.TenantId, currentUser.Id, usersAsReviewers, PolicyUserPropertyEnum.DisableUserAsReviewerOnSite);
+            await _userActionHelper.ExecuteActionWithResult(usersAsReviewers, new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.DisableUserAsReviewerOnSite, usersAsReviewers.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.DisableUsersAsReviewersOnSite);
 
             return Ok();
         }
@@ -147,7 +147,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
             UserDto currentUser = getCurrentUserInfo(authenticationContext).Item1;
 
-            await _permissionsReviewPolicyService.ChangeUserAsReviewerOnSiteUserProperty(currentUser.TenantId, currentUser.Id, usersAsReviewers, PolicyUserPropertyEnum.EnableUserAsReviewerOnSite);
+            await _userActionHelper.ExecuteActionWithResult(usersAsReviewers, new Base.Notifier.ProgressNotifierInitialState(currentUser.TenantId, ProgressJobTypeEnum.EnableUserAsReviewerOnSite, usersAsReviewers.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _permissionsReviewPolicyService.EnableUsersAsReviewersOnSite);
 
             return Ok();
         }

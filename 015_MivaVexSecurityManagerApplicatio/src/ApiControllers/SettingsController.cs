@@ -168,7 +168,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         private void updateScheduleReportTime(SettingsDto settings)
         {
             var newTime = settings.EmailSettings.ScheduledReportsJobTime;
-            var currentTime = _globalOptionsService.GetOption_DateTime(OptionIDEnum.ScheduledReportsJobTimeOfDay).GetAwaiter().GetResult();
+            var currentTime = _globalOptionsService.GetOption_DateTime(OptionIDEnum.TimeOfDayToSendReports).GetAwaiter().GetResult();
 
             if (newTime.TimeOfDay != currentTime.TimeOfDay)
             {
@@ -176,7 +176,7 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
                 schedule.StartTime = newTime;
 
                 _persistedSystemJobRepository.SetJobSchedule(MivaVex.SecurityManager.Base.Enums.PersistedJobTypeEnum.Reports, schedule);
-                _globalOptionsService.UpdateOption(OptionIDEnum.ScheduledReportsJobTimeOfDay, newTime.ToUniversalTime()).GetAwaiter().GetResult();
+                _globalOptionsService.UpdateOption(OptionIDEnum.TimeOfDayToSendReports, newTime.ToUniversalTime()).GetAwaiter().GetResult();
                 _app.ReEnsureSystemJob(MivaVex.SecurityManager.Base.Enums.PersistedJobTypeEnum.Reports);
             }
         }

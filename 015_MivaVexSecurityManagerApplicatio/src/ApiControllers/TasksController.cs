@@ -60,9 +60,9 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 
 
 
-            var completedReviewInfo = await _taskService.CompletePermissionsReview(reviewDTO, tenantId, authenticationContext);
+            var completedReviewInfo = await _userActionHelper.ExecuteActionWithResult(new ExtendedSitePermissionsReviewCompleteDTO { PermissionsReviewId = reviewDTO.PermissionsReviewId, SiteId = siteId, UserId = reviewDTO.UserId, Comment = reviewDTO.Comment, TenantId = tenantId, Url = reviewDTO.Url, User = _pointSecurityContextFactory.CreateSecurityContext(User).GetUser(tenantId), CompletedTime = System.DateTime.UtcNow }, new Base.Notifier.ProgressNotifierInitialState(tenantId, Base.Enums.ProgressJobTypeEnum.CompletePermissionsReview, reviewDTO.Url, _pointSecurityContextFactory.CreateSecurityContext(User)), _taskService.CompleteSitePermissionsReview);
 
-            var tenant = _tenantService.GetTenantById(tenantId);
+            var tenant = await _tenantService.GetTenantByDatabaseId(tenantId);
 
             await this._userActionHelper.LogUserCompletedReview(tenant, siteId, tenantId, reviewDTO.PermissionsReviewId, completedReviewInfo);
 

@@ -14,6 +14,7 @@ using MivaVex.SecurityManager.Base.Notifier;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Exceptions;
 using MivaVex.SecurityManager.Business.Services.Contracts;
+using MivaVex.SecurityManager.Business.User;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.ServiceBus.Abstractions;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;

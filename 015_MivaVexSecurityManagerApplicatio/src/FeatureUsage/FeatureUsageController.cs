@@ -65,12 +65,12 @@ namespace MivaVex.SecurityManager.Application.FeatureUsage
             {
                 userGuid = System.Guid.Empty;
             }
-            // Uses back-end app-only authentication for the user's tenant with fallback disabled,
-            // so the photo lookup does not run as the caller.
+            // Uses back-end app-only authentication for the user's tenant, so the photo lookup
+            // does not run as the caller.
             ITenantGraphLoader tenantGraphLoader =
                     GraphLoaderFactory.GetGraphLoader<ITenantGraphLoader>(
                         PointAuthenticationManager.Instance.CreateBackEndAppOnlyAuthenticationContext(
-                            pointUser.TenantGuid), withFallback: false);
+                            pointUser.TenantGuid));
 
 
             PointUserSubordinates subordinates = pointSecurityContext.GetSubordinates(tenantInfo.DatabaseId);
@@ -84,7 +84,7 @@ namespace MivaVex.SecurityManager.Application.FeatureUsage
                 DeviceId = CountlyConfiguration.DeviceId,
                 FeatureUsageEnabled = await _globalOptionsService.GetOption_Bool(OptionIDEnum.FeatureUsageEnabled),
                 Domain = tenantInfo.DomainName,
-                ApplicationVersion = ApplicationVersion.ToString(4),
+                ApplicationVersion = AppProperties.ApplicationVersion.ToString(4),
                 InstrumentationKey = ApplicationInsightsConfiguration.InstrumentationKey,
                 RoleInstance = ApplicationInsightsConfiguration.RoleInstance,
                 BillingContactId = CountlyConfiguration.BillingContactId,

@@ -38,6 +38,11 @@ namespace MivaVex.SecurityManager.Business.Tasks
 
         Task CompletePermissionReview(int permissionReviewId);
 
+        /// <summary>
+        /// Reports, as a tracked feature, that a user opened a permissions review of the tenant.
+        /// </summary>
+        void PermissionsReviewAccessed(int tenantId, int permissionsReviewId);
+
         Task<CompletedSitePermissionsReviewInfoDTO> CompleteSitePermissionsReview(
             ExtendedSitePermissionsReviewCompleteDTO completeSitePermissionsReviewData, IProgressNotifier progressNotifier);
 

@@ -121,6 +121,12 @@ namespace MivaVex.SecurityManager.Business.Tasks
 			return _taskRepository.GetPendingTaskCountForUser(tenantId, userId);
 		}
 
+		/// <inheritdoc />
+		public void PermissionsReviewAccessed(int tenantId, int permissionsReviewId)
+		{
+			FeatureUsage.AnalyticsMonitor.Monitor.TrackFeature(FeatureUsage.Helpers.TrackedFeature.Create("Permissions Review Accessed"));
+		}
+
 		/// <summary>
 		/// The job is reported as started before the repository call, so a failure there leaves a
 		/// started job with no finish notification.

@@ -82,7 +82,7 @@ namespace MivaVex.SecurityManager.Application.DTOs.Report
         {
             // Audit reports and other reports read separate row limits. This count is passed by
             // reference and spent as nodes are written.
-            var maximumNumberOfRows = OptionsRepositoryObsolete.GetOption_Integer(reportType.IsAuditReportType() ? Business.Enums.OptionIDEnum.AuditReports_MaximumNumberOfRows : Business.Enums.OptionIDEnum.Reports_MaximumNumberOfRows);
+            var maximumNumberOfRows = OptionsRepositoryObsolete.GetOption_Integer(reportType.IsAuditReportType() ? Business.Enums.OptionIDEnum.MaxNumberOfAuditRowsInReportUI : Business.Enums.OptionIDEnum.MaxNumberOfRowsInReportUI);
 
             if (value is Base.Model.BaseModels.BaseTreeModels.IFilterableTreeListData rootNode)
             {
