@@ -47,7 +47,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         private readonly IFileStorageRepository _fileStorageRepository;
         /// <summary>
         /// Capacity of the shared queue; once this many items are waiting, further adds time out
-        /// and are reported as QueueLimitExceeded.
+        /// and are reported as QueueFull.
         /// </summary>
         private static readonly int REPORT_EXPORT_QUEUE_ITEMS_MAX_COUNT = 1000;
         /// <summary>
@@ -90,17 +90,17 @@ namespace MivaVex.SecurityManager.Reports.Export
                 // both get past this check.
                 if (ExportQueueCollection.Any(t => t.ReportKey == queuedReport.ReportKey))
                 {
-                    return ExportQueueStatusEnum.AlreadyInQueue;
+                    return ExportQueueStatusEnum.AlreadyQueued;
                 }
                 
                 // TryAdd waits at most the timeout for room; a full queue makes it return false
                 // rather than block.
                 if (!ExportQueueCollection.TryAdd(queuedReport, REPORT_EXPORT_QUEUE_TIMEOUT))
                 {
-                    return ExportQueueStatusEnum.QueueLimitExceeded;
+                    return ExportQueueStatusEnum.QueueFull;
                 }
                 
-                return ExportQueueStatusEnum.Success;
+                return ExportQueueStatusEnum.Queued;
             }
             catch (Exception e)
             {
@@ -223,7 +223,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         {
             // The row limit comes from a global option. The option is read synchronously here
             // because exporter selection is not async.
-            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.ExcelExportMaxRowCount).GetAwaiter().GetResult();
+            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.MaxNumberOfRowsInReportExport).GetAwaiter().GetResult();
             
             switch (data.ReportType)
             {
@@ -265,7 +265,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         private IExportImplementation getPDFExporter(ExportDataSet data)
         {
             // PDF has its own row limit option, separate from the Excel one.
-            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.PdfExportMaxRowCount).GetAwaiter().GetResult();
+            var maxRowCount = _globalOptionsService.GetOption_Integer(OptionIDEnum.MaxNumberOfRowsInReportExportPdf).GetAwaiter().GetResult();
             
             switch (data.ReportType)
             {

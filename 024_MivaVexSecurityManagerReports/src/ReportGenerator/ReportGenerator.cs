@@ -15,7 +15,7 @@ using MivaVex.SecurityManager.SPO.Graph.Exceptions;
 using MivaVex.SecurityManager.SPO.Exceptions;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Base.Exceptions;
-using static MivaVex.SecurityManager.Business.FeatureUsage.ApplicationInsightsMonitor;
+using MivaVex.SecurityManager.Business.FeatureUsage;
 using MivaVex.Point.Voyager.Exceptions;
 
 
@@ -129,7 +129,7 @@ namespace MivaVex.SecurityManager.Reports.ReportGenerator
 
                 LogManager.WriteException(e);
                 ApplicationInsightsMonitor.Monitor.TrackException(e);
-                throw new PointSqlException(e);
+                throw new WorkerUtils.Database.CustomSqlException(e);
             }
             catch (Exception e)
             {

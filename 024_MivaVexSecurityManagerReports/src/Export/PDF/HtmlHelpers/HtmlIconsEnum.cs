@@ -116,5 +116,11 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.HtmlHelpers
         /// </summary>
         [Description("svg-icon-lockPoint")]
         PrivateChannel,
+
+        [Description("svg-icon-file")]
+        File,
+
+        [Description("svg-icon-fileBroken")]
+        FileUniquePermissions,
     }
 }

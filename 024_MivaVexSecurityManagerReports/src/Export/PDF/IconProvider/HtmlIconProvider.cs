@@ -111,15 +111,15 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.IconProvider
 						case SharePointListTemplateTypeEnum.MySiteDocumentLibrary:
 						case SharePointListTemplateTypeEnum.PagesLibrary:
 						case SharePointListTemplateTypeEnum.AssetLibrary:
-							return isUnique ? HtmlIconsEnum.LibraryUniquePermissions : HtmlIconsEnum.Library;
+							return isUnique ? HtmlIconsEnum.DocumentLibraryBroken : HtmlIconsEnum.DocumentLibrary;
 						case SharePointListTemplateTypeEnum.EventsList:
-							return isUnique ? HtmlIconsEnum.CalendarUniquePermissions : HtmlIconsEnum.Calendar;
+							return isUnique ? HtmlIconsEnum.CalendarBroken : HtmlIconsEnum.Calendar;
 						case SharePointListTemplateTypeEnum.TasksList:
 						case SharePointListTemplateTypeEnum.ProjectTasksList:
-							return isUnique ? HtmlIconsEnum.TaskListUniquePermissions : HtmlIconsEnum.TaskList;
+							return isUnique ? HtmlIconsEnum.TaskBroken : HtmlIconsEnum.Task;
 					}
 				}
-				return isUnique ? HtmlIconsEnum.ListUniquePermissions : HtmlIconsEnum.List;
+				return isUnique ? HtmlIconsEnum.ListBroken : HtmlIconsEnum.List;
 			}
 
 			if (row != null)
@@ -131,11 +131,11 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.IconProvider
 					case SharePointObjectTypeEnum.Web:
 						// A root web is drawn like its site; only non-root webs get the subsite
 						// icon.
-						return row.IsRootWeb ? this.getSiteIconType(row) : (row.IsUnique ? HtmlIconsEnum.SubsiteUniquePermissions : HtmlIconsEnum.Subsite);
+						return row.IsRootWeb ? this.getSiteIconType(row) : (row.IsUnique ? HtmlIconsEnum.SubsiteBroken : HtmlIconsEnum.Subsite);
 					case SharePointObjectTypeEnum.List:
 						return getListIconType(row.ListTemplateType, row.IsUnique);
 					case SharePointObjectTypeEnum.ListItem:
-						return row.IsUnique ? HtmlIconsEnum.ListItemUniquePermissions : HtmlIconsEnum.ListItem;
+						return row.IsUnique ? HtmlIconsEnum.IconBroken : HtmlIconsEnum.Icon;
 					case SharePointObjectTypeEnum.File:
 						return row.IsUnique ? HtmlIconsEnum.FileUniquePermissions : HtmlIconsEnum.File;
 				}
