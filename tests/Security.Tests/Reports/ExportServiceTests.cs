@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -60,7 +63,20 @@ namespace Security.Tests.Reports
                 .Returns(Task.CompletedTask);
             var service = new ExportService(generation.Object, factory.Object, null, null, new Mock<IPointSecurityContextFactory>().Object, null, options.Object, storage.Object);
 
-            var state = await service.ExportScheduled(new QueuedReport { ReportKey = "key-1", ReportType = ReportTypeEnum.Teams_TeamsWithPrivateChannels, ExportType = ExportFormatTypeEnum.PDF });
+            // Outside a web host, System.Web's HTML encoder (first used by the export) swaps the
+            // process's configuration system for the web one, which has no App.config settings;
+            // the tests after this one read App.config, so the swap is undone.
+            var configSystem = typeof(ConfigurationManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Single(f => f.FieldType.Name == "IInternalConfigSystem");
+            var original = configSystem.GetValue(null);
+            ReportStateEnum state;
+            try
+            {
+                state = await service.ExportScheduled(new QueuedReport { ReportKey = "key-1", ReportType = ReportTypeEnum.Teams_TeamsWithPrivateChannels, ExportType = ExportFormatTypeEnum.PDF });
+            }
+            finally
+            {
+                configSystem.SetValue(null, original);
+            }
 
             Assert.Equal(ReportStateEnum.Ok, state);
             var pdf = Encoding.GetEncoding("ISO-8859-1").GetString(stored);
