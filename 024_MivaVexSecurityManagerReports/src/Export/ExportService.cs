@@ -47,7 +47,7 @@ namespace MivaVex.SecurityManager.Reports.Export
         private readonly IFileStorageRepository _fileStorageRepository;
         /// <summary>
         /// Capacity of the shared queue; once this many items are waiting, further adds time out
-        /// and are reported as QueueLimitExceeded.
+        /// and are reported as QueueFull.
         /// </summary>
         private static readonly int REPORT_EXPORT_QUEUE_ITEMS_MAX_COUNT = 1000;
         /// <summary>
@@ -90,17 +90,17 @@ namespace MivaVex.SecurityManager.Reports.Export
                 // both get past this check.
                 if (ExportQueueCollection.Any(t => t.ReportKey == queuedReport.ReportKey))
                 {
-                    return ExportQueueStatusEnum.AlreadyInQueue;
+                    return ExportQueueStatusEnum.AlreadyQueued;
                 }
                 
                 // TryAdd waits at most the timeout for room; a full queue makes it return false
                 // rather than block.
                 if (!ExportQueueCollection.TryAdd(queuedReport, REPORT_EXPORT_QUEUE_TIMEOUT))
                 {
-                    return ExportQueueStatusEnum.QueueLimitExceeded;
+                    return ExportQueueStatusEnum.QueueFull;
                 }
                 
-                return ExportQueueStatusEnum.Success;
+                return ExportQueueStatusEnum.Queued;
             }
             catch (Exception e)
             {
