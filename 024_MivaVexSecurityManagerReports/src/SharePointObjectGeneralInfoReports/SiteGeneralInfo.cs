@@ -155,7 +155,7 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
 
             // Every administrator except the one chosen as primary goes into this list. When
             // primaryAdmin is null, the comparison against null keeps all of them.
-            classicSiteInfo.PrimaryAdmins = siteCollectionAdministrators.Where(admin => admin.PrincipalID != primaryAdmin?.PrincipalID).Select(admin => _mapper.Map<UserBasicViewModel>(admin)).ToList();
+            classicSiteInfo.Admins = siteCollectionAdministrators.Where(admin => admin.PrincipalID != primaryAdmin?.PrincipalID).Select(admin => _mapper.Map<UserBasicViewModel>(admin)).ToList();
 
             if (primaryAdmin != null)
                 classicSiteInfo.OwnerEmail = primaryAdmin.Email;

@@ -99,7 +99,7 @@ namespace MivaVex.SecurityManager.Reports.SiteDetailsReports
             // disabled.
             var siteIdsLookup = siteIdsSet?.ToLookup(r => r);
 
-            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.SPSiteInactivityThreshold).GetAwaiter().GetResult();
+            var unusedDays = _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays).GetAwaiter().GetResult();
 
             // UnusedDays is written onto each source dto before mapping, so every row carries the
             // same tenant-wide inactivity threshold.

@@ -10,6 +10,7 @@ using MivaVex.SecurityManager.Business.Audit;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Models;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
+using GeneralInfoViewModels = MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoViewModels;
 using MivaVex.SecurityManager.Reports.Base;
 using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using System.Linq;

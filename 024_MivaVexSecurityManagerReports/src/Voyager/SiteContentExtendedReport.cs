@@ -62,14 +62,13 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             var site = spObj != null ? await _sitesRepository.GetConnectedSiteCollectionByDbId(spObj.SiteId, _cancellationToken) : null;
             var siteType = site?.SiteType ?? SiteTypeEnum.Primary;
 
-            // Each child node is mapped into a tree row carrying the parent's site type, derived
-            // fields and the actions allowed for this report.
+            // Each child node is mapped into a tree row carrying the parent's site type and the
+            // actions allowed for this report.
             var childObjs = _sharePointObjectsRepository.GetSpObjectChildrenForAnalytics<SiteContentExtendedTreeViewModel>(spObjId, spoNode =>
             {
                 var result = _mapper.Map<SharePointObjectNode, SiteContentExtendedTreeViewModel>(spoNode, opt => opt.AfterMap((src, dest) =>
                 {
                     dest.SiteType = siteType;
-                    dest.SetArtificialFields();
                     dest.Actions = ActionsHelper.GetActions(dest, ReportType);
                 }));
 

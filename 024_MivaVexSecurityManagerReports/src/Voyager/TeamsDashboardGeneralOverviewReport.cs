@@ -153,8 +153,8 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             await Task.WhenAll(siteDetailsTask, tenantInfoTask);
 
             var teams = siteDetailsTask.Result.Where(x =>x.SiteType.IsTeam());
-            DateTime overviewStartDate = tenantInfoTask.Result.FirstInstallationDate;
-            double notification = await _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveTeamsTimePeriod);
+            DateTime overviewStartDate = tenantInfoTask.Result.FirstInstallationDate.GetValueOrDefault();
+            double notification = await _globalOptionsService.GetOption_Integer(OptionIDEnum.InactiveContentDays);
             // The inactivity window starts at the tenant's first installation plus the configured
             // number of days. Until that date has passed, the count is always zero, because
             // activity data may not yet cover a full period.
@@ -186,8 +186,8 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             ActivityDateTime sharePointActivity = new ActivityDateTime(site.SharePointLastActivity);
             // Exchange activity is ignored for sites of type SharedWithTeams, and Teams activity
             // counts only for team sites.
-            ActivityDateTime exchangeActivity   = new ActivityDateTime(site.ExchangeLastActivity, isApplicable: site.SiteType != SiteTypeEnum.SharedWithTeams);
-            ActivityDateTime teamsActivity      = new ActivityDateTime(site.TeamsLastActivity, isApplicable: site.SiteType.IsTeam());
+            ActivityDateTime exchangeActivity   = new ActivityDateTime(site.ExchangeLastActivity, hasWorkload: site.SiteType != SiteTypeEnum.SharedWithTeams);
+            ActivityDateTime teamsActivity      = new ActivityDateTime(site.TeamsLastActivity, hasWorkload: site.SiteType.IsTeam());
 
             return ActivityUtils.GetActivityTypeEnumValue(BoolUtils.Any(sharePointActivity.IsActive,
                                                                         exchangeActivity.IsActive,

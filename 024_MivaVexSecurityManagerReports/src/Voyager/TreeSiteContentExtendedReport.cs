@@ -89,11 +89,11 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             // Activity rows are keyed by ObjectId, so two rows with the same ObjectId make
             // ToDictionary throw.
             activityDictionary = (await voyagerServiceClient.GetSharePointContentActivityReport(
-               from: dateRange.From,
-               to: dateRange.To,
+               startDate: dateRange.From,
+               endDate: dateRange.To,
                siteId: connectedSite?.Guid.ToString(),
-               type: type,
-               startObjectId: siteId)).Result.ToDictionary(x => x.ObjectId, x => x);
+               objectType: type,
+               objectId: siteId)).Result.ToDictionary(x => x.ObjectId, x => x);
 
             // With no activity rows, the tree is built without the dictionary, so nodes carry
             // structure only.

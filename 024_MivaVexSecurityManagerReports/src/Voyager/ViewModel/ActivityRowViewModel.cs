@@ -54,15 +54,13 @@ public class ActivityRowViewModel
             return item == null ? 0 : item.Usage;
         }
 
-        Teams = mapWorkload(ActivityWorkloadsEnum.Teams);
-        // Calls come from the SkypeForBusiness workload and Stream from OfficeVideo, so renaming
-        // those enum members would leave these columns at 0.
-        Calls = mapWorkload(ActivityWorkloadsEnum.SkypeForBusiness);
-        Stream = mapWorkload(ActivityWorkloadsEnum.OfficeVideo);
-        PowerBi = mapWorkload(ActivityWorkloadsEnum.PowerBi);
+        Teams = mapWorkload(ActivityWorkloadsEnum.TeamsUserActivityUserDetail);
+        Calls = mapWorkload(ActivityWorkloadsEnum.Calls);
+        Stream = mapWorkload(ActivityWorkloadsEnum.Stream);
+        PowerBi = mapWorkload(ActivityWorkloadsEnum.PowerBI);
         PowerApps = mapWorkload(ActivityWorkloadsEnum.PowerApps);
-        Yammer = mapWorkload(ActivityWorkloadsEnum.Yammer);
-        Exchange = mapWorkload(ActivityWorkloadsEnum.Exchange);
-        Sharepoint = mapWorkload(ActivityWorkloadsEnum.SharePoint);
+        Yammer = mapWorkload(ActivityWorkloadsEnum.YammerActivityUserDetail);
+        Exchange = mapWorkload(ActivityWorkloadsEnum.EmailActivityUserDetail);
+        Sharepoint = mapWorkload(ActivityWorkloadsEnum.Sharepoint);
     }
 }

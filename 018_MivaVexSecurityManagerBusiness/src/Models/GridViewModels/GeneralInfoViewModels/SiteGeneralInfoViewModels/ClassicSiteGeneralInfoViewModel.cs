@@ -21,5 +21,15 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels.GeneralInfoView
         /// </summary>
         [DrillColumnDefinition(linkTargetType: LinkTargetTypeEnum.Dialog, Position = 2, HasIcon = false)]
         public List<UserBasicViewModel> Admins { get; set; }
+
+        /// <summary>
+        /// Gets or sets the email address of the primary admin of this site
+        /// </summary>
+        public string OwnerEmail { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of administrators of this site other than the primary admin
+        /// </summary>
+        public int AdminCount { get; set; }
     }
 }
