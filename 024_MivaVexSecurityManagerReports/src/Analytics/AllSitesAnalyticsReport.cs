@@ -1,5 +1,6 @@
 using AutoMapper;
 using MivaVex.SecurityManager.Base.Enums.Reports;
+using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Business.Filters;
@@ -13,6 +14,7 @@ using System.Threading.Tasks;
 
 namespace MivaVex.SecurityManager.Reports.Analytics
 {
+    [ReportDescriptor(ReportTypeEnum.SitesAnalytics, "All Sites Analytics", "$Resources:Business,Reports.ReportDescription.AllSitesAnalyticsReport")]
     public class AllSitesAnalyticsReport : ReportBase<AllSitesAnalyticsGridViewModel, IEnumerable<AllSitesAnalyticsGridViewModel>>
     {
         private readonly IAnalyticsRepository _analyticsRepository;

@@ -21,6 +21,7 @@ using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 
 namespace MivaVex.SecurityManager.Reports.Licenses
 {
+    [ReportDescriptor(ReportTypeEnum.LicensesDistribution, "Licenses Distribution", "$Resources:Business,Reports.ReportDescription.LicensesDistribution", new[] { ReportTagEnum.MICROSOFT_365 })]
     [ReportSecurity(PointRBSBasePermissionsEnum.Licenses, PointRBSBasePermissionsOperationEnum.Export)]
     public class LicensesDistributionReport : ReportBase<LicensesDistributionBaseGridViewModel, IEnumerable<LicensesDistributionBaseGridViewModel>>
     {

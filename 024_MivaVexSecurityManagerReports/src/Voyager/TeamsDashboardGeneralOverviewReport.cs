@@ -32,6 +32,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
     /// Builds the general overview dashboard: top five teams and channels by message count,
     /// messages per weekday and the number of inactive teams.
     /// </summary>
+    [ReportDescriptor(ReportTypeEnum.TeamsDashboardGeneralOverview, "General Overview", "")]
     public class TeamsDashboardGeneralOverviewReport : VoyagerChannelAnalyticsReportBase<
                                                                 TeamsDashboardGeneralOverviewViewModel,
                                                                 TeamsDashboardGeneralOverviewViewModel>

@@ -3,6 +3,7 @@ using MivaVex.SecurityManager.Base.DTO.Principal;
 using MivaVex.SecurityManager.Base.Enums.Audit;
 using MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
 using MivaVex.SecurityManager.Base.Enums.Reports;
+using MivaVex.SecurityManager.Reports.Utilities.Attributes;
 using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Interfaces.Reports;
 using MivaVex.SecurityManager.Base.Reports;
@@ -29,6 +30,7 @@ namespace MivaVex.SecurityManager.Reports.Audit.Activities
     /// Audit report of activity on the selected sites, or on selected objects within them,
     /// optionally narrowed to specific people.
     /// </summary>
+    [ReportDescriptor(ReportTypeEnum.SitePermissionsActivities, "Site Permissions Activities", "$Resources:Business,Reports.ReportDescription.SitePermissionsActivitiesReport")]
     public class SitePermissionsActivitiesReport : AuditReportBase<AuditOverviewGridViewModel>
     {
         private readonly ISharePointObjectsRepository _sharePointObjectsRepository;
