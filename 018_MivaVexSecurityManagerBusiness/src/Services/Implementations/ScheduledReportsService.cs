@@ -217,7 +217,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             if (scheduleParams.SendToSharePoint)
             {
                 var resolveSharePointUrl = new ResolveSharePointUrl(_tenantRepository, _sitesRepository);
-                var ensureUrlResult = await resolveSharePointUrl.EnsureUrl(scheduleParams.TenantID, scheduleParams.SharePointUploadUrl);
+                (int siteId, Guid subsiteGuid, Guid docLibGuid, string normalizedUrl) ensureUrlResult = await resolveSharePointUrl.EnsureUrl(scheduleParams.TenantID, scheduleParams.SharePointUploadUrl);
 
                 subscription.SendToSharePoint = true;
                 subscription.UploadSiteID = ensureUrlResult.siteId;
@@ -278,7 +278,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             if (subscriptionInfo.SendToSharePoint)
             {
                 var resolveSharePointUrl = new ResolveSharePointUrl(_tenantRepository, _sitesRepository);
-                var ensureUrlResult = await resolveSharePointUrl.EnsureUrl(subscriptionInfo.TenantID, subscriptionInfo.SharePointUploadUrl);
+                (int siteId, Guid subsiteGuid, Guid docLibGuid, string normalizedUrl) ensureUrlResult = await resolveSharePointUrl.EnsureUrl(subscriptionInfo.TenantID, subscriptionInfo.SharePointUploadUrl);
 
                 subscription.SendToSharePoint = true;
                 subscription.UploadSiteID = ensureUrlResult.siteId;
