@@ -24,6 +24,10 @@ namespace MivaVex.SecurityManager.Business.Properties
 
         internal static string Common_UnexpectedError => ResourceManager.GetString("Common_UnexpectedError");
 
+        internal static string Licensing_ActivationError => ResourceManager.GetString("Licensing_ActivationError");
+
+        internal static string Licensing_ActivationSuccess => ResourceManager.GetString("Licensing_ActivationSuccess");
+
         internal static string Licensing_ConsultantInvalidComputer => ResourceManager.GetString("Licensing_ConsultantInvalidComputer");
 
         internal static string Licensing_InvalidComputerMessage => ResourceManager.GetString("Licensing_InvalidComputerMessage");
@@ -33,6 +37,8 @@ namespace MivaVex.SecurityManager.Business.Properties
         internal static string Licensing_LicenseFileIsCorrupted => ResourceManager.GetString("Licensing_LicenseFileIsCorrupted");
 
         internal static string Licensing_LicenseFileIsInvalid => ResourceManager.GetString("Licensing_LicenseFileIsInvalid");
+
+        internal static string Licensing_RemoteServerUnavailable => ResourceManager.GetString("Licensing_RemoteServerUnavailable");
 
         internal static string Licensing_TheLicenseOlderThan72H => ResourceManager.GetString("Licensing_TheLicenseOlderThan72H");
 

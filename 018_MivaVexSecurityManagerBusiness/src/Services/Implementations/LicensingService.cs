@@ -4,6 +4,9 @@ using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Activation;
 using MivaVex.SecurityManager.Business.Properties;
 using MivaVex.SecurityManager.Business.Services.Contracts;
+using DeactivationStatusEnum = MivaVex.SecurityManager.Business.SecurityService.DeactivationStatusEnum;
+using LicenseStatusEnum = MivaVex.SecurityManager.Business.SecurityService.LicenseStatusEnum;
+using SecurityStatusEnum = MivaVex.SecurityManager.Business.SecurityService.SecurityStatus;
 namespace MivaVex.SecurityManager.Business.Services.Implementations
 {
     public class LicensingService : ILicensingService
