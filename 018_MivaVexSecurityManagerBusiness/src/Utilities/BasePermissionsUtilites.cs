@@ -35,26 +35,26 @@ namespace MivaVex.SecurityManager.Business.Utilities
         /// </summary>
         private static readonly Dictionary<PermissionTypesEnum, string> _groupForPermission = new Dictionary<PermissionTypesEnum, string>
         {
-            { PermissionTypesEnum.ViewItems, ListPermissionsGroup },
-            { PermissionTypesEnum.AddItems, ListPermissionsGroup },
-            { PermissionTypesEnum.EditItems, ListPermissionsGroup },
-            { PermissionTypesEnum.DeleteItems, ListPermissionsGroup },
+            { PermissionTypesEnum.ViewListItems, ListPermissionsGroup },
+            { PermissionTypesEnum.AddListItems, ListPermissionsGroup },
+            { PermissionTypesEnum.EditListItems, ListPermissionsGroup },
+            { PermissionTypesEnum.DeleteListItems, ListPermissionsGroup },
             { PermissionTypesEnum.ApproveItems, ListPermissionsGroup },
             { PermissionTypesEnum.OpenItems, ListPermissionsGroup },
             { PermissionTypesEnum.ViewVersions, ListPermissionsGroup },
             { PermissionTypesEnum.DeleteVersions, ListPermissionsGroup },
-            { PermissionTypesEnum.OverrideListBehaviors, ListPermissionsGroup },
+            { PermissionTypesEnum.CancelCheckout, ListPermissionsGroup },
             { PermissionTypesEnum.ManagePersonalViews, PersonalPermissionsGroup },
             { PermissionTypesEnum.ManageLists, ListPermissionsGroup },
-            { PermissionTypesEnum.ViewApplicationPages, ListPermissionsGroup },
+            { PermissionTypesEnum.ViewFormPages, ListPermissionsGroup },
             { PermissionTypesEnum.Open, SitePermissionsGroup },
             { PermissionTypesEnum.ViewPages, SitePermissionsGroup },
             { PermissionTypesEnum.AddAndCustomizePages, SitePermissionsGroup },
-            { PermissionTypesEnum.ApplyThemesAndBorder, SitePermissionsGroup },
+            { PermissionTypesEnum.ApplyThemeAndBorder, SitePermissionsGroup },
             { PermissionTypesEnum.ApplyStyleSheets, SitePermissionsGroup },
             { PermissionTypesEnum.ViewUsageData, SitePermissionsGroup },
             { PermissionTypesEnum.CreateSSCSite, SitePermissionsGroup },
-            { PermissionTypesEnum.CreateSubsites, SitePermissionsGroup },
+            { PermissionTypesEnum.ManageSubwebs, SitePermissionsGroup },
             { PermissionTypesEnum.CreateGroups, SitePermissionsGroup },
             { PermissionTypesEnum.ManagePermissions, SitePermissionsGroup },
             { PermissionTypesEnum.BrowseDirectories, SitePermissionsGroup },
@@ -85,7 +85,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
         /// <summary>
         /// Keeps input order. Empty input gives an empty list, and a duplicate input value gives a
         /// duplicate entry. A value missing from the lookups still produces an entry, with empty
-        /// name, group and description and order -1. For example, ViewItems becomes "View Items" in
+        /// name, group and description and order -1. For example, ViewListItems becomes "View Items" in
         /// "List Permissions" with order 5.
         /// </summary>
         private static List<BasePermission> getBasePermissions(IEnumerable<PermissionTypesEnum> permissions)
@@ -123,16 +123,16 @@ namespace MivaVex.SecurityManager.Business.Utilities
         {
             switch (permission)
             {
-                case PermissionTypesEnum.ViewItems:
+                case PermissionTypesEnum.ViewListItems:
                     return "View Items";
 
-                case PermissionTypesEnum.AddItems:
+                case PermissionTypesEnum.AddListItems:
                     return "Add Items";
 
-                case PermissionTypesEnum.EditItems:
+                case PermissionTypesEnum.EditListItems:
                     return "Edit Items";
 
-                case PermissionTypesEnum.DeleteItems:
+                case PermissionTypesEnum.DeleteListItems:
                     return "Delete Items";
 
                 case PermissionTypesEnum.ApproveItems:
@@ -147,7 +147,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.DeleteVersions:
                     return "Delete Versions";
 
-                case PermissionTypesEnum.OverrideListBehaviors:
+                case PermissionTypesEnum.CancelCheckout:
                     return "Override List Behaviors";
 
                 case PermissionTypesEnum.ManagePersonalViews:
@@ -156,7 +156,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.ManageLists:
                     return "Manage Lists";
 
-                case PermissionTypesEnum.ViewApplicationPages:
+                case PermissionTypesEnum.ViewFormPages:
                     return "View Application Pages";
 
                 case PermissionTypesEnum.Open:
@@ -168,7 +168,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.AddAndCustomizePages:
                     return "Add and Customize Pages";
 
-                case PermissionTypesEnum.ApplyThemesAndBorder:
+                case PermissionTypesEnum.ApplyThemeAndBorder:
                     return "Apply Themes and Border";
 
                 case PermissionTypesEnum.ApplyStyleSheets:
@@ -180,7 +180,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.CreateSSCSite:
                     return "Use Self-Service Site Creation";
 
-                case PermissionTypesEnum.CreateSubsites:
+                case PermissionTypesEnum.ManageSubwebs:
                     return "Create Subsites";
 
                 case PermissionTypesEnum.CreateGroups:
@@ -234,16 +234,16 @@ namespace MivaVex.SecurityManager.Business.Utilities
         {
             switch (permission)
             {
-                case PermissionTypesEnum.ViewItems:
+                case PermissionTypesEnum.ViewListItems:
                     return "View items in lists, documents in document libraries, and view Web discussion comments.";
 
-                case PermissionTypesEnum.AddItems:
+                case PermissionTypesEnum.AddListItems:
                     return "Add items to lists, add documents to document libraries, and add Web discussion comments.";
 
-                case PermissionTypesEnum.EditItems:
+                case PermissionTypesEnum.EditListItems:
                     return "Edit items in lists, edit documents in document libraries, edit Web discussion comments in documents, and customize Web Part Pages in document libraries.";
 
-                case PermissionTypesEnum.DeleteItems:
+                case PermissionTypesEnum.DeleteListItems:
                     return "Delete items from a list, documents from a document library, and Web discussion comments in documents.";
 
                 case PermissionTypesEnum.ApproveItems:
@@ -258,7 +258,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.DeleteVersions:
                     return "Delete past versions of a list item or document.";
 
-                case PermissionTypesEnum.OverrideListBehaviors:
+                case PermissionTypesEnum.CancelCheckout:
                     return "Discard or check in a document which is checked out to another user.";
 
                 case PermissionTypesEnum.ManagePersonalViews:
@@ -267,7 +267,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.ManageLists:
                     return "Create and delete lists, add or remove columns in a list, and add or remove public views of a list.";
 
-                case PermissionTypesEnum.ViewApplicationPages:
+                case PermissionTypesEnum.ViewFormPages:
                     return "View forms, views, and application pages, and enumerate lists.";
 
                 case PermissionTypesEnum.Open:
@@ -279,7 +279,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.AddAndCustomizePages:
                     return "Add, change, or delete HTML pages or Web Part Pages, and edit the Web site using a Windows SharePoint Services–compatible editor.";
 
-                case PermissionTypesEnum.ApplyThemesAndBorder:
+                case PermissionTypesEnum.ApplyThemeAndBorder:
                     return "Apply a theme or borders to the entire Web site.";
 
                 case PermissionTypesEnum.ApplyStyleSheets:
@@ -291,7 +291,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.CreateSSCSite:
                     return "Create a Web site using Self-Service Site Creation.";
 
-                case PermissionTypesEnum.CreateSubsites:
+                case PermissionTypesEnum.ManageSubwebs:
                     return "Create subsites such as team sites, Meeting Workspace sites, and Document Workspace sites.";
 
                 case PermissionTypesEnum.CreateGroups:
@@ -348,16 +348,16 @@ namespace MivaVex.SecurityManager.Business.Utilities
         {
             switch (permission)
             {
-                case PermissionTypesEnum.ViewItems:
+                case PermissionTypesEnum.ViewListItems:
                     return 5;
 
-                case PermissionTypesEnum.AddItems:
+                case PermissionTypesEnum.AddListItems:
                     return 2;
 
-                case PermissionTypesEnum.EditItems:
+                case PermissionTypesEnum.EditListItems:
                     return 3;
 
-                case PermissionTypesEnum.DeleteItems:
+                case PermissionTypesEnum.DeleteListItems:
                     return 4;
 
                 case PermissionTypesEnum.ApproveItems:
@@ -372,7 +372,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.DeleteVersions:
                     return 9;
 
-                case PermissionTypesEnum.OverrideListBehaviors:
+                case PermissionTypesEnum.CancelCheckout:
                     return 1;
 
                 case PermissionTypesEnum.ManagePersonalViews:
@@ -381,7 +381,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.ManageLists:
                     return 0;
 
-                case PermissionTypesEnum.ViewApplicationPages:
+                case PermissionTypesEnum.ViewFormPages:
                     return 11;
 
                 case PermissionTypesEnum.Open:
@@ -393,7 +393,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.AddAndCustomizePages:
                     return 16;
 
-                case PermissionTypesEnum.ApplyThemesAndBorder:
+                case PermissionTypesEnum.ApplyThemeAndBorder:
                     return 17;
 
                 case PermissionTypesEnum.ApplyStyleSheets:
@@ -405,7 +405,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
                 case PermissionTypesEnum.CreateSSCSite:
                     return 21;
 
-                case PermissionTypesEnum.CreateSubsites:
+                case PermissionTypesEnum.ManageSubwebs:
                     return 14;
 
                 case PermissionTypesEnum.CreateGroups:

@@ -2,10 +2,13 @@ namespace MivaVex.SecurityManager.SPO.Enums
 {
     /// <summary>
     /// Values start at 1 and run in declaration order; reordering or inserting changes every later
-    /// number.
+    /// number. The masks are no single permission: EmptyMask and FullMask have SharePoint's
+    /// SPBasePermissions values (hence the long), ViewAllContent and ListFullMask, which SharePoint
+    /// does not name, follow in declaration order.
     /// </summary>
-    public enum PermissionTypesEnum
+    public enum PermissionTypesEnum : long
     {
+        EmptyMask = 0,
         ViewListItems = 1,
         AddListItems,
         EditListItems,
@@ -42,6 +45,9 @@ namespace MivaVex.SecurityManager.SPO.Enums
         AnonymousSearchAccessList,
         AnonymousSearchAccessWebLists,
         ReviewListItems,
-        ViewItemsRequiresOpen
+        ViewItemsRequiresOpen,
+        ViewAllContent,
+        ListFullMask,
+        FullMask = 0x7FFFFFFFFFFFFFFF
     }
 }
