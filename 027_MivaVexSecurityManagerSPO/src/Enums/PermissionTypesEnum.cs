@@ -2,11 +2,11 @@ namespace MivaVex.SecurityManager.SPO.Enums
 {
     /// <summary>
     /// Values start at 1 and run in declaration order; reordering or inserting changes every later
-    /// number. The masks are no single permission: EmptyMask and FullMask have SharePoint's
-    /// SPBasePermissions values (hence the long), ViewAllContent and ListFullMask, which SharePoint
-    /// does not name, follow in declaration order.
+    /// number. The masks are no single permission: EmptyMask and FullMask have the values of
+    /// PermissionKind, to which BasePermissionsUtilites converts by name; ViewAllContent and
+    /// ListFullMask, which SharePoint does not name, follow in declaration order.
     /// </summary>
-    public enum PermissionTypesEnum : long
+    public enum PermissionTypesEnum
     {
         EmptyMask = 0,
         ViewListItems = 1,
@@ -48,6 +48,6 @@ namespace MivaVex.SecurityManager.SPO.Enums
         ViewItemsRequiresOpen,
         ViewAllContent,
         ListFullMask,
-        FullMask = 0x7FFFFFFFFFFFFFFF
+        FullMask = 65
     }
 }
