@@ -23,7 +23,7 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             : base(voyagerServiceClientFactory, tenantRepository)
         {
             ReportSettings.ControlType = ReportControlTypeEnum.Table;
-            registerFilter(BuiltinFilters.DateFilter);
+            registerFilter(BuiltinFilters.AnalyticsDateFilter);
         }
 
         protected override async Task<IEnumerable<ActivityRowViewModel>> loadDataInternal()
