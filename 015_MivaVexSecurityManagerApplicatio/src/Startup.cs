@@ -3,11 +3,13 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System.Web.Http.ExceptionHandling;
 using System.Web.Http.Filters;
 using Microsoft.Owin;
 using MivaVex.SecurityManager.Application.ApiControllers.Attributes;
 using MivaVex.SecurityManager.Application.ApiControllers.Attributes.Dispatchers;
 using MivaVex.SecurityManager.Application.DI;
+using MivaVex.SecurityManager.Application.Logger;
 using MivaVex.SecurityManager.Application.Owin;
 using MivaVex.SecurityManager.Base;
 using Owin;
@@ -19,9 +21,9 @@ namespace MivaVex.SecurityManager.Application
 {
     /// <summary>
     /// The OWIN startup class the host calls once. Builds the container, serves Web API from it
-    /// behind every IOwinMiddleware of this assembly (in Order), then sets up the database and
-    /// starts the front end, or the background processes where IsBeAppService is set, apart from
-    /// the requests: until then the filters answer by the initialization state.
+    /// under /api behind every IOwinMiddleware of this assembly (in Order), then sets up the
+    /// database and starts the front end, or the background processes where IsBeAppService is
+    /// set, apart from the requests: until then the filters answer by the initialization state.
     /// </summary>
     public class Startup
     {
@@ -30,7 +32,9 @@ namespace MivaVex.SecurityManager.Application
             var container = CompositionRoot.Configure();
 
             var config = new HttpConfiguration();
-            config.MapHttpAttributeRoutes();
+            config.MapHttpAttributeRoutes(new CentralizedPrefixProvider("api"));
+            config.Services.Add(typeof(IExceptionLogger), new LogManagerLogger());
+            config.Services.Add(typeof(IExceptionLogger), new AnalyticMonitorLogger());
             config.DependencyResolver = container.Resolve<HttpDependencyResolver>();
             config.ParameterBindingRules.Insert(0, typeof(CancellationToken), descriptor => new OwinCancellationTokenBinding(descriptor));
             config.Formatters.JsonFormatter.SerializerSettings.ContractResolver = new CustomMivaVexPointContractResolver();
@@ -38,6 +42,9 @@ namespace MivaVex.SecurityManager.Application
             config.Filters.Add(new CheckPaaSApplicationInitializedAttribute());
             config.Filters.Add(new ActionFilterDispatcher(config.DependencyResolver));
             config.Filters.Add(container.Resolve<ExceptionsHandlingFilterAttribute>());
+            config.Filters.Add(new CheckModelStateFilterAttribute());
+            config.Filters.Add(new SyncContextRemoverAttribute());
+            config.Filters.Add(new GZipCompressionAttribute());
 
             var middlewares = typeof(Startup).Assembly.GetTypes()
                 .Where(t => typeof(IOwinMiddleware).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)

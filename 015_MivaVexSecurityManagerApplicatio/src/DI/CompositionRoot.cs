@@ -95,6 +95,17 @@ namespace MivaVex.SecurityManager.Application.DI
             // Done after the registrations above, so the cache gets the container with those
             // entries in place.
             ManagementConfigurationCache.RegisterUnityContainer(unity);
+            AutoDiscoverWorker.Startup.RegisterUnityContainer(unity);
+            ExportQueueWorker.Startup.RegisterUnityContainer(unity);
+            Office365GroupsWorker.Startup.RegisterUnityContainer(unity);
+            Office365UsersWorker.Startup.RegisterUnityContainer(unity);
+            Office365UsersWorker.GlobalAdminWorker.Startup.RegisterUnityContainer(unity);
+            SharePointWorker.Startup.RegisterUnityContainer(unity);
+            TaskMaster.Startup.RegisterUnityContainer(unity);
+            UnusedContentWorker.Startup.RegisterUnityContainer(unity);
+            // Once a process: a second call throws.
+            SPO.Graph.GraphLoaders.GraphLoaderFactory.RegisterUnityContainer(unity);
+            unity.RegisterInstance<Business.FeatureUsage.IAnalyticsMonitor>(Business.FeatureUsage.AnalyticsMonitor.Monitor);
 
             unity.RegisterSingleton<Base.Email.IEmailTemplateProvider, EmailTemplateProvider>();
 

@@ -1,5 +1,6 @@
 using System.Web.Http;
 using MivaVex.SecurityManager.Application.ApiControllers.Attributes;
+using Unity;
 
 namespace Security.Tests.Application
 {
@@ -7,6 +8,15 @@ namespace Security.Tests.Application
     [RoutePrefix("initialization-filter-test")]
     public class InitializationFilterTestController : ApiController
     {
+        // The application's container that served the last request (the request's scope is its
+        // child).
+        internal static IUnityContainer Container;
+
+        public InitializationFilterTestController(IUnityContainer container)
+        {
+            Container = container.Parent;
+        }
+
         [HttpGet, Route("allowed"), AllowAnonymous, AllowWithoutInitialization]
         public string Allowed()
         {

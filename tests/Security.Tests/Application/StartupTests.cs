@@ -9,7 +9,9 @@ using Microsoft.AspNet.SignalR;
 using Microsoft.Owin;
 using Microsoft.Owin.Builder;
 using MivaVex.SecurityManager.Application;
-using MivaVex.SecurityManager.Application.DI;
+using MivaVex.SecurityManager.Application.Bus;
+using MivaVex.SecurityManager.Base.Enums;
+using MivaVex.SecurityManager.Business.SystemJobs;
 using Unity;
 using Xunit;
 
@@ -20,7 +22,7 @@ namespace Security.Tests.Application
         [Fact]
         public void EveryControllerAndHubResolvesFromTheContainer()
         {
-            var container = CompositionRoot.Configure();
+            var container = Container;
             var types = typeof(Startup).Assembly.GetTypes()
                 .Where(t => t.IsClass && !t.IsAbstract && (typeof(ApiController).IsAssignableFrom(t) || typeof(Hub).IsAssignableFrom(t)))
                 .ToList();
@@ -42,7 +44,9 @@ namespace Security.Tests.Application
             Assert.True(failed.Count == 0, string.Join(Environment.NewLine, failed));
         }
 
-        // SignalR's configuration is the process's own, so the host runs Startup once a process.
+        // SignalR's configuration and GraphLoaderFactory's loaders are the process's own, so the
+        // host runs Startup once a process; the tests share the container it builds, which the
+        // test controller takes in through a request.
         private static readonly Lazy<Func<IDictionary<string, object>, Task>> _app = new Lazy<Func<IDictionary<string, object>, Task>>(() =>
         {
             var builder = new AppBuilder();
@@ -52,25 +56,97 @@ namespace Security.Tests.Application
             // The start runs apart from the requests; once it has handed its state over, the front
             // end is started again on a fresh state, which stays initializing without a database.
             SpinWait.SpinUntil(() => SecurityManagerApplication.InitializationState != null, TimeSpan.FromSeconds(60));
-            CompositionRoot.Configure().Resolve<SecurityManagerApplication>()
+            send(app, "/api/initialization-filter-test/allowed").GetAwaiter().GetResult();
+            InitializationFilterTestController.Container.Resolve<SecurityManagerApplication>()
                 .StartApplication(new SecurityManagerApplication.ApplicationInitializationState());
             return app;
         });
 
+        private static IUnityContainer Container
+        {
+            get
+            {
+                _ = _app.Value;
+                return InitializationFilterTestController.Container;
+            }
+        }
+
+        // What the two starts hand on once a database is there: the workers subscribe through the
+        // container CompositionRoot gave them, the task master's publishers resolve, and the job
+        // factory builds every job type that has a job class.
+        [Fact]
+        public void StartsJoinTheWorkersAndJobs()
+        {
+            var container = Container;
+
+            MivaVex.SecurityManager.ExportQueueWorker.Startup.Configure();
+            WorkerHandlerConfiguration.Configure(container);
+            MivaVex.SecurityManager.Office365UsersWorker.Startup.Configure();
+            MivaVex.SecurityManager.Office365UsersWorker.GlobalAdminWorker.Startup.Configure();
+            MivaVex.SecurityManager.Office365GroupsWorker.Startup.Configure();
+            MivaVex.SecurityManager.SharePointWorker.Startup.Configure();
+            MivaVex.SecurityManager.AutoDiscoverWorker.Startup.Configure();
+            MivaVex.SecurityManager.TaskMaster.Startup.Configure();
+            MivaVex.SecurityManager.UnusedContentWorker.Startup.Configure();
+            Assert.NotNull(container.Resolve<MivaVex.SecurityManager.TaskMaster.TaskMasterPublisher>());
+
+            var jobFactory = container.Resolve<IJobFactory>();
+            foreach (var type in Enum.GetValues(typeof(PersistedJobTypeEnum)).Cast<PersistedJobTypeEnum>().Distinct())
+            {
+                if (type == PersistedJobTypeEnum.AuditLogCollector || type == PersistedJobTypeEnum.GraphGroupsSync)
+                {
+                    Assert.Throws<ArgumentOutOfRangeException>(() => jobFactory.CreateJob(type));
+                }
+                else
+                {
+                    Assert.NotNull(jobFactory.CreateJob(type));
+                }
+            }
+        }
+
         // Requests through the pipeline Startup builds, while the front end waits for its database
         // (none is configured here, so the start stays initializing): the product's authorization
         // filter refuses a request without a token (400, the token error); of the actions that need
-        // none, only the one marked AllowWithoutInitialization is served, the other gets 503.
+        // none, only the one marked AllowWithoutInitialization is served, the other gets 503. The
+        // routes stand under /api only.
         [Theory]
-        [InlineData("/authorization-filter-test/guarded", 400)]
-        [InlineData("/initialization-filter-test/allowed", 200)]
-        [InlineData("/initialization-filter-test/waits", 503)]
+        [InlineData("/api/authorization-filter-test/guarded", 400)]
+        [InlineData("/api/initialization-filter-test/allowed", 200)]
+        [InlineData("/api/initialization-filter-test/waits", 503)]
+        [InlineData("/authorization-filter-test/guarded", 404)]
         public async Task RequestBeforeInitialization(string path, int expectedStatus)
         {
             var app = _app.Value;
             Assert.True(SecurityManagerApplication.InitializationState.Initializing);
 
+            var context = await send(app, path);
+
+            Assert.Equal(expectedStatus, context.Response.StatusCode);
+            Assert.Equal(expectedStatus == 200, System.Text.Encoding.UTF8.GetString(((MemoryStream)context.Response.Body).ToArray()).Contains("served"));
+        }
+
+        // A client that takes gzip gets the served body gzipped.
+        [Fact]
+        public async Task ServedBodyIsGzippedWhenAccepted()
+        {
+            var context = await send(_app.Value, "/api/initialization-filter-test/allowed", acceptEncoding: "gzip");
+
+            Assert.Equal(200, context.Response.StatusCode);
+            Assert.Equal("gzip", context.Response.Headers["Content-Encoding"]);
+            var body = new MemoryStream(((MemoryStream)context.Response.Body).ToArray());
+            using (var reader = new StreamReader(new System.IO.Compression.GZipStream(body, System.IO.Compression.CompressionMode.Decompress)))
+            {
+                Assert.Contains("served", reader.ReadToEnd());
+            }
+        }
+
+        private static async Task<OwinContext> send(Func<IDictionary<string, object>, Task> app, string path, string acceptEncoding = null)
+        {
             var context = new OwinContext();
+            if (acceptEncoding != null)
+            {
+                context.Request.Headers["Accept-Encoding"] = acceptEncoding;
+            }
             context.Request.Method = "GET";
             context.Request.Scheme = "http";
             context.Request.Host = new HostString("localhost");
@@ -84,9 +160,7 @@ namespace Security.Tests.Application
             context.Response.Body = body;
 
             await app(context.Environment);
-
-            Assert.Equal(expectedStatus, context.Response.StatusCode);
-            Assert.Equal(expectedStatus == 200, System.Text.Encoding.UTF8.GetString(body.ToArray()).Contains("served"));
+            return context;
         }
     }
 }
