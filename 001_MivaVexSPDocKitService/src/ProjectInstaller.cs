@@ -70,12 +70,14 @@ namespace MivaVex.SPDocKit.Service
         /// <param name="savedState"></param>
         public override void Commit(IDictionary savedState)
         {
-            // The service is also stopped after a successful install. As in uninstall, errors are
+            // The service is started after a successful install. As in uninstall, errors are
             // only logged, so the commit is not failed by them.
             try
             {
-                ServiceControllerHost host = new ServiceControllerHost();
-                host.StopService(AppProperties.SnapshotServiceName);
+                using (ServiceController controller = new ServiceController(serviceInstaller1.ServiceName))
+                {
+                    controller.Start();
+                }
             }
             catch (System.Exception ex)
             {
