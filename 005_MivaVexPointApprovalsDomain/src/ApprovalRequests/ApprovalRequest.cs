@@ -71,11 +71,14 @@ namespace MivaVex.Point.Approvals.Domain.ApprovalRequests {
         }
 
         /// <summary>
-        /// An auto-approve policy resolves at once without a status check, leaving PolicyId unset
+        /// An auto-approve policy resolves a Created request at once, leaving PolicyId unset
         /// and stages empty.
         /// </summary>
         public void StartApprovalProcess(ApprovalPolicy policy, IApproverResolutionService approverResolutionService) {
             if (policy.IsAutoApprovePolicy) {
+                if (Status != ApprovalRequestStatusEnum.Created)
+                    throw new ApprovalDomainException(
+                        $"Cannot start approval process. The approval request is already {Status}");
                 Status = ApprovalRequestStatusEnum.Approved;
                 ResolvedOn = DateTime.UtcNow;
 
