@@ -55,12 +55,12 @@ internal sealed class UserNotificationsService : IUserNotificationService
         // "requester" asked for "a new Team".
         var actionMessage = $"a {getActionFromApprovableItem(item)}";
 
-        // GetUserDetails returns null for a missing user or one without a Guid; DisplayName is
-        // read without a check, so that case throws here.
+        // GetUserDetails returns null for a missing user or one without a Guid; in that case the
+        // requester id is used as the name.
         var requesterDetails = await _identityClient.GetUserDetails(requesterId);
         
         var parameters = new Dictionary<string, string>() {
-            {Parameters.RequesterParameterName, requesterDetails.DisplayName},
+            {Parameters.RequesterParameterName, requesterDetails?.DisplayName ?? requesterId.Value.ToString()},
             {Parameters.ActionParameterName, actionMessage},
         };
 
