@@ -28,7 +28,7 @@ internal class ApprovalRequestMapper : EfDomainEntityMapper<ApprovalRequest, Dat
     {
         dto.Id = domainEntity.Id.Value;
         dto.TenantId = domainEntity.TenantId.Value;
-        dto.PolicyId = domainEntity.PolicyId?.Value;
+        dto.PolicyId = domainEntity.PolicyId?.Value ?? dto.PolicyId;
         dto.RequesterId = domainEntity.RequesterId.Value;
         dto.RequestItem_Type = domainEntity.ApprovableItem.Type.Value;
         dto.Status = (int)domainEntity.Status;
