@@ -85,9 +85,8 @@ namespace MivaVex.Point.Infrastructure.Shared.Domain
         private void appendAllDomainEventsFromField(IDomainEventsContainer domainEventsContainer,
             HashSet<DomainEvent> domainEvents, FieldInfo field)
         {
-            // True only when the field's type is Entity or one of its base types, not a subclass
-            // of Entity.
-            var isEntityField = field.FieldType.IsAssignableFrom(typeof(Entity));
+            // True when the field's type is Entity or a subclass of Entity.
+            var isEntityField = typeof(Entity).IsAssignableFrom(field.FieldType);
 
             if (isEntityField)
             {
