@@ -75,7 +75,7 @@ namespace MivaVex.Point.Infrastructure.Shared.MediatR
                 {
                     var resolvedObject = ((Array) resolved).GetValue(i);
 
-                    if (resolvedObject.GetType().GetInterfaces().All(x => x.GetGenericTypeDefinition() != typeof(IDomainEventHandler<>)))
+                    if (resolvedObject.GetType().GetInterfaces().All(x => !x.IsGenericType || x.GetGenericTypeDefinition() != typeof(IDomainEventHandler<>)))
                             continue;
 
                     // The decorator is built by Unity with the handler injected through the
@@ -84,7 +84,7 @@ namespace MivaVex.Point.Infrastructure.Shared.MediatR
                     ((Array) resolved).SetValue(decorated, i);
                 }
             }
-            else if (resolved.GetType().GetInterfaces().Any(x => x.GetGenericTypeDefinition() == typeof(IDomainEventHandler<>)))
+            else if (resolved.GetType().GetInterfaces().Any(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(IDomainEventHandler<>)))
             {
                 return _container.Resolve(genericDispatcherDecorator,
                     new ParameterOverride("decorated", resolved));
@@ -107,7 +107,7 @@ namespace MivaVex.Point.Infrastructure.Shared.MediatR
 
             // ICommandHandler<> is checked before ICommandHandler<,>, so a handler implementing
             // both gets the decorator without a result.
-            if (resolved.GetType().GetInterfaces().Any(x => x.GetGenericTypeDefinition() == typeof(ICommandHandler<>)))
+            if (resolved.GetType().GetInterfaces().Any(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(ICommandHandler<>)))
             {
                 var unitOfWorkCommandHandlerDecorator =
                     typeof(UnitOfWorkCommandHandlerDecorator<>).MakeGenericType(commandType);
@@ -116,7 +116,7 @@ namespace MivaVex.Point.Infrastructure.Shared.MediatR
                     new ParameterOverride("decorated", resolved));
             }
 
-            if (resolved.GetType().GetInterfaces().Any(x => x.GetGenericTypeDefinition() == typeof(ICommandHandler<,>)))
+            if (resolved.GetType().GetInterfaces().Any(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(ICommandHandler<,>)))
             {
                 // The result type comes from the requested IRequestHandler<TRequest, TResult>
                 // interface, not from the handler's own type.
