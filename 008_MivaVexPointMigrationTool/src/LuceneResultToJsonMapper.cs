@@ -63,7 +63,10 @@ namespace MivaVex.Point.MigrationTool
                         {
                             // If the text parses to something other than an array, it is written
                             // as a single value.
-                            _jsonTextWriter.WriteValue(deserializedResult);
+                            if (deserializedResult is JToken resultToken)
+                                resultToken.WriteTo(_jsonTextWriter);
+                            else
+                                _jsonTextWriter.WriteValue(deserializedResult);
                         }
                     }
                     else
