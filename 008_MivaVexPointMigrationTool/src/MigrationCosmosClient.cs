@@ -230,8 +230,14 @@ namespace MivaVex.Point.MigrationTool
             if (entry.GroupID != null)
             {
                 // A group takes priority over the user. An entry with neither group nor user id
-                // produces an empty key list, and indexing [0] then throws.
+                // falls back to the global weekly key.
                 entry.PartitionKey = ResolvePartitionKey(entry.CreationTime, groups: entry.GroupID != null ? new[] { entry.GroupID.Value } : null)[0];
+                return;
+            }
+
+            if (string.IsNullOrEmpty(entry.UserId))
+            {
+                entry.PartitionKey = ResolveGlobalPartitionKey(entry.Workload ?? string.Empty, entry.CreationTime)[0];
                 return;
             }
 
