@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MivaVex.Point.Domain.SeedWork;
@@ -41,12 +42,12 @@ namespace MivaVex.Point.Notifications.Core.Notification.NotificationContent.Micr
             yield return TenantId;
             yield return Topic;
             yield return DeepLink;
-            yield return ParameterValues;
+            yield return ParameterValues.Count;
             yield return PreviewText;
 
             // Each key/value pair is also yielded, so two notifications with the same entries
             // compare equal by content.
-            foreach (var pair in ParameterValues)
+            foreach (var pair in ParameterValues.OrderBy(x => x.Key, StringComparer.Ordinal))
             {
                 yield return pair;
             }
