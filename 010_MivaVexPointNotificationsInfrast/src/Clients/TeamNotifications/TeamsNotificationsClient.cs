@@ -112,7 +112,7 @@ namespace MivaVex.Point.Notifications.Infrastructure.Clients.TeamNotifications
                 linkBuilder.Append('?');
 
                 // Only values are escaped; the keys are fixed literals.
-                var queryString = string.Join("&", queryParameters.Select(x => x.Key + '=' + System.Uri.EscapeUriString(x.Value)));
+                var queryString = string.Join("&", queryParameters.Select(x => x.Key + '=' + System.Uri.EscapeDataString(x.Value)));
 
                 linkBuilder.Append(queryString);
             }
