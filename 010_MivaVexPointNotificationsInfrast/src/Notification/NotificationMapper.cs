@@ -41,7 +41,7 @@ namespace MivaVex.Point.Notifications.Infrastructure.Notification
         }
 
         /// <summary>
-        /// The error message is not written back, so an error set on the domain entity is not
+        /// The error message is written back, so an error set on the domain entity is
         /// persisted through this mapper.
         /// </summary>
         public override void MapToEfDto(Core.Notification.Notification domainEntity, MivaVex.SecurityManager.DataLayer.Notification dto)
@@ -49,7 +49,7 @@ namespace MivaVex.Point.Notifications.Infrastructure.Notification
             dto.ID = domainEntity.Id.Value;
             dto.RetryCount = domainEntity.RetryCount;
             dto.State = (int)domainEntity.NotificationState;
-            dto.RetryCount = domainEntity.RetryCount;
+            dto.ErrorMsg = domainEntity.ErrorMsg;
             dto.TenantID = domainEntity.TenantId;
             dto.RequestedOn = domainEntity.RequestedOn;
             dto.Type = (int)domainEntity.NotificationType;
