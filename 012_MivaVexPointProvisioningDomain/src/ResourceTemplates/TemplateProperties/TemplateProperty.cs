@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using MivaVex.Point.Domain.SeedWork;
 
 namespace MivaVex.Point.Provisioning.Domain.ResourceTemplates.TemplateProperties
@@ -19,13 +20,13 @@ namespace MivaVex.Point.Provisioning.Domain.ResourceTemplates.TemplateProperties
 
 
         /// <summary>
-        /// Used by Newtonsoft.Json. The value is cast to T and the level is cast from its stored
-        /// integer; a value of another runtime type throws InvalidCastException.
+        /// Used by Newtonsoft.Json. The value is converted to T and the level is cast from its stored
+        /// integer; a value that cannot be converted to T throws.
         /// </summary>
         [JsonConstructor]
         public TemplateProperty(string name, object value, int requesterPermissionLevel)
         {
-            Value = (T) value;
+            Value = value is T typed ? typed : value == null ? default(T) : JToken.FromObject(value).ToObject<T>();
             Name = name;
             RequesterPermissionLevel = (RequesterPermissionLevelEnum)requesterPermissionLevel;
         }

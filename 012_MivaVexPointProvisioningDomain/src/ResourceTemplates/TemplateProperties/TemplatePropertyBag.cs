@@ -36,7 +36,7 @@ namespace MivaVex.Point.Provisioning.Domain.ResourceTemplates.TemplateProperties
 
         /// <summary>
         /// Returns the named property with its value as T, or null when the bag has no such
-        /// property. A stored value that is not a T throws InvalidCastException.
+        /// property. A stored value that cannot be converted to T throws.
         /// </summary>
         public TemplateProperty<T> GetProperty<T>(string name)
         {
