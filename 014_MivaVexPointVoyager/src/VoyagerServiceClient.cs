@@ -387,10 +387,17 @@ namespace MivaVex.Point.Voyager
                 }
                 else
                 {
-                    // Assumes the error body is problem-details JSON; its Title becomes the
-                    // exception message.
-                    var problemDetails = await response.Content.ReadAsJsonAsync<ProblemDetails>().ConfigureAwait(false);
-                    throw new VoyagerServiceException(problemDetails.Title, response.StatusCode);
+                    // Reads the error body as problem-details JSON when possible; its Title becomes the
+                    // exception message, else the reason phrase is used.
+                    ProblemDetails problemDetails = null;
+                    try
+                    {
+                        problemDetails = await response.Content.ReadAsJsonAsync<ProblemDetails>().ConfigureAwait(false);
+                    }
+                    catch (JsonException)
+                    {
+                    }
+                    throw new VoyagerServiceException(problemDetails?.Title ?? response.ReasonPhrase, response.StatusCode);
                 }
             }
             catch (HttpRequestException exc)
