@@ -111,6 +111,12 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
 		public async Task<IHttpActionResult> SyncUsers(int tenantDatabaseId)
 		{
 			await new SynchronizationContextRemover();
+
+			var securityContext = _pointSecurityContextFactory.CreateSecurityContext(User);
+			if(!securityContext.GetBasePermissions(tenantDatabaseId).HasAnyBasePermission) {
+				return Unauthorized();
+			}
+
 			await _commandBus.Publish(new UserDiscoverPriorityCommand(tenantDatabaseId), ServiceBusParameters.ServiceBusTaskMasterSyncQueueName, 10);
 
 			return Ok();
