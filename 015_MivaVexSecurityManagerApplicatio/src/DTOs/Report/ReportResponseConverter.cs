@@ -145,6 +145,8 @@ namespace MivaVex.SecurityManager.Application.DTOs.Report
 
                     if (nodesRemaining <= 0) break;
 
+                    nodesRemaining--;
+
                     writeFlatHierarchyNode(writer, filterFlathTreeNode as FlatTreeListData, serializer, cache, -1, ref nextNodeId, ref nodesRemaining);
                 }
 
@@ -179,6 +181,8 @@ namespace MivaVex.SecurityManager.Application.DTOs.Report
                 cancellationToken.ThrowIfCancellationRequested();
 
                 if (nodesRemaining <= 0) break;
+
+                nodesRemaining--;
 
                 writeFlatHierarchyNode(writer, (FlatTreeListData)rootChild, serializer, cache, -1, ref nextNodeId, ref nodesRemaining);
             }
@@ -312,13 +316,13 @@ namespace MivaVex.SecurityManager.Application.DTOs.Report
 
                 foreach (var child in node.Children)
                 {
-                    // Only children use up the limit, one each before the call. Top-level and
-                    // hidden rows never reduce it.
+                    // Each row uses up the limit, one each before the call. Hidden group rows
+                    // never reduce it.
                     if (nodesRemaining <= 0) return;
 
                     nodesRemaining--;
 
-                    writeFlatHierarchyNode(writer, (FlatTreeListData)child, serializer, cache, thisNodeId, ref nextNodeId, ref nodesRemaining);
+                    writeFlatHierarchyNode(writer, (FlatTreeListData)child, serializer, cache, thisNodeId, ref nextNodeId, ref nodesRemaining, ignoreHiddenNodes);
                 }
             }
         }
