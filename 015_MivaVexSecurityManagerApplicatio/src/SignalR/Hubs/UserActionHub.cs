@@ -6,6 +6,7 @@ namespace MivaVex.SecurityManager.Application.SignalR.Hubs
 {
     using System.Threading.Tasks;
 
+    [HubAuthorize]
     public class UserActionHub : Hub
     {
         public override Task OnConnected()
