@@ -41,6 +41,8 @@ namespace MivaVex.SecurityManager.Application.SignalR.Notifiers
 
         public void OnJobFinished(object finishData)
         {
+            IsJobFinishedCalled = true;
+
             notify(finishData, ProgressActionStateEnum.Success);
         }
 
