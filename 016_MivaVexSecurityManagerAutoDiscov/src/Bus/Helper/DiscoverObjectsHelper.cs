@@ -219,10 +219,10 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 
 			// Only sites that got a database id back are kept.
 			List<ConnectedSiteEntry> connectedOneDriveSiteEntries = oneDrives
-				.Where(o => connectedSiteCollections.ContainsKey(o.Url))
+				.Where(o => connectedSiteCollections.ContainsKey(o.Url.TrimEnd('/')))
 				.Select(o => new ConnectedSiteEntry
 				{
-					ConnectedSiteCollectionId = connectedSiteCollections[o.Url],
+					ConnectedSiteCollectionId = connectedSiteCollections[o.Url.TrimEnd('/')],
 					OwnerLoginName = o.Owner,
 					OwnerName = o.Title,
 					Title = o.Title
@@ -250,7 +250,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 			// duplicate URL.
 			Dictionary<string, ConnectedSiteCollectionEntry> currentPrivateChannels = _connectedSiteCollections.Where(x => x.Type == (int)SiteTypeEnum.PrivateChannel).ToDictionary(x => x.Url, x => x);
 			List<SiteInfo> privateChannelSiteInfos = (await getPrivateChannelSiteCollections()).ToList();
-			// A stored Deleted private channel that appears again becomes Normal. Other stored
+			// A stored Deleted or RecycleBin private channel that appears again becomes Normal. Other stored
 			// states, such as Archived, are kept, and new channels start as Normal.
 			List<ConnectedSiteCollectionEntry> fetchedSiteCollections = privateChannelSiteInfos.Select(siteDetailsEntry =>
 			{
@@ -265,7 +265,7 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 					StorageMaxThresholdMB = siteDetailsEntry.StorageUsageMaxMB,
 					SiteGuid = null,
 					Type = (int)SiteTypeEnum.PrivateChannel,
-					State = currentPrivateChannels.ContainsKey(url) ? (currentPrivateChannels[url].State == (int)SiteStateEnum.Deleted ? (int)SiteStateEnum.Normal : currentPrivateChannels[url].State) : (int)SiteStateEnum.Normal
+					State = currentPrivateChannels.ContainsKey(url) ? ((currentPrivateChannels[url].State == (int)SiteStateEnum.Deleted || currentPrivateChannels[url].State == (int)SiteStateEnum.RecycleBin) ? (int)SiteStateEnum.Normal : currentPrivateChannels[url].State) : (int)SiteStateEnum.Normal
 				};
 			}).ToList();
 
@@ -273,10 +273,10 @@ namespace MivaVex.SecurityManager.AutoDiscoverWorker.Bus.Helper
 			Dictionary<string, int?> connectedSiteCollections = await InsertOrUpdateOneDrivesOrPrivateChannels(fetchedSiteCollections, currentPrivateChannels.Values);
 
 			List<ConnectedSiteEntry> connectedOneDriveSiteEntries = privateChannelSiteInfos
-				.Where(o => connectedSiteCollections.ContainsKey(o.Url))
+				.Where(o => connectedSiteCollections.ContainsKey(o.Url.TrimEnd('/')))
 				.Select(o => new ConnectedSiteEntry
 				{
-					ConnectedSiteCollectionId = connectedSiteCollections[o.Url],
+					ConnectedSiteCollectionId = connectedSiteCollections[o.Url.TrimEnd('/')],
 					OwnerLoginName = o.Owner,
 					OwnerName = o.Title,
 					Title = o.Title
