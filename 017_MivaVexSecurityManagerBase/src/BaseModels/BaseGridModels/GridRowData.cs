@@ -20,15 +20,14 @@ namespace MivaVex.SecurityManager.Base.BaseModels.BaseGridModels
         public virtual EntityTypeEnum EntityType { get; set; }
 
         /// <summary>
-        /// Every row starts out sharing this one list instance. Adding to Actions on one row
-        /// without first assigning a new list changes the actions of all rows.
+        /// Every row starts out with its own list instance, so adding to Actions on one row
+        /// does not change the actions of other rows.
         /// </summary>
-        private static readonly List<string> _actions = new List<string>();
         public virtual List<string> Actions { get; set; }
 
         protected GridRowData()
         {
-            Actions = _actions;
+            Actions = new List<string>();
         }
     }
 }
