@@ -16,6 +16,12 @@ namespace MivaVex.SecurityManager.Base.DTO
             return Title.Equals(farmPermissionLevelInfo.Title);
         }
 
+        public override bool Equals(object obj)
+        {
+            var other = obj as TenantPermissionLevelInfo;
+            return other != null && Equals(other);
+        }
+
         public override int GetHashCode()
         {
             return Title.GetHashCode();
