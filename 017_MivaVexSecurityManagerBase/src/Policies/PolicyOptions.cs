@@ -80,8 +80,8 @@ namespace MivaVex.SecurityManager.Base.Policies
 
         /// <summary>
         /// A "$type" value must be a string that resolves to PolicyOptions, a subclass of it, or a
-        /// List&lt;&gt; of any element type; anything else throws. A bare scalar token has nothing
-        /// to check.
+        /// List&lt;&gt; whose elements are simple values, policy options or such lists; anything else
+        /// throws. A bare scalar token has nothing to check.
         /// </summary>
         private static void EnsureOptionsTypes(JToken token)
         {
@@ -93,12 +93,23 @@ namespace MivaVex.SecurityManager.Base.Policies
                 // rejected below.
                 var type = typeName == null ? null : Type.GetType(typeName, false);
                 if (type == null
-                    || !(typeof(PolicyOptions).IsAssignableFrom(type)
-                        || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))))
+                    || !IsAllowedOptionsType(type))
                 {
                     throw new JsonSerializationException($"Type '{typeName}' is not allowed in policy options.");
                 }
             }
+        }
+
+        private static bool IsAllowedOptionsType(Type type)
+        {
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var element = type.GetGenericArguments()[0];
+                return element.IsPrimitive || element.IsEnum || element == typeof(string)
+                    || element == typeof(decimal) || IsAllowedOptionsType(element);
+            }
+
+            return typeof(PolicyOptions).IsAssignableFrom(type);
         }
 
         /// <summary>
