@@ -17,8 +17,8 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.TeamsAuditData
         {
             if (IsOperation(AlertAuditDefinitions.ChannelAdded))
             {
-                // Throws NullReferenceException when ChannelType is null.
-                return "Added " + ChannelType.ToLower() + " channel " + ChannelName;
+                // ChannelType may be null.
+                return "Added " + ChannelType?.ToLower() + " channel " + ChannelName;
             }
             if (IsOperation(AlertAuditDefinitions.ChannelDeleted))
             {
