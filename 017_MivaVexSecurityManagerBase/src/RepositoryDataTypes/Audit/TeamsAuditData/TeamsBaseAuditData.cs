@@ -14,9 +14,9 @@ namespace MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.TeamsAuditData
         public string TeamName { get; set; }
 
         /// <summary>
-        /// Has no setter and is never assigned here, so it stays null.
+        /// The IP for range filtering is always ClientIp, as for SharePoint entries.
         /// </summary>
-        public string IpAddress { get; }
+        public string IpAddress => ClientIp;
 
         /// <summary>
         /// The last handler in the chain, so any operation no subclass handles ends here.
