@@ -133,9 +133,6 @@ namespace MivaVex.SecurityManager.Business.Alerts
             var enabledAlerts = (await _alertService.GetAllAlertInstances(_tenantId)).Where(ai => ai.IsEnabled).ToList();
             var alertContext = await _alertContextFactory.CreateAlertContext(_tenantGuid, _tenantId, enabledAlerts);
 
-            // Lazy: alert objects are created inside Parallel.ForEach, so an unknown alert type
-            // fails the whole loop rather than landing in failedAlerts.
-            var alerts = enabledAlerts.Select(ali => _alertFactory.CreateAlert(ali.Type, ali));
             alertOperationData.TotalEnabledAlerts = enabledAlerts.Count;
 
             var triggeredAlerts = new ConcurrentBag<TriggeredAlerts>();
@@ -145,16 +142,18 @@ namespace MivaVex.SecurityManager.Business.Alerts
             try
             {
                 // Each alert fails on its own: its exception is recorded in failedAlerts and the
-                // other alerts keep running.
-                Parallel.ForEach(alerts, new ParallelOptions()
+                // other alerts keep running. Alert objects are created inside each iteration, so an
+                // unknown alert type lands in failedAlerts too.
+                Parallel.ForEach(enabledAlerts, new ParallelOptions()
                 {
                     MaxDegreeOfParallelism = maxConcurrentAlerts,
                     CancellationToken = cancellationSource.Token
                 },
-                alert =>
+                alertInstance =>
                 {
                     try
                     {
+                        var alert = _alertFactory.CreateAlert(alertInstance.Type, alertInstance);
                         var alertQuery = alert.CreateAuditQuery(alertContext);
                         alertQuery.BatchId = alertGuid;
 
@@ -190,9 +189,9 @@ namespace MivaVex.SecurityManager.Business.Alerts
                     {
                         // The "$" inside the interpolated string is printed literally in front of
                         // the alert type.
-                        LogManager.WriteException(e, $"Error while executing: ${alert?.AlertInstance?.Type}");
-                        // -1 marks a failure where the alert or its instance is null.
-                        failedAlerts.Add(new FailedAlerts() { AlertId = alert?.AlertInstance?.Id ?? -1, Reason = e });
+                        LogManager.WriteException(e, $"Error while executing: ${alertInstance?.Type}");
+                        // -1 marks a failure where the alert instance is null.
+                        failedAlerts.Add(new FailedAlerts() { AlertId = alertInstance?.Id ?? -1, Reason = e });
                         _analyticsMonitor.RecordException(e);
                     }
                 });
