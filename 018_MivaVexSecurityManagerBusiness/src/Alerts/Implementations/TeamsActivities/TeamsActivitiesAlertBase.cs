@@ -57,7 +57,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.TeamsActivitie
 			var res = new TeamsQueryableProperties
 			{
 				OrganizationId = alertContext.TenantGuid,
-				Operation = QueryDataMapper.CreateQueryableCollection(AuditEvents),
+				Operation = QueryDataMapper.CreateQueryableCollection(effectiveAuditEvents),
 				CreationTime = createQueryableDateRange()
 			};
 
