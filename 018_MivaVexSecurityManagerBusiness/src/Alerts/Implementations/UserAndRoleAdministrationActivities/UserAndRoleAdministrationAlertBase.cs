@@ -64,7 +64,7 @@ namespace MivaVex.SecurityManager.Business.Alerts.Implementations.UserAndRoleAdm
 			return new AADQueryableProperties
 			{
 				OrganizationId = alertContext.TenantGuid,
-				Operation = QueryDataMapper.CreateQueryableCollection(AuditEvents),
+				Operation = QueryDataMapper.CreateQueryableCollection(effectiveAuditEvents),
 				CreationTime = createQueryableDateRange()
 			};
 		}
