@@ -100,9 +100,9 @@ namespace MivaVex.SecurityManager.Business.Audit
         private object getItemValue(IIndexSearchResultRow resultRow)
         {
             int recordType = 0;
-            if (!resultRow.Fields.ContainsKey("RecordType") || !int.TryParse(resultRow.Fields["RecordType"].Value?.ToString(), out recordType))
+            if (!resultRow.Fields.ContainsKey("RecordType") || !int.TryParse(resultRow.Fields["RecordType"]?.Value?.ToString(), out recordType))
             {
-                if (!resultRow.Fields.ContainsKey("RecordTypeOriginal") || !int.TryParse(resultRow.Fields["RecordTypeOriginal"].Value?.ToString(), out recordType))
+                if (!resultRow.Fields.ContainsKey("RecordTypeOriginal") || !int.TryParse(resultRow.Fields["RecordTypeOriginal"]?.Value?.ToString(), out recordType))
                 {
                     // Without a parseable record type the item is empty, not ObjectId.
                     return string.Empty;
@@ -194,7 +194,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                 }
 
                 var resultKey = placeHolder.Substring(indexOfStart, endIndex - indexOfStart);
-                configDetailsPlaceHolder = configDetailsPlaceHolder.Replace("{" + resultKey + "}", resultRow.Fields.ContainsKey(resultKey) ? resultRow.Fields[resultKey].Value.ToString() : string.Empty);
+                configDetailsPlaceHolder = configDetailsPlaceHolder.Replace("{" + resultKey + "}", resultRow.Fields.ContainsKey(resultKey) ? resultRow.Fields[resultKey]?.Value?.ToString() ?? string.Empty : string.Empty);
                 placeHolder = placeHolder.Substring(endIndex + 1);
             };
 
