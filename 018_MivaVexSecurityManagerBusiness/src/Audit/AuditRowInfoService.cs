@@ -553,8 +553,8 @@ namespace MivaVex.SecurityManager.Business.Audit
                 {
                     var user = await GetPrincipalInfo(auditDataItem, tenantId);
 
-                    auditInfo.DisabledBy = user.DisplayName;
-                    auditInfo.DisabledByDatabaseId = user.PrincipalID;
+                    auditInfo.DisabledBy = user?.DisplayName ?? "N/A";
+                    auditInfo.DisabledByDatabaseId = user?.PrincipalID ?? -1;
                     auditInfo.DisabledOn = auditDataItem.CreationTime;
                 }
 
@@ -562,8 +562,8 @@ namespace MivaVex.SecurityManager.Business.Audit
                 {
                     var user = await GetPrincipalInfo(auditDataItem, tenantId);
 
-                    auditInfo.DeletedBy = user.DisplayName;
-                    auditInfo.DeletedByDatabaseId = user.PrincipalID;
+                    auditInfo.DeletedBy = user?.DisplayName ?? "N/A";
+                    auditInfo.DeletedByDatabaseId = user?.PrincipalID ?? -1;
                     auditInfo.DeletedOn = auditDataItem.CreationTime;
                 }
 
