@@ -398,8 +398,13 @@ namespace MivaVex.SecurityManager.Business.Audit
             {
                 // Buffers the whole stream in memory, which needs its length to fit in an int.
                 byte[] bytesInStream = new byte[stream.Length];
-                stream.Read(bytesInStream, 0, bytesInStream.Length);
-                fileStream.Write(bytesInStream, 0, bytesInStream.Length);
+                int totalRead = 0;
+                int read;
+                while (totalRead < bytesInStream.Length && (read = stream.Read(bytesInStream, totalRead, bytesInStream.Length - totalRead)) > 0)
+                {
+                    totalRead += read;
+                }
+                fileStream.Write(bytesInStream, 0, totalRead);
                 fileStream.Close();
             }
         }
