@@ -193,7 +193,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                 }
 
                 var propertyName = caretPlaceholder.Substring(nameStart, nameEnd - nameStart);
-                detailsPlaceholer = detailsPlaceholer.Replace("{" + propertyName + "}", resultRow.ContainsKey(propertyName) ? resultRow[propertyName].ToString() : string.Empty);
+                detailsPlaceholer = detailsPlaceholer.Replace("{" + propertyName + "}", resultRow.ContainsKey(propertyName) ? resultRow[propertyName]?.ToString() ?? string.Empty : string.Empty);
 
                 caretPlaceholder = caretPlaceholder.Substring(nameEnd + 1);
             }
