@@ -315,11 +315,12 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             QueryDefinition result;
 
-            // A non-empty Id overrides every other filter and fetches at most one document by id.
+            // A non-empty Id overrides every other filter except the organization and fetches at most one document by id.
             if (!queryableProperties.Id.Equals(Guid.Empty))
             {
-                result = new QueryDefinition("SELECT TOP 1 * FROM c WHERE c.id = @id")
-                .WithParameter("@id", queryableProperties.Id);
+                result = new QueryDefinition("SELECT TOP 1 * FROM c WHERE c.id = @id AND c.organizationId = @organizationId")
+                .WithParameter("@id", queryableProperties.Id)
+                .WithParameter("@organizationId", queryableProperties.OrganizationId);
             }
             else
             {
