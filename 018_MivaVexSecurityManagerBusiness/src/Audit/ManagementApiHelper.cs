@@ -113,7 +113,7 @@ namespace MivaVex.SecurityManager.Business.Audit
             var contentUrisUrl = _apiUrlBuilder.GetContentUrisUrl(auditType);           
             // Start is inclusive and end is exclusive, so consecutive windows share a boundary
             // without listing content twice.
-            var url = $"{contentUrisUrl}&startTime={startTime:yyyy-MM-dd HH:mm:ss}&endTime={endTime:yyyy-MM-dd HH:mm:ss}";
+            var url = $"{contentUrisUrl}&startTime={startTime:yyyy-MM-dd HH':'mm':'ss}&endTime={endTime:yyyy-MM-dd HH':'mm':'ss}";
             return await getContentUrisWithRetryAsync(url);
         }
 
@@ -132,12 +132,12 @@ namespace MivaVex.SecurityManager.Business.Audit
             catch (ManagementApiRetryableException e)
             {
                 // MaxRetryCount = 3 means at most three attempts, with a one-minute blocking sleep
-                // between them, so about two minutes of waiting in all. After the last failure an
-                // empty list is returned rather than an exception.
+                // between them, so about two minutes of waiting in all. After the last failure the
+                // exception is rethrown.
                 if (retryCount + 1 == MaxRetryCount)
                 {
                     LogManager.WriteException(e, "Unable to read content URIs.");
-                    return new List<ContentApiResult>();
+                    throw;
                 }
                 System.Threading.Thread.Sleep(Minute);
                 return await getContentUrisWithRetryAsync(uri, retryCount + 1);
@@ -145,7 +145,7 @@ namespace MivaVex.SecurityManager.Business.Audit
             catch (Exception e)
             {
                 LogManager.WriteException(e, "Unable to read content URIs.");
-                return new List<ContentApiResult>();
+                throw;
             }
         }
 
@@ -184,7 +184,7 @@ namespace MivaVex.SecurityManager.Business.Audit
                         // The next page is fetched recursively before this page's body is read.
                         // The result therefore holds the later pages first, with this page
                         // appended last. Each page gets its own retry budget. If a later page
-                        // fails, it comes back as an empty list and this page is still added.
+                        // fails, the exception propagates and this page is not added.
                         result = await getContentUrisWithRetryAsync(response.Headers.GetValues("NextPageUri").First());
                     }
 
@@ -243,9 +243,8 @@ namespace MivaVex.SecurityManager.Business.Audit
             }
             catch (ManagementApiRetryableException e)
             {
-                // Content blobs are the only case that rethrows after the last retryable failure,
-                // so the caller sees ManagementApiRetryableException. Other exceptions are logged
-                // and swallowed, and the call returns normally without processing the blob.
+                // After the last retryable failure the exception is rethrown, so the caller sees
+                // ManagementApiRetryableException. Other exceptions are logged and rethrown as well.
                 if (retryCount + 1 == MaxRetryCount)
                 {
                     LogManager.WriteException(e);
@@ -257,6 +256,7 @@ namespace MivaVex.SecurityManager.Business.Audit
             catch (Exception e)
             {
                 LogManager.WriteException(e);
+                throw;
             }
         }
 
