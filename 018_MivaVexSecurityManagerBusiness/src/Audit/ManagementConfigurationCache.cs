@@ -124,7 +124,7 @@ namespace MivaVex.SecurityManager.Business.Audit
         {
             // The indexer throws KeyNotFoundException for an unknown report type, so the null
             // check only covers a null value stored under a known key.
-            var scheme = SchemeConfigurationDictionary[reportType];
+            var scheme = JsonConvert.DeserializeObject<ManagementConfigurationScheme>(JsonConvert.SerializeObject(SchemeConfigurationDictionary[reportType]));
 
             if (scheme == null)
             {
@@ -137,8 +137,8 @@ namespace MivaVex.SecurityManager.Business.Audit
             {
                 var parentScheme = GetInheritedData(parentReportType);
 
-                // AddRange changes the cached scheme itself, so each call appends the parent
-                // entries again and repeated calls pile up duplicates.
+                // AddRange changes only the copy of the cached scheme, so repeated calls start
+                // from the original entries.
                 scheme.Operations.AddRange(parentScheme.Operations);
                 scheme.Parameters.AddRange(parentScheme.Parameters);
             }
@@ -208,7 +208,7 @@ namespace MivaVex.SecurityManager.Business.Audit
             // This blocks synchronously on the async option call.
             var configurationValue = _globalOptionsService.GetOption_String(OptionIDEnum.AuditOperationSettings).GetAwaiter().GetResult();
 
-            return JsonConvert.DeserializeObject<Dictionary<string, bool>>(configurationValue);
+            return string.IsNullOrEmpty(configurationValue) ? new Dictionary<string, bool>() : JsonConvert.DeserializeObject<Dictionary<string, bool>>(configurationValue) ?? new Dictionary<string, bool>();
         }
 
         private void setAuditOperationSettings(Dictionary<string, bool> auditOperationSettings)
