@@ -15,8 +15,13 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
         {
             QueryDefinitionParametersBuilder parametersBuilder = base.GenerateQueryDefinitionParameters(existingParametersBuilder, fieldSelector);
 
-            // Only FileName is written into the query. The UserId here hides the base UserId list,
-            // so the base property is read separately.
+            // UserId and FileName are written into the query. The UserId here hides the base UserId list,
+            // so it is written here as well.
+            if (UserId != null)
+            {
+                parametersBuilder.Populate(UserId);
+            }
+
             if (FileName != null)
             {
                 parametersBuilder.Populate(FileName);
