@@ -140,7 +140,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
                 }
                 else
                 {
-                    Parameters.Add(parameterNameUnique, multiFieldQuery.Value);
+                    Parameters.Add(parameterNameUnique, multiFieldQuery.Value is string singleValue ? new[] { singleValue } : (object)multiFieldQuery.Value);
                 }
 
                 QueryText += $" ARRAY_CONTAINS(@{parameterNameUnique}, c.{(propertyIsNormalized ? normalizedPropertyName : propertyName)})";
