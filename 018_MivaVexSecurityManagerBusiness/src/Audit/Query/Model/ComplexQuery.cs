@@ -36,7 +36,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
 
         /// <summary>
         /// Setting AND makes generation throw if the sub queries are passed to Populate. The
-        /// grouping loop below always joins them with OR.
+        /// grouping loop below joins them with this operator.
         /// </summary>
         public void SetSubQueryOperator(ListQueryOperatorEnum subQueryOperator)
         {
@@ -52,7 +52,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
                 parametersBuilder.Populate(QueryDefinition);
             }
 
-            // Writes each sub query as "( ... )" and joins them with OR inside one outer group,
+            // Writes each sub query as "( ... )" and joins them with the sub query operator inside one outer group,
             // for example " ( ( A ) OR ( B ) ) ".
             if (QueryableProperties.HasMembers())
             {
@@ -74,7 +74,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
                     parametersBuilder.QueryText += " ) ";
                     if (i < QueryableProperties.List.Count - 1)
                     {
-                        parametersBuilder.QueryText += " OR ";
+                        parametersBuilder.QueryText += QueryableProperties.Operator == ListQueryOperatorEnum.AND ? " AND " : " OR ";
                     }
                 }
                 parametersBuilder.QueryText += " ) ";
