@@ -33,10 +33,15 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
 
             if (Site != null)
             {
-                // Appended after the base filters. The parameter name is fixed, so this adds
-                // "site" to the builder once.
-                parametersBuilder.QueryText += $" AND c.site = @site";
-                parametersBuilder.Parameters.Add("site", Site);
+                // Appended after the base filters. The parameter name is "site", suffixed with a
+                // number when the shared builder already holds that name.
+                string siteParameterName = "site";
+                for (int i = 1; parametersBuilder.Parameters.ContainsKey(siteParameterName); i++)
+                {
+                    siteParameterName = "site" + i;
+                }
+                parametersBuilder.QueryText += $" AND c.site = @{siteParameterName}";
+                parametersBuilder.Parameters.Add(siteParameterName, Site);
             }
             return parametersBuilder;
         }
