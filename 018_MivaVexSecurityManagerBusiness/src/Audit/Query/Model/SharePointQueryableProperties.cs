@@ -50,27 +50,31 @@ namespace MivaVex.SecurityManager.Business.Audit.Query.Model
         {
             QueryDefinitionParametersBuilder parametersBuilder = base.GenerateQueryDefinitionParameters(existingParametersBuilder, fieldSelector);
 
-            // Each set id adds an equality clause with a fixed parameter name. Running this twice
-            // on one builder throws because the name already exists.
+            // Each set id adds an equality clause with a parameter name made unique within the
+            // builder, so running this more than once on one builder is allowed.
             if (Site != null)
             {
-                parametersBuilder.QueryText += $" AND c.site = @site";
-                parametersBuilder.Parameters.Add("site", Site);
+                string siteParam = $"site{parametersBuilder.Parameters.Count}";
+                parametersBuilder.QueryText += $" AND c.site = @{siteParam}";
+                parametersBuilder.Parameters.Add(siteParam, Site);
             }
             if (WebId != null)
             {
-                parametersBuilder.QueryText += $" AND c.webId = @webId";
-                parametersBuilder.Parameters.Add("webId", WebId);
+                string webIdParam = $"webId{parametersBuilder.Parameters.Count}";
+                parametersBuilder.QueryText += $" AND c.webId = @{webIdParam}";
+                parametersBuilder.Parameters.Add(webIdParam, WebId);
             }
             if (ListId != null)
             {
-                parametersBuilder.QueryText += $" AND c.listId = @listId";
-                parametersBuilder.Parameters.Add("listId", ListId);
+                string listIdParam = $"listId{parametersBuilder.Parameters.Count}";
+                parametersBuilder.QueryText += $" AND c.listId = @{listIdParam}";
+                parametersBuilder.Parameters.Add(listIdParam, ListId);
             }
             if (ListItemUniqueId != null)
             {
-                parametersBuilder.QueryText += $" AND c.listItemUniqueId = @listItemUniqueId";
-                parametersBuilder.Parameters.Add("listItemUniqueId", ListItemUniqueId);
+                string listItemUniqueIdParam = $"listItemUniqueId{parametersBuilder.Parameters.Count}";
+                parametersBuilder.QueryText += $" AND c.listItemUniqueId = @{listItemUniqueIdParam}";
+                parametersBuilder.Parameters.Add(listItemUniqueIdParam, ListItemUniqueId);
             }
             // An ItemType with a null or empty list adds nothing. An AND operator throws.
             if (ItemType != null)
