@@ -109,7 +109,7 @@ namespace MivaVex.SecurityManager.Business.Audit.Query
                     return String.Empty;
                 }
 
-                return _propertyName + " : " + handleStandardProperty(_currentPropertyType, _currentPropertyValue);
+                return _propertyName + " : " + handleStandardProperty(Nullable.GetUnderlyingType(_currentPropertyType) ?? _currentPropertyType, _currentPropertyValue);
             }
         }
 
@@ -350,10 +350,10 @@ namespace MivaVex.SecurityManager.Business.Audit.Query
             
             string strValue = queryValue.ToString();
             
-            // The value stays unquoted when it contains '?', or when wildcards are enabled and it
-            // contains '*'. Any other value is wrapped in double quotes as an exact phrase.
-            if ((!wildcardEnabled || !value.Contains('*'))
-                && !value.Contains('?'))
+            // The value stays unquoted when wildcards are enabled and it contains '*' or '?'.
+            // Any other value is wrapped in double quotes as an exact phrase.
+            if (!wildcardEnabled
+                || (!value.Contains('*') && !value.Contains('?')))
             {
                 strValue = $"\"{strValue}\"";
             }
