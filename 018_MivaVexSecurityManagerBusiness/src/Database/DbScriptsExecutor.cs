@@ -10,8 +10,7 @@ namespace MivaVex.SecurityManager.Business.Database
     public static class DbScriptsExecutor
     {
         /// <summary>
-        /// Throws a NullReferenceException when the query returns no rows, because the null result
-        /// has ToString called on it.
+        /// Returns null when the query returns no rows.
         /// </summary>
         public static async Task<string> ExecuteSqlScriptScalar(string sqlConnectionString, string sqlScript, int commandTimeout = 1000)
         {
@@ -26,7 +25,7 @@ namespace MivaVex.SecurityManager.Business.Database
                     sqlCommand.CommandTimeout = commandTimeout;
 
                     var result = await sqlCommand.ExecuteScalarAsync();
-                    return result.ToString();
+                    return result?.ToString();
                 }
             }
         }
