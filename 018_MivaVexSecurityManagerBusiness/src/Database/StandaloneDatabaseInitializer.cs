@@ -134,7 +134,7 @@ namespace MivaVex.SecurityManager.Business.Database
                     {
                         connectionAttemptTimeout *= 2;
 
-                        var totalConnectionTimeout = stopWatch.Elapsed.TotalSeconds > INT_TotalInstanceConnectionAvailableTimeoutSeconds;
+                        var totalConnectionTimeout = stopWatch.Elapsed.TotalSeconds > INT_TotalInstanceConnectionAvailableTimeoutSeconds || remainingTimeout <= 0;
 
                         if (ex.Number != 2 &&
                             ex.Number != 233 ||
