@@ -33,7 +33,7 @@ namespace MivaVex.SecurityManager.Business.Email
 
     public override async Task SendEmailAsync(MessageDataDTO messageData, EmailPriorityEnum priority = EmailPriorityEnum.Normal)
           {
-              var toEmails = messageData.SendTo.Split(';').Select(x => new Microsoft.Graph.Recipient()
+              var toEmails = messageData.SendTo.Split(';').Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => new Microsoft.Graph.Recipient()
               {
                   EmailAddress = new EmailAddress()
                   {
