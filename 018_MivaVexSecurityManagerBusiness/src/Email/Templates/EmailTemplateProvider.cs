@@ -70,11 +70,11 @@ namespace MivaVex.SecurityManager.Business.Email.Templates
           using (StreamReader streamReader = new StreamReader(fileStream))
           {
             string readLine;
-            // ReadLine drops line breaks, so the lines are joined with nothing between them.
-            // Markup that relies on a newline between two lines will run together.
+            // ReadLine drops line breaks, so a line break is appended after each line.
+            // This keeps markup on adjacent lines separated.
             while ((readLine = streamReader.ReadLine()) != null)
             {
-              template.Append(readLine);
+              template.AppendLine(readLine);
             }
           }
         }
