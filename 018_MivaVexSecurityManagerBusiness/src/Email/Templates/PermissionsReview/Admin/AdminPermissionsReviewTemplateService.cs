@@ -137,7 +137,7 @@ namespace MivaVex.SecurityManager.Business.Email.Templates.PermissionsReview.Adm
             // With the flag set, the link opens the reviewer list filtered to sites with no active
             // reviewers. The reminder always sets it.
             var queryString = showSitesWithNoActiveReviewersOnly ? "?view=noReviewers" : "";
-            return EmailHelper.CreateLinkToPoint(permissionsReviewDto.TenantGuid.ToString(), "settings", "permissions-review", "reviewers", $"817{queryString}");
+            return EmailHelper.CreateLinkToPoint(permissionsReviewDto.TenantGuid.ToString(), "settings", "permissions-review", "reviewers", $"{permissionsReviewDto.Id}{queryString}");
         }
     }
 }
