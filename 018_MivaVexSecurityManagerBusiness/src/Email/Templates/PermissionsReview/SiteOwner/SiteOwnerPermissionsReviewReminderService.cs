@@ -101,9 +101,9 @@ namespace MivaVex.SecurityManager.Business.Email.Templates.PermissionsReview.Sit
 			{
 				var groupByFirstSiteInfo = siteOwner.First();
 				int siteOwnerId = siteOwner.Key.Value;
-				// Searches the unfiltered details list, so the link may point at any of the
-				// owner's tasks in this review, including one that is not pending.
-				int? taskId = permissionsReviewDetails.First(t => t.PermissionsReviewId == permissionsReviewDto.Id && t.AssignedToUserId == siteOwnerId).TaskId;
+				// Searches the owner's filtered group, so the link points at one of the
+				// owner's pending tasks in this review.
+				int? taskId = siteOwner.First(t => t.PermissionsReviewId == permissionsReviewDto.Id && t.AssignedToUserId == siteOwnerId).TaskId;
 
 				var templateData = new SiteOwnerPermissionsReviewReminderTemplateData
 				{
