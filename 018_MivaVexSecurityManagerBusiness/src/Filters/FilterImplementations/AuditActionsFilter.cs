@@ -68,7 +68,7 @@ namespace MivaVex.SecurityManager.Business.Filters.FilterImplementations
             var newActionsList = childActions.ToList();
             foreach (var childAction in childActions)
             {
-                var parentAction = newActionsList.FirstOrDefault(x => x.Name == childAction.Category);
+                var parentAction = childActions.FirstOrDefault(x => x.Name == childAction.Category);
 
                 if (parentAction != null)
                 {
