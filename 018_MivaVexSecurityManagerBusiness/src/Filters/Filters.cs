@@ -46,7 +46,7 @@ namespace MivaVex.SecurityManager.Business.Filters
         }
 
         /// <summary>
-        /// The cache and default dictionaries passed to this constructor are not stored, and
+        /// The cache and default dictionaries passed to this constructor are stored, and
         /// _globalOptionsService stays null.
         /// </summary>
         protected Filters(IFilterService filterService, Dictionary<Guid, FilterSelection> filters, IPointSecurityContext securityContext, 
@@ -56,6 +56,8 @@ namespace MivaVex.SecurityManager.Business.Filters
             _filters = filters;
             _securityContext = securityContext;
             _cancellationToken = cancellationToken;
+            _filterValuesCache = cacheValues ?? _filterValuesCache;
+            _defaultFilterValues = defaultValues ?? _defaultFilterValues;
         }
 
         /// <summary>
@@ -74,6 +76,7 @@ namespace MivaVex.SecurityManager.Business.Filters
             if ((throttleValue != -1 && res.Count > throttleValue) || responseThrottled)
             {
                 throttleType = getThrottleTypeByFilterGuid(id);
+                res.IsAllSelected = false;
                 // The truncation is done in place on the instance that was already cached, so
                 // later cached reads also see the shortened list.
                 var selection = res.Take(throttleValue).ToList();
@@ -272,9 +275,17 @@ namespace MivaVex.SecurityManager.Business.Filters
                 filters[key] = filters[key].Clone() as FilterSelection;
             }
 
-            // The copied caches are passed to a constructor that discards them, so the clone
-            // starts with an empty cache and no defaults.
-            return new Filters(this._filterService, filters, this._securityContext, this._cancellationToken, filterValues, defaultFilterValues);
+            // The copied caches and defaults are carried over into the clone.
+            var clone = new Filters(this._filterService, this._globalOptionsService, filters, this._securityContext, this._cancellationToken);
+            foreach (var pair in filterValues)
+            {
+                clone._filterValuesCache[pair.Key] = pair.Value;
+            }
+            foreach (var pair in defaultFilterValues)
+            {
+                clone._defaultFilterValues[pair.Key] = pair.Value;
+            }
+            return clone;
         }
     }
 }
