@@ -110,6 +110,11 @@ namespace MivaVex.SecurityManager.Business.Governance
                 await changeToMembersInternal(changeMembersData, progressNotifier, helper, principal);
             }
 
+            if (helper.ConnectedUnifiedGroupIdsWhereOwnerHasChanged.Any())
+            {
+                await calculateRbsAsync(changeMembersData.TenantId, helper.ConnectedUnifiedGroupIdsWhereOwnerHasChanged, "Failed to calculate RBS after changing owners to members in aad groups");
+            }
+
             progressNotifier.OnJobFinished(null, helper.HadErrors ? ProgressActionStateEnum.Error : ProgressActionStateEnum.Success);
         }
 
@@ -220,6 +225,11 @@ namespace MivaVex.SecurityManager.Business.Governance
             foreach (var principal in promoteOwnersData.Principals.OrderBy(p => p.ParentAadGroupPrincipalDatabaseId))
             {
                 await promoteToOwnersInternal(promoteOwnersData, progressNotifier, helper, principal);
+            }
+
+            if (helper.ConnectedUnifiedGroupIdsWhereOwnerHasChanged.Any())
+            {
+                await calculateRbsAsync(promoteOwnersData.TenantId, helper.ConnectedUnifiedGroupIdsWhereOwnerHasChanged, "Failed to calculate RBS after promoting members to owners in aad groups");
             }
 
             progressNotifier.OnJobFinished(null, helper.HadErrors ? ProgressActionStateEnum.Error : ProgressActionStateEnum.Success);
