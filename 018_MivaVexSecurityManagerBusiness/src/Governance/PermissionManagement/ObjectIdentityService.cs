@@ -58,11 +58,10 @@ namespace MivaVex.SecurityManager.Business.Governance.PermissionManagement
             {
                 var path = (await _sharePointObjectsRepository.GetPathFromSiteCollection(siteId))?.ToList();
 
-                // The first empty path ends the loop, and only the identities built so far are
-                // returned.
+                // An id with an empty path is skipped, and the loop goes on with the next id.
                 if (path == null || path.Count == 0)
                 {
-                    return objectIdentities;
+                    continue;
                 }
 
                 var id = path[0].SiteID;
