@@ -241,10 +241,10 @@ namespace MivaVex.SecurityManager.Business.Installation
 																			ProtectUserPrivacy,
 																			ProtectOneDrivePrivacy)
 																			VALUES ('{connectedTenantInfo.TenantGuid}',
-																			'{escapeSqlLiteral(connectedTenantInfo.DisplayName)}',
-																			'{escapeSqlLiteral(connectedTenantInfo.InitialDomain)}',
-																			'{escapeSqlLiteral(connectedTenantInfo.DefaultDomain)}',
-																			'{escapeSqlLiteral(connectedTenantInfo.AdminAccount)}',
+																			'{escapeScriptLiteral(connectedTenantInfo.DisplayName)}',
+																			'{escapeScriptLiteral(connectedTenantInfo.InitialDomain)}',
+																			'{escapeScriptLiteral(connectedTenantInfo.DefaultDomain)}',
+																			'{escapeScriptLiteral(connectedTenantInfo.AdminAccount)}',
 																			'{connectedTenantInfo.StoreAuditLogs}',
 																			'{connectedTenantInfo.ScanOneDrive}',
 																			@DateTimeNow,
@@ -968,6 +968,12 @@ namespace MivaVex.SecurityManager.Business.Installation
         private static string escapeSqlLiteral(string value)
         {
             return value?.Replace("'", "''");
+        }
+
+        private static string escapeScriptLiteral(string value)
+        {
+            // Semicolons are written as CHAR(59) so the script splitter keeps the literal whole.
+            return escapeSqlLiteral(value)?.Replace(";", "' + CHAR(59) + '");
         }
 
         private void setDbRecoveryToSimple()
