@@ -48,9 +48,9 @@ namespace MivaVex.SecurityManager.Business.Models.GridViewModels.PolicyReports
         /// </summary>
         public new PrincipalTypeEnum PrincipalType => PrincipalTypeEnum.User;
         /// <summary>
-        /// Always true for rows of this type, whatever the base value holds.
+        /// True only for rows of the guest users expiration policy, whose resources are guest users.
         /// </summary>
-        public new bool IsExternalUser => true;
+        public new bool IsExternalUser => PolicyType == PolicyTypeEnum.ExternalUsersExpiration;
 
         [TypeScriptIsNullable]
         public new bool? SignInEnabled { get; set; }
