@@ -285,7 +285,11 @@ List<PolicyViolationResolverInfo> resolvers = (await base._policyEnforcementRepo
 policyViolation.Id
 }, includeCompletedResolvers: true)).ToList();
 // Only resolvers of the latest step are emailed, so after delegation only the delegated resolvers
-// get the completion notice. Max throws if no notifiable resolvers remain.
+// get the completion notice. If no notifiable resolvers remain, no completion email is sent.
+if (!resolvers.Any())
+{
+return emailsToSend;
+}
 int latestStep = resolvers.Max((PolicyViolationResolverInfo x) => x.Step);
 IEnumerable<PolicyViolationResolverInfo> latestStepResolvers = from x in resolvers
 where x.Step == latestStep
