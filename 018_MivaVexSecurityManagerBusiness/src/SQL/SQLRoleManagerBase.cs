@@ -146,6 +146,10 @@ namespace MivaVex.SecurityManager.Business.SQL
                 }
                 connection = new SqlConnection(_connectionString);
                 connection.Open();
+                if (!string.IsNullOrEmpty(_databaseName))
+                {
+                    connection.ChangeDatabase(_databaseName);
+                }
                 using (var command = new SqlCommand())
                 {
                     command.Connection = connection;
@@ -251,7 +255,7 @@ namespace MivaVex.SecurityManager.Business.SQL
                 var sqlScript = $@"
                 DECLARE @username nvarchar(max)
                 SELECT @username = principal.name FROM [{escapeSqlIdentifier(_databaseName)}].sys.database_principals AS principal WHERE sid=SUSER_SID('{escapeSqlLiteral(username)}')
-                EXEC sp_addrolemember @rolename = '{escapeSqlLiteral(roleName)}', @membername = @username";
+                EXEC [{escapeSqlIdentifier(_databaseName)}].sys.sp_addrolemember @rolename = '{escapeSqlLiteral(roleName)}', @membername = @username";
                 executeSqlScript(sqlScript);
             }
             catch (SqlException ex) when (ex.Number == 15405)
@@ -288,6 +292,10 @@ namespace MivaVex.SecurityManager.Business.SQL
             {
                 connection = new SqlConnection(_connectionString);
                 connection.Open();
+                if (!string.IsNullOrEmpty(_databaseName))
+                {
+                    connection.ChangeDatabase(_databaseName);
+                }
                 using (var command = new SqlCommand())
                 {
                     command.Connection = connection;
@@ -350,6 +358,10 @@ namespace MivaVex.SecurityManager.Business.SQL
             {
                 connection = new SqlConnection(_connectionString);
                 connection.Open();
+                if (!string.IsNullOrEmpty(_databaseName))
+                {
+                    connection.ChangeDatabase(_databaseName);
+                }
                 int? result;
                 using (var command = new SqlCommand())
                 {
@@ -385,6 +397,10 @@ namespace MivaVex.SecurityManager.Business.SQL
             {
                 connection = new SqlConnection(_connectionString);
                 connection.Open();
+                if (!string.IsNullOrEmpty(_databaseName))
+                {
+                    connection.ChangeDatabase(_databaseName);
+                }
                 object result;
                 using (var command = new SqlCommand())
                 {
