@@ -74,6 +74,8 @@ namespace MivaVex.SecurityManager.Business.SaaSComponents
         /// </summary>
         public async Task RemoveSecretValueAsync(string secretName)
         {
+            await new SynchronizationContextRemover();
+
             var client = getDefaultSecretClient();
             var operation = await client.StartDeleteSecretAsync(secretName);
             await operation.WaitForCompletionAsync();
