@@ -276,6 +276,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
         /// </summary>
         private void jobUpdateInfo(bool shouldTransfer, CopyPermissionsResultDTO copyPermissionsActionResultDTO, int siteId, string siteName, IEnumerable<UserInfo> userInfos, bool hadErrors, IProgressNotifier progressNotifier)
         {
+            copyPermissionsActionResultDTO.IsCopiedToUserSecurityGroup = false;
             foreach (var user in userInfos)
             {
                 copyPermissionsActionResultDTO.SiteId = siteId;
@@ -312,8 +313,8 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                 copyPermissionsActionResultDTO.LoadingStepStatus = LoadingStepStatusEnum.Error;
                 copyPermissionsActionResultDTO.CopiedToPrincipalDisplayName = user.DisplayName;
                 copyPermissionsActionResultDTO.CopiedToPrincipalId = user.PrincipalID;
-                // This flag is never cleared, so later jobUpdateInfo events on the same object
-                // still report it as true.
+                // jobUpdateInfo clears this flag again before it sends its own events on the
+                // same object.
                 copyPermissionsActionResultDTO.IsCopiedToUserSecurityGroup = true;
                 progressNotifier.OnJobUpdated(copyPermissionsActionResultDTO);
             }
