@@ -134,6 +134,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
             catch (Exception ex)
             {
                 LogManager.WriteException(ex, "Error while adding role assignments", false);
+                return;
             }
 
             if (!_shouldDeleteSourceUserPermissions)
@@ -184,7 +185,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
             {
                 // The source user is never a destination, which avoids granting and then revoking
                 // their own access.
-                if (destinationUserPointInfo.Name == _sourceUser.LoginName)
+                if (destinationUserPointInfo.Name == _sourceUser?.LoginName)
                 {
                     continue;
                 }
@@ -204,6 +205,8 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                     };
                 }
             }
+
+            _destinationUsers = _destinationUsers.Where(x => x.Value != null).ToDictionary(x => x.Key, x => x.Value);
 
             // Without a source user or any destination user nothing can be copied, so the caller
             // cancels the crawl of this site collection.
@@ -287,6 +290,7 @@ namespace MivaVex.SecurityManager.Business.Services.Helpers
                             catch(Exception ex)
                             {
                                 LogManager.WriteException(ex, "Error while adding users to SP Group", false);
+                                continue;
                             }
                             
                         }
