@@ -42,6 +42,9 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations {
 
             await Task.WhenAll(actionLogTask, actionLogDetailsTask);
 
+            if (actionLogTask.Result == null)
+                return null;
+
             var tenantId = actionLogTask.Result.TenantId;
             var principalId = actionLogTask.Result.PrincipalId;
             var subordinates = securityContext.GetSubordinates(tenantId);
