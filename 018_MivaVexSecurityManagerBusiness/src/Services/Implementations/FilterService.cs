@@ -200,19 +200,21 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 }
             }
 
-            // not implementing security checking of principals are from tenant because selection is supposed to be from UI and lastly we need to improve pagination and timeout issues - for this reason there is no need to go trough all selected values
+            // not implementing security checking of principals are from tenant because selection is supposed to be from UI and lastly we need to improve pagination and timeout issues
             if (filterId == BuiltinFilters.SharePointObjectsFilter && unfilteredValues.HasValidSelection && !isSecurityTrimmingDisabled)
             {
-                // Access to a SharePoint object selection is decided by the site owning its first
-                // selected object; the remaining ids are returned unchecked.
-                var globalParentIdSelected = unfilteredValues.FirstOrDefault();
-                var spObject = _sharePointObjectsRepository.GetSharePointObjectByIdAsync(Convert.ToInt32(globalParentIdSelected), cancellationToken).GetAwaiter().GetResult();
-                // A missing object yields site id 0, and an unknown object returns an empty
-                // selection whenever a site filter applies.
-                var siteFilter = getSecurityFilter(BuiltinFilters.SiteCollectionsFilter, tenantId, securityContext, new FilterValue<int> { (spObject?.ConnectedSiteID ?? 0) });
-                if (siteFilter != null && (spObject == null || !siteFilter.FilterSelection(spObject.ConnectedSiteID)))
+                // Access to a SharePoint object selection is decided by the sites owning each
+                // selected object; any unpermitted object empties the selection.
+                foreach (var globalParentIdSelected in unfilteredValues)
                 {
-                    return new FilterValue<T>();
+                    var spObject = _sharePointObjectsRepository.GetSharePointObjectByIdAsync(Convert.ToInt32(globalParentIdSelected), cancellationToken).GetAwaiter().GetResult();
+                    // A missing object yields site id 0, and an unknown object returns an empty
+                    // selection whenever a site filter applies.
+                    var siteFilter = getSecurityFilter(BuiltinFilters.SiteCollectionsFilter, tenantId, securityContext, new FilterValue<int> { (spObject?.ConnectedSiteID ?? 0) });
+                    if (siteFilter != null && (spObject == null || !siteFilter.FilterSelection(spObject.ConnectedSiteID)))
+                    {
+                        return new FilterValue<T>();
+                    }
                 }
 
                 return unfilteredValues;
