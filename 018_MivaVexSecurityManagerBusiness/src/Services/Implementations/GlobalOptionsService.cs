@@ -400,6 +400,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 var ms = new MemoryStream();
                 var bytes = Convert.FromBase64String((string) image);
                 ms.Write(bytes, 0, bytes.Length);
+                ms.Position = 0;
                 return Image.FromStream(ms);
             }
             catch (Exception ex)
