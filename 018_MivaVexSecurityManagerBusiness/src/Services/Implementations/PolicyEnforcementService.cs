@@ -191,13 +191,16 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     policy.TenantId,
                     principalIds: groupOptions.SpecificResolversIds.ToList());
 
-                // When resolvers are present this mapping does not set IsEnabled from the policy
+                // When resolvers are present this mapping also sets IsEnabled from the policy
                 // record.
                 return _mapper.Map<GroupOwnersPolicyOptions, GroupOwnersPolicyOptionsDTO>(
                     groupOptions,
                     opts
-                        => opts.AfterMap((_, dest)
-                            => dest.SpecificResolvers = _mapper.Map<List<PeoplePickerPrincipalDTO>>(specificPrincipals)));
+                        => opts.AfterMap((_, dest) =>
+                        {
+                            dest.SpecificResolvers = _mapper.Map<List<PeoplePickerPrincipalDTO>>(specificPrincipals);
+                            dest.IsEnabled = policy.IsEnabled;
+                        }));
             }
 
             if (policy.Type == PolicyTypeEnum.OrphanedResources)
@@ -218,8 +221,11 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 return _mapper.Map<OrphanedGroupsAndTeamsPolicyOptions, OrphanedResourcesPolicyOptionsDTO>(
                     orphanedOptions,
                     opts
-                        => opts.AfterMap((_, dest)
-                            => dest.SpecificResolvers = _mapper.Map<List<PeoplePickerPrincipalDTO>>(specificPrincipals)));
+                        => opts.AfterMap((_, dest) =>
+                        {
+                            dest.SpecificResolvers = _mapper.Map<List<PeoplePickerPrincipalDTO>>(specificPrincipals);
+                            dest.IsEnabled = policy.IsEnabled;
+                        }));
             }
 
 
