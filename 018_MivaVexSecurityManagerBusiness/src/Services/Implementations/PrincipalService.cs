@@ -127,13 +127,13 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
             // This map's keys are case-sensitive, unlike the lookup result it is built from.
             var pList = new Dictionary<string, PrincipalInfo>();
-            foreach (var kvp in result)
+            foreach (var kvp in externalUsernameReverseMap)
             {
-                // The lookup result is case-insensitive but the reverse map is not, so a principal
-                // whose stored name differs from the built login only in case is dropped here.
-                if (externalUsernameReverseMap.ContainsKey(kvp.Key))
+                // The lookup result is case-insensitive, so a principal whose stored name differs
+                // from the built login only in case is still found here.
+                if (result.ContainsKey(kvp.Key))
                 {
-                    pList[externalUsernameReverseMap[kvp.Key]] = kvp.Value;
+                    pList[kvp.Value] = result[kvp.Key];
                 }
             }
  
