@@ -210,7 +210,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 emailReceiversIDs.AddRange(ensurePrincipalsResult.EnsuredPrincipals.Select(x => x.PrincipalID));
 
                 subscription.SendToEmail = true;
-                subscription.EmailReceiversList = string.Join(";", emailReceiversIDs);
+                subscription.EmailReceiversList = emailReceiversIDs.Any() ? string.Join(";", emailReceiversIDs) : null;
                 subscription.EmailCustomMessage = scheduleParams.EmailCustomMessage;
             }
 
@@ -231,7 +231,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             {
                 subscriptionId = scheduleParams.ID.Value;
                 bool isMivaVexPointAdmin = securityContext.GetBasePermissions(scheduleParams.TenantID).HasGlobalWriteAccess;
-                await throwExceptionIfNotAllowed(subscriptionId, isMivaVexPointAdmin, currentUser);
+                await throwExceptionIfNotAllowed(subscriptionId, scheduleParams.TenantID, isMivaVexPointAdmin, currentUser);
                 await _subscriptionsRepository.UpdateSubscription(subscriptionId, subscription);
             }
             else
@@ -254,7 +254,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 throw new ArgumentException("Subscription ID missing");
             }
 
-            await throwExceptionIfNotAllowed(subscriptionInfo.ID.Value, isMivaVexPointAdmin, currentUser);
+            await throwExceptionIfNotAllowed(subscriptionInfo.ID.Value, subscriptionInfo.TenantID, isMivaVexPointAdmin, currentUser);
 
             var emailReceiversIDs = new List<int>();
             Subscription subscription = new Subscription
@@ -271,7 +271,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 emailReceiversIDs.AddRange(ensurePrincipalsResult.EnsuredPrincipals.Select(x => x.PrincipalID));
 
                 subscription.SendToEmail = true;
-                subscription.EmailReceiversList = string.Join(";", emailReceiversIDs);
+                subscription.EmailReceiversList = emailReceiversIDs.Any() ? string.Join(";", emailReceiversIDs) : null;
                 subscription.EmailCustomMessage = subscriptionInfo.EmailCustomMessage;
             }
 
@@ -307,7 +307,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             {
                 if (subToDelete.SubscriptionId != null)
                 {
-                    await throwExceptionIfNotAllowed(subToDelete.SubscriptionId.Value, isMivaVexPointAdmin, currentUser);
+                    await throwExceptionIfNotAllowed(subToDelete.SubscriptionId.Value, scheduledReportsAndSubscriptionsActionRequest.TenantId, isMivaVexPointAdmin, currentUser);
 
                     await _subscriptionsRepository.DeleteSubscriptionById(subToDelete.SubscriptionId.Value);
                 }
@@ -321,7 +321,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
 
                     if (scheduledReportInfo != null)
                     {
-                        await throwExceptionIfNotAllowed(scheduledReportInfo.ScheduledReportSetID, isMivaVexPointAdmin, currentUser);
+                        await throwExceptionIfNotAllowed(scheduledReportInfo.ScheduledReportSetID, scheduledReportsAndSubscriptionsActionRequest.TenantId, isMivaVexPointAdmin, currentUser);
                         await _subscriptionsRepository.DeleteScheduledReportById(subToDelete.ScheduledReportId.Value);
 
                         var subscriptionInfo = await _subscriptionsRepository.GetSubscriptionById(scheduledReportInfo.ScheduledReportSetID);
@@ -427,20 +427,25 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             {
                 if (subscription.SubscriptionId.HasValue)
                 {
-                    await throwExceptionIfNotAllowed(subscription.SubscriptionId.Value, isMivaVexPointAdmin, currentUser);
+                    await throwExceptionIfNotAllowed(subscription.SubscriptionId.Value, scheduledReportsAndSubscriptionsActionRequest.TenantId, isMivaVexPointAdmin, currentUser);
 
                     await _subscriptionsRepository.SetSubscriptionEnabled(subscription.SubscriptionId.Value, newState);
                 }
             }
         }
 
-        private async Task throwExceptionIfNotAllowed(int subscriptionId, bool isMivaVexPointAdmin, UserDto currentUser)
+        private async Task throwExceptionIfNotAllowed(int subscriptionId, int tenantId, bool isMivaVexPointAdmin, UserDto currentUser)
         {
             var subInfo = await _subscriptionsRepository.GetSubscriptionById(subscriptionId);
 
             if (subInfo == null)
             {
                 return;
+            }
+
+            if (subInfo.TenantID != tenantId)
+            {
+                throw new Exception("Access denied. The subscription does not belong to this tenant.");
             }
 
             if (!isMivaVexPointAdmin && currentUser.Id != subInfo.SubscriptionOwnerPrincipalID)
