@@ -874,7 +874,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     var tenantEmailSettings = await _tenantOptionsService.GetOption<EmailSettingsDto>(TenantOptionIDEnum.EmailSettings, tenantInfo.DatabaseId);
                     tenantEmailSettings.LogoUrl = await ensureImageUrl(newSettings.EmailSettings.LogoUrl);
                     await _tenantOptionsService.UpdateOption(TenantOptionIDEnum.EmailSettings, tenantInfo.DatabaseId, tenantEmailSettings);
-
+                    _settingsCache.TryRemove(tenantInfo.DatabaseId, out _);
                 }
                 settingsChanged = true;
             }
@@ -975,7 +975,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 EnsuredPrincipalsResult ensuredPrincipals;
                 ensuredPrincipals = await _principalService.EnsurePeoplePickerPrincipals(tenantInfo.DatabaseId, settings.DirectPointGlobalViewers.ToList());
                 var globalViewerPrincipalIds = await _pointRolesService.AssignUsersToPointRole((int)PointRoleEnum.PointReader, ensuredPrincipals.EnsuredPrincipals.Select(p => p.PrincipalID));
-                result.DidFailToInsert = ensuredPrincipals.HasPrincipalsThatFailedToEnsure || settings.DirectPointGlobalViewers.Count() != globalViewerPrincipalIds.Count;
+                result.DidFailToInsert |= ensuredPrincipals.HasPrincipalsThatFailedToEnsure || settings.DirectPointGlobalViewers.Count() != globalViewerPrincipalIds.Count;
                 result.AreChangesDetected = true;
             }
             return result;
@@ -992,7 +992,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 EnsuredPrincipalsResult ensuredPrincipals;
                 ensuredPrincipals = await _principalService.EnsurePeoplePickerPrincipals(tenantInfo.DatabaseId, settings.DirectPointExchangeAdmins.ToList());
                 var exchangeAdminPrincipalIds = await _pointRolesService.AssignUsersToPointRole((int)PointRoleEnum.PointExchangeAdmin, ensuredPrincipals.EnsuredPrincipals.Select(p => p.PrincipalID));
-                result.DidFailToInsert = ensuredPrincipals.HasPrincipalsThatFailedToEnsure || settings.DirectPointExchangeAdmins.Count() != exchangeAdminPrincipalIds.Count;
+                result.DidFailToInsert |= ensuredPrincipals.HasPrincipalsThatFailedToEnsure || settings.DirectPointExchangeAdmins.Count() != exchangeAdminPrincipalIds.Count;
                 result.AreChangesDetected = true;
             }
 
