@@ -120,7 +120,8 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             /// <returns></returns>
             public async Task<bool> GetOption_Bool(TenantOptionIDEnum optionID, int tenantID)
             {
-                return Convert.ToBoolean(await getOption(optionID, tenantID));
+                object value = await getOption(optionID, tenantID);
+                return Convert.ToBoolean(string.Empty.Equals(value) ? getDefaultValue(optionID, OptionFormat.Bool) : value);
             }
 
             /// <summary>
@@ -131,9 +132,10 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             /// <returns></returns>
             public async Task<int> GetOption_Integer(TenantOptionIDEnum optionID, int tenantID)
             {
-                // A missing option yields string.Empty, and Convert.ToInt32 throws a
-                // FormatException on it rather than returning 0.
-                return Convert.ToInt32(await getOption(optionID, tenantID));
+                // A missing option yields string.Empty, which is replaced by the Int default
+                // before conversion.
+                object value = await getOption(optionID, tenantID);
+                return Convert.ToInt32(string.Empty.Equals(value) ? getDefaultValue(optionID, OptionFormat.Int) : value);
             }
 
             /// <summary>
@@ -144,8 +146,9 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             /// <returns></returns>
             public async Task<DateTime> GetOption_DateTime(TenantOptionIDEnum optionID, int tenantID)
             {
-                // A missing option yields string.Empty, which Convert.ToDateTime cannot parse.
-                return Convert.ToDateTime(await getOption(optionID, tenantID));
+                // A missing option yields string.Empty, which is replaced by the DateTime default.
+                object value = await getOption(optionID, tenantID);
+                return Convert.ToDateTime(string.Empty.Equals(value) ? getDefaultValue(optionID, OptionFormat.DateTime) : value);
             }
 
             /// <summary>
@@ -156,9 +159,10 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             /// <returns></returns>
             public async Task<TimeSpan> GetOption_TimeSpan(TenantOptionIDEnum optionID, int tenantID)
             {
-                // The cast needs a string value; a missing option gives string.Empty, which
-                // TimeSpan.Parse cannot parse.
-                return TimeSpan.Parse((string)await getOption(optionID, tenantID));
+                // The cast needs a string value; a missing option gives string.Empty, which is
+                // replaced by the TimeSpan default.
+                object value = await getOption(optionID, tenantID);
+                return TimeSpan.Parse((string)(string.Empty.Equals(value) ? getDefaultValue(optionID, OptionFormat.TimeSpan) : value));
             }
 
             public async Task<Image> GetOption_Image(TenantOptionIDEnum optionID, int tenantID)
@@ -337,6 +341,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     MemoryStream ms = new MemoryStream();
                     var bytes = Convert.FromBase64String((string)image);
                     ms.Write(bytes, 0, bytes.Length);
+                    ms.Position = 0;
                     return Image.FromStream(ms);
                 }
                 catch (Exception ex)
