@@ -216,11 +216,16 @@ namespace MivaVex.SecurityManager.Business.Settings
                     wasSettingsUpdated = true; 
                 }
 
-                // Only the due date period is persisted here; a changed reminder period in the
-                // request is not written anywhere in this method.
+                // The due date period and the reminder period are persisted to global options.
                 if (!oldAutomationSettings.IsEnabled || inactiveContentSettings.AutomationSettings.DueDatePeriod != oldAutomationSettings.DueDatePeriod)
                 {
                     await _globalOptionsService.UpdateOption(OptionIDEnum.InactiveContentDueDatePeriod, inactiveContentSettings.AutomationSettings.DueDatePeriod);
+                    wasSettingsUpdated = true;
+                }
+
+                if (!oldAutomationSettings.IsEnabled || inactiveContentSettings.AutomationSettings.DueDateReminderPeriod != oldAutomationSettings.DueDateReminderPeriod)
+                {
+                    await _globalOptionsService.UpdateOption(OptionIDEnum.InactiveContentDueDateReminderPeriod, inactiveContentSettings.AutomationSettings.DueDateReminderPeriod);
                     wasSettingsUpdated = true;
                 }
             }
