@@ -171,8 +171,9 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
             unchecked
             {
                 var hashCode = (int)TargetingScope;
-                hashCode = (hashCode * 397) ^ DatabaseIDs.GetHashCode();
-                hashCode = (hashCode * 397) ^ SharepointIDs.GetHashCode();
+                hashCode = (hashCode * 397) ^ (TargetingMode == TargetingModeEnum.LiveTargeting
+                    ? SharepointIDs.GetHashCode()
+                    : DatabaseIDs.GetHashCode());
                 return hashCode;
             }
         }
