@@ -198,7 +198,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
 
             // Group 1 is the tenant, group 3 the path. A trailing "Forms/AllItems.aspx" or
             // "AllItems.aspx" is dropped, so a view URL resolves to its library.
-            string pattern = @"https:\/\/(.*?)\.sharepoint\.com\/((.*?))(?:\/|$)(?:Forms\/AllItems\.aspx|AllItems\.aspx|$)";
+            string pattern = @"^https:\/\/([a-zA-Z0-9-]+)\.sharepoint\.com\/((.*?))(?:\/|$)(?:Forms\/AllItems\.aspx|AllItems\.aspx|$)";
             Match match = Regex.Match(decodedFullUrl.Trim(), pattern);
 
             string siteName = match.Groups[1].Success ? match.Groups[1].Value : string.Empty;
@@ -249,7 +249,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.Crawling
 
             // Group 4 is the site collection name. Group 5 is everything after it, up to an
             // optional AllItems view suffix; the last segment of group 5 is the library.
-            string pattern = @"https:\/\/(.*?)\.sharepoint\.com(\/sites\/|\/teams\/)((.*?)(?:\/|$)(.*?))(?:\/|$)(?:Forms\/AllItems\.aspx|AllItems\.aspx|$)";
+            string pattern = @"^https:\/\/([a-zA-Z0-9-]+)\.sharepoint\.com(\/sites\/|\/teams\/)((.*?)(?:\/|$)(.*?))(?:\/|$)(?:Forms\/AllItems\.aspx|AllItems\.aspx|$)";
             Match match = Regex.Match(decodedFullUrl.Trim(), pattern);
 
             string siteName = match.Groups[1].Success ? match.Groups[1].Value : string.Empty;
