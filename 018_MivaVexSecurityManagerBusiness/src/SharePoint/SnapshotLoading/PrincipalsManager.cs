@@ -97,7 +97,7 @@ namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
 
                 // Login names are URL-decoded so that encoded claim segments compare equal to
                 // their plain form in the login-name set.
-                var userLoginName = HttpUtility.UrlDecode(PrincipalNameResolver.GetFullUserName(user));
+                var userLoginName = HttpUtility.UrlDecode(PrincipalNameResolver.GetFullUserName(user)?.Replace("+", "%2B"));
                 var userCrawlerEntry = new SiteUserCrawlerEntry
                 {
                     DisplayName = user.Name,
