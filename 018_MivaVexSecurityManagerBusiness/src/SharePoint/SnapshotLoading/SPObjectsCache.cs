@@ -21,9 +21,17 @@ namespace MivaVex.SecurityManager.Business.SharePoint.SnapshotLoading
 
         public override bool Equals(object obj)
         {
-            // GetHashCode is not overridden here, so the dictionary hashes identities by reference
-            // and two separately built identities may fail to find each other.
+            // GetHashCode is overridden below to match, so the dictionary hashes identities by value
+            // and two separately built identities with the same GUID and type find each other.
             return obj is SPObjectIdentity && Equals((SPObjectIdentity) obj);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return (_spID.GetHashCode() * 397) ^ _spObjectType.GetHashCode();
+            }
         }
 
         public bool Equals(SPObjectIdentity other)
