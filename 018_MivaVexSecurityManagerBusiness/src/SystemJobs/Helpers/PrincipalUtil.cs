@@ -168,6 +168,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Helpers
             // Cleared only after Execute returns, so if the call fails the collected dates stay
             // for a retry.
             _principalLastLogIn.Clear();
+            _principalLastLogInFallback.Clear();
             _principalOneDriveSync.Clear();
         }
 
