@@ -123,8 +123,10 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Helpers
         /// </summary>
         public void SaveSharePointAnalytics()
         {
-            var siteVisitEntriesExist = _siteVisits.Any();
-            var siteLastDetectedChangesExist = _siteLastDetectedChanges.Any();
+            var siteVisits = _siteVisits.ToArray();
+            var siteLastDetectedChanges = _siteLastDetectedChanges.ToArray();
+            var siteVisitEntriesExist = siteVisits.Any();
+            var siteLastDetectedChangesExist = siteLastDetectedChanges.Any();
 
             if (!siteVisitEntriesExist && !siteLastDetectedChangesExist)
             {
@@ -140,7 +142,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Helpers
                 {
                     conn.Execute("[Analytics].[InsertOrUpdateSiteVisits]", new
                     {
-                        SiteVisits = _siteVisits.Select(
+                        SiteVisits = siteVisits.Select(
                             obj => new
                             {
                                 obj.Key.TenantID,
@@ -169,10 +171,20 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Helpers
                 }, commandType: CommandType.StoredProcedure);
             }
 
-            // Cleared only after both calls succeed, so a failure keeps the counts for the next
+            // Saved entries are removed only after both calls succeed, so a failure keeps the counts for the next
             // save.
-            _siteVisits.Clear();
-            _siteLastDetectedChanges.Clear();
+            foreach (var visit in siteVisits)
+            {
+                var remaining = _siteVisits.AddOrUpdate(visit.Key, 0, (k, oldValue) => oldValue - visit.Value);
+                if (remaining == 0)
+                {
+                    ((ICollection<KeyValuePair<SiteVisitEntry, int>>)_siteVisits).Remove(new KeyValuePair<SiteVisitEntry, int>(visit.Key, 0));
+                }
+            }
+            foreach (var change in siteLastDetectedChanges)
+            {
+                ((ICollection<KeyValuePair<Guid, DateTime>>)_siteLastDetectedChanges).Remove(change);
+            }
         }
     }
 }
