@@ -306,6 +306,7 @@ namespace MivaVex.SecurityManager.Business.SystemJobs
         public void Dispose()
         {
             _timer?.Dispose();
+            _timer = null;
         }
 
         class GenericJob : IJob
