@@ -90,6 +90,8 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
 
         private async Task sendPendingEmailRequestPerTenant(TenantInfo tenant)
         {
+            try
+            {
             do
             {
                 var batch = 100;
@@ -175,6 +177,11 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                     await Task.WhenAll(deleteEmails, logSentEmailsToDatabase);
                 }
             } while (!_shouldStopOtherJobs);
+            }
+            finally
+            {
+                _workInProgress[tenant.DatabaseId] = false;
+            }
         }
 
         /// <summary>
