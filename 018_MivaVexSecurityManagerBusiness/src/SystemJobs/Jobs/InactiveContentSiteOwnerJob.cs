@@ -169,9 +169,15 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                     }
                 }
 
-                // No try/catch here: a send failure ends the whole job, and later tenants are not
-                // processed in that run.
-                await emailSender.SendEmailsAsync(emailRequests);
+                // A send failure is logged and later tenants are still processed in that run.
+                try
+                {
+                    await emailSender.SendEmailsAsync(emailRequests);
+                }
+                catch (Exception ex)
+                {
+                    LogManager.WriteException(ex, $"Inactive Content Site Owner Job failed to send emails for tenant DatabaseId: {tenant.DatabaseId}.");
+                }
             }
         }
 
