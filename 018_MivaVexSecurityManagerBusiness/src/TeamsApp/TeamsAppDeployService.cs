@@ -98,7 +98,8 @@ namespace MivaVex.SecurityManager.Business.TeamsApp
                 await addStreamToZipPackage(archive, ColorIconName, colorStream);
             }
 
-            // The stream is returned positioned at its end; the upload receives it as is.
+            // The stream is rewound so the upload reads the whole package from its start.
+            memoryStream.Position = 0;
             return memoryStream;
         }
 
