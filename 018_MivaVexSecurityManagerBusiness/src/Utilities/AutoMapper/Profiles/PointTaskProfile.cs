@@ -84,7 +84,7 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.CreatedOn, opt => opt.MapFrom(src => src.TimeCreated))
                 .ForMember(dest => dest.LastModified, opt => opt.MapFrom(src => src.ModifiedOn))
                 .ForMember(dest => dest.ExternalSharingState, opt => opt.MapFrom(src => src.ExternalSharingCapability == null ? "" : src.ExternalSharingCapability.GetDescription()))
-                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.ExchangeLastActivity, (int)src.SiteType != (int)SiteTypeEnum.O365Group)))
+                .ForMember(dest => dest.ExchangeLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.ExchangeLastActivity, src.SiteType.IsUnifiedGroup())))
                 .ForMember(dest => dest.SharePointLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.SharePointLastActivity)))
                 .ForMember(dest => dest.YammerLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.YammerLastActivity, src.SiteType.IsYammer())))
                 .ForMember(dest => dest.TeamsLastActivity, opt => opt.MapFrom(src => new ActivityDateTime(src.TeamsLastActivity, src.SiteType.IsTeam())))
