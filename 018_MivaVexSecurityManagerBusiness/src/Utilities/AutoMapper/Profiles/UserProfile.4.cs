@@ -21,11 +21,11 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
         /// </summary>
         public UserProfile()
         {
-            // Name is taken from the role name, not the display name, so a row built from this map
-            // shows the role as its label; EntityID is not configured here and comes only from
+            // Name is taken from the display name, so a row built from this map shows the user as
+            // its label; EntityID is not configured here and comes only from
             // same-name matching.
             CreateMap<PrincipalInRoleInfo, UserWithPrivilegedAccessViewModel>()
-                .ForMember(opt => opt.Name, x => x.MapFrom(src => src.RoleName))
+                .ForMember(opt => opt.Name, x => x.MapFrom(src => src.DisplayName))
                 .ForMember(opt => opt.TreeType, x => x.MapFrom(src => src.PrincipalType))
                 .ForMember(opt => opt.Type, x => x.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(opt => opt.ExternalUser, x => x.MapFrom(src => src.ExternalUser))
