@@ -289,10 +289,10 @@ namespace MivaVex.SecurityManager.Business.Utilities.AutoMapper.Profiles
                 .ForMember(dest => dest.EntityType, opt => opt.MapFrom(src => EntityTypeEnum.User))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled));
 
-            // Only two members are renamed; DatabaseId and the other members rely on name
-            // matching, unlike the other PrincipalInfo-based maps, which set DatabaseId from
-            // PrincipalID.
+            // Three members are renamed; DatabaseId is set from PrincipalID, as in the other
+            // PrincipalInfo-based maps, and the other members rely on name matching.
             CreateMap<PrincipalWithHierarchyInfo, UserBasicViewModel>()
+                .ForMember(dest => dest.DatabaseId, opt => opt.MapFrom(src => src.PrincipalID))
                 .ForMember(dest => dest.SignInEnabled, opt => opt.MapFrom(src => src.AccountEnabled))
                 .ForMember(dest => dest.Name, opt => opt.MapFrom(src => src.DisplayName));
 
