@@ -21,8 +21,10 @@ namespace MivaVex.SecurityManager.Business.Utilities
             // Redirection requires UseShellExecute false. Standard input is also redirected, so
             // the tool cannot read from this process's console.
             pr.Start(); // Start the process
+            string output = pr.StandardOutput.ReadToEnd();
             pr.WaitForExit(); //wait for process to exit
-            StreamReader str = pr.StandardOutput;
+            var encoding = pr.StandardOutput.CurrentEncoding;
+            StreamReader str = new StreamReader(new MemoryStream(encoding.GetBytes(output)), encoding);
             pr.Close(); //close the process
             return str;
         }
