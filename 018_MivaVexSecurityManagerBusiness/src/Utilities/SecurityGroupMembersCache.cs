@@ -84,8 +84,8 @@ namespace MivaVex.SecurityManager.Business.Utilities
 
             var groupMembers = await _principalRepository
                 .GetGroupMembers(TenantId, groupIdFilter, allFilter, allFilter, CancellationToken.None, 32);
-            // With owners included, the owners of the requested groups and of any AAD groups found
-            // among their members are merged into the member lists.
+            // With owners included, the owners of the requested groups are merged into their member
+            // lists; owners of AAD groups found among their members are fetched as well.
             if (_includeOwners)
             {
                 var additionalGroupIds = groupMembers
@@ -109,7 +109,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
 
             foreach (var grouping in lookup)
             {
-                if (grouping.Key.HasValue)
+                if (grouping.Key.HasValue && groupIds.Contains(grouping.Key.Value))
                 {
                     groupsWithMembers.Add(grouping.Key.Value);
                     // A principal can appear both as member and owner, or through several paths;
@@ -120,7 +120,7 @@ namespace MivaVex.SecurityManager.Business.Utilities
 
             // Only the ids that were requested get an empty entry; nested group ids whose owners
             // were fetched but returned nothing are not cached.
-            foreach (var groupIdWithNoMembers in groupIds.Where(id => !groupsWithMembers.Contains(id)))
+            foreach (var groupIdWithNoMembers in groupIds.Where(id => !groupsWithMembers.Contains(id) && !_groupMembersLookup.ContainsKey(id)))
             {
                 _groupMembersLookup[groupIdWithNoMembers] = new List<PrincipalWithHierarchyInfo>();
             }
