@@ -41,6 +41,7 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
         /// </summary>
         private readonly TimeSpan _buffer = new TimeSpan(0,0,10,0);
         private readonly TimeSpan _acquireTimeSpan = new TimeSpan(0,0,2,0);
+        private readonly object _readerSearcherSyncLock = new object();
 
         /// <summary>
         /// One reader per partition start day, shared between the combined readers built for
@@ -128,10 +129,13 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
                 if (!lockAcquired)
                     throw new InvalidOperationException("Could not get a reader lock for the index");
 
-                // Rebuilds _reader and _searcher for the requested days on every call. This
-                // happens under a read lock only, so concurrent callers reassign the same fields.
-                modifyReaderAndSearcher(dateFrom, dateTo);
-                searcherAction(_searcher);
+                // Rebuilds _reader and _searcher for the requested days on every call. Callers
+                // are serialized so that each uses the fields it built.
+                lock (_readerSearcherSyncLock)
+                {
+                    modifyReaderAndSearcher(dateFrom, dateTo);
+                    searcherAction(_searcher);
+                }
             }
             finally
             {
@@ -148,8 +152,11 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
                 if (!lockAcquired)
                     throw new InvalidOperationException("Could not get a reader lock for the index");
 
-                modifyReaderAndSearcher(dateFrom, dateTo);
-                readerAction(_reader);
+                lock (_readerSearcherSyncLock)
+                {
+                    modifyReaderAndSearcher(dateFrom, dateTo);
+                    readerAction(_reader);
+                }
             }
             finally
             {
@@ -300,10 +307,11 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
                 if (partition != null)
                     return partition;
                 // create partition
-                var dirName = getPartitionLocation(time);
+                var utcDay = time.ToUniversalTime().Date;
+                var dirName = getPartitionLocation(utcDay);
                 if (!Directory.Exists(dirName))
                     Directory.CreateDirectory(dirName);
-                partition = new IndexPartition(time.Date, (time.Date).AddDays(PartitionSizeInDays));
+                partition = new IndexPartition(utcDay, utcDay.AddDays(PartitionSizeInDays));
                 //Both reading and writing are using partitions collection and need to rely on different thread behaviour. 
                 //We should always assign new collection instance - in this case the writer thread
                 var newPartitions = new Dictionary<DateTime, IndexPartition>(_partitions) {{time.ToUniversalTime().Date, partition}};
@@ -355,7 +363,7 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
                 {
                     return partition.ActiveWriter;
                 }
-                var partLocation = getPartitionLocation(time);
+                var partLocation = getPartitionLocation(partition.StartTime);
                 var analyzer = InitFieldAnalyzerWrapper();
                 var fullPath = new DirectoryInfo(partLocation);
                 var dir = FSDirectory.Open(fullPath);
@@ -509,9 +517,16 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl
             foreach (var indexPartition in outdatedPartitions)
             {
                 // The partition is dropped from the dictionary only after its directory has been
-                // renamed. It is removed in place, not replaced like in ensurePartition.
+                // renamed. The dictionary is replaced, like in ensurePartition.
                 if (markPartitionForDeletion(indexPartition))
-                    _partitions.Remove(indexPartition.StartTime);
+                {
+                    lock (this)
+                    {
+                        var newPartitions = new Dictionary<DateTime, IndexPartition>(_partitions);
+                        newPartitions.Remove(indexPartition.StartTime);
+                        _partitions = newPartitions;
+                    }
+                }
             }
 
             return activePartitionsQuery;
