@@ -54,14 +54,14 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
         }
 
         /// <summary>
-        /// A plain term on a numeric field becomes a one-value inclusive int range; non-integer
-        /// text makes int.Parse throw.
+        /// A plain term on a numeric field becomes a one-value inclusive long range; non-integer
+        /// text makes long.Parse throw.
         /// </summary>
         protected override Lucene.Net.Search.Query GetFieldQuery(string field, string queryText)
         {
             if (numericFields.Contains(field))
             {
-                return NumericRangeQuery.NewIntRange(field, int.Parse(queryText), int.Parse(queryText), true, true);
+                return NumericRangeQuery.NewLongRange(field, long.Parse(queryText), long.Parse(queryText), true, true);
             }
             return base.GetFieldQuery(field, queryText);
         }
@@ -70,14 +70,14 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
         {
             if (numericFields.Contains(field))
             {
-                return NumericRangeQuery.NewIntRange(field, int.Parse(queryText), int.Parse(queryText), true, true);
+                return NumericRangeQuery.NewLongRange(field, long.Parse(queryText), long.Parse(queryText), true, true);
             }
             return base.GetFieldQuery(field, queryText, slop);
         }
 
         /// <summary>
         /// For numeric fields "*" leaves that bound open, e.g. [5 TO *] matches values of 5 and up.
-        /// Range bounds are parsed as long here, while single terms use int ranges.
+        /// Range bounds are parsed as long here, as are single terms.
         /// </summary>
         protected override Lucene.Net.Search.Query GetRangeQuery(string field, string part1, string part2, bool inclusive)
         {
