@@ -414,12 +414,12 @@ namespace MivaVex.SecurityManager.LogsStorage.Lucene303Impl.Queries
                     {
                         var valueMapped = _valueMapper(field.Name, value);
                         // When mapping changes a value, the mapped value takes the field name and
-                        // the raw value goes under the name plus "Original"; Add throws if a
-                        // document repeats that field.
+                        // the raw value goes under the name plus "Original"; if a document repeats
+                        // that field, the last value is kept.
                         if (!valueMapped.Equals(value))
                         {
                             row.Fields[field.Name] = new LuceneSearchResultField(field.Name, valueMapped);
-                            row.Fields.Add(field.Name + "Original", new LuceneSearchResultField(field.Name + "Original", value));
+                            row.Fields[field.Name + "Original"] = new LuceneSearchResultField(field.Name + "Original", value);
                             continue;
                         }
                     }
