@@ -161,11 +161,12 @@ namespace MivaVex.SecurityManager.Office365GroupsWorker
             sw.Stop();
             _syncOperationData.DeletedSecurityGroupFetchDurationInSeconds = sw.Elapsed.TotalSeconds;
 
-            SqlHelper.UpdateDeletedGroups(_tenantId, SiteStateEnum.GroupNotFound, notFoundSgs);
-            // Groups the filter reports as not present are stored as AccessDenied, and so are
-            // groups the first load could not find. Only the ids in notFoundSgs are stored as
-            // GroupNotFound.
-            SqlHelper.UpdateDeletedGroups(_tenantId, SiteStateEnum.AccessDenied, nonPresentSgs.Concat(notFoundGroups.Select(x => new Guid(x))).ToList());
+            var notFoundGroupIds = notFoundGroups.Select(x => new Guid(x)).ToList();
+            SqlHelper.UpdateDeletedGroups(_tenantId, SiteStateEnum.GroupNotFound, notFoundSgs.Concat(notFoundGroupIds).ToList());
+            // The ids in notFoundSgs and the groups the first load could not find are stored as
+            // GroupNotFound. Other groups the filter reports as not present are stored as
+            // AccessDenied.
+            SqlHelper.UpdateDeletedGroups(_tenantId, SiteStateEnum.AccessDenied, nonPresentSgs.Except(notFoundGroupIds).ToList());
         }
 
         /// <summary>
