@@ -160,7 +160,7 @@ namespace MivaVex.SecurityManager.Reports.Alerts
             var siteDetailsDatabaseIds = details.Select(d=>d.SiteDatabaseId ?? -1).Distinct().ToList();
 
             Task<IEnumerable<SiteInfo>> siteInfosTask =  _sitesRepository.GetAllSiteInfosAsync(tenantId, PointUserPermissionsBase<PointUserSitePermissions>.GetGlobalReadPermissions().IntersectWith(siteDetailsDatabaseIds), _cancellationToken);
-            Task<List<SharePointObjectData>> listInfosTask = _sharePointObjectsRepository.GetSharePointObjectsByGuidAsync(details.Select(d=>(d.SiteDatabaseId.Value, d.ListGuid)), _cancellationToken);
+            Task<List<SharePointObjectData>> listInfosTask = _sharePointObjectsRepository.GetSharePointObjectsByGuidAsync(details.Where(d=>d.SiteDatabaseId.HasValue).Select(d=>(d.SiteDatabaseId.Value, d.ListGuid)), _cancellationToken);
             
             await Task.WhenAll(siteInfosTask, listInfosTask);
             var siteInfos = siteInfosTask.Result.ToList();
@@ -291,7 +291,7 @@ namespace MivaVex.SecurityManager.Reports.Alerts
                 var connectedSiteDatabaseId = detail.SiteDatabaseId;
                 var connectedSiteUrl = detail.SiteUrl;
 
-                if (teamInfosByGuid.ContainsKey(detail.AuditTeamGuid))
+                if (detail.AuditTeamGuid != null && teamInfosByGuid.ContainsKey(detail.AuditTeamGuid))
                 {
                     var gi = teamInfosByGuid[detail.AuditTeamGuid];
                     connectedSiteDatabaseId = gi.ConnectedSiteCollectionID;
