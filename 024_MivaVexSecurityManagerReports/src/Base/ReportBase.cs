@@ -134,7 +134,7 @@ namespace MivaVex.SecurityManager.Reports.Base
             CurrencyCodeEnum baseCurrency = (CurrencyCodeEnum)OptionsRepositoryObsolete.GetOption_Integer(OptionIDEnum.CurrencyCode);
             // Finds the first specific culture whose region uses the system currency code and
             // takes its symbol. If no region matches, "$" is used.
-            _currencySign = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.LCID)).FirstOrDefault(r => r.ISOCurrencySymbol == baseCurrency.ToString())?.CurrencySymbol ?? "$";
+            _currencySign = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.Name)).FirstOrDefault(r => r.ISOCurrencySymbol == baseCurrency.ToString())?.CurrencySymbol ?? "$";
 
             // The state check must run before loading: any state other than NoError returns early,
             // leaving GeneratedData, AdditionalData and the column definitions untouched.
