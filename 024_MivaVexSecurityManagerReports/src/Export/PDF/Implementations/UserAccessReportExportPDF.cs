@@ -25,6 +25,10 @@ namespace MivaVex.SecurityManager.Reports.Export.PDF.Implementations
                     var complex = val as List<DetailsComplex>;
                     row.AddDetailsCell(complex.Select(this.getContentAndIcon).ToList());
                 }
+                else
+                {
+                    row.AddDetailsCell(new List<HtmlRowContentWithIcon>());
+                }
             }
             else
             {
