@@ -101,12 +101,12 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             List<int> siteIds = siteInfos.Keys.ToList();
             var specificSecurityGroups = groups.Where(x => x.PrincipalID != null).ToList();
 
-            // Members and owners principals are gathered with assigned groups that have no object
-            // id, so one repository round trip covers permissions and admin checks for all of
-            // them.
+            // Members and owners principals are gathered with all assigned groups that have a
+            // database id, so one repository round trip covers permissions and admin checks for
+            // all of them.
             HashSet<int> principals = new HashSet<int>(groups.Where(x => x.MembersPrincipalID != null).Select(x => x.MembersPrincipalID.Value));
             principals.AddRange(groups.Where(x => x.OwnersPrincipalID != null).Select(x => x.OwnersPrincipalID.Value).ToList());
-            principals.AddRange(specificSecurityGroups.Where(x => x.GroupObjectID == null && x.PrincipalID != null).Select(x => x.PrincipalID.Value).ToList());
+            principals.AddRange(specificSecurityGroups.Where(x => x.PrincipalID != null).Select(x => x.PrincipalID.Value).ToList());
 
             var groupPermissionAssignmentsMap = await _principalRepository.GetUserPermissionAssignments(tenantId, new FilterValue<int>(siteIds), principals, _cancellationToken);
             // Only site collections that actually carry an assignment are mapped, keeping the
