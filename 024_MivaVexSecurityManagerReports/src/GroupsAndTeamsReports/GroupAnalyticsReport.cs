@@ -57,7 +57,7 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
 
             // A group without a connected site collection has nothing to report, so the result is
             // null rather than an empty model.
-            if (!groupInfo.ConnectedSiteCollectionID.HasValue)
+            if (groupInfo == null || !groupInfo.ConnectedSiteCollectionID.HasValue)
             {
                 return null;
             }
