@@ -190,8 +190,8 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             var spObject = (await _sharePointObjectsRepository.GetSharePointObjectByIdAsync(new[] { _selectedObjectId }, CancellationToken.None)).FirstOrDefault();
             // The Site Admins node is built only for the root web, from admins of the selected
             // site collection. spObject comes from FirstOrDefault, so an id that finds no object
-            // makes this throw.
-            if (spObject.IsRootWeb)
+            // builds no such node.
+            if (spObject?.IsRootWeb == true)
             {
                 // add admins object as the first item - special case
                 var siteAdminsGroup = new UserPermissionsTreeViewModel
