@@ -37,6 +37,7 @@ namespace MivaVex.SecurityManager.Reports.PolicyReports.OrphanedGroupsAndTeamsRe
 					this.Id = $"{dtoData.VoteType}";
 					break;
 				default:
+					this.Id = $"{dtoData.VoteType}";
 					break;
 			}
 		}
