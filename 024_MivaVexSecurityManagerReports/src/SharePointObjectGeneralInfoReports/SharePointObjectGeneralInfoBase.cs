@@ -41,6 +41,9 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
             // site, and only if the user has permission on it.
             var mySitePermissions = _securityContext.GetSitePermissions(tenantId).IntersectWith(new List<int> { sharePointObject.ConnectedSiteID });
             var site = _sitesRepository.GetAllSiteInfosAsync(tenantId, mySitePermissions, _cancellationToken).GetAwaiter().GetResult().FirstOrDefault();
+            // Outside those permissions the model is returned empty, as site details do.
+            if (site == null)
+                return viewModel;
             populateBaseSharePointObjectInfo(viewModel, sharePointObject);
             // A missing template type id is mapped as 0.
             viewModel.TemplateType = (BaseTemplateTypeEnum)(sharePointObject.ListTemplateTypeID ?? 0);
@@ -76,6 +79,8 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
             // Only the object's connected site is queried, limited by the user's site permissions.
             var mySitePermissions = _securityContext.GetSitePermissions(tenantId).IntersectWith(new List<int> { sharePointObject.ConnectedSiteID });
             var site = _sitesRepository.GetAllSiteInfosAsync(tenantId, mySitePermissions, _cancellationToken).GetAwaiter().GetResult().FirstOrDefault();
+            if (site == null)
+                return viewModel;
             populateBaseSharePointObjectInfo(viewModel, sharePointObject);
             viewModel.State = site.State;
             return viewModel;
@@ -104,6 +109,8 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
             // The permissions are narrowed to the web's connected site before its state is read.
             var mySitePermissions = _securityContext.GetSitePermissions(tenantId).IntersectWith(new List<int> { sharePointObject.ConnectedSiteID });
             var site = _sitesRepository.GetAllSiteInfosAsync(tenantId, mySitePermissions, _cancellationToken).GetAwaiter().GetResult().FirstOrDefault();
+            if (site == null)
+                return viewModel;
             populateBaseSharePointObjectInfo(viewModel, sharePointObject);
             viewModel.State = site.State;
             return viewModel;
