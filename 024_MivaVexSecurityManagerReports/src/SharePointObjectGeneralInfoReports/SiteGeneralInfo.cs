@@ -354,6 +354,7 @@ namespace MivaVex.SecurityManager.Reports.SharePointObjectGeneralInfoReports
                     break;
                 case SiteTypeEnum.Group:
                 case SiteTypeEnum.TeamSite:
+                case SiteTypeEnum.SharedChannel:
                     columnDefinitions = base.generateReportColumnDefinitions(typeof(ModernSiteGeneralInfoViewModel));
                     break;
                 case SiteTypeEnum.OneDrive:
