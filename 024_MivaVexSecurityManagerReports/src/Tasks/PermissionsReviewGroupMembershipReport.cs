@@ -65,15 +65,14 @@ namespace MivaVex.SecurityManager.Reports.Tasks
         {
             var tenantId = _currentFilters.GetFilterValue<int>(BuiltinFilters.TenantsFilter).FirstOrDefault();
             var siteId = _currentFilters.GetFilterValue<int>(BuiltinFilters.SiteCollectionsFilter).FirstOrDefault();
-            // Only the first selected group drives group data and audit history, while memberships
-            // are loaded for every selected group the caller may see.
+            // Only the first selected group drives group data, audit history and memberships.
             var groups = _currentFilters.GetFilterValue<int>(BuiltinFilters.GroupsFilter);
             var permissionsReviewId = _currentFilters.GetFilterValue<int>(BuiltinFilters.PermissionsReviewFilter).FirstOrDefault();
             var groupId = groups.FirstOrDefault();
             var tenantPermissions = _securityContext.GetGroupPermissions(tenantId);
-            // Memberships are loaded only for groups both selected and permitted for the caller in
-            // this tenant.
-            var intersectedPermissions = tenantPermissions.IntersectWith(groups);
+            // Memberships are loaded only for the first selected group when it is permitted for the
+            // caller in this tenant.
+            var intersectedPermissions = tenantPermissions.IntersectWith(groups.Take(1).ToList());
 
             var groupData = await _unifiedGroupsRepository.GetUnifiedGroupByIdAsync(groupId, _cancellationToken);
 
@@ -165,8 +164,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
         private (HashSet<Guid> addedUsers, HashSet<Guid> removedUsers) calculateNewAndDeletedUsers(List<UnifiedGroupMembershipInfo> currentGroupMemberships,
             List<GroupMembershipChangedAuditData> auditData)
         {
-            // Empty guids are dropped; ToDictionary throws if the same user guid appears twice,
-            // e.g. one user across several selected groups.
+            // Empty guids are dropped; ToDictionary throws if the same user guid appears twice.
             var currentMemberships = currentGroupMemberships.Where(u => u.UserGuid != Guid.Empty)
                 .ToDictionary(u => u.UserGuid);
 
