@@ -61,7 +61,7 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             // The builder and its counts only exist once loading has run getBuilder, so the tree
             // is loaded before AdditionalData is read.
             var data = await loadDataInternal();
-            var additionalData = _builder.AdditionalData;
+            var additionalData = _builder?.AdditionalData ?? new PermissionsReviewPermissionsMatrixAdditionalData();
             return (data, additionalData);
         }
 
