@@ -50,11 +50,15 @@ namespace MivaVex.SecurityManager.Reports.Tasks
                 _currentFilters.GetFilterValue<int>(BuiltinFilters.PermissionsReviewFilter).FirstOrDefault();
 
             // Restricts the site to those the current user may see; with no permission the lookup
-            // returns no site and siteDetails is null, which the next step does not guard against.
+            // returns no site and siteDetails is null, in which case an empty model is returned.
             var filteredSitePermissions = _securityContext.GetSitePermissions(tenantId)
                 .IntersectWith(new List<int>() { siteId });
 
             var siteDetails = (await _sitesRepository.GetAllSiteInfosAsync(tenantId, filteredSitePermissions, cancellationToken:_cancellationToken)).FirstOrDefault();
+            if (siteDetails == null)
+            {
+                return new PermissionsReviewSiteDetailsViewModel();
+            }
 
             // Group permissions are needed only for group-connected sites; null here sends the
             // admin lookup to the site-collection branch.
