@@ -95,7 +95,8 @@ namespace MivaVex.SecurityManager.Reports.UserReports
                 foreach (var directNode in node)
                 {
                     // A node whose scope has no role assignments counts as not shared.
-                    if (!roleAssignmentMappings.ContainsKey(directNode.PermissionScopeID))
+                    if (directNode.SharePointObjectTypeID != SharePointObjectTypeEnum.File ||
+                        !roleAssignmentMappings.ContainsKey(directNode.PermissionScopeID))
                     {
                         continue;
                     }
@@ -116,8 +117,8 @@ namespace MivaVex.SecurityManager.Reports.UserReports
                         userOneDrive.ExternallyShared++;
                     }
 
-                    // Every node with assignments is counted as shared, whether or not it is a
-                    // file, so folders also add to this count.
+                    // Every file node with assignments is counted as shared; other nodes are
+                    // skipped above.
                     userOneDrive.SharedFiles++;
                 }
             }
