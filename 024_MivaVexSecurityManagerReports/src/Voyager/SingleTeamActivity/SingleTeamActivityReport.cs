@@ -100,11 +100,11 @@ namespace MivaVex.SecurityManager.Reports.Voyager.SingleTeamActivity
             {
                 var channelDetails = await getChannelDetails(channel.ChannelId, channel.DisplayName);
 
-                // Stops at the first channel without details, leaving it and every later channel
-                // with no database id or privacy.
+                // Skips a channel without details, leaving only that channel with no database id
+                // or privacy.
                 if (channelDetails == null)
                 {
-                    break;
+                    continue;
                 }
 
                 channel.DatabaseId = channelDetails.ChannelDbId;
