@@ -118,7 +118,7 @@ namespace MivaVex.SecurityManager.Repository.CosmosDbInfrastructure
             // Unlike the usage reset, a missing container is not caught here, so its
             // CosmosException reaches the caller.
             await db.GetContainer("ContentBlobs").DeleteContainerAsync();
-            await db.GetContainer("AuditLogEntries").DeleteContainerAsync();
+            await db.GetContainer("AuditLogEntriesV2").DeleteContainerAsync();
         }
 
         private void buildIndexingPolicyDefinition(List<ManagementConfigurationPropSettings> auditLogsPropertiesList, ContainerBuilder containerBuilder)
