@@ -157,6 +157,7 @@ namespace MivaVex.SecurityManager.Repository
                     case DailySchedule daily:
                         maintenancePeriod = MaintenancePeriodEnum.Daily;
                         period = daily.RecurrencePeriod;
+                        moreParams.DaysOfWeek = daily.DaysOfWeek;
                         break;
                     case HourlySchedule hourly:
                         maintenancePeriod = MaintenancePeriodEnum.Hourly;
@@ -181,9 +182,9 @@ namespace MivaVex.SecurityManager.Repository
                 db.ScheduleStartTime = startTime.ToUniversalTime();
                 db.ScheduleType = maintenancePeriod;
                 db.ScheduleRecurrence = period;
-                // Daily, hourly, minutely and one-time schedules store an empty ScheduleDTO here.
-                // When it is read back, a daily schedule gets DaysOfWeekEnum.All, so a daily
-                // day-of-week restriction does not survive a save and reload.
+                // Hourly, minutely and one-time schedules store an empty ScheduleDTO here. A daily
+                // schedule stores its days of week, so its day-of-week restriction survives a
+                // save and reload.
                 db.ScheduleParameters = JsonConvert.SerializeObject(moreParams);
 
                 ctx.SaveChanges();
