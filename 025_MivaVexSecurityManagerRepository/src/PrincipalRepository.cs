@@ -437,11 +437,10 @@ namespace MivaVex.SecurityManager.Repository
 
             using (var context = new SSMEntities())
             {
-                // String.Equals with a comparison type cannot be turned into SQL. Entity Framework
-                // only gets past it because the projection forces client-side evaluation, so the
-                // case-insensitive compare actually happens in memory.
+                // Both names are lowered so the case-insensitive compare is translated and runs
+                // in SQL.
                 var userDto = context.Principals
-                                                    .Where(u => u.TenantID == tenantId && u.SiteID == null && u.Name.Equals(userName, StringComparison.OrdinalIgnoreCase) && u.IsDeleted == false)
+                                                    .Where(u => u.TenantID == tenantId && u.SiteID == null && u.Name.ToLower() == userName.ToLower() && u.IsDeleted == false)
                                                     .Select(userDtoLambda).FirstOrDefault();
 
                 return await Task.FromResult(mapper.Map<UserDto>(userDto));
@@ -466,7 +465,7 @@ namespace MivaVex.SecurityManager.Repository
 
                 // Only tenant-level principals that are not deleted match; SiteID == null excludes
                 // site-scoped rows.
-                var userDto = context.Principals.Where(u => u.TenantID == tenantId && u.SiteID == null && u.Name.Equals(extUserName, StringComparison.OrdinalIgnoreCase) && u.IsDeleted == false)
+                var userDto = context.Principals.Where(u => u.TenantID == tenantId && u.SiteID == null && u.Name.ToLower() == extUserName.ToLower() && u.IsDeleted == false)
                                                 .Select(userDtoLambda).FirstOrDefault();
                 return await Task.FromResult(mapper.Map<UserDto>(userDto));
             }
