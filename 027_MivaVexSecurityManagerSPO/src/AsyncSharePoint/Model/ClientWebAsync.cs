@@ -146,9 +146,9 @@ namespace MivaVex.SecurityManager.SPO.AsyncSharePoint.Model
                 }
 
                 checkInitialization();
-                // Blocks on the async query. A calling thread that has a synchronization context
-                // can deadlock here.
-                return GetSiteGroupsAsync().Result;
+                // Blocks on the async query, which runs on the thread pool so that a calling
+                // thread's synchronization context is not captured.
+                return Task.Run(() => GetSiteGroupsAsync()).Result;
             }
         }
 
