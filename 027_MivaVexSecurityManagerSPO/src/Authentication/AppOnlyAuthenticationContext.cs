@@ -86,11 +86,9 @@ namespace MivaVex.SecurityManager.SPO.Authentication
             }
 
             AuthenticationManager mivavexSpoAuth = new AuthenticationManager();
-            // Reads the application ID from the certificate cache again rather than from
-            // ApplicationId, so a context built with an explicit applicationId still signs
-            // SharePoint in with the cached one.
+            // Uses ApplicationId, so SharePoint sign-in uses the same application as the tokens.
             return mivavexSpoAuth.GetAzureADAppOnlyAuthenticatedContext(url,
-                        AzureApplicationCertificateCache.Instance.GetAppServiceId(TenantGuid),
+                        ApplicationId,
                         TenantGuid.ToString(),
                         AzureApplicationCertificateCache.Instance.GetCertificateForTenant(TenantGuid),
                         environment);
