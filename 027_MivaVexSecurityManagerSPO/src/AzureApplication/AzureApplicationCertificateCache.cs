@@ -141,7 +141,7 @@ namespace MivaVex.SecurityManager.SPO.AzureApplication
                 // is replaced here rather than dereferenced.
                 if (!_azureAppCertificateInfos.ContainsKey(tenantId) || _azureAppCertificateInfos[tenantId] == null)
                 {
-                    _azureAppCertificateInfos[tenantId] = new AzureAppCertificateInfo();
+                    _azureAppCertificateInfos[tenantId] = getPermanentStorageManager().GetAppInfoForTenant(tenantId) ?? new AzureAppCertificateInfo();
                 }
 
                 _azureAppCertificateInfos[tenantId].TenantGuid = tenantId;
@@ -161,7 +161,7 @@ namespace MivaVex.SecurityManager.SPO.AzureApplication
             {
                 if (!_azureAppCertificateInfos.ContainsKey(tenantId) || _azureAppCertificateInfos[tenantId] == null)
                 {
-                    _azureAppCertificateInfos[tenantId] = new AzureAppCertificateInfo();
+                    _azureAppCertificateInfos[tenantId] = getPermanentStorageManager().GetAppInfoForTenant(tenantId) ?? new AzureAppCertificateInfo();
                 }
 
                 _azureAppCertificateInfos[tenantId].TenantGuid = tenantId;
