@@ -454,7 +454,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                     if (dObj.AdditionalData.TryGetValue("accountEnabled", out var ae))
                     {
                         // A value that is missing or not a boolean counts as enabled.
-                        var accountEnabled = ae as bool?;
+                        var accountEnabled = ((ae as JValue)?.Value as bool?) ?? (ae as bool?);
 
                         this.AccountEnabled =
                             accountEnabled.HasValue ? accountEnabled.GetValueOrDefault() : true;
