@@ -207,8 +207,8 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 
         /// <summary>
         /// Returns at once; pages are posted to the buffer from a background task as they load. The
-        /// block is completed when loading ends, and is faulted with UserCancelledException on
-        /// cancel.
+        /// block is completed when every page has loaded, is faulted when a page fails, and is
+        /// faulted with UserCancelledException on cancel.
         /// </summary>
         public ISourceBlock<IGraphServiceUsersCollectionPage> GetAllTenantUsersDataFlow()
         {
@@ -241,6 +241,10 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 
                         usersToProcess.Post(pagedRequest);
                     }
+
+                    // Complete runs only when every page loaded; a failure faults the block below
+                    // so a consumer waiting on Completion is never left waiting.
+                    usersToProcess.Complete();
                 }
                 catch (ServiceException ex)
                 {
@@ -254,18 +258,12 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                     }
                     throw;
                 }
-                finally
-                {
-                    // Complete runs on success and on failure so a consumer waiting on Completion
-                    // is never left waiting; after a Fault it has no effect.
-                    usersToProcess.Complete();
-                }
             })
             .ContinueWith((taskStatus) =>
             {
                 if (taskStatus.IsFaulted)
                 {
-                    usersToProcess.Complete();
+                    ((IDataflowBlock)usersToProcess).Fault(taskStatus.Exception.InnerException ?? taskStatus.Exception);
                     LogManager.WriteException(taskStatus.Exception, "An exception appeared while getting Azure AD user data");
                 }
             });
@@ -286,17 +284,17 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
         }
 
         /// <summary>
-        /// Walks every page, but the match from the latest page replaces the earlier one, so a role
-        /// found on an earlier page is lost if a later page is read.
+        /// Walks every page and keeps the first match found, so a role found on an earlier page
+        /// is not lost when a later page is read.
         /// </summary>
         private async Task<DirectoryRole> getDirectoryRole(string adminRoleTemplateId)
         {
             var directoryRoles = await _graphServiceClient.DirectoryRoles.Request().GetAsync();
-            DirectoryRole administrativeDirectoryRole;
+            DirectoryRole administrativeDirectoryRole = null;
             bool hasNextPage;
             do
             {
-                administrativeDirectoryRole = directoryRoles.CurrentPage
+                administrativeDirectoryRole = administrativeDirectoryRole ?? directoryRoles.CurrentPage
                     .FirstOrDefault(role => role.RoleTemplateId == adminRoleTemplateId);
                 hasNextPage = directoryRoles.NextPageRequest != null;
                 if (hasNextPage)
@@ -659,7 +657,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
 
             if (!string.IsNullOrEmpty(deltaToken))
             {
-                deltaTokenOption = new QueryOption(deltaTokenQueryName, deltaToken);
+                deltaTokenOption = new QueryOption(deltaTokenQueryName, deltaToken.StartsWith(deltaTokenResponseName) ? deltaToken.Substring(deltaTokenResponseName.Length) : deltaToken);
             }
 
             // Delta is asked for ids only; removed entries carry their status in an "@removed"
