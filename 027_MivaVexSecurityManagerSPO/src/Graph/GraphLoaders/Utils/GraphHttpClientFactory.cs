@@ -62,6 +62,19 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
                 return _instance;
             }
         }
+
+        /// <summary>
+        /// Returns a buffered copy of the content with its headers, so it can be sent again.
+        /// </summary>
+        private static async Task<HttpContent> cloneContentAsync(HttpContent content)
+        {
+            var copy = new ByteArrayContent(await content.ReadAsByteArrayAsync().ConfigureAwait(false));
+            foreach (var header in content.Headers)
+            {
+                copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            return copy;
+        }
         #endregion
 
         #region Implementation of IHttpClientFactory
@@ -142,14 +155,14 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
         }
 
         /// <summary>
-        /// Same retry loop as the raw-content overload, but the same HttpContent instance is
-        /// attached to every new request.
+        /// Same retry loop as the raw-content overload, but a buffered copy of the HttpContent
+        /// instance is attached to every new request.
         /// </summary>
         private async Task<HttpResponseMessage> sendInternalWithHttpContent(HttpMethod method, Uri requestUri, string token, HttpContent content,
             List<KeyValuePair<string, string>> customRequestHeaders, int retryCount, CancellationToken cancellationToken)
         {
             var client = createClient();
-            var request = CreateHttpRequestMessage(method, requestUri, token, content, customRequestHeaders);
+            var request = CreateHttpRequestMessage(method, requestUri, token, content == null ? null : await cloneContentAsync(content), customRequestHeaders);
             var response = await client.SendAsync(request, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 
             if (response != null && (response.StatusCode == (HttpStatusCode)429 || response.StatusCode == HttpStatusCode.ServiceUnavailable))
@@ -189,6 +202,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
             int retryCount, CancellationToken cancellationToken)
         {
             var client = createClient();
+            var retryContent = request.Content == null ? null : await cloneContentAsync(request.Content);
             var response = await client.SendAsync(request, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 
             if (response != null && (response.StatusCode == (HttpStatusCode)429 || response.StatusCode == HttpStatusCode.ServiceUnavailable))
@@ -199,9 +213,9 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils
                     var errMsg = $"Host: {request.RequestUri.Host}, URL: {request.RequestUri.AbsolutePath}, Remaining tries: {retryCount}";
                     LogManager.WriteEntry($"Requests have been throttled! retrying after {(delay / 1000)} seconds. {errMsg}", EventLogEntryType.Warning, true);
                     await Task.Delay(delay);
-                    // Method, URI, content and headers are copied; the content object itself is
-                    // reused, not re-created.
-                    var retryRequest = new HttpRequestMessage(request.Method, request.RequestUri) { Content = request.Content };
+                    // Method, URI, content and headers are copied; the content is a buffered copy
+                    // taken before the previous send.
+                    var retryRequest = new HttpRequestMessage(request.Method, request.RequestUri) { Content = retryContent };
                     foreach (var header in request.Headers)
                     {
                         // Headers are copied without validation so values accepted on the first
