@@ -66,7 +66,7 @@ namespace MivaVex.SecurityManager.SPO.Graph
             SecurityEnabled = group.SecurityEnabled;
             Visibility = group.Visibility;
             DisplayName = group.DisplayName;
-            ProxyAddresses = string.Join(", ", group.ProxyAddresses);
+            ProxyAddresses = string.Join(", ", group.ProxyAddresses ?? Enumerable.Empty<string>());
             DeletedDateTime = group.DeletedDateTime;
             Description = group.Description;
 
