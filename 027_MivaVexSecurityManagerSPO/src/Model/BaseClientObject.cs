@@ -72,7 +72,7 @@ namespace MivaVex.SecurityManager.SPO.Model
                     retVal.Add((SPDocKitRoleAssignment)new ClientRoleAssignment(null, principal, roleDefinitions));
                 }
             }
-            catch (Exception ex) { LogManager.WriteException(ex); }
+            catch (Exception ex) { LogManager.WriteException(ex); throw; }
             return retVal;
         }
         /// <summary>
