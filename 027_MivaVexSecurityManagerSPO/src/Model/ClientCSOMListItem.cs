@@ -133,9 +133,9 @@ namespace MivaVex.SecurityManager.SPO.Model
             get
             {
                 FieldUserValue createdByField = (FieldUserValue)_item["Author"];
-                // EnsureUser plus ExecuteQuery costs one server round trip on every read of this
-                // property, and the user may be added to the site if not already present.
-                User spUser = _context.Web.EnsureUser(createdByField.LookupValue);
+                // The user lookup plus ExecuteQuery costs one server round trip on every read of
+                // this property.
+                User spUser = _context.Web.SiteUsers.GetById(createdByField.LookupId);
                 _context.Load(spUser);
                 _context.ExecuteQueryCustomMivaVex();
                 return new ClientUser(spUser,_context);
@@ -153,7 +153,7 @@ namespace MivaVex.SecurityManager.SPO.Model
             {
                 FieldUserValue modifiedByField = (FieldUserValue)_item["Editor"];
                 // Same per-read round trip as CreatedBy, keyed on the Editor field.
-                User spUser = _context.Web.EnsureUser(modifiedByField.LookupValue);
+                User spUser = _context.Web.SiteUsers.GetById(modifiedByField.LookupId);
                 _context.Load(spUser);
                 _context.ExecuteQueryCustomMivaVex();
                 return new ClientUser(spUser,_context);
@@ -296,10 +296,8 @@ namespace MivaVex.SecurityManager.SPO.Model
                 {
                     if (ObjectType == SharePointObjectTypeEnum.Folder)
                     {
-                        // Checks whether the Folder object itself is loaded, not whether
-                        // StorageMetrics is, so a Folder loaded without metrics can still fail on
-                        // the next line and yield 0.
-                        if (!_item.IsObjectPropertyInstantiated("Folder"))
+                        // Loads the Folder object when it, or its StorageMetrics, is not loaded yet.
+                        if (!_item.IsObjectPropertyInstantiated("Folder") || !_item.Folder.IsObjectPropertyInstantiated("StorageMetrics"))
                         {
                             _context.Load(_item.Folder, folder => folder.StorageMetrics,folder=>folder.ItemCount);
                             _context.ExecuteQueryCustomMivaVex();
