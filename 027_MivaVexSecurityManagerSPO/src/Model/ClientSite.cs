@@ -64,6 +64,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 			try
 			{
 				clientContext.Load(site, GetIncludeExpression());
+				clientContext.Load(site.Owner, ClientUser.GetIncludeExpressionWithAad());
 				clientContext.ExecuteQueryCustomMivaVex();
 			}
 			catch (WebException ex)
@@ -378,7 +379,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 		{
 			get
 			{
-				return this._site.RelatedGroupId;
+				return this.Site.RelatedGroupId;
 			}
 		}
 
@@ -459,7 +460,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 				CamlQuery camlQuery = CamlQuery.CreateAllItemsQuery();
 				// Every item goes through one query. Items whose SolutionId is missing or cannot
 				// be parsed as a Guid are skipped.
-				ListItemCollection items = _site.RootWeb.GetCatalog(121).GetItems(camlQuery);
+				ListItemCollection items = Site.RootWeb.GetCatalog(121).GetItems(camlQuery);
 
 				_clientContext.Load(items);
 				_clientContext.ExecuteQueryCustomMivaVex();
@@ -946,8 +947,9 @@ namespace MivaVex.SecurityManager.SPO.Model
 		/// <summary>
 		/// A null Audit object, or one that has not been loaded, reads as "not enabled".
 		/// </summary>
-		public bool IsSecurityAuditEnabled => _site.Audit?.AuditFlags
-		                                           .HasFlag(AuditMaskType.SecurityChange) ?? false;
+		public bool IsSecurityAuditEnabled => Site.Audit != null
+		                                           && Site.Audit.IsPropertyAvailable("AuditFlags")
+		                                           && Site.Audit.AuditFlags.HasFlag(AuditMaskType.SecurityChange);
 
 		/// <summary>
 		/// An empty Guid means that no group is connected.
@@ -1034,7 +1036,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 			return includeExpressions.ToArray();
 		}
 
-		public bool AnonymousLinkSharingStatus => this._site.ShareByLinkEnabled;
+		public bool AnonymousLinkSharingStatus => this.Site.ShareByLinkEnabled;
 
 		/// <summary>
 		/// OneDrive detection relies only on the site type passed at open time, not on the URL.
@@ -1138,9 +1140,10 @@ namespace MivaVex.SecurityManager.SPO.Model
 				pointAuthenticationContext = PointAuthenticationContext;
 			}
 
-			var tenantClientContext = SPOClientContextFactory.Instance.Create(_adminUrl, _clientContext, pointAuthenticationContext);
+			var tenantClientContext = SPOClientContextFactory.Instance.Create(_adminUrl, pointAuthenticationContext);
 			var tenant = new Tenant(tenantClientContext);
 			tenant.DeleteSiteCollection(_url, true);
+			tenant.Context.ExecuteQueryCustomMivaVex();
 		}
 
 		public void RestoreSite(IPointAuthenticationContext pointAuthenticationContext = null)
@@ -1150,7 +1153,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 				pointAuthenticationContext = PointAuthenticationContext;
 			}
 
-			var tenantClientContext = SPOClientContextFactory.Instance.Create(_adminUrl, _clientContext, pointAuthenticationContext);
+			var tenantClientContext = SPOClientContextFactory.Instance.Create(_adminUrl, pointAuthenticationContext);
 			var tenant = new Tenant(tenantClientContext);
 			tenant.RestoreDeletedSite(_url);
 			tenant.Context.ExecuteQueryCustomMivaVex();
