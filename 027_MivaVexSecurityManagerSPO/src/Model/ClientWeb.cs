@@ -400,9 +400,9 @@ namespace MivaVex.SecurityManager.SPO.Model
 
         public override void BreakRoleInheritance(bool copyRoleDefinitions)
         {
-            // The copyRoleDefinitions argument is ignored: role assignments are always copied from
-            // the parent and child scopes are not cleared.
-            _web.BreakRoleInheritance(true, false);
+            // Role assignments are copied from the parent only when copyRoleDefinitions is set;
+            // child scopes are not cleared.
+            _web.BreakRoleInheritance(copyRoleDefinitions, false);
             _context.ExecuteQueryCustomMivaVex();
         }
 
