@@ -95,6 +95,7 @@ namespace MivaVex.SecurityManager.SPO.PeoplePicker
                             if (string.CompareOrdinal(principalTypeStr, "User") == 0)
                             {
                                 pickerInfo.PrincipalType = PrincipalTypeEnum.SharePointUser;
+                                pickerInfo.IsExternalUser = ClientUser.IsUserExternal(pickerInfo.Id);
                                 principalTypeSet = true;
                             }
                             else if (string.CompareOrdinal(principalTypeStr, "SecurityGroup") == 0)
@@ -122,8 +123,8 @@ namespace MivaVex.SecurityManager.SPO.PeoplePicker
                     if (string.CompareOrdinal(entityType, "User") == 0)
                     {
                         pickerInfo.PrincipalType = PrincipalTypeEnum.SharePointUser;
-                        // The external-user flag is set only on this path; users typed through
-                        // EntityData keep the default value.
+                        // The external-user flag is set here and for users typed through
+                        // EntityData.
                         pickerInfo.IsExternalUser = ClientUser.IsUserExternal(pickerInfo.Id);
                     }
                     else if (string.CompareOrdinal(entityType, "FormsRole") == 0 || string.CompareOrdinal(entityType, "SecGroup") == 0)
