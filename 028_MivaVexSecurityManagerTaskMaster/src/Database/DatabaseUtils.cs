@@ -150,7 +150,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     // SqlDbType.DateTime only covers years 1753 to 9999 and rounds to about 3 ms,
                     // so DateTime.MinValue fails and a value read back may differ slightly from
                     // the one written.
-                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
@@ -254,7 +254,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     command.Parameters.Add("@SecurityGroupID", SqlDbType.UniqueIdentifier).Value = groupObjectId;
                     command.Parameters.Add("@TenantID", SqlDbType.Int).Value = tenantId;
                     command.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = (int) syncStatus;
-                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
@@ -329,7 +329,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     command.CommandType = CommandType.StoredProcedure;
                     command.Parameters.Add("@TenantId", SqlDbType.Int).Value = tenantId;
                     command.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = (int) syncStatus;
-                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
@@ -420,7 +420,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     command.CommandType = CommandType.StoredProcedure;
                     command.Parameters.Add("@TenantId", SqlDbType.Int).Value = tenantId;
                     command.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = (int) syncStatus;
-                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
@@ -514,7 +514,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     command.CommandType = CommandType.StoredProcedure;
                     command.Parameters.Add("@TenantId", SqlDbType.Int).Value = tenantId;
                     command.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = (int) syncStatus;
-                    command.Parameters.Add("@LastRun", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRun", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
@@ -586,7 +586,7 @@ namespace MivaVex.SecurityManager.TaskMaster.Database
                     command.CommandType = CommandType.StoredProcedure;
                     command.Parameters.Add("@TenantId", SqlDbType.Int).Value = tenantId;
                     command.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = (int) syncStatus;
-                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = lastRefresh;
+                    command.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = (object) lastRefresh ?? DBNull.Value;
                     command.ExecuteNonQuery();
                 });
         }
