@@ -2,7 +2,6 @@ using MivaVex.SecurityManager.Base.DTO;
 using MivaVex.SecurityManager.Base.Utilities;
 using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.SPO.Authentication;
-using MivaVex.SecurityManager.SPO.Graph.Exceptions;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using MivaVex.SecurityManager.SPO.Model.Beta.Reports;
@@ -48,8 +47,8 @@ namespace MivaVex.SecurityManager.UnusedContentWorker
 
         /// <summary>
         /// Each source is caught on its own so one failing source leaves the others running. The
-        /// chat and mailbox parts catch every exception; the social network part catches only one
-        /// kind, so anything else ends the run before the database write.
+        /// chat, social network and mailbox parts each catch every exception, so the database
+        /// write still runs.
         /// </summary>
         public async Task FetchGroupsUnusedContentDataAsync(int tenantId)
         {
@@ -128,8 +127,7 @@ namespace MivaVex.SecurityManager.UnusedContentWorker
 
             try
             {
-                // Blocks on .Result, so a failure comes wrapped in AggregateException; that is why
-                // the filter checks InnerException.
+                // Blocks on .Result, so a failure comes wrapped in AggregateException.
                 var yammerReport = _groupGraphLoader.GetReportDataAsync<YammerGroupsActivityDetail>(ReportDateRangeEnum.D7).Result.ToList();
                 
                 foreach (var yammerData in yammerReport)
@@ -155,7 +153,7 @@ namespace MivaVex.SecurityManager.UnusedContentWorker
                     yammerReportData[yammerData.GroupDisplayName] = yammerData.LastActivityDate;
                 }
             }
-            catch (Exception e) when (e.InnerException is GraphReportNotAvailableException)
+            catch (Exception e)
             {
                 LogManager.WriteException(e);
 
