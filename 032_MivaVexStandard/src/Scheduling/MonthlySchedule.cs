@@ -225,9 +225,9 @@ namespace MivaVex.Standard.Scheduling
                         }
                     }
 
-                    // With RecurrencePeriod 0 this adds nothing and the loop repeats the same
-                    // month, and with no matching day it never returns.
-                    runDate = runDate.AddMonths(RecurrencePeriod);
+                    // A RecurrencePeriod below 1 steps one month, so the search always moves on
+                    // to a later month.
+                    runDate = runDate.AddMonths(Math.Max(RecurrencePeriod, 1));
                 }
             }
 
@@ -253,7 +253,7 @@ namespace MivaVex.Standard.Scheduling
                             }
                         }
                     }
-                    runDate = runDate.AddMonths(RecurrencePeriod);
+                    runDate = runDate.AddMonths(Math.Max(RecurrencePeriod, 1));
                 }
             }
 
