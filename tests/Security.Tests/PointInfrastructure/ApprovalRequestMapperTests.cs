@@ -60,6 +60,19 @@ namespace Security.Tests.PointInfrastructure
         }
 
         [Fact]
+        public void ALoadedRequestSavedAgainKeepsItsPolicy()
+        {
+            var mapper = new ApprovalRequestMapper(PointRows.UnitOfWork());
+            var row = new EfApprovalRequest();
+            mapper.MapToEfDto(request("PROVISION_RESOURCE_REQUEST"), row);
+
+            var loaded = mapper.MapToDomainEntity(row);
+            mapper.MapToEfDto(loaded, row);
+
+            Assert.Equal(1, row.PolicyId);
+        }
+
+        [Fact]
         public void OnlyProvisioningRequestsAreStored()
         {
             var mapper = new ApprovalRequestMapper(PointRows.UnitOfWork());
