@@ -125,6 +125,16 @@ namespace Security.Tests.Voyager
         }
 
         [Fact]
+        public async Task AServerErrorWithAnEmptyBodyCarriesItsStatus()
+        {
+            var endpoint = new ReportEndpoint { Status = HttpStatusCode.InternalServerError, Body = "" };
+
+            var error = await Assert.ThrowsAsync<VoyagerServiceException>(() => client(endpoint).GetSingleObjectActivityReport(reportParams()));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, error.StatusCode);
+        }
+
+        [Fact]
         public async Task TransportFailureIsReportedAsServiceUnavailable()
         {
             var endpoint = new ReportEndpoint { Failure = new HttpRequestException("no route") };
