@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using MivaVex.Standard.Scheduling;
 using MivaVex.Standard.Time.Enums;
 using Xunit;
@@ -40,6 +41,19 @@ namespace Security.Tests.Standard
             Assert.Equal(new DateTime(2024, 3, 29, 9, 0, 0), schedule.NextRunTime(new DateTime(2024, 3, 10)));
             Assert.True(schedule.ShouldRun(new DateTime(2024, 3, 29, 9, 10, 0), new DateTime(2024, 2, 23, 9, 0, 0)));
             Assert.False(schedule.ShouldRun(new DateTime(2024, 3, 22, 9, 10, 0), new DateTime(2024, 2, 23, 9, 0, 0)));
+        }
+
+        // A schedule made without a recurrence period, its day already past in the start month,
+        // finds the day in the next month.
+        [Fact]
+        public void NextRunTime_WithoutARecurrencePeriod_FindsTheDayInTheNextMonth()
+        {
+            var schedule = new MonthlySchedule { StartTime = start, SendOnSpecificDays = true, DaysOfMonth = DayOfMonthEnum.Day15 };
+
+            var next = Task.Run(() => schedule.NextRunTime(new DateTime(2023, 1, 20)));
+
+            Assert.True(next.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(new DateTime(2023, 2, 15, 9, 0, 0), next.Result);
         }
     }
 }
