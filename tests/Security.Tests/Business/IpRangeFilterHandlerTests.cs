@@ -5,6 +5,7 @@ using MivaVex.SecurityManager.Base.Alerts.Filters;
 using MivaVex.SecurityManager.Base.Enums.Filters.FilterOptions;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Audit.TeamsAuditData;
 using MivaVex.SecurityManager.Business.Alerts.Filters.Handlers;
 using Xunit;
 
@@ -25,6 +26,18 @@ namespace Security.Tests.Business
             var result = new IpRangeFilterHandler().Filter(new List<AuditData> { fromIp(ip) }, (object)filterSelection).ToList();
 
             Assert.Equal(kept, result.Count == 1);
+        }
+
+        // A Teams event is filtered by the client address it was logged with.
+        [Fact]
+        public void Filter_LeavesOutATeamsEventFromAnAddressOutsideTheSelection()
+        {
+            var filterSelection = new IpRangeSelectionDTO { Selection = IpRangeSelectionFilterEnum.AnyOfSelected, IpRanges = new List<string> { "10.0.*.*" } };
+            var teamsEvent = new ChannelAuditData { ClientIp = "192.168.1.1" };
+
+            var result = new IpRangeFilterHandler().Filter(new List<AuditData> { teamsEvent }, (object)filterSelection).ToList();
+
+            Assert.Empty(result);
         }
 
         [Fact]
