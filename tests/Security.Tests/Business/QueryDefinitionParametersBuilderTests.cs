@@ -21,6 +21,18 @@ namespace Security.Tests.Business
             Assert.Equal(new[] { "Web1" }, builder.Parameters["userIds1"]);
         }
 
+        // A single file-name value is sent as a one-item array, the form ARRAY_CONTAINS matches.
+        [Fact]
+        public void Populate_SendsASingleStringValueAsAnArray()
+        {
+            var builder = new QueryDefinitionParametersBuilder();
+
+            builder.Populate(new MultiFieldQuery<string> { Value = "report.docx", FieldNameList = new List<string> { "SourceFileName" } });
+
+            Assert.Equal(" (  ARRAY_CONTAINS(@sourceFileNames, c.sourceFileName) ) ", builder.QueryText);
+            Assert.Equal(new[] { "report.docx" }, builder.Parameters["sourceFileNames"]);
+        }
+
         [Fact]
         public void Populate_RejectsAnAndList()
         {
