@@ -55,6 +55,23 @@ namespace Security.Tests.Business
         }
 
         [Fact]
+        public void A_job_added_after_a_stop_and_a_new_start_runs()
+        {
+            var clock = new Clock();
+            var ran = new ManualResetEventSlim();
+            using (var manager = new JobManager(null, clock))
+            {
+                manager.Start();
+                manager.Stop();
+                manager.Start();
+
+                manager.EnsureJobExecuting("due", new MinutelySchedule(clock.Now.AddHours(-1), 5), () => ran.Set());
+
+                Assert.True(ran.Wait(Wait));
+            }
+        }
+
+        [Fact]
         public void Only_simple_single_server_jobs_are_registered()
         {
             using (var manager = new JobManager(null, new Clock()))
