@@ -58,11 +58,13 @@ namespace MivaVex.SecurityManager.Business.UserAction
         }
 
         /// <summary>
-        /// This overload always records Ended and never sets IsJobFinishedCalled. Only the status
-        /// overload sets the flag.
+        /// This overload always records Ended and sets IsJobFinishedCalled, as the status overload
+        /// does.
         /// </summary>
         public void OnJobFinished(object finishData)
         {
+            IsJobFinishedCalled = true;
+
             _userActionLogsRepository.UpdateUserActionLog(
                         _actionId,
                         ProgressActionStateEnum.Ended,
