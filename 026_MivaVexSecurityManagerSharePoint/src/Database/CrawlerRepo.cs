@@ -307,7 +307,7 @@ namespace MivaVex.SecurityManager.SharePointWorker.Database
 
         /// <summary>
         /// Sends sync status, refresh time, reason, crawl result and the end-of-worker flag for
-        /// this site in one procedure call. Null optional values are passed as given.
+        /// this site in one procedure call. An omitted refresh time is sent as DBNull.Value.
         /// </summary>
         private void setSitecollectionSyncStatus(SyncStatusEnum syncStatus, DateTime? lastRefresh = null, string reasonMessage = null, LastCrawlStatusEnum crawlStatus = LastCrawlStatusEnum.Ok, bool isEndOfWorker = false)
         {
@@ -323,7 +323,7 @@ namespace MivaVex.SecurityManager.SharePointWorker.Database
                 command.CommandType = CommandType.StoredProcedure;
                 command.Parameters.AddWithValue("@SiteCollectionId", _connectedScDbId);
                 command.Parameters.AddWithValue("@SyncStatus", (int)syncStatus);
-                command.Parameters.AddWithValue("@LastRefresh", lastRefresh);
+                command.Parameters.AddWithValue("@LastRefresh", (object) lastRefresh ?? DBNull.Value);
                 command.Parameters.AddWithValue("@StatusReason", reasonMessage);
                 command.Parameters.AddWithValue("@CrawlStatus", crawlStatus);
                 command.Parameters.AddWithValue("@IsEndOfWorker", isEndOfWorker);
