@@ -123,9 +123,17 @@ namespace MivaVex.SecurityManager.Business.SystemJobs.Jobs
                     }
                 }
 
-                // Emails are sent once per tenant after both loops; an exception here or while
-                // loading a tenant's data ends the run for the remaining tenants.
-                await emailSender.SendEmailsAsync(emailsToSend);
+                // Emails are sent once per tenant after both loops; a send failure is logged and
+                // later tenants are still processed, while an exception loading a tenant's data
+                // ends the run for the remaining tenants.
+                try
+                {
+                    await emailSender.SendEmailsAsync(emailsToSend);
+                }
+                catch (System.Exception ex)
+                {
+                    LogManager.WriteException(ex, $"Policy Enforcement Job failed to send emails for tenant DatabaseId: {tenantInfo.DatabaseId}.");
+                }
             }
         }
 
