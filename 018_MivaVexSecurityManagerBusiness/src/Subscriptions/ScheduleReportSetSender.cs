@@ -38,11 +38,11 @@ namespace MivaVex.SecurityManager.Business.Subscriptions
 
         /// <summary>
         /// E-mail and SharePoint delivery are independent; a subscription may use either, both or
-        /// neither, and e-mail always goes first.
+        /// neither, and e-mail always goes first. E-mail without receivers is not sent.
         /// </summary>
         public async Task SendReportSetAsync(SubscriptionInfo subscription, List<ExportedReportSetDTO> exportedScheduleReports)
         {
-            if (subscription.SendToEmail)
+            if (subscription.SendToEmail && subscription.EmailReceiversList != null)
             {
                 var tenantGuid = await _tenantRepository.GetTenantGuid(subscription.TenantID);
                 var emailSender = _emailSenderFactory.CreateDatabaseEmailSender(tenantGuid);
