@@ -175,15 +175,15 @@ namespace MivaVex.Standard.Scheduling
             while (firstDayOfTheWeekOfToday != toFortnight.DayOfWeek)
                 toFortnight = toFortnight.AddDays(-1);
 
-            // Requires RecurrancePeriod of at least 1; with zero the date never moves. This lands
+            // A RecurrancePeriod below 1 steps one week, so the date always moves on. This lands
             // on the first block start that is not before currentTime.
             while (toFortnight < currentTime)
-                toFortnight = toFortnight.AddDays(7 * RecurrancePeriod);
+                toFortnight = toFortnight.AddDays(7 * Math.Max(RecurrancePeriod, 1));
 
             // Steps back one block to the block containing currentTime. For example, with
             // StartTime on Wed 3 Jan at 09:00, weeks starting on Monday, a period of 2 and a check
             // on Tue 16 Jan, blocks start on 1, 15 and 29 Jan, so this gives 15 Jan.
-            DateTime fortNightStartDate = toFortnight.AddDays(-7 * RecurrancePeriod);
+            DateTime fortNightStartDate = toFortnight.AddDays(-7 * Math.Max(RecurrancePeriod, 1));
             bool isFound = false;
 
             // First Week has to be tested alone, as weeks othen start from first day of the week, but the start date mybe on any other day
