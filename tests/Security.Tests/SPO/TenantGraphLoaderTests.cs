@@ -64,5 +64,20 @@ namespace Security.Tests.SPO
 
             await Assert.ThrowsAnyAsync<Exception>(() => read.Completion);
         }
+
+        // The role is looked for on every page of directory roles; one found on the first page
+        // is kept when a later page is read.
+        [Fact]
+        public async Task GetGlobalAdminRole_KeepsTheRoleFoundOnAnEarlierPage()
+        {
+            var graph = new Graph(url => url.Contains("$skiptoken=p2")
+                ? (HttpStatusCode.OK, "{\"value\":[{\"id\":\"r2\",\"roleTemplateId\":\"f28a1f50-f6e7-4571-818b-6a12f2af6b6c\"}]}")
+                : (HttpStatusCode.OK, "{\"value\":[{\"id\":\"r1\",\"roleTemplateId\":\"62e90394-69f5-4237-9190-012177145e10\"}],\"@odata.nextLink\":\"https://graph.microsoft.com/v1.0/directoryRoles?$skiptoken=p2\"}"));
+            var loader = new TenantGraphLoader(new Context(), null, graph);
+
+            var role = await loader.GetGlobalAdminRole();
+
+            Assert.Equal("r1", role?.Id);
+        }
     }
 }
