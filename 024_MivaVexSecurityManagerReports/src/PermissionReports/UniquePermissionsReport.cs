@@ -105,8 +105,8 @@ namespace MivaVex.SecurityManager.Reports.PermissionReports
             var uniquePermissionsModel = new UniquePermissionsTreeViewModel();
             var childrenNodes = new List<UniquePermissionsTreeViewModel>();
 
-            // Indexing throws KeyNotFoundException if the mapped structure has no entry under
-            // RootSpObjectId, including an empty result.
+            // The mapped structure always holds an entry under RootSpObjectId, also for an empty
+            // result.
             foreach (var node in sharePointObjectsMappings[RootSpObjectId])
             {
                 var transformedNode = convertSpObjectToUniquePermissionsViewModel(node);

@@ -75,8 +75,8 @@ namespace MivaVex.SecurityManager.SPO.Model
         {
             get 
             {
-                // Type only ever returns SharePointUser, Microsoft365Group or AzureSecurityGroup,
-                // so this check against User never passes and the getter returns null.
+                // Type only ever returns SharePointUser, Microsoft365Group or AzureSecurityGroup;
+                // SharePointUser has the value of User, so this check passes for users.
                 if (Type == PrincipalTypeEnum.User)
                 {
                     if (!String.IsNullOrEmpty(_user.AadObjectId?.NameId))
