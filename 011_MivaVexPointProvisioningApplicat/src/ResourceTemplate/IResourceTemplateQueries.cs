@@ -5,11 +5,11 @@ using System.Threading.Tasks;
 namespace MivaVex.Point.Provisioning.Application.ResourceTemplate
 {
     /// <summary>
-    /// Template read queries; GetAllBaseInfo is synchronous and takes no tenant id.
+    /// Template read queries; GetAllBaseInfo is synchronous and reads the templates of one tenant.
     /// </summary>
     public interface IResourceTemplateQueries
     {
-        List<ResourceTemplateDto> GetAllBaseInfo();
+        List<ResourceTemplateDto> GetAllBaseInfo(int tenantId);
         Task<int> GetResourceTemplatesCount(int tenantId);
     }
 }

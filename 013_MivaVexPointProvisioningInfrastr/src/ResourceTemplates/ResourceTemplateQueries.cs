@@ -27,10 +27,9 @@ namespace MivaVex.Point.Provisioning.Infrastructure.ResourceTemplates
             _dbContext = dbContext;
         }
 
-        public List<ResourceTemplateDto> GetAllBaseInfo()
+        public List<ResourceTemplateDto> GetAllBaseInfo(int tenantId)
         {
-            // Not filtered by tenant; it returns templates from every tenant.
-            return _dbContext.ResourceTemplates.Select(x => new ResourceTemplateDto
+            return _dbContext.ResourceTemplates.Where(x => x.TenantId == tenantId).Select(x => new ResourceTemplateDto
             {
                 Name = x.Name,
                 Description = x.Description,

@@ -17,7 +17,7 @@ namespace MivaVex.Point.Provisioning.Application.ResourceTemplate.GetAllResource
 
         public Task<List<ResourceTemplateDto>> Handle(GetAllResourceTemplatesQuery request, CancellationToken cancellationToken)
         {
-            var result = _resourceTemplateQueries.GetAllBaseInfo();
+            var result = _resourceTemplateQueries.GetAllBaseInfo(request.TenantId);
             return Task.FromResult(result);
         }
     }
