@@ -13,6 +13,7 @@ using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Audit;
+using MivaVex.SecurityManager.Business.Services.Contracts;
 using MivaVex.SecurityManager.Business.Services.Implementations;
 
 namespace MivaVex.SecurityManager.Application.ApiControllers
@@ -25,14 +26,16 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         private readonly IAuditSecurityService _auditSecurityService;
         private readonly IUnifiedGroupsRepository _unifiedGroupsRepository;
         private readonly IPointSecurityContextFactory _pointSecurityContextFactory;
+        private readonly ITenantService _tenantService;
 
         public AuditAppController(IAuditService auditService, IAuditSecurityService auditSecurityService,
-            IUnifiedGroupsRepository unifiedGroupsRepository, IPointSecurityContextFactory pointSecurityContextFactory)
+            IUnifiedGroupsRepository unifiedGroupsRepository, IPointSecurityContextFactory pointSecurityContextFactory, ITenantService tenantService)
         {
             _auditService = auditService;
             _auditSecurityService = auditSecurityService;
             _unifiedGroupsRepository = unifiedGroupsRepository;
             _pointSecurityContextFactory = pointSecurityContextFactory;
+            _tenantService = tenantService;
         }
 
         [HttpGet]
@@ -53,20 +56,23 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         public async Task<IHttpActionResult> GetRowInformationAsync(string rowId, AuditDetailDto auditDto)
         {
             await new SynchronizationContextRemover();
+            // The row is looked up and checked in the tenant whose permissions are checked below.
+            var tenantGuid = (await _tenantService.GetTenantByDatabaseId(auditDto.TenantId))?.TenantId;
 
             if (int.TryParse(rowId, out var rowIdInt))
             {
                 var rowInformation = _auditService
                     .GetRowDetailsByIntId<AuditData>(rowIdInt, CancellationToken.None)
                     .ToList();
-                if (await hasAccessAsync(auditDto.TenantId, rowInformation))
+                if (rowInformation.Any(r => r.PropertyName == "OrganizationId" && Guid.TryParse(r.Value?.ToString(), out var organizationId) && organizationId == tenantGuid)
+                    && await hasAccessAsync(auditDto.TenantId, rowInformation))
                 {
                     return Ok(rowInformation);
                 }
             }
-            else if (Guid.TryParse(rowId, out var rowIdGuid))
+            else if (tenantGuid.HasValue && Guid.TryParse(rowId, out var rowIdGuid))
             {
-                var rowInformation = _auditService.GetRowDetailsByGuidId(auditDto.TenantGuid, rowIdGuid, auditDto.CreationTime, CancellationToken.None).ToList();
+                var rowInformation = _auditService.GetRowDetailsByGuidId(tenantGuid.Value, rowIdGuid, auditDto.CreationTime, CancellationToken.None).ToList();
 
                 if (await hasAccessAsync(auditDto.TenantId, rowInformation))
                 {
