@@ -1,9 +1,11 @@
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
 using MivaVex.SecurityManager.Application.ApiControllers.Attributes;
 using MivaVex.SecurityManager.Base.DTO.Tasks;
 using MivaVex.SecurityManager.Base.Interfaces;
+using MivaVex.SecurityManager.Base.Interfaces.Repositories;
 using MivaVex.SecurityManager.Base.Interfaces.UserActions;
 using MivaVex.SecurityManager.Base.SaaSComponents;
 using MivaVex.SecurityManager.Business.Services.Contracts;
@@ -20,14 +22,16 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         private readonly IPointSecurityContextFactory _pointSecurityContextFactory;
         private readonly ITenantService _tenantService;
         private readonly IUserActionHelper _userActionHelper;
+        private readonly ISitesRepository _sitesRepository;
 
         public TasksController(ITaskService taskService, IPointSecurityContextFactory pointSecurityContextFactory,
-            ITenantService tenantService, IUserActionHelper userActionHelper)
+            ITenantService tenantService, IUserActionHelper userActionHelper, ISitesRepository sitesRepository)
         {
             _taskService = taskService;
             _pointSecurityContextFactory = pointSecurityContextFactory;
             _tenantService = tenantService;
             _userActionHelper = userActionHelper;
+            _sitesRepository = sitesRepository;
         }
 
         [HttpGet]
@@ -144,6 +148,12 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         public async Task<IHttpActionResult> GetLastPermissionsReviewDate(int siteId, int permissionsReviewId)
         {
             await new SynchronizationContextRemover();
+
+            var site = await _sitesRepository.GetConnectedSiteCollectionByDbId(siteId, CancellationToken.None);
+            if (site == null || _pointSecurityContextFactory.CreateSecurityContext(User).GetSitePermissions(site.TenantId).CanAccessObject(siteId) == false)
+            {
+                return StatusCode(HttpStatusCode.Forbidden);
+            }
 
             var result = await this._taskService.GetLastPermissionsReviewDate(siteId, permissionsReviewId);
 
