@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
@@ -202,6 +203,11 @@ namespace MivaVex.SecurityManager.Application.ApiControllers
         {
             await new SynchronizationContextRemover();
             var group = await _groupsRepository.GetUnifiedGroupByIdAsync(groupDatabaseId);
+            if (group == null || group.TenantID != tenantDatabaseId
+                || !_pointSecurityContextFactory.CreateSecurityContext(this.User).GetGroupPermissions(tenantDatabaseId).CanAccessObject(groupDatabaseId))
+            {
+                return StatusCode(HttpStatusCode.Forbidden);
+            }
 
             IEnumerable<int> connectedSiteIds = null;
             if (group.SiteType.IsTeam())
