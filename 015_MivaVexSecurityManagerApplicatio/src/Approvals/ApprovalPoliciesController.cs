@@ -102,17 +102,25 @@ namespace MivaVex.SecurityManager.Application.Approvals
         /// Returns approval policy details
         /// </summary>
         /// <param name="policyId"></param>
+        /// <param name="authenticationContext"></param>
         /// <returns></returns>
         [Route("{policyId}")]
         [OnlyGAPolicy]
         [HttpGet]
         [SwaggerResponse(typeof(PublishApprovalPolicyRequest))]
-        public async Task<IHttpActionResult> GetPolicyDetails([FromUri]int policyId)
+        public async Task<IHttpActionResult> GetPolicyDetails([FromUri]int policyId, [FromAccessToken] [OpenApiIgnore] IPointAuthenticationContext authenticationContext)
         {
             await new SynchronizationContextRemover();
+            var tenantId = _tenantService.GetTenantCachedInfo(authenticationContext.TenantGuid).DatabaseId;
+            var policy = await _approvalsModule.ExecuteQuery(new GetApprovalPolicyDetailsQuery(policyId));
+            if (policy.TenantId != tenantId)
+            {
+                return NotFound();
+            }
+
             var queryAdapter =
                 new GetApprovalPolicyDetailsResponseAdapter(
-                    await _approvalsModule.ExecuteQuery(new GetApprovalPolicyDetailsQuery(policyId)), _principalService,
+                    policy, _principalService,
                     _mapper);
             var response = await queryAdapter.ToResponse();
 
@@ -131,6 +139,12 @@ namespace MivaVex.SecurityManager.Application.Approvals
         public async Task<IHttpActionResult> Delete([FromUri]int policyId, [FromAccessToken] [OpenApiIgnore] IPointAuthenticationContext authenticationContext)
         {
             await new SynchronizationContextRemover();
+            var tenantId = _tenantService.GetTenantCachedInfo(authenticationContext.TenantGuid).DatabaseId;
+            if ((await _approvalsModule.ExecuteQuery(new GetApprovalPolicyDetailsQuery(policyId))).TenantId != tenantId)
+            {
+                return NotFound();
+            }
+
             await _approvalsModule.ExecuteCommand(new DeleteApprovalPolicyCommand(policyId));
             return Ok();
         }

@@ -43,7 +43,8 @@ namespace MivaVex.Point.Approvals.Application.ApprovalPolicies.PublishApprovalPo
             if (!isNewPolicy)
             {
                 approvalPolicy = await _approvalPolicyRepository.GetById(ApprovalPolicyId.Of(request.PolicyId ?? default));
-                if (approvalPolicy == null)
+                // A policy of another tenant is treated as missing.
+                if (approvalPolicy == null || approvalPolicy.TenantId.Value != request.TenantId)
                 {
                     throw new ResourceMissingException(nameof(ApprovalPolicy), request.PolicyId ?? default);
                 }
