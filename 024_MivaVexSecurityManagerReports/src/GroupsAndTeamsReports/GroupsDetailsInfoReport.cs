@@ -79,10 +79,9 @@ namespace MivaVex.SecurityManager.Reports.GroupsAndTeamsReports
             else
             {
                 var user = _securityContext.GetUser(tenantId);
-                var groupsPermissions = _securityContext.GetGroupPermissions(tenantId);
+                var groupsPermissions = _securityContext.GetGroupPermissions(tenantId).IntersectWith(new[] { groupId });
                 var memberships = await _groupsRepository.GetUnifiedGroupMembershipsAsync(tenantId, groupsPermissions, _cancellationToken);
-                // This scans memberships across all groups the user may see, filtered by principal
-                // and owner flag only.
+                // Only this group's memberships are read, when the user may see it.
                 if (memberships.Where(x=>x.IsOwner).Any(x => x.PrincipalId == user.Id))
                 {
                     result.IsCurrentUserOwner = true;
