@@ -18,7 +18,7 @@ using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
 
 namespace MivaVex.SecurityManager.Reports.LifecycleManagement.Governance
 {
-    [ReportSecurity(PointRBSBasePermissionsEnum.Read)]
+    [ReportSecurity(PointRBSBasePermissionsEnum.ViewLifecycleManagementDashboard)]
     [ReportDescriptor(ReportTypeEnum.LifecycleManagementDashboardCharts, "Lifecycle Management Dashboard", "", new ReportTagEnum[] { })]
     public class LifecycleManagementDashboardChartsReport : ReportBase<LifecycleManagementDashboardChartsDTO, LifecycleManagementDashboardChartsDTO>
     {
