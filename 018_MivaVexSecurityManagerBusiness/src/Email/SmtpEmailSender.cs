@@ -98,13 +98,12 @@ namespace MivaVex.SecurityManager.Business.Email
 
           smtpClient.UseDefaultCredentials = false;
           smtpClient.Credentials = credential;
+        }
 
-          // EnableSsl is only set inside the authentication branch, so an encrypted connection is
-          // used only when authentication is also required.
-          if(_emailSettings.SmtpSettings.UseEncryptedConnection)
-          {
-            smtpClient.EnableSsl = true;
-          }
+        // The encrypted connection is used whenever it is set, with or without authentication.
+        if(_emailSettings.SmtpSettings.UseEncryptedConnection)
+        {
+          smtpClient.EnableSsl = true;
         }
 
                 await smtpClient.SendMailAsync(message);
