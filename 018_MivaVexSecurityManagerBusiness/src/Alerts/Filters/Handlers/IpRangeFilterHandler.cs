@@ -44,8 +44,16 @@ namespace MivaVex.SecurityManager.Business.Alerts.Filters.Handlers
                     return true;
                 }
 
-                var ipAddress = new IpAddress(ipRangeFilterable.IpAddress);
-                var isInRange = isIpAddressInAnyRange(ipAddress, ipRanges);
+                // An address that is not IPv4 (IPv6, say) lies in none of the IPv4 ranges.
+                IpAddress ipAddress = null;
+                try
+                {
+                    ipAddress = new IpAddress(ipRangeFilterable.IpAddress);
+                }
+                catch (ArgumentException)
+                {
+                }
+                var isInRange = ipAddress != null && isIpAddressInAnyRange(ipAddress, ipRanges);
 
                 switch (filterSelection.Selection)
                 {
