@@ -771,8 +771,8 @@ namespace MivaVex.SecurityManager.Business {
                 /// <summary>
                 ///   Looks up a localized string similar to {0} {1} ({2}) directly on {3}.
                 /// </summary>
-                public static global::System.String Directly(object permissions, object name, object url) {
-                    return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.GrantPermissions.Directly"), permissions, name, url);
+                public static global::System.String Directly(object permissions, object name, object url, object target) {
+                    return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.GrantPermissions.Directly"), permissions, name, url, target);
                 }
 
                 /// <summary>
