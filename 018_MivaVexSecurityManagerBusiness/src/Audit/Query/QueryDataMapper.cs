@@ -170,10 +170,9 @@ namespace MivaVex.SecurityManager.Business.Audit.Query
                     .Select(x => x.DatabaseId)); 
             }
             
-            // Only the first parameter of mapSharePointObjectIds is passed, so every object is
-            // treated as a regular site object and the OneDrive mapping to ListId never applies
-            // from here. The onedriveWebIds set filled above is not read afterwards.
-            addSpObjectData(sharePointObjectData, query);
+            // Objects on the OneDrive sites collected above are mapped as OneDrive objects, so
+            // their webs are matched by ListId.
+            addSpObjectData(sharePointObjectData, query, onedriveWebIds);
 
             // Operation is set only for a non-empty action list, so none means all operations.
             if (auditActions != null && auditActions.Any())
@@ -502,9 +501,10 @@ namespace MivaVex.SecurityManager.Business.Audit.Query
         /// Adds one sub-query per non-empty id kind (WebId, ListId, ListItemUniqueId). With null or
         /// empty data, nothing is added and the query is returned unchanged.
         /// </summary>
-        private static ComplexQuery addSpObjectData(IEnumerable<SharePointObjectData> sharePointObjectData, ComplexQuery query)
+        private static ComplexQuery addSpObjectData(IEnumerable<SharePointObjectData> sharePointObjectData, ComplexQuery query, HashSet<int> oneDriveSiteIds = null)
         {
-            var (webIds, listIds, itemIds) = mapSharePointObjectIds(sharePointObjectData);
+            var (webIds, listIds, itemIds) = mapSharePointObjectIds(sharePointObjectData?.Where(x => oneDriveSiteIds?.Contains(x.SiteId) != true),
+                sharePointObjectData?.Where(x => oneDriveSiteIds?.Contains(x.SiteId) == true));
 
             if (webIds.Any())
             {
