@@ -33,7 +33,7 @@ namespace MivaVex.SecurityManager.Business.Models.TreeViewModels.UserAccessTreeV
         /// <summary>
         /// Group Type.
         /// </summary>
-        public SiteTypeEnum SiteType { get; set; }
+        public override SiteTypeEnum SiteType { get; set; }
 
         [ColumnDefinition(HeaderText = "Site Type", MinWidth = 200, IsVisibleByDefault = false)]
         public string SiteTypeLabel => SiteType.GetDescription();
