@@ -997,6 +997,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                                     updateProgress.LoadingStepStatus = LoadingStepStatusEnum.Skipped;
                                     updateProgress.ErrorReason = AddRemoveAdminFailedActionReasonEnum.FailedToRemovePrimaryAdmin;
                                     progressNotifier.OnJobUpdated(updateProgress);
+                                    changedAdmins.Add(changedAdmin);
                                     continue;
                                 }
                                 siteCollection.RemoveFromSiteAdministratorGroup(principal.Name);
@@ -1015,14 +1016,14 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                     }
 
                     // The stored admin records are written once per site, after every principal
-                    // has been processed on it.
+                    // has been processed on it, for the principals whose change held on it.
                     if (isRemoveAction)
                     {
-                        _sitesRepository.RemoveSiteAdmins(ensurePrincipals.EnsuredPrincipals.Select(x => new SiteAdminEntry(args.SiteCollection.ConnectedScDbId, x.PrincipalID, AdminTypeEnum.Secondary)), default(CancellationToken)).GetAwaiter().GetResult();
+                        _sitesRepository.RemoveSiteAdmins(changedAdmins.Where(x => x.SiteID == args.SiteCollection.ConnectedScDbId), default(CancellationToken)).GetAwaiter().GetResult();
                     }
                     else
                     {
-                        _sitesRepository.AddSiteAdmins(ensurePrincipals.EnsuredPrincipals.Select(x => new SiteAdminEntry(args.SiteCollection.ConnectedScDbId, x.PrincipalID, AdminTypeEnum.Secondary)), default(CancellationToken)).GetAwaiter().GetResult();
+                        _sitesRepository.AddSiteAdmins(changedAdmins.Where(x => x.SiteID == args.SiteCollection.ConnectedScDbId), default(CancellationToken)).GetAwaiter().GetResult();
                     }
 
                 };
