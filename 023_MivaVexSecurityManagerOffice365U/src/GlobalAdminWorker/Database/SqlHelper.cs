@@ -12,7 +12,7 @@ namespace MivaVex.SecurityManager.Office365UsersWorker.GlobalAdminWorker.Databas
     {
         /// <summary>
         /// Always sets the sync status back to Idle. The last successful sync time is set only when
-        /// the status is OK, and null is passed otherwise.
+        /// the status is Success, and null is passed otherwise.
         /// </summary>
         public static void UpdateTenantsTable(int tenantId, LastCrawlStatusEnum lastCrawlStatus, string statusReason)
         {
@@ -29,7 +29,7 @@ namespace MivaVex.SecurityManager.Office365UsersWorker.GlobalAdminWorker.Databas
                 cmd.Parameters.Add("@TenantId", SqlDbType.Int).Value = tenantId;
                 cmd.Parameters.Add("@SyncStatus", SqlDbType.Int).Value = SyncStatusEnum.Idle;
                 cmd.Parameters.Add("@LastRefresh", SqlDbType.DateTime).Value = DateTime.UtcNow;
-                cmd.Parameters.Add("@LastSuccessfulSyncExecutedOn", SqlDbType.DateTime).Value = (lastCrawlStatus != LastCrawlStatusEnum.OK) ? (object)null : DateTime.UtcNow;
+                cmd.Parameters.Add("@LastSuccessfulSyncExecutedOn", SqlDbType.DateTime).Value = (lastCrawlStatus != LastCrawlStatusEnum.Success) ? (object)null : DateTime.UtcNow;
                 cmd.Parameters.Add("@CrawlStatus", SqlDbType.SmallInt).Value = lastCrawlStatus;
                 cmd.Parameters.Add("@StatusReason", SqlDbType.NVarChar).Value = statusReason;
                 cmd.Parameters.Add("@IsEndOfWorker", SqlDbType.Bit).Value = true;
