@@ -112,7 +112,7 @@ namespace MivaVex.SecurityManager.Reports.SiteDetailsReports
                         Id = site.PolicyId.GetValueOrDefault(),
                         Name = site.PolicyName,
                         IsEnabled = site.PolicyIsEnabled,
-                        Type = PolicyTypeEnum.GovernanceAutomation
+                        Type = PolicyTypeEnum.PermissionsReview
                     });
                 }
             });
