@@ -69,10 +69,14 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             var dateRange = getAnalyticsDateFilterValue(DatePeriodEnum.Last30Days);
 
             ObjectTypeEnum type;
-            // Only object type ids 3, 2 and 6 map to an activity query type. Any other id,
-            // including a null spoData, throws before the activity service is called.
+            // Only object type ids 1 (the site collection the tree starts at when no object is
+            // chosen), 3, 2 and 6 map to an activity query type. Any other id, including a null
+            // spoData, throws before the activity service is called.
             switch (spoData?.SPObjectTypeID)
             {
+                case 1:
+                    type = ObjectTypeEnum.Site;
+                    break;
                 case 3:
                     type = ObjectTypeEnum.Document;
                     break;
