@@ -317,7 +317,7 @@ namespace MivaVex.SecurityManager.SPO.Graph
                 throw new ArgumentException("Cannot update group without new properties");
             }
 
-            await executeRequestAsync(_graphServiceClient.Groups[$"{groupId}"].Request().UpdateAsync(newGroupProperties));
+            await executeRequestAsync(() => _graphServiceClient.Groups[$"{groupId}"].Request().UpdateAsync(newGroupProperties));
         }
 
         /// <summary>

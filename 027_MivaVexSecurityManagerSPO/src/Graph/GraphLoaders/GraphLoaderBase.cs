@@ -591,11 +591,11 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             }
         }
 
-        protected async Task executeRequestAsync(Task request, int retryCount = 5)
+        protected async Task executeRequestAsync(Func<Task> request, int retryCount = 5)
         {
             try
             {
-                await request.ConfigureAwait(false);
+                await request.Invoke().ConfigureAwait(false);
             }
 
             catch (ServiceException ex)
@@ -608,6 +608,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                         LogManager.WriteEntry($"Requests have been throtthled! retrying after {retryAfterValue / 1000} seconds", EventLogEntryType.Warning);
                         await Task.Delay(retryAfterValue).ConfigureAwait(false);
                         await executeRequestAsync(request, retryCount - 1).ConfigureAwait(false);
+                        return;
                     }
                 }
 

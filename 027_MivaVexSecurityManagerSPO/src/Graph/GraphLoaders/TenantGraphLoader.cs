@@ -967,7 +967,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             };
 
             // Only AccountEnabled is set, so the update changes sign-in and no other user field.
-            await executeRequestAsync(_graphServiceClient.Users[userId.ToString()].Request().UpdateAsync(currentUser), 5);
+            await executeRequestAsync(() => _graphServiceClient.Users[userId.ToString()].Request().UpdateAsync(currentUser), 5);
         }
 
         public async Task SoftDeleteUser(Guid? userId)
@@ -976,7 +976,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             {
                 return;
             }
-            await executeRequestAsync(_graphServiceClient.Users[userId.ToString()].Request().DeleteAsync(), 5);
+            await executeRequestAsync(() => _graphServiceClient.Users[userId.ToString()].Request().DeleteAsync(), 5);
         }
 
         public async Task RestoreUser(Guid? userId)
@@ -985,7 +985,7 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
             {
                 return;
             }
-            await executeRequestAsync(_graphServiceClient.Directory.DeletedItems[userId.ToString()].Restore().Request().PostAsync(), 5);
+            await executeRequestAsync(() => _graphServiceClient.Directory.DeletedItems[userId.ToString()].Restore().Request().PostAsync(), 5);
         }
 
         public async Task<bool> VerifyUserExists(Guid userGuid)
