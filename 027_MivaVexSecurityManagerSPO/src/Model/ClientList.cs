@@ -138,6 +138,8 @@ namespace MivaVex.SecurityManager.SPO.Model
 				}
 
 			}
+			// Each page holds at most as many items as the list item loaders read at once.
+			query.ViewXml = query.ViewXml.Replace("<RowLimit>{0}</RowLimit>", "<RowLimit>" + ClientListItemLoaderBase.INT_MaxItemsToReturn + "</RowLimit>");
 
 			Microsoft.SharePoint.Client.ListItemCollectionPosition position = null;
 			// Each round trip returns one page, and the returned ListItemCollectionPosition is fed
