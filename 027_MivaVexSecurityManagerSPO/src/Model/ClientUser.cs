@@ -45,12 +45,12 @@ namespace MivaVex.SecurityManager.SPO.Model
                 {
                     // Only security-group principals whose login carries the federated directory
                     // claim prefix count as Microsoft groups. Every other security group is
-                    // reported as a SharePoint group.
+                    // reported as a security group.
                     if (_user.LoginName.StartsWith("c:0o.c|federateddirectoryclaimprovider|"))
                     {
                         return PrincipalTypeEnum.MicrosoftGroup;
                     }
-                    return PrincipalTypeEnum.SharePointGroup;
+                    return PrincipalTypeEnum.SecurityGroup;
                 }
                 return PrincipalTypeEnum.User;
             }
