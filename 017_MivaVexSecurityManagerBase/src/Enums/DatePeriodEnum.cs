@@ -29,7 +29,7 @@ namespace MivaVex.SecurityManager.Base.Enums
         // Names other parts use for the members above: each stands for the same value.
         [Description("Yesterday")] PreviousDay = Yesterday,
         [Description("Past Month")] PreviousMonth = PastMonth,
-        [Description("Past Month")] LastMonth = PastMonth,
+        [Description("Last 30 Days")] LastMonth = Last30Days,
         [Description("Last Year")] PreviousYear = LastYear,
         [Description("Last 7 Days")] LastWeek = Last7Days,
         [Description("Last 30 Days")] Monthly = Last30Days,
