@@ -83,6 +83,9 @@ namespace MivaVex.SecurityManager.Base.Enums
         [Description("Private Channel")] Channel = PrivateChannel,
         [Description("Private Channel")] PublicChannel = PrivateChannel,
         SharedWithTeams = SharedChannel,
-        [Description("")] Unknown = None
+
+        // A type that is not known has a bit of its own: a second name for 0 would be written
+        // into every other value's name (as in "Unknown, Team"), so no label could be found.
+        [Description("")] Unknown = 2048
     }
 }
