@@ -69,5 +69,17 @@ namespace Security.Tests.PointApplications
             await Assert.ThrowsAsync<ResourceMissingException>(() => publish(999, "Policy", stage(null, "Stage 1", 2)));
             Assert.Empty(_store.Log);
         }
+
+        // Guards find 6: a policy of another tenant is refused as missing, not drafted anew.
+        [Fact]
+        public async Task Handle_RefusesAsMissingWhenThePolicyBelongsToAnotherTenant()
+        {
+            var id = await publish(null, "Tenant 1 policy", stage(null, "Stage 1", 2));
+
+            await Assert.ThrowsAsync<ResourceMissingException>(() => _handler.Handle(
+                new PublishApprovalPolicyCommand(2, id, "Taken over", null, new[] { stage(null, "Stage 1", 2) }, new string[0]), default));
+            Assert.Equal(new[] { "Add " + id }, _store.Log);
+            Assert.Equal("Tenant 1 policy", _store.Items[id].Name);
+        }
     }
 }
