@@ -40,6 +40,18 @@ namespace Security.Tests.Business
             Assert.Empty(result);
         }
 
+        // Guards find 13: an IPv6 event lies in no IPv4 range instead of failing the whole batch.
+        [Fact]
+        public void Filter_LeavesOutAnIPv6EventAndKeepsTheInRangeOneUnderAnyOfSelected()
+        {
+            var filterSelection = new IpRangeSelectionDTO { Selection = IpRangeSelectionFilterEnum.AnyOfSelected, IpRanges = new List<string> { "127.0.*.*" } };
+            var inRange = fromIp("127.0.0.1");
+
+            var result = new IpRangeFilterHandler().Filter(new List<AuditData> { fromIp("::1"), inRange }, (object)filterSelection).ToList();
+
+            Assert.Same(inRange, Assert.Single(result));
+        }
+
         [Fact]
         public void Filter_ThrowsForASelectionOfAnotherType()
         {
