@@ -18,6 +18,14 @@ namespace Security.Tests.Business
             Assert.Equal("Point is checking for updates", AppResources._0IsCheckingForUpdates("Point"));
         }
 
+        // Guards find 14: the direct grant text names four values, so Directly takes and fills all four.
+        [Fact]
+        public void GrantPermissionsDirectly_FillsAllFourPlaceholders()
+        {
+            Assert.Equal("Read Jane (jane@contoso.com) directly on HR site",
+                AppResources.PermissionManagement.GrantPermissions.Directly("Read", "Jane", "jane@contoso.com", "HR site"));
+        }
+
         [Fact]
         public void UnknownKeyReadsAsNull()
         {
