@@ -12,6 +12,7 @@ using MivaVex.SecurityManager.SPO;
 using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
+using Moq;
 using Xunit;
 
 namespace Security.Tests.SPO
@@ -78,6 +79,24 @@ namespace Security.Tests.SPO
             var role = await loader.GetGlobalAdminRole();
 
             Assert.Equal("r1", role?.Id);
+        }
+
+        // A throttled (429) call without a result is made again, and a retry that succeeds ends
+        // the call without an error.
+        [Fact]
+        public async Task SoftDeleteUser_RetriesAThrottledDeleteAndSucceeds()
+        {
+            int requests = 0;
+            var graph = new Graph(url => ++requests == 1
+                ? ((HttpStatusCode)429, "{\"error\":{\"code\":\"TooManyRequests\",\"message\":\"throttled\"}}")
+                : (HttpStatusCode.NoContent, ""));
+            var http = new Mock<MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils.IHttpClientFactory>();
+            http.Setup(h => h.GetRetryAfterValue(It.IsAny<System.Net.Http.Headers.HttpResponseHeaders>())).Returns(0);
+            var loader = new TenantGraphLoader(new Context(), http.Object, graph);
+
+            await loader.SoftDeleteUser(Guid.NewGuid());
+
+            Assert.Equal(2, requests);
         }
     }
 }
