@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.SharePoint.Client;
+using MivaVex.SecurityManager.Base.DTO;
+using MivaVex.SecurityManager.Base.DTO.Principal;
+using MivaVex.SecurityManager.Base.DTO.Users;
+using MivaVex.SecurityManager.Base.Enums;
+using MivaVex.SecurityManager.Base.Interfaces;
+using MivaVex.SecurityManager.Base.Interfaces.Repositories;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Principal;
+using MivaVex.SecurityManager.Base.RepositoryDataTypes.Site;
+using MivaVex.SecurityManager.Base.RoleBasedSecurity;
+using MivaVex.SecurityManager.Base.TableTypes;
+using MivaVex.SecurityManager.Business.Governance.SharePointCrawlerFactory;
+using MivaVex.SecurityManager.Business.Services.Contracts;
+using MivaVex.SecurityManager.Business.Services.Implementations;
+using MivaVex.SecurityManager.Business.Services.Models;
+using MivaVex.SecurityManager.Business.SharePoint.Crawling;
+using MivaVex.SecurityManager.SPO.Authentication;
+using Moq;
+using Xunit;
+
+namespace Security.Tests.Business
+{
+    public class PermissionsServiceTests
+    {
+        /// <summary>Plays a site collection whose directory cannot resolve one login: ensuring
+        /// that user fails, as SharePoint answers for an unknown user.</summary>
+        private class SiteContext : ClientContext
+        {
+            private readonly string _unknownLogin;
+
+            public SiteContext(string url, string unknownLogin) : base(url) { _unknownLogin = unknownLogin; }
+
+            public override void ExecuteQuery()
+            {
+                base.ExecuteQuery();
+                var unknown = Site.RootWeb.SiteUsers.FirstOrDefault(u => u.LoginName.EndsWith(_unknownLogin));
+                if (unknown != null)
+                {
+                    Site.RootWeb.SiteUsers.Remove(unknown);
+                    throw new ServerException($"The specified user {_unknownLogin} could not be found.");
+                }
+            }
+        }
+
+        // When adding a principal as site admin fails on a site, only the principals whose change
+        // held there are stored as its admins.
+        [Fact]
+        public async Task AddRemoveAdminsFromSite_StoresOnlyTheAdminsAddedWhenOneAddFails()
+        {
+            const string url = "https://contoso.sharepoint.com/sites/finance";
+            var context = new SiteContext(url, "bob@contoso.com");
+            context.Site.Owner = new User(context, null) { Id = 1, LoginName = "i:0#.f|membership|ann@contoso.com", IsSiteAdmin = true };
+            context.Site.RootWeb.SiteUsers.AddItem(context.Site.Owner);
+            context.Web.CurrentUser = context.Site.Owner;
+            var auth = new Mock<IPointAuthenticationContext>();
+            auth.Setup(a => a.GetClientContext(url)).Returns(context);
+            var security = new Mock<IPointSecurityContext>();
+            security.Setup(s => s.GetUser(1)).Returns(new UserDto { Id = 100 });
+            var requested = new List<PeoplePickerPrincipalDTO>
+            {
+                new PeoplePickerPrincipalDTO { DisplayId = "carl@contoso.com", PrincipalType = PrincipalTypeEnum.User },
+                new PeoplePickerPrincipalDTO { DisplayId = "bob@contoso.com", PrincipalType = PrincipalTypeEnum.User }
+            };
+            var principals = new Mock<IPrincipalService>();
+            principals.Setup(p => p.EnsurePeoplePickerPrincipals(1, requested)).ReturnsAsync(new EnsuredPrincipalsResult(requested, new[]
+            {
+                new PrincipalInfo { PrincipalID = 11, Name = "carl@contoso.com", PrincipalType = PrincipalTypeEnum.User },
+                new PrincipalInfo { PrincipalID = 12, Name = "bob@contoso.com", PrincipalType = PrincipalTypeEnum.User }
+            }));
+            var crawlers = new Mock<ISharePointCrawlerFactory>();
+            crawlers.Setup(c => c.Create(1, security.Object, true)).Returns(() => new SharePointCrawler());
+            var stored = new List<SiteAdminEntry>();
+            var sites = new Mock<ISitesRepository>();
+            sites.Setup(s => s.GetConnectedSiteCollectionByDbId(It.IsAny<IEnumerable<int>>()))
+                .Returns(new[] { new SiteInfoLite { DatabaseId = 5, Url = url, SiteType = SiteTypeEnum.ClassicSite } });
+            sites.Setup(s => s.AddSiteAdmins(It.IsAny<IEnumerable<SiteAdminEntry>>(), It.IsAny<CancellationToken>()))
+                .Callback<IEnumerable<SiteAdminEntry>, CancellationToken>((entries, token) => stored.AddRange(entries))
+                .Returns(Task.CompletedTask);
+            // Only the dependencies this action uses are given.
+            var service = new PermissionsService(auth.Object, security.Object, null, null, principals.Object, null, null, null,
+                crawlers.Object, null, sites.Object, null, null, null, null);
+
+            await service.AddRemoveAdminsFromSite(new AddRemoveAdminsDTO { TenantId = 1, Sites = new List<int> { 5 }, Principals = requested },
+                Mock.Of<IProgressNotifier>());
+
+            Assert.Equal(new[] { 11 }, stored.Select(e => e.PrincipalID));
+        }
+    }
+}
