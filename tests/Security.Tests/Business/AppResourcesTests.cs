@@ -18,7 +18,7 @@ namespace Security.Tests.Business
             Assert.Equal("Point is checking for updates", AppResources._0IsCheckingForUpdates("Point"));
         }
 
-        // Guards find 14: the direct grant text names four values, so Directly takes and fills all four.
+        // The direct grant text names four values, so Directly takes and fills all four.
         [Fact]
         public void GrantPermissionsDirectly_FillsAllFourPlaceholders()
         {

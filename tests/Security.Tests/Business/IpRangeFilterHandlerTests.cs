@@ -40,7 +40,7 @@ namespace Security.Tests.Business
             Assert.Empty(result);
         }
 
-        // Guards find 13: an IPv6 event lies in no IPv4 range instead of failing the whole batch.
+        // An IPv6 event lies in no IPv4 range instead of failing the whole batch.
         [Fact]
         public void Filter_LeavesOutAnIPv6EventAndKeepsTheInRangeOneUnderAnyOfSelected()
         {

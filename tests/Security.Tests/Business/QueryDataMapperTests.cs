@@ -13,7 +13,7 @@ namespace Security.Tests.Business
 {
     public class QueryDataMapperTests
     {
-        // Guards find 15: a web chosen on a OneDrive site is matched by ListId, the field OneDrive
+        // A web chosen on a OneDrive site is matched by ListId, the field OneDrive
         // logs it under, not by WebId.
         [Fact]
         public void MapSiteObjectQueryParams_MatchesAWebOnAOneDriveSiteByListId()

@@ -42,7 +42,7 @@ namespace Security.Tests.Business
             }
         }
 
-        // Guards find 10: the encrypted connection is asked for without authentication too, so a
+        // The encrypted connection is asked for without authentication too, so a
         // server that cannot start TLS is refused instead of getting the mail in plain text.
         [Fact]
         public async Task SendEmailAsync_RefusesAServerWithoutTlsWhenEncryptionIsSetWithoutAuthentication()

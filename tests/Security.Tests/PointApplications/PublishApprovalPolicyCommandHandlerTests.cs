@@ -70,7 +70,7 @@ namespace Security.Tests.PointApplications
             Assert.Empty(_store.Log);
         }
 
-        // Guards find 6: a policy of another tenant is refused as missing, not drafted anew.
+        // A policy of another tenant is refused as missing, not drafted anew.
         [Fact]
         public async Task Handle_RefusesAsMissingWhenThePolicyBelongsToAnotherTenant()
         {
