@@ -4,10 +4,16 @@ using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using MivaVex.SecurityManager.Base.BaseModels.BaseGridModels;
+using MivaVex.SecurityManager.Base.BaseModels.BaseTreeModels;
+using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Base.Enums.Reports;
 using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.Reports.ColumnDefinitionAttributes;
+using MivaVex.SecurityManager.Business.Models.TreeViewModels;
+using MivaVex.SecurityManager.Business.Models.TreeViewModels.UserAccessTreeViewModels;
+using MivaVex.SecurityManager.Business.Utilities.AutoMapper;
 using MivaVex.SecurityManager.Reports.Export.Excel;
+using MivaVex.SecurityManager.Reports.Export.Excel.Implementations;
 using MivaVex.SecurityManager.Reports.Export.Utils;
 using Xunit;
 
@@ -152,6 +158,29 @@ namespace Security.Tests.Reports
                 Assert.Equal(new[] { "Count", "Site" }, table.TableColumns.Elements<TableColumn>().Select(x => x.Name.Value));
                 Assert.Equal("2", sheet.Texts["A7"]);
                 Assert.Equal("Alpha", sheet.Texts["B7"]);
+            }
+        }
+
+        // The inherited export-only Site Type column (given here as an Excel column) of a group
+        // access row reads the site type recorded for its site collection, not the base SiteType.
+        [Fact]
+        public void GroupAccessExport_RowShowsTheSiteTypeOfItsSiteCollection()
+        {
+            var list = new AccessReportSharePointObjectViewModel { Name = "Documents", SiteCollectionId = 7 };
+            var site = new AccessReportSharePointObjectViewModel { Name = "Sales", SiteCollectionId = 7, SiteType = SiteTypeEnum.Team, PermissionsOnChildObjectsOnly = true, Children = { list } };
+            var root = new FlatTreeListData { Children = { new GroupAccessGroupsView { Name = "Sales Members", Children = { site } } } };
+            var columns = new List<ColumnDefinition> { column("Name", "SharePoint Object"), column("SiteTypeLabelExportValue", "Site Type") };
+            var data = new ExportDataSet(ReportTypeEnum.Teams_SharedChannelOverview, root, columns, ReportStateEnum.Ok, ReportControlTypeEnum.Tree,
+                new ExportHeaderData("Group Access", "", null), 1);
+            var stream = new MemoryStream();
+
+            new GroupAccessReportExportExcel(data, AutoMapperConfig.ConfigureMapper(), 100).Export(stream);
+
+            var sheet = read(stream);
+            using (sheet.Doc)
+            {
+                Assert.Equal("Documents", sheet.Texts["A7"]);
+                Assert.Equal("Microsoft Team", sheet.Texts["B7"]);
             }
         }
     }
