@@ -132,8 +132,7 @@ namespace MivaVex.Point.Approvals.Domain.ApprovalPolicies
         }
 
         /// <summary>
-        /// Only the approvers are replaced. The name and description passed in are not applied to
-        /// the stage.
+        /// The stage takes the name, description and approvers passed in.
         /// </summary>
         public void RedefineStage(ApprovalStageDefinitionId stageId, string name, string? description,
             IEnumerable<ApproverRequirement> approverRequirements)
@@ -146,6 +145,7 @@ namespace MivaVex.Point.Approvals.Domain.ApprovalPolicies
                 throw new ApprovalDomainException(
                     $"Stage with id ({stageId}) does not exist in the approval policy {this.Id}");
 
+            stage.Describe(name, description);
             stage.UpdateApprovers(approverRequirements);
         }
 

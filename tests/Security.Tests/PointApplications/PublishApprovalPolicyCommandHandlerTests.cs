@@ -63,6 +63,18 @@ namespace Security.Tests.PointApplications
             Assert.False(policy.InDraftMode);
         }
 
+        // A stage sent again under its id takes the new name.
+        [Fact]
+        public async Task RepublishingAStageUnderItsIdRenamesIt()
+        {
+            var id = await publish(null, "Policy", stage(null, "Stage 1", 2));
+            var stageId = _store.Items[id].StageDefinitions.Single().Id.Value;
+
+            await publish(id, "Policy", stage(stageId, "Managers", 2));
+
+            Assert.Equal("Managers", _store.Items[id].StageDefinitions.Single().Name);
+        }
+
         [Fact]
         public async Task AnUnknownPolicyIdIsRefused()
         {
