@@ -20,8 +20,7 @@ namespace MivaVex.SecurityManager.SPO.Tenants
     public class TenantPropertiesCache : ITenantPropertiesCache
     {
         /// <summary>
-        /// Shared process-wide cache, so every instance and every authentication context sees the
-        /// same root URL entry.
+        /// Shared process-wide cache, so every instance sees the root URL entry of each tenant.
         /// </summary>
         private static readonly MemoryCache _cache = MemoryCacheFactory.Instance();
         #region Cache entry keys
@@ -29,8 +28,7 @@ namespace MivaVex.SecurityManager.SPO.Tenants
         #endregion Cache entry keys
 
         /// <summary>
-        /// Returns the cached root URL for 24 hours after the first load, regardless of which
-        /// context is passed later.
+        /// Returns the root URL of the context's tenant, cached for 24 hours after its first load.
         /// </summary>
         public async Task<string> GetSharePointRootUrl(IPointAuthenticationContext pointAuthenticationContext)
         {
@@ -38,15 +36,16 @@ namespace MivaVex.SecurityManager.SPO.Tenants
             {
                 // Contains and Set are separate calls, so concurrent first callers may each query
                 // Graph and overwrite the entry.
-                if (!_cache.Contains(SharePointRootUrlKey))
+                string key = SharePointRootUrlKey + pointAuthenticationContext.TenantGuid;
+                if (!_cache.Contains(key))
                 {
                     var sharePointRootUrl = await GraphLoaderFactory.GetGraphLoader<ITenantGraphLoader>(pointAuthenticationContext).GetSharePointRootUrlAsync();
-                    _cache.Set(SharePointRootUrlKey, sharePointRootUrl, DateTimeOffset.Now.AddHours(24));
+                    _cache.Set(key, sharePointRootUrl, DateTimeOffset.Now.AddHours(24));
                     return sharePointRootUrl;
                 }
                 
                 // An entry expiring between Contains and Get gives null here.
-                return _cache.Get(SharePointRootUrlKey) as string;
+                return _cache.Get(key) as string;
             }
             catch (Exception)
             {

@@ -12,6 +12,10 @@ using MivaVex.SecurityManager.Application;
 using MivaVex.SecurityManager.Application.Bus;
 using MivaVex.SecurityManager.Base.Enums;
 using MivaVex.SecurityManager.Business.SystemJobs;
+using MivaVex.SecurityManager.SPO;
+using MivaVex.SecurityManager.SPO.Authentication;
+using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
+using MivaVex.SecurityManager.SPO.Tenants;
 using Unity;
 using Xunit;
 
@@ -123,6 +127,53 @@ namespace Security.Tests.Application
 
             Assert.Equal(expectedStatus, context.Response.StatusCode);
             Assert.Equal(expectedStatus == 200, System.Text.Encoding.UTF8.GetString(((MemoryStream)context.Response.Body).ToArray()).Contains("served"));
+        }
+
+        private class TenantContext : IPointAuthenticationContext
+        {
+            public Guid TenantGuid { get; } = Guid.NewGuid();
+            public CancellationTokenSource CancellationTokenSource { get; set; }
+            public AzureCloudEnvironment AzureEnvironment => default;
+            public IPointAccessToken GetGraphApiAccessToken() => throw new NotSupportedException();
+            public IPointAccessToken GetManagementActivityApiAccessToken() => throw new NotSupportedException();
+            public IPointAccessToken GetOutlookApiAccessToken() => throw new NotSupportedException();
+            public Microsoft.IdentityModel.Clients.ActiveDirectory.TokenCache TokenCache => null;
+            public Microsoft.SharePoint.Client.ClientContext GetClientContext(string url) => throw new NotSupportedException();
+            public IPointAccessToken GetBearerAccessToken(string resource) => throw new NotSupportedException();
+        }
+
+        /// <summary>Plays Graph for each tenant: its root site's web URL names the tenant.</summary>
+        private class TenantGraph : System.Net.Http.HttpMessageHandler, IGraphServiceClientFactory
+        {
+            private Guid _tenant;
+
+            protected override Task<System.Net.Http.HttpResponseMessage> SendAsync(System.Net.Http.HttpRequestMessage request, CancellationToken cancellationToken)
+                => Task.FromResult(new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.OK) { Content = new System.Net.Http.StringContent("{\"webUrl\":\"https://" + _tenant + ".sharepoint.com\"}") });
+
+            public Microsoft.Graph.GraphServiceClient CreateGraphServiceClient(IPointAuthenticationContext context, bool useBetaEndpoint = false)
+                => new Microsoft.Graph.GraphServiceClient(new System.Net.Http.HttpClient(new TenantGraph { _tenant = context.TenantGuid }));
+        }
+
+        // The SharePoint root URL that the start's tenant properties cache keeps is each tenant's
+        // own: a second tenant does not get the first one's.
+        [Fact]
+        public async Task TenantPropertiesCacheAnswersEachTenantItsOwnRootUrl()
+        {
+            var container = Container;
+            var graph = container.Resolve<IGraphServiceClientFactory>();
+            container.RegisterInstance<IGraphServiceClientFactory>(new TenantGraph());
+            try
+            {
+                var cache = container.Resolve<ITenantPropertiesCache>();
+                TenantContext first = new TenantContext(), second = new TenantContext();
+
+                Assert.Equal($"https://{first.TenantGuid}.sharepoint.com", await cache.GetSharePointRootUrl(first));
+                Assert.Equal($"https://{second.TenantGuid}.sharepoint.com", await cache.GetSharePointRootUrl(second));
+            }
+            finally
+            {
+                container.RegisterInstance(graph);
+            }
         }
 
         // A client that takes gzip gets the served body gzipped.
