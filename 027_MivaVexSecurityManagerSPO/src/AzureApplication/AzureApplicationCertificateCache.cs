@@ -191,9 +191,8 @@ namespace MivaVex.SecurityManager.SPO.AzureApplication
         public string GetAppServiceId(Guid tenantId)
         {
             ensureAppInfoForTenant(tenantId);
-            // For an unconfigured tenant the cached entry is null and this throws
-            // NullReferenceException.
-            return _azureAppCertificateInfos[tenantId].ServiceAppId;
+            // An unconfigured tenant's cached entry is null, so it has no service app id: null.
+            return _azureAppCertificateInfos[tenantId]?.ServiceAppId;
         }
 
         public string GetAppClientId(Guid tenantId)
