@@ -95,9 +95,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 			IPointAuthenticationContext pointAuthenticationContext,
 			out string siteCollectionUrl)
 		{
-			// The out value is assigned only after a successful load. A 403 still returns true but
-			// leaves it null, so callers of GetSiteCollectionUrlFromPageUrl can receive null on
-			// that path.
+			// The out value is the loaded site URL, or on a 403 the probed path itself.
 			siteCollectionUrl = null;
 			try
 			{
@@ -121,6 +119,7 @@ namespace MivaVex.SecurityManager.SPO.Model
 				//Site Admin already has permissions to everything in the site collection.
 				//So one does not have to check for unique permissions on any web in this site collection.
 
+				siteCollectionUrl = pageUrl;
 				return true;
 			}
 			catch (WebException)
