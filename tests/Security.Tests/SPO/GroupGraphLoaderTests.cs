@@ -107,5 +107,14 @@ namespace Security.Tests.SPO
             Assert.Equal(new[] { unified }, unifiedGroups);
             Assert.Equal(new[] { security }, securityGroups);
         }
+
+        // A batch that cannot be sent fails the load instead of giving back no groups.
+        [Fact]
+        public async Task GetDeletedUnifiedGroupsAsync_FailsWhenTheBatchCannotBeSent()
+        {
+            var loader = new GroupGraphLoader(new Context(), new BatchEndpoint(url => throw new HttpRequestException("down")), new GraphServiceClientFactory(), false);
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => loader.GetDeletedUnifiedGroupsAsync());
+        }
     }
 }

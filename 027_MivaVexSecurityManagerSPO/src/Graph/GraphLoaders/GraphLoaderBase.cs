@@ -343,8 +343,9 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                     }
                     catch (Exception ex)
                     {
-                        // Possibly bad request... log and ignore
+                        // Logged and passed on, so the pages read so far are not taken for all.
                         LogManager.WriteException(ex, "", false);
+                        throw;
                     }
 
                     if (isThrottled)
