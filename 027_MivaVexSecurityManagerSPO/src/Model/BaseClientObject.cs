@@ -87,7 +87,7 @@ namespace MivaVex.SecurityManager.SPO.Model
             {
                 // Enumerating requires the collection to have been loaded on the context
                 // beforehand; an unloaded collection makes the SharePoint client throw, which the
-                // catch below logs.
+                // catch below logs and passes on.
                 foreach (var spRoleAssingment in roleAssignmentCollection)
                 {
                     List<SPDocKitRoleDefinition> roleDefinitions = new List<SPDocKitRoleDefinition>();
@@ -155,7 +155,7 @@ namespace MivaVex.SecurityManager.SPO.Model
                     retVal.Add((SPDocKitRoleAssignment)new ClientRoleAssignment(spRoleAssingment, principal, roleDefinitions));
                 }
             }
-            catch (Exception ex) { LogManager.WriteException(ex); }
+            catch (Exception ex) { LogManager.WriteException(ex); throw; }
             return retVal;
         }
 
