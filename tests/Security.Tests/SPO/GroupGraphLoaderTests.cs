@@ -14,6 +14,7 @@ using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using IHttpClientFactory = MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils.IHttpClientFactory;
+using Moq;
 using Xunit;
 
 namespace Security.Tests.SPO
@@ -115,6 +116,21 @@ namespace Security.Tests.SPO
             var loader = new GroupGraphLoader(new Context(), new BatchEndpoint(url => throw new HttpRequestException("down")), new GraphServiceClientFactory(), false);
 
             await Assert.ThrowsAsync<HttpRequestException>(() => loader.GetDeletedUnifiedGroupsAsync());
+        }
+
+        // A batch call answered with an error, readable or not, fails the load instead of giving
+        // back no groups.
+        [Theory]
+        [InlineData(HttpStatusCode.Unauthorized, "{\"error\":{\"code\":\"InvalidAuthenticationToken\",\"message\":\"expired\"}}")]
+        [InlineData(HttpStatusCode.BadGateway, "<html>Bad Gateway</html>")]
+        public async Task GetDeletedUnifiedGroupsAsync_FailsWhenTheBatchIsAnsweredWithAnError(HttpStatusCode status, string body)
+        {
+            var http = new Mock<IHttpClientFactory>();
+            http.Setup(h => h.SendAsync(It.IsAny<HttpMethod>(), It.IsAny<Uri>(), It.IsAny<string>(), It.IsAny<object>(), It.IsAny<List<KeyValuePair<string, string>>>(), It.IsAny<int>(), It.IsAny<CancellationToken>()))
+                .ReturnsAsync(new HttpResponseMessage(status) { Content = new StringContent(body) });
+            var loader = new GroupGraphLoader(new Context(), http.Object, new GraphServiceClientFactory(), false);
+
+            await Assert.ThrowsAnyAsync<Exception>(() => loader.GetDeletedUnifiedGroupsAsync());
         }
     }
 }

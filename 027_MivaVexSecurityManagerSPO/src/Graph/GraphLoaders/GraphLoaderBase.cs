@@ -281,9 +281,8 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                             {
                                 var result = JObject.Parse(responseString);
 
-                                // A non-success status on the batch call itself adds no responses
-                                // and marks nothing as throttled, so that page ends without a
-                                // retry.
+                                // A non-success status on the batch call itself fails the call
+                                // with the answer's text.
                                 if (response.IsSuccessStatusCode)
                                 {
                                     var responses = result["responses"]
@@ -330,12 +329,14 @@ namespace MivaVex.SecurityManager.SPO.Graph.GraphLoaders
                                         }
                                     }
                                 }
+                                else throw new Exception(responseString);
 
 
                             }
                             catch (JsonReaderException ex)
                             {
                                 LogManager.WriteException(ex, "Error while parsing response: \n" + responseString, true);
+                                throw;
                             }
 
 
