@@ -14,6 +14,7 @@ using MivaVex.SecurityManager.SPO.Authentication;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders;
 using MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils;
 using IHttpClientFactory = MivaVex.SecurityManager.SPO.Graph.GraphLoaders.Utils.IHttpClientFactory;
+using Moq;
 using Xunit;
 
 namespace Security.Tests.SPO
@@ -106,6 +107,30 @@ namespace Security.Tests.SPO
 
             Assert.Equal(new[] { unified }, unifiedGroups);
             Assert.Equal(new[] { security }, securityGroups);
+        }
+
+        // A batch that cannot be sent fails the load instead of giving back no groups.
+        [Fact]
+        public async Task GetDeletedUnifiedGroupsAsync_FailsWhenTheBatchCannotBeSent()
+        {
+            var loader = new GroupGraphLoader(new Context(), new BatchEndpoint(url => throw new HttpRequestException("down")), new GraphServiceClientFactory(), false);
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => loader.GetDeletedUnifiedGroupsAsync());
+        }
+
+        // A batch call answered with an error, readable or not, fails the load instead of giving
+        // back no groups.
+        [Theory]
+        [InlineData(HttpStatusCode.Unauthorized, "{\"error\":{\"code\":\"InvalidAuthenticationToken\",\"message\":\"expired\"}}")]
+        [InlineData(HttpStatusCode.BadGateway, "<html>Bad Gateway</html>")]
+        public async Task GetDeletedUnifiedGroupsAsync_FailsWhenTheBatchIsAnsweredWithAnError(HttpStatusCode status, string body)
+        {
+            var http = new Mock<IHttpClientFactory>();
+            http.Setup(h => h.SendAsync(It.IsAny<HttpMethod>(), It.IsAny<Uri>(), It.IsAny<string>(), It.IsAny<object>(), It.IsAny<List<KeyValuePair<string, string>>>(), It.IsAny<int>(), It.IsAny<CancellationToken>()))
+                .ReturnsAsync(new HttpResponseMessage(status) { Content = new StringContent(body) });
+            var loader = new GroupGraphLoader(new Context(), http.Object, new GraphServiceClientFactory(), false);
+
+            await Assert.ThrowsAnyAsync<Exception>(() => loader.GetDeletedUnifiedGroupsAsync());
         }
     }
 }
