@@ -148,12 +148,11 @@ namespace MivaVex.SecurityManager.Reports.Audit
 
             switch (filter.SelectedOption)
             {
-                // None yields an empty list of actions, not null.
+                // None and All yield an empty list of actions, not null, so no operation filter
+                // is applied.
                 case AuditActionsFilterEnum.None:
-                    return Enumerable.Empty<string>();
-                // AllOperations shares the AllConfigurationOperations branch and returns the same
-                // SpecialEvent operation names.
                 case AuditActionsFilterEnum.All:
+                    return Enumerable.Empty<string>();
                 case AuditActionsFilterEnum.AllConfigurationOperations:
                     return ManagementConfigurationCache.Instance.OperationConfigurationDictionary.Values
                         .Where(x => x.OperationType == Business.Audit.Enum.ManagementConfigurationOperationTypeEnum.SpecialEvent)

@@ -10,15 +10,19 @@ using MivaVex.SecurityManager.Base.Reports;
 using MivaVex.SecurityManager.Base.RepositoryDataTypes;
 using MivaVex.SecurityManager.Base.RoleBasedSecurity;
 using MivaVex.SecurityManager.Business.Audit;
+using MivaVex.SecurityManager.Business.Audit.Enum;
+using MivaVex.SecurityManager.Business.Audit.Model;
 using MivaVex.SecurityManager.Business.Audit.Query.Model;
 using MivaVex.SecurityManager.Business.Filters;
 using MivaVex.SecurityManager.Business.Filters.DTOs;
 using MivaVex.SecurityManager.Business.Filters.Enums;
 using MivaVex.SecurityManager.Business.Models.GridViewModels;
 using MivaVex.SecurityManager.Business.Services.Contracts;
+using MivaVex.SecurityManager.Business.Services.Implementations;
 using MivaVex.SecurityManager.Business.Utilities.AutoMapper;
 using MivaVex.SecurityManager.Reports.Audit;
 using Moq;
+using Unity;
 using Xunit;
 
 namespace Security.Tests.Reports
@@ -57,6 +61,22 @@ namespace Security.Tests.Reports
 
             var row = Assert.Single((IEnumerable<AuditOverviewGridViewModel>)report.GetGeneratedReportData());
             Assert.Equal("UserLoggedIn", row.Operation);
+        }
+
+        /// <summary>
+        /// All operations puts no operation filter on the query, so logons are not left out.
+        /// </summary>
+        [Fact]
+        public async Task LoadReportData_FiltersNoOperationWhenAllOperationsIsSelected()
+        {
+            ManagementConfigurationCache.RegisterUnityContainer(new UnityContainer().RegisterInstance<IGlobalOptionsService>(new GlobalOptionsService(null, null)));
+            var operations = ManagementConfigurationCache.Instance.OperationConfigurationDictionary;
+            operations["SiteCreated"] = new ManagementConfigurationOperation { Name = "SiteCreated", OperationType = ManagementConfigurationOperationTypeEnum.SpecialEvent };
+
+            var (_, sent) = await load(AuditActionsFilterEnum.All);
+            operations.Remove("SiteCreated");
+
+            Assert.Null(sent.Operation);
         }
     }
 }
