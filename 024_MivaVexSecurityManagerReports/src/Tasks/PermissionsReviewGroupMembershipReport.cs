@@ -82,7 +82,8 @@ namespace MivaVex.SecurityManager.Reports.Tasks
             var policy = await _permissionsReviewPolicyService.GetPolicyConfigForSite(siteId);
             // Filters to external users only when ExternalUsersOnly is set and InternalUsers is
             // not; a policy with both flags, or none, keeps everyone.
-            if (policy != null && (policy.ReviewScope & (ReviewScopeEnum.InternalMembers | ReviewScopeEnum.GuestMembers)) == ReviewScopeEnum.GuestMembers)
+            var externalUsersOnly = policy != null && (policy.ReviewScope & (ReviewScopeEnum.InternalMembers | ReviewScopeEnum.GuestMembers)) == ReviewScopeEnum.GuestMembers;
+            if (externalUsersOnly)
             {
                 repositoryData = repositoryData.Where(x => x.IsExternalUser).ToList();
             }
@@ -93,8 +94,11 @@ namespace MivaVex.SecurityManager.Reports.Tasks
 
             var (addedUsers, removedUsers) = calculateNewAndDeletedUsers(repositoryData, membershipChangeAuditData);
 
-            var removedUsersDetails = await _principalRepository
-                .GetUsersDetailsByUserGuid(tenantId, removedUsers.ToList(), _cancellationToken);
+            // The same external-only filter applies to removed members, so internal users are
+            // not listed as removed.
+            var removedUsersDetails = (await _principalRepository
+                .GetUsersDetailsByUserGuid(tenantId, removedUsers.ToList(), _cancellationToken))
+                .Where(x => !externalUsersOnly || x.IsExternalUser);
 
             // Removed members are mixed into the same ordering by Name, then Username.
             var viewModel = mapRepositoryDataToViewModel(repositoryData, removedUsersDetails, addedUsers, groupData)
