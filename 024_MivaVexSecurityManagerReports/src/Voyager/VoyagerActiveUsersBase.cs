@@ -63,9 +63,9 @@ namespace MivaVex.SecurityManager.Reports.Voyager
             if (selectedSharePointObjectIds.Any())
             {
                 var spObjectInfo = await _sharePointObjectsRepository.GetSharePointObjectByIdAsync(selectedSharePointObjectIds.First(), _cancellationToken);
-                // The single-object query takes the first permitted site id; an empty permitted
-                // list makes First throw.
-                var voyagerReport = await client.GetSingleObjectActiveUsersReport(dateFilter.From, dateFilter.To, voyagerSiteIds.First(), spObjectInfo.SPGuid.ToString());
+                // The single-object query takes the object's own site from the permitted sites; an
+                // object whose site is not among them makes First throw.
+                var voyagerReport = await client.GetSingleObjectActiveUsersReport(dateFilter.From, dateFilter.To, allSitesInfo.First(x => x.DatabaseId == spObjectInfo.ConnectedSiteID).Guid.ToString(), spObjectInfo.SPGuid.ToString());
                 reportData = voyagerReport.Result;
                 allUsersWithAccessBySiteId = await _sharePointObjectsRepository.GetUsersWithAccessToSharePointObject(tenantId, selectedSharePointObjectIds, _cancellationToken);
             }
