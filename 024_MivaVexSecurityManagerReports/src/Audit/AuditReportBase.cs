@@ -64,7 +64,7 @@ namespace MivaVex.SecurityManager.Reports.Audit
                 sharePointObjectsValue.Count > MAX_CLAUSES)
                 return ReportStateEnum.DataProviderQueryTooManyClauses;
 
-            return ReportStateEnum.NoError;
+            return ReportStateEnum.None;
         }
 
 

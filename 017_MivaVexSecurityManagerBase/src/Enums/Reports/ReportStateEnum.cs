@@ -33,12 +33,12 @@ namespace MivaVex.SecurityManager.Base.Enums.Reports
         Unauthorized = 21,
         NotEnoughPermissions = 22,
         TenantNotAvailable = 23,
-        None = 24,
         DataProviderQueryLimited = 25,
         NoActionPermisionOnRows = 26,
         PrivateOneDrive = 27,
 
         // Names other parts use for the members above: each stands for the same value.
+        None = Ok,
         NoError = Ok,
         Normal = Ok,
         Success = Ok,
