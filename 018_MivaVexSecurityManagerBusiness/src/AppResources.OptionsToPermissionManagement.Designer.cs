@@ -458,8 +458,8 @@ namespace MivaVex.SecurityManager.Business {
                     /// <summary>
                     ///   Looks up a localized string similar to Will collect all regex mathches in the name of {0} and check if {1} contains {2}..
                     /// </summary>
-                    public static global::System.String ByNameRegexDescription(object items, object item) {
-                        return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.Common.Matching.ByNameRegexDescription"), items, item);
+                    public static global::System.String ByNameRegexDescription(object items, object item, object match) {
+                        return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.Common.Matching.ByNameRegexDescription"), items, item, match);
                     }
 
                     /// <summary>

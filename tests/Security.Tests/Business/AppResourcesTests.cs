@@ -26,6 +26,14 @@ namespace Security.Tests.Business
                 AppResources.PermissionManagement.GrantPermissions.Directly("Read", "Jane", "jane@contoso.com", "HR site"));
         }
 
+        // The regex matching description names three values, so it takes and fills all three.
+        [Fact]
+        public void ByNameRegexDescription_FillsAllThreePlaceholders()
+        {
+            Assert.Equal("Will collect all regex mathches in the name of groups and check if HR contains Team.",
+                AppResources.PermissionManagement.Common.Matching.ByNameRegexDescription("groups", "HR", "Team"));
+        }
+
         [Fact]
         public void UnknownKeyReadsAsNull()
         {
