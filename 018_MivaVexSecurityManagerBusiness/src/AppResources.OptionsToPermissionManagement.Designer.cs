@@ -1086,8 +1086,8 @@ namespace MivaVex.SecurityManager.Business {
                 /// <summary>
                 ///   Looks up a localized string similar to Site &apos;{0}&apos; does not contain groups that &apos;{1}&apos;.
                 /// </summary>
-                public static global::System.String SiteDoesNotContainGroupsThat(object arg0) {
-                    return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.GroupManagement.SiteDoesNotContainGroupsThat"), arg0);
+                public static global::System.String SiteDoesNotContainGroupsThat(object arg0, object arg1) {
+                    return MivaVex.Standard.Extensions.StringExtensions.FormatWith(AppResources.GetString("PermissionManagement.GroupManagement.SiteDoesNotContainGroupsThat"), arg0, arg1);
                 }
 
                 /// <summary>

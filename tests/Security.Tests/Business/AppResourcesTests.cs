@@ -34,6 +34,14 @@ namespace Security.Tests.Business
                 AppResources.PermissionManagement.Common.Matching.ByNameRegexDescription("groups", "HR", "Team"));
         }
 
+        // The no-matching-groups text names the site and the groups sought, so it fills both.
+        [Fact]
+        public void SiteDoesNotContainGroupsThat_FillsBothPlaceholders()
+        {
+            Assert.Equal("Site 'HR' does not contain groups that 'match Owners'",
+                AppResources.PermissionManagement.GroupManagement.SiteDoesNotContainGroupsThat("HR", "match Owners"));
+        }
+
         [Fact]
         public void UnknownKeyReadsAsNull()
         {
