@@ -510,7 +510,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             var currentStep = 0;
             var spObjectsToRemoveSharingLinks = sharingLinksDTO.SharingLinks.GroupBy(x => x.SPObjectID);
             // A nested call from RemoveSpecificSharingLinkWithNoMembers sets this flag, so the job
-            // it belongs to is not announced a second time.
+            // it belongs to is neither announced nor finished a second time.
             if (!sharingLinksDTO.SkipFirstNotification)
             {
                 progressNotifier.OnJobStarted(new InitialEntityDTO(spObjectsToRemoveSharingLinks.Count()));
@@ -569,7 +569,10 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 }
             }
 
-            progressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.CompleteWithErrors : ProgressActionStateEnum.Ok);
+            if (!sharingLinksDTO.SkipFirstNotification)
+            {
+                progressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.CompleteWithErrors : ProgressActionStateEnum.Ok);
+            }
         }
 
         public async Task RemoveUserFromSpecificSharingLink(RemoveUserFromSpecificSharingLinkDTO selectedUsersDto, IProgressNotifier progressNotifier)
