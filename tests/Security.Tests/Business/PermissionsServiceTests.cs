@@ -158,5 +158,16 @@ namespace Security.Tests.Business
 
             notifier.Verify(n => n.OnJobFinished(It.IsAny<object>(), It.IsAny<ProgressActionStateEnum>()), Times.Once);
         }
+
+        // An earlier object's failure does not keep a later object's removed link users stored.
+        [Fact]
+        public async Task RemoveUserFromSpecificSharingLink_RemovesStoredMembershipOfALaterObjectAfterAnEarlierFails()
+        {
+            var groups = new Mock<IUnifiedGroupsRepository>();
+
+            await RemoveUserFromLinks(new List<PrincipalWithHierarchyInfo>(), groups.Object, Mock.Of<IProgressNotifier>(), 1, 2);
+
+            groups.Verify(g => g.RemoveGroupMembership(50, 11), Times.Once);
+        }
     }
 }

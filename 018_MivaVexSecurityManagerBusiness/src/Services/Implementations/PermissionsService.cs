@@ -622,9 +622,9 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                         LogManager.WriteException(ex, $"An exception occurred while removing users from specific sharing link.");
                     }
 
-                    // The stored memberships are removed only while no error has been recorded in
-                    // this job, including errors from earlier objects.
-                    if (!hadErrors)
+                    // The stored memberships are removed only when the link removal on this object
+                    // succeeded; failures on other objects do not stop it.
+                    if (permissions.LoadingStepStatus != LoadingStepStatusEnum.Error)
                     {
                         foreach (var principal in principalsTask.Result)
                         {
