@@ -26,6 +26,22 @@ namespace Security.Tests.Business
                 AppResources.PermissionManagement.GrantPermissions.Directly("Read", "Jane", "jane@contoso.com", "HR site"));
         }
 
+        // The regex matching description names three values, so it takes and fills all three.
+        [Fact]
+        public void ByNameRegexDescription_FillsAllThreePlaceholders()
+        {
+            Assert.Equal("Will collect all regex mathches in the name of groups and check if HR contains Team.",
+                AppResources.PermissionManagement.Common.Matching.ByNameRegexDescription("groups", "HR", "Team"));
+        }
+
+        // The no-matching-groups text names the site and the groups sought, so it fills both.
+        [Fact]
+        public void SiteDoesNotContainGroupsThat_FillsBothPlaceholders()
+        {
+            Assert.Equal("Site 'HR' does not contain groups that 'match Owners'",
+                AppResources.PermissionManagement.GroupManagement.SiteDoesNotContainGroupsThat("HR", "match Owners"));
+        }
+
         [Fact]
         public void UnknownKeyReadsAsNull()
         {

@@ -510,7 +510,7 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
             var currentStep = 0;
             var spObjectsToRemoveSharingLinks = sharingLinksDTO.SharingLinks.GroupBy(x => x.SPObjectID);
             // A nested call from RemoveSpecificSharingLinkWithNoMembers sets this flag, so the job
-            // it belongs to is not announced a second time.
+            // it belongs to is neither announced nor finished a second time.
             if (!sharingLinksDTO.SkipFirstNotification)
             {
                 progressNotifier.OnJobStarted(new InitialEntityDTO(spObjectsToRemoveSharingLinks.Count()));
@@ -569,7 +569,10 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                 }
             }
 
-            progressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.CompleteWithErrors : ProgressActionStateEnum.Ok);
+            if (!sharingLinksDTO.SkipFirstNotification)
+            {
+                progressNotifier.OnJobFinished(null, hadErrors ? ProgressActionStateEnum.CompleteWithErrors : ProgressActionStateEnum.Ok);
+            }
         }
 
         public async Task RemoveUserFromSpecificSharingLink(RemoveUserFromSpecificSharingLinkDTO selectedUsersDto, IProgressNotifier progressNotifier)
@@ -619,9 +622,9 @@ namespace MivaVex.SecurityManager.Business.Services.Implementations
                         LogManager.WriteException(ex, $"An exception occurred while removing users from specific sharing link.");
                     }
 
-                    // The stored memberships are removed only while no error has been recorded in
-                    // this job, including errors from earlier objects.
-                    if (!hadErrors)
+                    // The stored memberships are removed only when the link removal on this object
+                    // succeeded; failures on other objects do not stop it.
+                    if (permissions.LoadingStepStatus != LoadingStepStatusEnum.Error)
                     {
                         foreach (var principal in principalsTask.Result)
                         {
